@@ -1,0 +1,12 @@
+namespace LanraVex.Modules.LanraVexGallery.SocialMediaBox.Light
+{
+    public class ItemComment
+    {
+        public string backend = "";
+        public int count;
+
+        public ItemComment()
+        {
+        }
+    }
+}
