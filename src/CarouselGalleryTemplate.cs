@@ -9,7 +9,6 @@ using System.Drawing.Imaging;
 using DotNetNuke.Entities.Users;
 using DotNetNuke.Security;
 using DotNetNuke.Security.Roles;
-using DotNetNuke.Security.Membership;
 using ImageProcessor;
 using ImageProcessor.Imaging;
 

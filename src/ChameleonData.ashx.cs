@@ -171,7 +171,7 @@ namespace LanraVex.Modules.LanraVexGallery
         /// Fills smbiio from one media row and returns the item script produced by the controller.
         /// The row's MediaType selects the branch: i, e, v or a.
         /// </summary>
-        private string GenerateJSONObject(int instanceID, int portalID, int tabID, string siteRoot, SocialMediaBoxController mySMBController, SmbItemInitOptions smbiio, string mediaURL, int pagepos, DataRow MediaInfo, bool UseFriendLyURLs, string iSiteRoot)
+        private string GetSocialMediaItemHtml(int instanceID, int portalID, int tabID, string siteRoot, SocialMediaBoxController mySMBController, SmbItemInitOptions smbiio, string mediaURL, int pagepos, DataRow MediaInfo, bool UseFriendLyURLs, string iSiteRoot)
         {
             smbiio.mediaID = Convert.ToInt32(MediaInfo["MediaID"]);
             smbiio.userIDUploader = Convert.ToInt32(MediaInfo["UserId"]);

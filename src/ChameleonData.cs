@@ -125,6 +125,22 @@ namespace LanraVex.Modules.LanraVexGallery
 			return audioTag;
 		}
 
+		/// <summary>
+		/// An HTML5 audio player for one audio item, centred by CenterAudioTag. The player is as
+		/// wide as the image panel in the fixed layout, and fills its box otherwise.
+		/// </summary>
+		public string embedAudioFile(string fileName, string playOnLoad, string moduleID, string mediaID, int width, string fixedResponsive)
+		{
+			if (fileName.Contains("?id=fileid="))
+			{
+				fileName = fileName.Substring(0, fileName.IndexOf("?id=fileid="));
+			}
+			string audioTag = "<audio id=\"" + moduleID + mediaID + "_Audio_Player\" controls=\"controls\" preload=\"none\"" +
+				(playOnLoad == "true" ? " autoplay=\"autoplay\"" : "") +
+				" style=\"width:" + (fixedResponsive == "fixed" ? width + "px" : "100%") + ";\"><source src=\"" + HttpUtility.HtmlAttributeEncode(fileName) + "\" type=\"audio/mpeg\" /></audio>";
+			return CenterAudioTag(audioTag, width.ToString());
+		}
+
 		public string embedVideoFile(string fileName,
 									string playOnLoad,
 									string moduleID,

@@ -321,11 +321,11 @@ namespace LanraVex.Modules.LanraVexGallery
 									}
 									if((curGalId != Convert.ToInt32(dr["GalleryId"])))
                                     {
-										MyLog.Append("{\"id\":\"" + dr["GalleryId"].ToString() + "\", \"Title\":" + this.EncodeJsString(_curGalTitle) + ",");
+										MyLog.Append("{\"id\":\"" + dr["GalleryId"].ToString() + "\", \"Title\":" + EncodeJsString(_curGalTitle) + ",");
 										string _curGalInfo = dr[""].ToString();
 										MyLog.Append("");
 										MyLog.Append(",");
-										MyLog.Append(this.EncodeJsString(_curGalInfo));
+										MyLog.Append(EncodeJsString(_curGalInfo));
 										MyLog.Append(",");
 										MyLog.Append("\"ImagesCollection\": [");
 										curGalId = Convert.ToInt32(dr["GalleryId"]);
@@ -350,10 +350,10 @@ namespace LanraVex.Modules.LanraVexGallery
                                 {
 									bool isGoGscroll = true;
 									MyLog.Append("var FG1 = {\"GalleryArray\": {\"CollectionArray\": [{\"BarePostID\":\"");
-									MyLog.Append(oSSS.GalleryID + "\", \"Title\":" + this.EncodeJsString(TitleDescDS.Tables[0].Rows[0].ItemArray[1].ToString()));
+									MyLog.Append(oSSS.GalleryID + "\", \"Title\":" + EncodeJsString(TitleDescDS.Tables[0].Rows[0].ItemArray[1].ToString()));
 									MyLog.Append(",");
 									MyLog.Append("");
-									MyLog.Append(this.EncodeJsString(TitleDescDS.Tables[0].Rows[0].ItemArray[2].ToString()));
+									MyLog.Append(EncodeJsString(TitleDescDS.Tables[0].Rows[0].ItemArray[2].ToString()));
 									MyLog.Append(",");
 									
 									MyLog.Append("\"ImagesCollection\": [");
@@ -409,10 +409,10 @@ namespace LanraVex.Modules.LanraVexGallery
             if (mediaType == DNNGalleryConstants.MediaTypeImage)
             {
                 MyLog.Append("\"URL\":");
-                MyLog.Append(this.EncodeJsString(dr["SubDir"].ToString()));
+                MyLog.Append(EncodeJsString(dr["SubDir"].ToString()));
                 MyLog.Append(",");
                 MyLog.Append("\"thumb\":");
-                MyLog.Append(this.EncodeJsString(GetImageDownURL(dr["Thumb"], dr["SubDir"], AbsoluteURL)));
+                MyLog.Append(EncodeJsString(GetImageDownURL(dr["Thumb"], dr["SubDir"], AbsoluteURL)));
                 MyLog.Append(",");
                 string imageFileName = GetMediaFileName(dr["SubDir"]);
                 MyLog.Append("");
@@ -425,7 +425,7 @@ namespace LanraVex.Modules.LanraVexGallery
                     MyLog.Append("");
                     string vimeoUrl = FixVimeo(dr[""], GetLightBoxSize(dr[""], dr["SubDir"]));
                     MyLog.Append("\"URL\":");
-                    MyLog.Append(this.EncodeJsString(vimeoUrl));
+                    MyLog.Append(EncodeJsString(vimeoUrl));
                     MyLog.Append(",");
                 }
                 else
@@ -478,11 +478,11 @@ namespace LanraVex.Modules.LanraVexGallery
                     // the page's own scheme, so the embed matches the page.
                     if (HttpContext.Current.Request.Url.Scheme != "https")
                     {
-                        MyLog.Append(this.EncodeJsString(embedHtml).Replace(DNNGalleryConstants.ExternalTubeHTTPS, HttpContext.Current.Request.Url.Scheme + Uri.SchemeDelimiter));
+                        MyLog.Append(EncodeJsString(embedHtml).Replace(DNNGalleryConstants.ExternalTubeHTTPS, HttpContext.Current.Request.Url.Scheme + Uri.SchemeDelimiter));
                     }
                     else
                     {
-                        MyLog.Append(this.EncodeJsString(embedHtml));
+                        MyLog.Append(EncodeJsString(embedHtml));
                     }
                     MyLog.Append("");
                 }
@@ -494,17 +494,17 @@ namespace LanraVex.Modules.LanraVexGallery
                 if (oSSS.AudioPlayPlace == "gallery")
                 {
                     MyLog.Append("\"URL\":");
-                    MyLog.Append(this.EncodeJsString(PortalHomeDirectory + "" + dr["SubDir"].ToString() + "").Replace("", "/"));
+                    MyLog.Append(EncodeJsString(PortalHomeDirectory + "" + dr["SubDir"].ToString() + "").Replace("", "/"));
                     MyLog.Append(",");
                 }
                 else
                 {
                     MyLog.Append("");
-                    MyLog.Append(this.EncodeJsString(embedAudioFile(dr["SubDir"].ToString(), oSSS.AudioPlayOnLoad.ToLower(), imeid.ToString(), dr["Id"].ToString(), Convert.ToInt32(oSSS.ImapgePanelWidth), oSSS.FixedResponsiveLayoutTypeSelect)));
+                    MyLog.Append(EncodeJsString(embedAudioFile(dr["SubDir"].ToString(), oSSS.AudioPlayOnLoad.ToLower(), imeid.ToString(), dr["Id"].ToString(), Convert.ToInt32(oSSS.ImapgePanelWidth), oSSS.FixedResponsiveLayoutTypeSelect)));
                     MyLog.Append("");
                 }
                 MyLog.Append("\"thumb\":");
-                MyLog.Append(this.EncodeJsString(GetImageDownURL("", dr["SubDir"], AbsoluteURL)));
+                MyLog.Append(EncodeJsString(GetImageDownURL("", dr["SubDir"], AbsoluteURL)));
                 MyLog.Append(",");
                 AppendMediaDetails(MyLog, dr, GetMediaFileName(dr["FileName"]), false, cultureCode, oSSS, HomeDir, imeid, preResize, EnableWebP);
             }
@@ -521,15 +521,15 @@ namespace LanraVex.Modules.LanraVexGallery
                     MyLog.Append("\"URL\":");
                     if (dr[""].ToString() == "")
                     {
-                        MyLog.Append(this.EncodeJsString(videoUrl));
+                        MyLog.Append(EncodeJsString(videoUrl));
                     }
                     else if (oSSS.UseFlowPlayer == "False")
                     {
-                        MyLog.Append(this.EncodeJsString("" + RepVidNames(dr["MediaType"], dr["SubDir"]) + "" + oSSS.VGSkin + "" + oSSS.PlayOnLoad + "" + RepNames(dr["MediaType"], dr[""], true)));
+                        MyLog.Append(EncodeJsString("" + RepVidNames(dr["MediaType"], dr["SubDir"]) + "" + oSSS.VGSkin + "" + oSSS.PlayOnLoad + "" + RepNames(dr["MediaType"], dr[""], true)));
                     }
                     else
                     {
-                        MyLog.Append(this.EncodeJsString("" + RepVidNames(dr["MediaType"], dr["SubDir"]) + "" + oSSS.VGSkin + "" + oSSS.PlayOnLoad + "" + RepNames(dr["MediaType"], dr[""], false)));
+                        MyLog.Append(EncodeJsString("" + RepVidNames(dr["MediaType"], dr["SubDir"]) + "" + oSSS.VGSkin + "" + oSSS.PlayOnLoad + "" + RepNames(dr["MediaType"], dr[""], false)));
                     }
                     MyLog.Append(",");
                 }
@@ -537,17 +537,17 @@ namespace LanraVex.Modules.LanraVexGallery
                 {
                     MyLog.Append("");
                     MyLog.Append("");
-                    MyLog.Append(this.EncodeJsString(videoUrl));
+                    MyLog.Append(EncodeJsString(videoUrl));
                     MyLog.Append("");
                 }
                 else
                 {
                     MyLog.Append("");
-                    MyLog.Append(this.EncodeJsString(embedVideoFile(dr["SubDir"].ToString(), oSSS.PlayOnLoad, imeid.ToString(), dr["Id"].ToString(), oSSS.ImapgePanelWidth, oSSS.ImapgePanelHeight, oSSS.VGSkin, PortalHomeDirectory, oSSS.FixedResponsiveLayoutTypeSelect, oSSS.ChameleonResponsiveImageWidth, oSSS.InitialVolume)));
+                    MyLog.Append(EncodeJsString(embedVideoFile(dr["SubDir"].ToString(), oSSS.PlayOnLoad, imeid.ToString(), dr["Id"].ToString(), oSSS.ImapgePanelWidth, oSSS.ImapgePanelHeight, oSSS.VGSkin, PortalHomeDirectory, oSSS.FixedResponsiveLayoutTypeSelect, oSSS.ChameleonResponsiveImageWidth, oSSS.InitialVolume)));
                     MyLog.Append("");
                 }
                 MyLog.Append("\"thumb\":");
-                MyLog.Append(this.EncodeJsString(GetImageDownURL("", videoUrl, AbsoluteURL)));
+                MyLog.Append(EncodeJsString(GetImageDownURL("", videoUrl, AbsoluteURL)));
                 MyLog.Append(",");
                 AppendMediaDetails(MyLog, dr, GetMediaFileName(dr["FileName"]), false, cultureCode, oSSS, HomeDir, imeid, preResize, EnableWebP);
             }
@@ -556,15 +556,15 @@ namespace LanraVex.Modules.LanraVexGallery
             // 6 characters. Every other case falls back to SubDir.
             if (isGoGscroll && (dr["ThumbSm"].ToString().Length > 6) && (mediaType == DNNGalleryConstants.MediaTypeImage))
             {
-                MyLog.Append("\"thumbSm\":" + this.EncodeJsString(dr["ThumbSm"].ToString()) + ",");
+                MyLog.Append("\"thumbSm\":" + EncodeJsString(dr["ThumbSm"].ToString()) + ",");
             }
             else if (HttpContext.Current.Request.Url.Scheme != "https")
             {
-                MyLog.Append("\"thumbSm\":" + this.EncodeJsString(dr["SubDir"].ToString().Replace(DNNGalleryConstants.ExternalTubeHTTPS, HttpContext.Current.Request.Url.Scheme + Uri.SchemeDelimiter)) + ",");
+                MyLog.Append("\"thumbSm\":" + EncodeJsString(dr["SubDir"].ToString().Replace(DNNGalleryConstants.ExternalTubeHTTPS, HttpContext.Current.Request.Url.Scheme + Uri.SchemeDelimiter)) + ",");
             }
             else
             {
-                MyLog.Append("\"thumbSm\":" + this.EncodeJsString(dr["SubDir"].ToString()) + ",");
+                MyLog.Append("\"thumbSm\":" + EncodeJsString(dr["SubDir"].ToString()) + ",");
             }
 
             // smb_i counts items that received social data, and the full box gets it as this
@@ -595,12 +595,12 @@ namespace LanraVex.Modules.LanraVexGallery
             if (caption.Length > 0 && caption != "")
             {
                 MyLog.Append("");
-                MyLog.Append(this.EncodeJsString("" + caption + ""));
+                MyLog.Append(EncodeJsString("" + caption + ""));
                 MyLog.Append(",");
             }
             string title = dr["Description"].ToString();
             MyLog.Append("\"title\":");
-            MyLog.Append(this.EncodeJsString(title));
+            MyLog.Append(EncodeJsString(title));
             MyLog.Append(",");
 
             // Resized copies live under the portal home directory, in
@@ -619,16 +619,16 @@ namespace LanraVex.Modules.LanraVexGallery
                 {
                     // The extension is swapped rather than appended. Example: "photo.jpg" becomes
                     // "photo.webp".
-                    MyLog.Append(this.EncodeJsString(resizedFolder + itemPrefix + "" + System.IO.Path.GetFileNameWithoutExtension(fileName) + ".webp"));
+                    MyLog.Append(EncodeJsString(resizedFolder + itemPrefix + "" + System.IO.Path.GetFileNameWithoutExtension(fileName) + ".webp"));
                 }
                 else
                 {
-                    MyLog.Append(this.EncodeJsString(resizedFolder + itemPrefix + "" + fileName));
+                    MyLog.Append(EncodeJsString(resizedFolder + itemPrefix + "" + fileName));
                 }
             }
             else
             {
-                MyLog.Append(this.EncodeJsString(dr["SubDir"].ToString()));
+                MyLog.Append(EncodeJsString(dr["SubDir"].ToString()));
             }
             MyLog.Append(",");
 
@@ -641,11 +641,11 @@ namespace LanraVex.Modules.LanraVexGallery
             MyLog.Append("\"LightBoxFile\":");
             if (EnableWebP)
             {
-                MyLog.Append(this.EncodeJsString(resizedFolder + System.IO.Path.GetFileNameWithoutExtension(fileName) + ".webp"));
+                MyLog.Append(EncodeJsString(resizedFolder + System.IO.Path.GetFileNameWithoutExtension(fileName) + ".webp"));
             }
             else
             {
-                MyLog.Append(this.EncodeJsString(resizedFolder + fileName));
+                MyLog.Append(EncodeJsString(resizedFolder + fileName));
             }
             MyLog.Append(",");
 
@@ -660,7 +660,7 @@ namespace LanraVex.Modules.LanraVexGallery
                     {
                         title = "";
                     }
-                    MyLog.Append("\"title\":" + this.EncodeJsString(title) + ",");
+                    MyLog.Append("\"title\":" + EncodeJsString(title) + ",");
                 }
                 if (oSSS.Qtip2ShowDescription == "True")
                 {
@@ -673,7 +673,7 @@ namespace LanraVex.Modules.LanraVexGallery
                         caption = "";
                     }
                     caption = Regex.Replace(caption, "", string.Empty);
-                    MyLog.Append("\"description\":" + this.EncodeJsString(caption) + ",");
+                    MyLog.Append("\"description\":" + EncodeJsString(caption) + ",");
                 }
                 MyLog.Append("},");
             }
@@ -681,7 +681,7 @@ namespace LanraVex.Modules.LanraVexGallery
             if (title.Length > 0)
             {
                 MyLog.Append("");
-                MyLog.Append(this.EncodeJsString(title));
+                MyLog.Append(EncodeJsString(title));
                 MyLog.Append("");
             }
             else

@@ -14,7 +14,6 @@ using DotNetNuke.Entities.Users;
 
 using DotNetNuke.Services.Mail;
 using DotNetNuke.Common;
-using DotNetNuke.Common.Lists;
 using DotNetNuke.Common.Utilities;
 using DotNetNuke.Data;
 using DotNetNuke.Services.Social.Messaging;
@@ -23,7 +22,6 @@ using DotNetNuke.Services.Social.Notifications;
 using DotNetNuke.Services.Log.EventLog;
 using Memory = DotNetNuke.Services.Social.Messaging.Internal.Views;
 using DotNetNuke.Services.Social.Internal;
-using DotNetNuke.Entities.Profile;
 using DotNetNuke.Services.Social.Messaging.Internal.Views;
 using System.Data.SqlClient;
 using DotNetNuke.Entities.Host;

@@ -15,6 +15,16 @@ namespace LanraVex.Modules.LanraVexGallery
     private static string _dbOwner;
 
     /// <summary>
+    /// Table names without owner or qualifier: callers put GetObjectQualifier() (owner + qualifier)
+    /// in front of them, both as the table and as the prefix of its columns, so they take no brackets.
+    /// </summary>
+    public const string TableGallery = "LanraVexGallery_Galleries";
+    public const string TableCategories = "LanraVexGallery_Categories";
+    public const string TableMedia = "LanraVexGallery_Media";
+    public const string TableUsers = "Users";
+    public const string TableEditUsers = "ModulePermission";
+
+    /// <summary>
     /// Returns an already opened connection; the caller owns it and must close or dispose it.
     /// </summary>
     public static SqlConnection GetDBConnection()

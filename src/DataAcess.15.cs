@@ -4,7 +4,7 @@ using System;
 
 namespace LanraVex.Modules.LanraVexGallery
 {
-    public class DataAcess
+    public partial class DataAcess
     {
         /// <summary>
         /// Returns every sharing row for all portals, unfiltered, in a table named "PortalSharing".

@@ -11,7 +11,7 @@ using Newtonsoft.Json;
 
 namespace LanraVex.Modules.LanraVexGallery
 {
-    public class DataAcess
+    public partial class DataAcess
     {
 
         #region

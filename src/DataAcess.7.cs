@@ -10,7 +10,7 @@
 
 namespace LanraVex.Modules.LanraVexGallery
 {
-    public class DataAcess
+    public partial class DataAcess
     {
         /// <summary>
         /// Returns a DataSet with the matching rows in table "TEMP". It is empty when no gallery
@@ -49,7 +49,7 @@ namespace LanraVex.Modules.LanraVexGallery
             // Cleaning runs only after the cache check, so cached anonymous listings skip it; the
             // cleaned text is still spliced straight into the SQL.
             galList = SanitizeIdList(galList);
-            sortBY = SanitizeSortColumn(sortBY);
+            sortBY = SanitizeSortColumns(sortBY);
             AscDesc = SanitizeSortDirection(AscDesc);
             DataSet TempDataSet = new DataSet();
             using (SqlConnection TheCon = ConnectionManager.GetDBConnection())
@@ -111,7 +111,7 @@ namespace LanraVex.Modules.LanraVexGallery
         /// Keeps letters, digits, underscore, dot, brackets, commas and spaces, so qualified and
         /// multi-column sorts like "t.Position, Title" still pass.
         /// </summary>
-        private static string SanitizeSortColumn(string value)
+        private static string SanitizeSortColumns(string value)
         {
             if (string.IsNullOrEmpty(value))
             {

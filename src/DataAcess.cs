@@ -18,7 +18,7 @@ using DotNetNuke.Services.Log.EventLog;
 
 namespace LanraVex.Modules.LanraVexGallery
 {
-    public class DataAcess
+    public partial class DataAcess
     {
         /// <summary>
         /// Sets the flag only and never clears it; the result is 0 when no picture has this ID and

@@ -12,7 +12,6 @@ namespace LanraVex.Modules.LanraVexGallery
 {
     public partial class ImageCreation
     {
-        public static int quality;
 
         /// <summary>
         /// Copies a region of the source into a new bitmap sized BottomRight.X by BottomRight.Y,
@@ -51,6 +50,15 @@ namespace LanraVex.Modules.LanraVexGallery
             {
                 DataAcess.LogException(ex, "Error from ImageCreation CreateWebpImage", 1, DotNetNuke.Entities.Portals.PortalController.GetCurrentPortalSettings());
             }
+        }
+
+        /// <summary>
+        /// CreateWebPImage for a bitmap already in memory (a thumbnail just drawn): the same
+        /// WebP encode at the given quality, through CreateWebPImagefromBitmap.
+        /// </summary>
+        public static void CreateWebPImage(Bitmap sourcebmp, string outFileName, int webpImageQuality)
+        {
+            CreateWebPImagefromBitmap(sourcebmp, outFileName, webpImageQuality);
         }
 
         /// <summary>

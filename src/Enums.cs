@@ -10,7 +10,8 @@ namespace LanraVex.Modules.LanraVexGallery
         None,
         SocialMediaBox,
         SMBLight,
-        SMBPlus
+        SMBPlus,
+        IBox
     }
 
     /// <summary>
@@ -31,14 +32,19 @@ namespace LanraVex.Modules.LanraVexGallery
     public enum VideoServices
     {
         Wistia,
-        Vimeo
+        Vimeo,
+        YouTube
     }
 
     public enum UserAdminInterface
     {
         AdminInterface,
         InlineInterface,
-        Both
+        Both,
+        // Other names used by the tokens for the forms opened from a link (the admin interface).
+        Admin = AdminInterface,
+        Standard = AdminInterface,
+        User = AdminInterface
     }
 
     /// <summary>

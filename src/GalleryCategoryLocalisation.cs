@@ -1,6 +1,5 @@
 using DotNetNuke.Entities.Host;
 using System.Web;
-using DotNetNuke.Common.Internal;
 using System.Data.SqlClient;
 using System.Drawing.Imaging;
 using System.Drawing.Drawing2D;

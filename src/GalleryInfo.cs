@@ -18,9 +18,7 @@ using DotNetNuke.Services.Localization;
 using DotNetNuke.Services.Tokens;
 using DotNetNuke.Framework;
 using DotNetNuke.Web.Client.ClientResourceManagement;
-using DotNetNuke.Entities.Modules.Communications;
 using DotNetNuke.Services.Scheduling;
-using DotNetNuke.Entities.Profile;
 
 namespace LanraVex.Modules.LanraVexGallery
 {

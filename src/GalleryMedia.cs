@@ -8,6 +8,7 @@ using DotNetNuke.Services.Journal;
 using System.Xml;
 using DotNetNuke.Framework;
 using DotNetNuke.Entities.Portals;
+using LanraVex.Modules.LanraVexGallery.Models;
 
 namespace LanraVex.Modules.LanraVexGallery
 {

@@ -8,7 +8,6 @@ using DotNetNuke.Common;
 using DotNetNuke.Entities.Portals;
 using DotNetNuke.Entities.Users;
 using DotNetNuke.Entities.Modules;
-using DotNetNuke.Entities.Modules.Settings;
 using DotNetNuke.Services.Authentication;
 using DotNetNuke.Services.Tokens;
 using DotNetNuke.Services.Journal;

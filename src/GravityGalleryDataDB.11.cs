@@ -1,9 +1,7 @@
-using ClientDependency.Core;
 using DotNetNuke.Entities.Portals;
 using DotNetNuke.Security;
 using DotNetNuke.Services.FileSystem;
 using DotNetNuke.Services.ClientCapability;
-using LanraVex.Modules.LanraVexGallery.Data.Enum;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -13,7 +11,6 @@ using System.Web.Hosting;
 using System.Web.SessionState;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using LanraVex.Modules.LanraVexGallery.Data;
 
 namespace LanraVex.Modules.LanraVexGallery
 {
@@ -79,7 +76,7 @@ namespace LanraVex.Modules.LanraVexGallery
                     // 10 tags.TagId ...". Only the visible-status pictures of this module are
                     // counted, and tags with no matching picture drop out because of the inner
                     // join.
-                    string sqlcmd = "SELECT @currentuserdnn AS currentuserdnn, @currentuser AS currentuser, " + _sqlCmd + " tags.TagId, tags.PortalId, tags.Name, COUNT(gp.pictureid) AS TagCount, COUNT(CASE WHEN UserId=@currentuser OR UserDNNId=@currentuserdnn THEN 1 END) AS CurrentUserTagCount, SUM(CASE WHEN gp.StartDate IS NULL OR gp.EndDate IS NULL OR TRY_CONVERT(TIME, gp.StartDate) IS NULL OR TRY_CONVERT(TIME, gp.EndDate) IS NULL OR (@now >= gp.StartDate AND @now <= gp.EndDate) THEN 1 END) AS TotalVisible  FROM " + ObjectQualifier + "GallPictureTags AS tags LEFT JOIN " + ObjectQualifier + "GallPictureTag AS pt ON tags.tagid = pt.tagid INNER JOIN " + ObjectQualifier + "PictureList AS gp ON pt.pictureid = gp.PictureID WHERE gp.VisibilityStatus = 0 AND tags.PortalId > -1 AND ModuleID = @moduleid NOT_IN_EXCLUSIONS GROUP BY tags.TagId, tags.PortalId, tags.Name ORDER BY " + ((GalleryTagsSortOrder)ggs.TagsSortOrder == GalleryTagsSortOrder.Name ? "tags.Name" : "TagCount") + " " + ((GalleryTagsSortOrderType)ggs.TagsSortOrderType == GalleryTagsSortOrderType.ASC ? "ASC" : "DESC");
+                    string sqlcmd = "SELECT @currentuserdnn AS currentuserdnn, @currentuser AS currentuser, " + _sqlCmd + " tags.TagId, tags.PortalId, tags.Name, COUNT(gp.pictureid) AS TagCount, COUNT(CASE WHEN UserId=@currentuser OR UserDNNId=@currentuserdnn THEN 1 END) AS CurrentUserTagCount, SUM(CASE WHEN gp.StartDate IS NULL OR gp.EndDate IS NULL OR TRY_CONVERT(TIME, gp.StartDate) IS NULL OR TRY_CONVERT(TIME, gp.EndDate) IS NULL OR (@now >= gp.StartDate AND @now <= gp.EndDate) THEN 1 END) AS TotalVisible  FROM " + ObjectQualifier + "GallPictureTags AS tags LEFT JOIN " + ObjectQualifier + "GallPictureTag AS pt ON tags.tagid = pt.tagid INNER JOIN " + ObjectQualifier + "PictureList AS gp ON pt.pictureid = gp.PictureID WHERE gp.VisibilityStatus = 0 AND tags.PortalId > -1 AND ModuleID = @moduleid NOT_IN_EXCLUSIONS GROUP BY tags.TagId, tags.PortalId, tags.Name ORDER BY " + ((TagsSortOrder)ggs.TagsSortOrder == TagsSortOrder.TagName ? "tags.Name" : "TagCount") + " " + ((SortingDirectionTypes)ggs.TagsSortOrderType == SortingDirectionTypes.ASC ? "ASC" : "DESC");
                     SqlCommand cmd = new SqlCommand(sqlcmd, con);
                     cmd.Parameters.Add("@localecode", SqlDbType.NVarChar, 20).Value = localCode;
                     cmd.Parameters.Add("@currentuser", SqlDbType.Int).Value = UserID;

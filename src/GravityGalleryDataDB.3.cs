@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Data;
-using DataAccess;
 using System.Web.SessionState;
 using DotNetNuke.Entities.Users;
 using DotNetNuke.Entities.Modules;
@@ -108,7 +107,7 @@ namespace LanraVex.Modules.LanraVexGallery
         /// </summary>
         public static List<GalleryMedia> LoadMediaByModuleAndGalleryID(int PortalID, int ModuleID, int UserID, int GalleryID, GravityGallerySettings ggs, string localCode, int NumberOfComments, bool checkNews, int userDNNID, bool isAdmin)
         {
-            string dbOwner = DataAccess.ConnectionManager.GetObjectQualifier();
+            string dbOwner = ConnectionManager.GetObjectQualifier();
 
             List<GalleryMedia> retVal = new List<GalleryMedia>();
 
@@ -138,7 +137,7 @@ namespace LanraVex.Modules.LanraVexGallery
                 mediaCondition = "AND (" + mediaCondition + ")";
             }
 
-            using (SqlConnection cn = DataAccess.ConnectionManager.GetDBConnection())
+            using (SqlConnection cn = ConnectionManager.GetDBConnection())
             {
                 #region SQL
                 // Each *Dimension column packs width and height into one int as Width * 10000 +
@@ -363,7 +362,7 @@ FROM               " + dbOwner + @"LanraVexGallery_Media AS m
         /// </summary>
         public static List<GalleryMedia> LoadMediaByModuleID(int PortalID, int ModuleID, int UserID, GravityGallerySettings ggs, string localCode, bool AllGalleries, int NumberOfComments, bool checkNews, int userDNNID, bool isAdmin, int etag)
         {
-            string dbOwner = DataAccess.ConnectionManager.GetObjectQualifier();
+            string dbOwner = ConnectionManager.GetObjectQualifier();
 
             List<GalleryMedia> retVal = new List<GalleryMedia>();
             // The same media-type filter is built as in LoadMediaByModuleAndGalleryID. Keep both
@@ -386,7 +385,7 @@ FROM               " + dbOwner + @"LanraVexGallery_Media AS m
                 mediaCondition = "AND (" + mediaCondition + ")";
             }
 
-            using (SqlConnection cn = DataAccess.ConnectionManager.GetDBConnection())
+            using (SqlConnection cn = ConnectionManager.GetDBConnection())
             {
                 #region SQL
                 // Here, PositionGroupByGallery sorts first by gallery position, using GalleryID

@@ -7,7 +7,6 @@ using System.Web;
 using System.Web.SessionState;
 using Newtonsoft.Json;
 using System.Collections.Generic;
-using LanraVex.Modules.LanraVexGallery.ViewModels;
 using LanraVex.Modules.LanraVexGallery.Models;
 
 namespace LanraVex.Modules.LanraVexGallery

@@ -7,7 +7,6 @@ using System.Data;
 using DotNetNuke.Common.Utilities;
 using System.Web;
 using System.Data.SqlTypes;
-using LanraVex.Modules.LanraVexGallery.Constants;
 #endregion
 namespace LanraVex.Modules.LanraVexGallery
 {

@@ -335,23 +335,5 @@ namespace LanraVex.Modules.LanraVexGallery
                 cmd.ExecuteNonQuery();
             }
         }
-
-        /// <summary>
-        /// Keeps only the integer entries of a comma-delimited id list
-        /// </summary>
-        private static string ToSafeIdList(string idList)
-        {
-            // A null or empty list is returned as it is, not turned into an empty string or a
-            // default id.
-            if (string.IsNullOrEmpty(idList))
-            {
-                return idList;
-            }
-            int parsed;
-            // Each entry is trimmed and kept only if it parses as an Int32, so " 3, x ,5" becomes
-            // "3,5". Anything else, including numbers beyond the int range, is dropped without
-            // error.
-            return string.Join(",", idList.Split(',').Select(s => s.Trim()).Where(s => int.TryParse(s, out parsed)));
-        }
     }
 }

@@ -15,7 +15,7 @@ namespace LanraVex.Modules.LanraVexGallery
     /// Static data access for the module's settings row; the class holds no state of its own, so
     /// the session marker interface does not change what this class does.
     /// </summary>
-    public class GravityGalleryDataDB : IRequiresSessionState
+    public partial class GravityGalleryDataDB : IRequiresSessionState
     {
         /// <summary>
         /// Writes every field of the passed settings object in one UPDATE; every column in the SET

@@ -1714,6 +1714,22 @@ namespace LanraVex.Modules.LanraVexGallery
         public int WebpImageQuality
         { get { return _WebpImageQuality; } set { _WebpImageQuality = value; } }
 
+        // Paging bar pieces used by PagingCreation: GeneralStart + LinksStart + links +
+        // GeneralEnd + PageEnd. In the link pieces {0} is the URL, {1} the link class
+        // (GalleryPagePreviousNextLink) and {2} the label (GalleryPagePrevious or
+        // GalleryPageNext; first and last show it twice).
+        public string GalleryPagePaggingGeneralStart { get; set; } = "<div class=\"GravityPaging\">";
+        public string GalleryPagePaggingLinksStart { get; set; } = "<ul class=\"pagination\">";
+        public string GalleryPagePagginggeneralEnd { get; set; } = "</ul>";
+        public string GalleryPageEnd { get; set; } = "</div>";
+        public string GalleryPagePaggingFirst { get; set; } = "<li class=\"{1} first\"><a href=\"{0}#gallery\">{2}{2}</a></li>";
+        public string GalleryPagePaggingIndex { get; set; } = "<li class=\"{1} previous\"><a href=\"{0}#gallery\">{2}</a></li>";
+        public string GalleryPagePaggingSecond { get; set; } = "<li class=\"{1} next\"><a href=\"{0}#gallery\">{2}</a></li>";
+        public string GalleryPagePaggingLast { get; set; } = "<li class=\"{1} last\"><a href=\"{0}#gallery\">{2}{2}</a></li>";
+        public string GalleryPagePreviousNextLink { get; set; } = "prevnext";
+        public string GalleryPagePrevious { get; set; } = "&lsaquo;";
+        public string GalleryPageNext { get; set; } = "&rsaquo;";
+
         #endregion Public Properties
     }
 

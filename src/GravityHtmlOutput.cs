@@ -19,14 +19,11 @@ using DotNetNuke.Entities.Tabs;
 
 using Newtonsoft.Json;
 
-using LanraVex.Modules.LanraVexGallery.Data;
 using System.ComponentModel;
 using System.Linq.Expressions;
-using ClientDependency.Core.Controls;
 using System.Xml.XPath;
 using System.Web.UI;
 using System.Drawing;
-using DotNetNuke.Entities.Icons;
 using DotNetNuke.Tokens;
 using System.Xml.Linq;
 using DotNetNuke.Common;
@@ -34,17 +31,10 @@ using DotNetNuke.Framework;
 using DotNetNuke.Services.Social.Notifications;
 using DotNetNuke.Web.Client.ClientResourceManagement;
 using DotNetNuke.Entities.Controllers;
-using DotNetNuke.Entities.Content.Common;
-using DotNetNuke.Entities.Content;
-using DotNetNuke.Entities.Content.Taxonomy;
-using DotNetNuke.ComponentModel;
-using DotNetNuke.Entities.Content.Categories;
-using LanraVex.Modules.LanraVexGallery.CategoryEngine;
 using DotNetNuke.Security.Permissions;
 using DotNetNuke.Security.Roles;
 using DotNetNuke.Security;
 using DotNetNuke.Services.FileSystem;
-using DotNetNuke.Entities.Modules.Settings;
 using DotNetNuke.Web.Client;
 
 
@@ -99,6 +89,169 @@ namespace LanraVex.Modules.LanraVexGallery
             }
 
             return DataAcess.CheckForUnapprovedCommentsFromGalleryList(galleryList);
+        }
+
+        /// <summary>
+        /// One page of a module's gallery items as HTML: the media of the requested gallery (the
+        /// "galleryid" query value) or of all the module's galleries, cut to the list page size,
+        /// each item written through the theme's item template and GravityTokens. The template is
+        /// Templates/Themes/&lt;ThemeFolder&gt;/&lt;ItemTemplate&gt; under ModulePath; when it holds
+        /// &lt;%GalleryItemsBegine%&gt;...&lt;%GalleryItemsEnd%&gt;, that part is the item and the
+        /// text around it the header and footer, which itemsOnly leaves out (as for "load more"
+        /// calls). slideShowResponsive gives each item its full picture instead of the list
+        /// thumbnail. The HTML comes back in itemsHtml, the page count in totalPages, the number
+        /// of items shown so far in loadedItemsCount; the return value lists the page's media ids,
+        /// comma-separated. useCache takes the lists through CacheController.
+        /// </summary>
+        public static string CreateGravityGalleryHtml(HttpResponse Response, HttpRequest Request, PortalSettings portalSettings, SocialMediaBoxController SmbController,
+            ref SmbScriptInitOptions smbScriptInitOptions, int TabId, int ModuleId, GravityGallerySettings gravitySettings, GravityGalleryController gravityGalleryController,
+            ref UserPremissionClass userPermissions, UserInfo currentUser, string ModulePath, ref bool handleItemsPermission, ref bool mediaDefaultItemsSelected,
+            ref LightBoxType lightboxType, ref bool cssMasonaryColumnWidth, ref bool masonaryColumnWidthClass, int epage, bool itemsOnly,
+            ref int totalPages, ref int loadedItemsCount, ref string itemsHtml, StringBuilder sbPageingHtml, bool useCache,
+            ref bool mediaItemsAdditionalLoadingVisible, ref bool allowVotingWhileVotingIsClosed, bool slideShowResponsive)
+        {
+            bool isAdmin = currentUser.IsSuperUser || currentUser.IsInRole(portalSettings.AdministratorRoleName);
+            userPermissions = PermissionsDB.GetPermissions(portalSettings.PortalId, ModuleId, currentUser.UserID, isAdmin);
+            handleItemsPermission = isAdmin || userPermissions.Approve;
+            allowVotingWhileVotingIsClosed = isAdmin;
+            lightboxType = gravitySettings.LightboxType;
+            cssMasonaryColumnWidth = gravitySettings.UseMasonryLayout;
+            masonaryColumnWidthClass = gravitySettings.UseMasonryLayout && !slideShowResponsive;
+
+            if (smbScriptInitOptions == null)
+            {
+                smbScriptInitOptions = new SmbScriptInitOptions();
+            }
+            smbScriptInitOptions.moduleID = ModuleId;
+            smbScriptInitOptions.containerID = "gg_items_" + ModuleId;
+            smbScriptInitOptions.requireAuthorInfo = currentUser.UserID == -1;
+
+            // Community pages name the user or social group whose media is shown.
+            int userDNNID = -1;
+            int groupDNNID = -1;
+            int egallery = 0;
+            if (!string.IsNullOrEmpty(Request.QueryString["userid"])) int.TryParse(Request.QueryString["userid"], out userDNNID);
+            if (!string.IsNullOrEmpty(Request.QueryString["groupid"])) int.TryParse(Request.QueryString["groupid"], out groupDNNID);
+            if (!string.IsNullOrEmpty(Request.QueryString["galleryid"])) int.TryParse(Request.QueryString["galleryid"], out egallery);
+            if (epage < 1)
+            {
+                epage = 1;
+            }
+
+            List<GalleryMedia> media = null;
+            if (useCache)
+            {
+                if (egallery > 0)
+                {
+                    CacheController.GetItemsDisplayLevelDataByGalleryFromCache(portalSettings.PortalId, ModuleId, ref media, gravityGalleryController, gravitySettings, currentUser, epage, groupDNNID, userDNNID, egallery, isAdmin);
+                }
+                else
+                {
+                    CacheController.GetItemsDisplayLevelDataByAllGaleriesFromCache(portalSettings.PortalId, ModuleId, ref media, gravityGalleryController, gravitySettings, currentUser, epage, groupDNNID, userDNNID, isAdmin, 0);
+                }
+            }
+            else if (egallery > 0)
+            {
+                media = gravityGalleryController.LoadMediaByModuleAndGalleryID(portalSettings.PortalId, ModuleId, currentUser.UserID, egallery, gravitySettings, gravitySettings.ItemsListNumberOfCommentsToDisplay, (gravitySettings.NewsModuleModuleId != null && gravitySettings.NewsModuleTabId != null), userDNNID, isAdmin);
+            }
+            else
+            {
+                media = gravityGalleryController.LoadMediaByModuleID(portalSettings.PortalId, ModuleId, currentUser.UserID, gravitySettings, gravitySettings.CategoryDisplayAllGalleries, gravitySettings.ItemsListNumberOfCommentsToDisplay, (gravitySettings.NewsModuleModuleId != null && gravitySettings.NewsModuleTabId != null), userDNNID, isAdmin, 0);
+            }
+            if (media == null)
+            {
+                media = new List<GalleryMedia>();
+            }
+
+            // Paging: without pagination every item is on page 1.
+            int pageSize = (gravitySettings.IsPaginationEnabled && gravitySettings.NumberOfItemsListItemsPerPage > 0) ? gravitySettings.NumberOfItemsListItemsPerPage : Math.Max(media.Count, 1);
+            totalPages = (int)Math.Ceiling(media.Count / (double)pageSize);
+            List<GalleryMedia> pageItems = media.Skip((epage - 1) * pageSize).Take(pageSize).ToList();
+            loadedItemsCount = Math.Min(epage * pageSize, media.Count);
+            mediaItemsAdditionalLoadingVisible = loadedItemsCount < media.Count;
+            mediaDefaultItemsSelected = epage == 1;
+
+            string socialParams = GetCurrentPageQueryStrings(Request);
+            if (sbPageingHtml == null && gravitySettings.IsPaginationEnabled && gravitySettings.PaginationType == GalleryPaginationType.NormalPagination)
+            {
+                sbPageingHtml = PagingCreation.CreateListItemPageing(epage, media, gravitySettings, Host.UseFriendlyUrls, TabId, portalSettings.PortalId, ModuleId, egallery, socialParams);
+            }
+
+            // The theme's item template, split into header, item and footer.
+            string modulePathTrim = ModulePath.TrimEnd('/');
+            string templateFile = System.Web.Hosting.HostingEnvironment.MapPath(modulePathTrim + "/Templates/Themes/" + gravitySettings.ThemeFolder + "/" + gravitySettings.ItemTemplate);
+            if (templateFile == null || !File.Exists(templateFile))
+            {
+                itemsHtml = string.Empty;
+                return string.Empty;
+            }
+            string template = File.ReadAllText(templateFile);
+            string headerTemplate = string.Empty;
+            string itemTemplate = template;
+            string footerTemplate = string.Empty;
+            int itemsBegin = template.IndexOf("<%GalleryItemsBegine%>");
+            int itemsEnd = template.IndexOf("<%GalleryItemsEnd%>");
+            if (itemsBegin >= 0 && itemsEnd > itemsBegin)
+            {
+                headerTemplate = template.Substring(0, itemsBegin);
+                itemTemplate = template.Substring(itemsBegin + "<%GalleryItemsBegine%>".Length, itemsEnd - itemsBegin - "<%GalleryItemsBegine%>".Length);
+                footerTemplate = template.Substring(itemsEnd + "<%GalleryItemsEnd%>".Length);
+            }
+
+            string localCode = !string.IsNullOrEmpty(Request["language"]) ? Request["language"] : portalSettings.DefaultLanguage;
+            string gravityResourceFile = modulePathTrim + "/App_LocalResources/GravityGallery.ascx";
+            GalleryPortalSettings gps = null;
+            CacheController.GetGalleryPortalSettingsFromCache(portalSettings.PortalId, ref gps);
+
+            List<string> itemTokens = new List<string>();
+            GravityTokens.ScanTemplateGravitiyGalleryTokens(itemTemplate, ref itemTokens);
+
+            bool loadFlowPlayer = false;
+            bool loadSwfObject = false;
+            bool loadAudioJS = false;
+            StringBuilder html = new StringBuilder();
+            List<string> itemIds = new List<string>();
+            foreach (GalleryMedia item in pageItems)
+            {
+                if (slideShowResponsive && !string.IsNullOrEmpty(item.FileName) && item.MediaType == "img")
+                {
+                    item.ThumbToView = item.FileName;
+                }
+                else
+                {
+                    item.ThumbToView = gravityGalleryController.GetGravityThumbnail(ModuleId, item.PictureID, gravitySettings.EnableWebpImages ? item.WebpThumbCreated : item.ThumbCreated,
+                        item.FileName, item.ThumbUrl, item.MediaType, gravitySettings.Resizing, gravitySettings.ItemsListThumbnailWidth, gravitySettings.ItemsListThumbnailHeight,
+                        portalSettings, portalSettings.HomeDirectory, portalSettings.HomeDirectoryMapPath, gravitySettings.EnableWebpImages, gravitySettings.WebpImageQuality);
+                }
+
+                html.Append(GravityTokens.ReplaceItemTokens(itemTemplate, item, itemTokens, gravitySettings, false, ref loadFlowPlayer, ref loadSwfObject, ref loadAudioJS,
+                    userPermissions, sbPageingHtml, TabId, localCode, string.Empty, portalSettings, Request, socialParams, lightboxType, isAdmin, currentUser.UserID,
+                    userDNNID, groupDNNID, gps, gps.FlowplayerKey, gravityResourceFile, currentUser));
+                itemIds.Add(item.PictureID.ToString());
+            }
+
+            if (!itemsOnly)
+            {
+                bool loadHtmlUpload = false;
+                GalleryInfo topGalleryInfo = egallery > 0 ? gravityGalleryController.LoadGalleryInfoByGalleryID(portalSettings.PortalId, egallery, false) : null;
+                List<string> headerTokens = new List<string>();
+                GravityTokens.ScanTemplateGravitiyGalleryTokens(headerTemplate, ref headerTokens);
+                GravityTokens.ScanTemplateGravitiyGalleryTokens(footerTemplate, ref headerTokens);
+                if (headerTokens.Count > 0)
+                {
+                    headerTemplate = GravityTokens.ReplaceItemHeaderFooterTokens(headerTemplate, headerTokens, topGalleryInfo != null, topGalleryInfo, Host.UseFriendlyUrls, ModuleId, TabId, portalSettings.PortalId,
+                        sbPageingHtml, gravitySettings, false, null, socialParams, userPermissions, currentUser.UserID, userDNNID, ref loadHtmlUpload, string.Empty, localCode, false,
+                        new List<CategoryInfo>(), isAdmin, groupDNNID, gravityResourceFile, null);
+                    footerTemplate = GravityTokens.ReplaceItemHeaderFooterTokens(footerTemplate, headerTokens, topGalleryInfo != null, topGalleryInfo, Host.UseFriendlyUrls, ModuleId, TabId, portalSettings.PortalId,
+                        sbPageingHtml, gravitySettings, false, null, socialParams, userPermissions, currentUser.UserID, userDNNID, ref loadHtmlUpload, string.Empty, localCode, false,
+                        new List<CategoryInfo>(), isAdmin, groupDNNID, gravityResourceFile, null);
+                }
+                html.Insert(0, headerTemplate);
+                html.Append(footerTemplate);
+            }
+
+            itemsHtml = html.ToString();
+            return string.Join(",", itemIds);
         }
 
         /// <summary>

@@ -13,29 +13,22 @@ using System.Web.SessionState;
 using System.Linq;
 using System.Linq.Expressions;
 using DotNetNuke.Entities.Host;
-using DotNetNuke.Entities.Content.Taxonomy;
-using DotNetNuke.Entities.Content.Common;
 using DotNetNuke.Services.Exceptions;
-using DotNetNuke.Entities.Content;
 using DotNetNuke.Common.Utilities;
-using LanraVex.Modules.LanraVexGallery.Controllers;
-using LanraVex.Modules.LanraVexGallery.Entities;
 using Newtonsoft.Json;
 using DotNetNuke.Services.FileSystem;
 using System.Web.UI.WebControls;
 using System.Data;
 using System.Web.UI;
-using DotNetNuke.UI.Utilities;
 using DotNetNuke.Services.Scheduling;
-using DotNetNuke.Entities.Tabs;
 using DotNetNuke.Security.Permissions;
 using DotNetNuke.Security;
-using DotNetNuke.Entities.Modules.Actions;
+using DotNetNuke.Entities.Tabs;
 using DotNetNuke.Framework;
 
 namespace LanraVex.Modules.LanraVexGallery
 {
-    public class GravityTokens : IRequiresSessionState
+    public partial class GravityTokens : IRequiresSessionState
     {
 
         public static string ReplaceGalleryItemTokens(string mediaHtml, GalleryInfo galInfo, List<string> tokensList, GravityGallerySettings gravitySettings, StringBuilder sbPageingHtml, PortalSettings portalSettings, UserPremissionClass userPermissions, string socialParams, LightBoxType gravityLightboxType, Boolean isAdmin, int UserID, int userDNNID, int groupDNNID, GalleryPortalSettings gps, String gravityResourceFile, UserInfo userInfo, Int32 activeGallery = 0) 

@@ -26,7 +26,7 @@ using LanraVex.Modules.LanraVexGallery.Models;
 
 namespace LanraVex.Modules.LanraVexGallery
 {
-    public class GravityTokens : IRequiresSessionState
+    public partial class GravityTokens : IRequiresSessionState
     {
 
         public static string ReplaceItemTokens(string mediaHtml, GalleryMedia mediaInfo, List<string> tokensList, 

@@ -9,7 +9,6 @@ using System.Text;
 using System.Web.SessionState;
 using DotNetNuke.Services.Localization;
 using DotNetNuke.Entities.Users;
-using DotNetNuke.UI.Modules;
 using DotNetNuke.Common;
 using DotNetNuke.Entities.Modules;
 using DotNetNuke.Entities;
@@ -24,7 +23,7 @@ using DotNetNuke.Security;
 
 namespace LanraVex.Modules.LanraVexGallery
 {
-    public class GravityTokens : IRequiresSessionState
+    public partial class GravityTokens : IRequiresSessionState
     {
 
 

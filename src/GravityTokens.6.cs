@@ -13,7 +13,7 @@ namespace LanraVex.Modules.LanraVexGallery
     /// Holds only static helpers that fill comment templates. The session-state marker interface is
     /// kept because the private and approval sections read HttpContext.Current.Session.
     /// </summary>
-    public class GravityTokens : System.Web.SessionState.IRequiresSessionState
+    public partial class GravityTokens : System.Web.SessionState.IRequiresSessionState
     {
 
         /// <summary>

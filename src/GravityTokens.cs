@@ -7,10 +7,8 @@ using System.Text;
 using System.Web.UI;
 using DotNetNuke.Entities.Users;
 using DotNetNuke.Security;
-using DotNetNuke.Security.Membership;
 using DotNetNuke.Security.Roles;
 using DotNetNuke.Services.Localization;
-using LanraVex.Modules.GravityExtensions;
 using ImageProcessor.Processors;
 using WebControl = System.Web.UI.WebControls.WebControl;
 using System.Web.UI.WebControls;
@@ -23,14 +21,13 @@ using System.Data.SqlClient;
 using System.Linq;
 using DotNetNuke.Services.FileSystem;
 using DotNetNuke.Entities.Tabs;
-using DotNetNuke.Entities.Urls;
 using LanraVex.Modules.LanraVexGallery.Common;
 
 #endregion
 
 namespace LanraVex.Modules.LanraVexGallery
 {
-    public class GravityTokens : System.Web.SessionState.IRequiresSessionState
+    public partial class GravityTokens : System.Web.SessionState.IRequiresSessionState
     {
 
         /// <summary>

@@ -12,15 +12,12 @@ using DotNetNuke.Entities.Controllers;
 using System.Text;
 using DotNetNuke.Entities.Users;
 
-using LanraVex.Tokens.LanraVex;
 using DotNetNuke.Security;
 using DotNetNuke.Security.Permissions;
 using DotNetNuke.Services.Exceptions;
 using System.Web.UI;
 using System.Linq.Expressions;
 using System.Xml.Linq;
-using LanraVex.Modules.LanraVexGallery.Classes.ImageProcessorCommon;
-using Skybrud.ImageGallery.Imaging.Providers.Default;
 
 #endregion
 namespace LanraVex.Modules.LanraVexGallery
@@ -496,6 +493,27 @@ namespace LanraVex.Modules.LanraVexGallery
             {
                 if (encoders[j].MimeType == mimeType)
                     return encoders[j];
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Other name of GetEncoderInfo, used by the thumbnail and resize code.
+        /// </summary>
+        private static ImageCodecInfo getEncoderInfo(String mimeType)
+        {
+            return GetEncoderInfo(mimeType);
+        }
+
+        /// <summary>
+        /// GetEncoderInfo for an ImageFormat: the first encoder of that format, or null.
+        /// </summary>
+        private static ImageCodecInfo GetEncoder(ImageFormat format)
+        {
+            foreach (ImageCodecInfo codec in ImageCodecInfo.GetImageEncoders())
+            {
+                if (codec.FormatID == format.Guid)
+                    return codec;
             }
             return null;
         }

@@ -19,9 +19,7 @@ using DotNetNuke.Services.Localization;
 using DotNetNuke.Services.Tokens;
 using DotNetNuke.Framework;
 using DotNetNuke.Web.Client.ClientResourceManagement;
-using DotNetNuke.Entities.Modules.Communications;
 using DotNetNuke.Services.Scheduling;
-using DotNetNuke.Entities.Profile;
 using System.Drawing.Imaging;
 
 namespace LanraVex.Modules.LanraVexGallery

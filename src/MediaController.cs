@@ -9,7 +9,6 @@ using DotNetNuke.Common.Utilities;
 using Argotic.Xml;
 using Argotic.Syndication;
 using DotNetNuke.Services.FileSystem;
-using DotNetNuke.Entities.Icons;
 using ImageProcessor;
 using ImageProcessor.Plugins.WebP;
 using System.Security.Cryptography;
@@ -104,7 +103,7 @@ namespace LanraVex.Modules.LanraVexGallery
                 File.Copy( HostingEnvironment.MapPath( source ), HostingEnvironment.MapPath( thumb_destination ), true );
                 // The new row keeps title, texts, EXIF and GPS of the original but gets the
                 // current time and the new gallery and category.
-                newMediaId = DataAcess.InsertImage( portalSettings.PortalId, ModuleId, UserId, galleryIDToCopyTo, categoryIDToCopyTo, media.Title, media.Description, destination, thumb_destination, media.MediaType, media.ViewerThumb, media.ShortEmbedUrl, media.Info, DataAcess.SelectFileExtension( PictureID ), media.MediaLink, DateTime.Now, "", "", null, fi.Length, media.ExifMetaData, (float)media.GPSLatitude, (float)media.GPSLongitude, media.Subtitle );
+                newMediaId = DataAcess.InsertImage( portalSettings.PortalId, ModuleId, UserId, galleryIDToCopyTo, categoryIDToCopyTo, media.Title, media.Description, destination, thumb_destination, media.MediaType, media.ViewerThumb, media.ShortEmbedUrl, media.Info, DataAcess.SelectFileExtension( PictureID ), media.MediaLink, "True", "", "", null, fi.Length, media.ExifMetaData, (float)media.GPSLatitude, (float)media.GPSLongitude, media.Subtitle, DateTime.Now );
                 // Translations are copied after the insert because they need the new media id.
                 DataAcess.CopyMediaContentLocalization( PictureID, newMediaId );
                 if ( media.MediaType == "image" )
@@ -140,7 +139,7 @@ namespace LanraVex.Modules.LanraVexGallery
                 File.Copy( HostingEnvironment.MapPath( source ), HostingEnvironment.MapPath( thumb_destination ), true );
                 // The main file name is reused unchanged here, and the file size is stored as 0
                 // since no main file was copied.
-                newMediaId = DataAcess.InsertImage( portalSettings.PortalId, ModuleId, UserId, galleryIDToCopyTo, categoryIDToCopyTo, media.Title, media.Description, media.FileName, thumb_destination, media.MediaType, media.ViewerThumb, media.ShortEmbedUrl, media.Info, DataAcess.SelectFileExtension( PictureID ), media.MediaLink, DateTime.Now, "", "", null, 0, media.ExifMetaData, (float)media.GPSLatitude, (float)media.GPSLongitude, media.Subtitle );
+                newMediaId = DataAcess.InsertImage( portalSettings.PortalId, ModuleId, UserId, galleryIDToCopyTo, categoryIDToCopyTo, media.Title, media.Description, media.FileName, thumb_destination, media.MediaType, media.ViewerThumb, media.ShortEmbedUrl, media.Info, DataAcess.SelectFileExtension( PictureID ), media.MediaLink, "True", "", "", null, 0, media.ExifMetaData, (float)media.GPSLatitude, (float)media.GPSLongitude, media.Subtitle, DateTime.Now );
                 DataAcess.CopyMediaContentLocalization( PictureID, newMediaId );
                 filename = thumb_destination;
             }

@@ -7,7 +7,6 @@ namespace LanraVex.Modules.LanraVexGallery
     using System.Web;
     using System.Web.SessionState;
 
-    using ClientDependency.Core;
     using Newtonsoft.Json;
 
     using DotNetNuke.Entities.Tabs;
@@ -20,6 +19,12 @@ namespace LanraVex.Modules.LanraVexGallery
     /// </summary>
     public class MediaDataManipulation : IRequiresSessionState
     {
+        // MediaType values of the media rows ("Embeded_Video" is spelled as it is stored).
+        public const string ImageType = "Image";
+        public const string VideoType = "Video";
+        public const string AudioType = "Audio";
+        public const string EmbeddedVideoType = "Embeded_Video";
+
         /// <summary>
         /// generate the url to a media item
         /// </summary>

@@ -17,6 +17,15 @@ namespace LanraVex.Modules.LanraVexGallery
     /// </summary>
     public partial class PortfolioProDataDB
     {
+        // Cache key formats, from Common.CacheKeys.
+        private const string CacheKeyP = Common.CacheKeys.PortfolioProSettings;
+        private const string CacheKeyCT = Common.CacheKeys.PortfolioProMediaByGalleryID;
+        private const string CacheKeyMBGIDC = Common.CacheKeys.PortfolioProGalleryMediaCount;
+        private const string CacheKeyNG = Common.CacheKeys.PortfolioProNestedMedia;
+        private const string CacheKeyMBNGC = Common.CacheKeys.PortfolioProNestedMediaCount;
+        private const string CacheKeyMGI = Common.CacheKeys.PortfolioProModuleGalleryInfo;
+        private const string CacheKeyCGL = Common.CacheKeys.PortfolioProCategoryGalleryInfo;
+
         /// <summary>
         /// Save module settings
         /// </summary>

@@ -30,7 +30,7 @@ namespace LanraVex.Modules.LanraVexGallery
                 // define our sql command string and command object
                 string strSQL = "SELECT COUNT(*) " +
                     "FROM [dbo].[" + ConnectionManager.GetObjectQualifier() + "LanraVexnews_Rss_ImportedFeeds] " +
-                    "WHERE [PortalID] = @PortalID AND [RSSID] = @RSSID AND ([LinkID] = @CheckData  OR [EnclosureURL] = @CheckData OR [MediaThumbnailURL] = @CheckData )";
+                    "WHERE [PortalID] = @PortalID AND [RSSID] = @RSSID AND ([LinkID] = @CheckData  OR [EnclosureURL] = @CheckData OR [MediaThumbnailURL] = @CheckData OR [CheckData] = @CheckData )";
 
 
                 SqlCommand cmd = new SqlCommand(strSQL, conn);

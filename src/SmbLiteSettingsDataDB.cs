@@ -1,6 +1,7 @@
 using System.Data.SqlClient;
 using System.Data;
 using DotNetNuke.Common.Utilities;
+using LanraVex.Core;
 
 namespace LanraVex.Modules.LanraVexGallery
 {

@@ -436,7 +436,7 @@ namespace LanraVex.Modules.LanraVexGallery
             return fileName;
         }
 
-        public static string CleanInvalidHexadecimalChars(string inputText)
+        public static string CleanInvalidHexadecimalChars(this string inputText)
         {
             StringBuilder filteredtext = new StringBuilder();
 

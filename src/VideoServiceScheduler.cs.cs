@@ -9,9 +9,7 @@ using DotNetNuke.Common.Utilities;
 using DotNetNuke.Entities.Host;
 using DotNetNuke.Services.Exceptions;
 using ImageProcessor.Configuration;
-using DotNetNuke.Framework.JavaScriptLibraries;
 using DotNetNuke.Web.Client.ClientResourceManagement;
-using DotNetNuke.UI.Modules;
 using DotNetNuke.Web.Client;
 using DotNetNuke.Security;
 

@@ -9,11 +9,11 @@ using System.Runtime.Serialization.Json;
 using DotNetNuke.Services.Scheduling;
 using LanraVex.Modules.LanraVexGallery.FacebookVideo;
 using LanraVex.Modules.LanraVexGallery.SocialMediaStream;
-using LanraVex.Modules.LanraVexGallery.ServicesFramework.APIControllers;
 using DotNetNuke.Services.Log.EventLog;
 using DotNetNuke.Common.Utilities;
 using DotNetNuke.Entities.Host;
 using DotNetNuke.Entities.Portals;
+using Image = LanraVex.Modules.LanraVexGallery.Facebook.Image;
 
 namespace LanraVex.Modules.LanraVexGallery.ApiIntegration
 {

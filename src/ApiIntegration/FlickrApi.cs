@@ -9,7 +9,6 @@ using LanraVex.Modules.LanraVexGallery.Flickr;
 using DotNetNuke.Common.Utilities;
 using DotNetNuke.Entities.Host;
 using LanraVex.Modules.LanraVexGallery.Models;
-using DotNetNuke.UI.WebControls;
 
 namespace LanraVex.Modules.LanraVexGallery.ApiIntegration
 {

@@ -7,8 +7,6 @@ using DotNetNuke.Common;
 using DotNetNuke.Common.Utilities;
 using DotNetNuke.Security;
 using DotNetNuke.Services;
-using DotNetNuke.UI.Skins;
-using DotNetNuke.UI.Modules;
 using DotNetNuke.Services.Exceptions;
 using DotNetNuke.Entities.Users;
 using DotNetNuke.Entities.Portals;

@@ -81,7 +81,7 @@ namespace LanraVex.Modules.LanraVexGallery.CarouselGallery
                     " AND (t3.Type = 0 OR (t3.ThumbnailWidth = @Width OR t3.ThumbnailHeight = @Height OR t3.ThumbnailResizeMethodID = @ResizeMethodID))" +
                     " AND t3.Type <> 3" +
                     " GROUP BY t1.TagID ,t1.PortalID , t1.Name,t1.DateCreated, t2.DisplayOrder " +
-                    "ORDER BY " + ((int)ggs.TagsSortOrder == (int)LanraVex.Modules.LanraVexGallery.TagsSortOrderList.ByDisplayOrder ? "t2.DisplayOrder" : "t1.Name ") + ((int)ggs.TagsSortOrderType == (int)LanraVex.Modules.LanraVexGallery.TagsSortOrderTypeList.Ascending ? " ASC" : " DESC"), new_SqlConnection);
+                    "ORDER BY " + ((int)ggs.TagsSortOrder == (int)LanraVex.Modules.LanraVexGallery.TagsSortOrder.NumberOfTags ? "t2.DisplayOrder" : "t1.Name ") + ((int)ggs.TagsSortOrderType == (int)LanraVex.Modules.LanraVexGallery.SortingDirectionTypes.ASC ? " ASC" : " DESC"), new_SqlConnection);
 
                 // The language code is capped at 20 characters by the parameter size.
                 new_SqlCommand.Parameters.Add("@LocalCode", SqlDbType.NVarChar, 20).Value = localCode;

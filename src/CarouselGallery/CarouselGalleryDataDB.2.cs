@@ -9,7 +9,7 @@ using System.Web.SessionState;
 using LanraVex.Modules.LanraVexGallery.Models;
 
 namespace LanraVex.Modules.LanraVexGallery.CarouselGallery {
-    public class CarouselGalleryDataDB : IRequiresSessionState {
+    public partial class CarouselGalleryDataDB : IRequiresSessionState {
         /// <summary>
         /// Returns one media item by ID for the given thumbnail size, resize method and locale. It
         /// yields an empty GalleryMedia when no row matches or the load throws. Anonymous results

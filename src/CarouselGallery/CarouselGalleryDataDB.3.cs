@@ -16,7 +16,7 @@ namespace LanraVex.Modules.LanraVexGallery.CarouselGallery
 	/// Data access for the carousel gallery: loads media items and gallery
 	/// information from the database.
 	/// </summary>
-    public class CarouselGalleryDataDB : System.Web.SessionState.IRequiresSessionState
+    public partial class CarouselGalleryDataDB : System.Web.SessionState.IRequiresSessionState
     {
         /// <summary>
         /// Loads the media items belonging to a module's galleries, without checking view permissions.

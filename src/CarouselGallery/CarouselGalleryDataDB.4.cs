@@ -8,7 +8,7 @@ namespace LanraVex.Modules.LanraVexGallery.CarouselGallery
     /// Data access for the carousel view. Every call opens its own connection and builds its SQL
     /// per request, so nothing is cached between calls.
     /// </summary>
-    public class CarouselGalleryDataDB : IRequiresSessionState
+    public partial class CarouselGalleryDataDB : IRequiresSessionState
     {
         /// <summary>
         /// Returns one page of galleries in a category, each with one cover item, its author and

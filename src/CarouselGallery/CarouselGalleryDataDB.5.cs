@@ -15,7 +15,7 @@ using System.Drawing;
 
 namespace LanraVex.Modules.LanraVexGallery.CarouselGallery
 {
-    public class CarouselGalleryDataDB : System.Web.SessionState.IRequiresSessionState
+    public partial class CarouselGalleryDataDB : System.Web.SessionState.IRequiresSessionState
     {
         #region Gallery methods
 

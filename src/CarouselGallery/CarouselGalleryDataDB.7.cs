@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace LanraVex.Modules.LanraVexGallery.CarouselGallery
 {
-    public class CarouselGalleryDataDB : System.Web.SessionState.IRequiresSessionState
+    public partial class CarouselGalleryDataDB : System.Web.SessionState.IRequiresSessionState
     {
         #region GalleryInfo
 

@@ -18,7 +18,7 @@ namespace LanraVex.Modules.LanraVexGallery.CarouselGallery
     /// LanraVex Gallery
     /// <para>Description: Carousel Gallery Data Provider. This class provide data persistance for Carousel gallery</para>
     /// </summary>
-    public class CarouselGalleryDataDB : IRequiresSessionState
+    public partial class CarouselGalleryDataDB : IRequiresSessionState
     {
         public static CategoryInfoPaggingResults LoadModuleCategoriesWithInfoAndPaging(int PortalID, int ModuleID, GravityGallerySettings ggs, string localeCode, int Page, int PageSize, bool AllGalleries, int UserID, int userDNNID, int groupDNNID, bool allowToUpload)
         {

@@ -10,7 +10,7 @@ namespace LanraVex.Modules.LanraVexGallery.CarouselGallery
     /// All members are static, and each call opens and closes its own connection, so no state is
     /// kept between calls.
     /// </summary>
-    public class CarouselGalleryDataDB : System.Web.SessionState.IRequiresSessionState
+    public partial class CarouselGalleryDataDB : System.Web.SessionState.IRequiresSessionState
     {
         // Save CarouselGallery Module Settings
         public static void SaveSettings(CarouselGallerySettings cgs)

@@ -313,7 +313,7 @@ namespace LanraVex.Modules.LanraVexGallery.CarouselGallery
                     case "MEDIA_UPLOADER_PROFILE_URL":
                         // The profile link is built from the uploader's user ID, not from the
                         // ItemUploader object used for the name.
-                        mediaHtml = mediaHtml.Replace("[MEDIA_UPLOADER_PROFILE_URL]", Globals.UserProfileURL(mediaInfo.UploaderUserID));
+                        mediaHtml = mediaHtml.Replace("[MEDIA_UPLOADER_PROFILE_URL]", DotNetNuke.Common.Globals.UserProfileURL(mediaInfo.UploaderUserID));
                         break;
                     case "THUMB_WIDTH":
                         mediaHtml = mediaHtml.Replace("[THUMB_WIDTH]", carouselGallerySettings.ThumbnailWidth.ToString());

@@ -55,7 +55,7 @@ namespace LanraVex.Modules.LanraVexGallery.Services
                 //Check permissionss
                 if (!_fullControl)
                 {
-                    if (!Permissions.GalleryPermissionsDataDB.GetMediaEditPermissionbyUserID(_currentUser.UserID, _mediaId))
+                    if (!GalleryPermissionsDataDB.GetMediaEditPermissionbyUserID(_currentUser.UserID, _mediaId))
                     {
                         response = Cs.error_no_permissions;
                         return;
@@ -120,7 +120,7 @@ namespace LanraVex.Modules.LanraVexGallery.Services
                     //Check permissionss
                     if (!_fullControl)
                     {
-                        if (!Permissions.GalleryPermissionsDataDB.GetMediaEditPermissionbyUserID(_currentUser.UserID, _mediaId))
+                        if (!GalleryPermissionsDataDB.GetMediaEditPermissionbyUserID(_currentUser.UserID, _mediaId))
                         {
                             response = Cs.error_no_permissions;
                             return;
@@ -139,11 +139,11 @@ namespace LanraVex.Modules.LanraVexGallery.Services
 
                         if (gravitySettings.UploadEnableHtmlEditor)
                         {
-                            Data.DataAcess.UpdateMediaData(_mediaId, HttpContext.Current.Server.HtmlEncode(_title), _description);
+                            DataAcess.UpdateMediaData(_mediaId, HttpContext.Current.Server.HtmlEncode(_title), _description);
                         }
                         else
                         {
-                            Data.DataAcess.UpdateMediaData(_mediaId, HttpContext.Current.Server.HtmlEncode(_title), HttpContext.Current.Server.HtmlEncode(_description));
+                            DataAcess.UpdateMediaData(_mediaId, HttpContext.Current.Server.HtmlEncode(_title), HttpContext.Current.Server.HtmlEncode(_description));
                         }
 
 
@@ -153,7 +153,7 @@ namespace LanraVex.Modules.LanraVexGallery.Services
                         }
 
                         //Delete all tags for media 
-                        Controllers.TagController.DeleteAllMediaTags(_mediaId);
+                        TagController.DeleteAllMediaTags(_mediaId);
 
                         //Split tags and Insert all tags independently
                         string[] arrycTags = _tags.Split(Cs.tag_separator.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
@@ -184,17 +184,17 @@ namespace LanraVex.Modules.LanraVexGallery.Services
                                 PortalId = _portalSettings.PortalId
                             };
 
-                            Int32 _retTagId = Controllers.TagController.InsertTag(tag);
+                            Int32 _retTagId = TagController.InsertTag(tag);
 
                             if (_retTagId != 0)
                             {
-                                Controllers.TagController.AddTagToMedia(_retTagId, _mediaId);
+                                TagController.AddTagToMedia(_retTagId, _mediaId);
                             }
 
                         }
 
                         //Remove unused tags
-                        Controllers.TagController.DeleteUnsuedTags();
+                        TagController.DeleteUnsuedTags();
 
                         //Return success message
                         response = Cs.json_open + Cs.json_success + Cs.media_saved_success + Cs.json_close;
@@ -232,7 +232,7 @@ namespace LanraVex.Modules.LanraVexGallery.Services
                 //Check permissionss
                 if (!_fullControl)
                 {
-                    if (!Permissions.GalleryPermissionsDataDB.GetMediaEditPermissionbyUserID(_currentUser.UserID, _mediaId))
+                    if (!GalleryPermissionsDataDB.GetMediaEditPermissionbyUserID(_currentUser.UserID, _mediaId))
                     {
                         response = Cs.error_no_permissions;
                         return;
@@ -243,8 +243,8 @@ namespace LanraVex.Modules.LanraVexGallery.Services
 
                 if (gravitySettings.ModuleID != 0)
                 {
-                    DeleteManager.DeleteMediaAndViewThumbnails(_portalSettings.HomeDirectory, _mediaId, LanraVex.Data.DataAcess.SelectGallery(_mediaId), _currentUser.UserID);
-                    LanraVex.Data.DataAcess.DeleteImage(_mediaId);
+                    DeleteManager.DeleteMediaAndViewThumbnails(_portalSettings.HomeDirectory, _mediaId, DataAcess.SelectGallery(_mediaId), _currentUser.UserID);
+                    DataAcess.DeleteImage(_mediaId);
 
                     //Clear media cache
                     CacheController.ClearGalleryCache();
@@ -292,7 +292,7 @@ namespace LanraVex.Modules.LanraVexGallery.Services
 
                     string reportFor = Cs.thumbnail;
 
-                    Int32 res = LanraVex.Data.DataAcess.ReportMedia(_mediaId, _currentUser.UserID, _reportOptionId);
+                    Int32 res = DataAcess.ReportMedia(_mediaId, _currentUser.UserID, _reportOptionId);
 
                     string _resultReport = string.Empty;
 
@@ -349,11 +349,11 @@ namespace LanraVex.Modules.LanraVexGallery.Services
                 //Check permissionss
                 if (!_fullControl)
                 {
-                    _permissions = Data.Permissions.PermissionsDB.GetPermissions(_portalSettings.PortalId, _moduleId, _currentUser.UserID, _fullControl);
+                    _permissions = PermissionsDB.GetPermissions(_portalSettings.PortalId, _moduleId, _currentUser.UserID, _fullControl);
 
                     if (_permissions.AllowToUpload)
                     {
-                        if (!Permissions.GalleryPermissionsDataDB.GetGalleryEditPermissionbyUserID(_currentUser.UserID, _galleryId))
+                        if (!GalleryPermissionsDataDB.GetGalleryEditPermissionbyUserID(_currentUser.UserID, _galleryId))
                         {
                             response = Cs.error_no_permissions;
                             return;
@@ -369,7 +369,7 @@ namespace LanraVex.Modules.LanraVexGallery.Services
                     GalleryInfo _galleryInfo = _QController.LoadGalleryInfoByGalleryID(_portalSettings.PortalId, _galleryId, false);
 
 
-                    DataSet dsSecurity = Data.DataAcess.SelectGallerySharing(_galleryId);
+                    DataSet dsSecurity = DataAcess.SelectGallerySharing(_galleryId);
 
                     string _checkbox = "";
 
@@ -461,9 +461,9 @@ namespace LanraVex.Modules.LanraVexGallery.Services
                 //Check permissionss
                 if (!_fullControl)
                 {
-                    _permissions = Data.Permissions.PermissionsDB.GetPermissions(_portalSettings.PortalId, _moduleId, _currentUser.UserID, _fullControl);
+                    _permissions = PermissionsDB.GetPermissions(_portalSettings.PortalId, _moduleId, _currentUser.UserID, _fullControl);
 
-                    if (!_permissions.AllowToUpload || !Permissions.GalleryPermissionsDataDB.GetGalleryEditPermissionbyUserID(_currentUser.UserID, _galleryId))
+                    if (!_permissions.AllowToUpload || !GalleryPermissionsDataDB.GetGalleryEditPermissionbyUserID(_currentUser.UserID, _galleryId))
                     {
                         response = Cs.error_no_gallery_permissions;
                         return;
@@ -477,35 +477,35 @@ namespace LanraVex.Modules.LanraVexGallery.Services
 
                 if (gravitySettings.ModuleID != 0)
                 {
-                    Data.DataAcess.UpdateGalleryData(_galleryId, HttpContext.Current.Server.HtmlEncode(_galleryTitle), HttpContext.Current.Server.HtmlEncode(_description));
+                    DataAcess.UpdateGalleryData(_galleryId, HttpContext.Current.Server.HtmlEncode(_galleryTitle), HttpContext.Current.Server.HtmlEncode(_description));
 
                     string groupBox = context.Request.Params[Cs.groupBox];
 
                     if (groupBox != Cs.optionNA)
                     {
                         //Delete permisions
-                        Data.DataAcess.DeleteGallerySharing(_galleryId);
+                        DataAcess.DeleteGallerySharing(_galleryId);
 
                         //Insert all permissions
                         if (groupBox == Cs.gallery_owner)
                         {
-                            Data.DataAcess.InsertGallerySecurity(_galleryId, Cs.gallery_owner);
+                            DataAcess.InsertGallerySecurity(_galleryId, Cs.gallery_owner);
                         }
                         else if (groupBox == Cs.gallery_shared)
                         {
-                            Data.DataAcess.InsertGallerySecurity(_galleryId, Cs.gallery_shared);
-                            Data.DataAcess.InsertGallerySecurity(_galleryId, Cs.gallery_shared + _currentUser.UserID.ToString());
+                            DataAcess.InsertGallerySecurity(_galleryId, Cs.gallery_shared);
+                            DataAcess.InsertGallerySecurity(_galleryId, Cs.gallery_shared + _currentUser.UserID.ToString());
                         }
                         else if (groupBox == Cs.authenticated)
                         {
-                            Data.DataAcess.InsertGallerySecurity(_galleryId, Cs.gallery_shared + _currentUser.UserID.ToString());
-                            Data.DataAcess.InsertGallerySecurity(_galleryId, Cs.owner_oauth + _currentUser.UserID.ToString());
-                            Data.DataAcess.InsertGallerySecurity(_galleryId, Cs.authenticated + _currentUser.UserID.ToString());
+                            DataAcess.InsertGallerySecurity(_galleryId, Cs.gallery_shared + _currentUser.UserID.ToString());
+                            DataAcess.InsertGallerySecurity(_galleryId, Cs.owner_oauth + _currentUser.UserID.ToString());
+                            DataAcess.InsertGallerySecurity(_galleryId, Cs.authenticated + _currentUser.UserID.ToString());
                         }
                         else if (groupBox == Cs.everybody)
                         {
-                            Data.DataAcess.InsertGallerySecurity(_galleryId, Cs.gallery_shared + _currentUser.UserID.ToString());
-                            Data.DataAcess.InsertGallerySecurity(_galleryId, Cs.everybody);
+                            DataAcess.InsertGallerySecurity(_galleryId, Cs.gallery_shared + _currentUser.UserID.ToString());
+                            DataAcess.InsertGallerySecurity(_galleryId, Cs.everybody);
                         }
                     }
 
@@ -545,9 +545,9 @@ namespace LanraVex.Modules.LanraVexGallery.Services
                 //Check permissionss
                 if (!_fullControl)
                 {
-                    _permissions = Data.Permissions.PermissionsDB.GetPermissions(_portalSettings.PortalId, _moduleId, _currentUser.UserID, _fullControl);
+                    _permissions = PermissionsDB.GetPermissions(_portalSettings.PortalId, _moduleId, _currentUser.UserID, _fullControl);
 
-                    if (!_permissions.AllowToUpload || !Permissions.GalleryPermissionsDataDB.GetGalleryEditPermissionbyUserID(_currentUser.UserID, _galleryId))
+                    if (!_permissions.AllowToUpload || !GalleryPermissionsDataDB.GetGalleryEditPermissionbyUserID(_currentUser.UserID, _galleryId))
                     {
                         response = Cs.error_no_gallery_permissions;
                         return;
@@ -563,7 +563,7 @@ namespace LanraVex.Modules.LanraVexGallery.Services
                     //Delete gallery only if there are no media in it
                     if (_galleryInfo.MediaToDisplay == 0)
                     {
-                        Data.DataAcess.DeleteGallery(_galleryId);
+                        DataAcess.DeleteGallery(_galleryId);
 
                         //Return success message
                         response = Cs.json_open + Cs.json_success + Cs.gallery_saved_success + Cs.json_close;
@@ -624,36 +624,36 @@ namespace LanraVex.Modules.LanraVexGallery.Services
                 if (gravitySettings.ModuleID != 0)
                 {
                     //Create gallery
-                    Int32 _galleryId = Data.DataAcess.InsertGallery(_portalSettings.PortalId, _categoryId, HttpContext.Current.Server.HtmlEncode(_galleryTitle), HttpContext.Current.Server.HtmlEncode(_description), _currentUser.UserID);
+                    Int32 _galleryId = DataAcess.InsertGallery(_portalSettings.PortalId, _categoryId, HttpContext.Current.Server.HtmlEncode(_galleryTitle), HttpContext.Current.Server.HtmlEncode(_description), _currentUser.UserID);
 
                     //Create gallery directory
                     System.IO.Directory.CreateDirectory(_portalSettings.HomeDirectoryMapPath.ToString() + Cs.upload_root + _categoryId + Cs.db2fs + _galleryId);
                     //Create gallery permission
                     if (groupBox == Cs.gallery_owner)
                     {
-                        Data.DataAcess.InsertGallerySecurity(_galleryId, Cs.gallery_owner);
+                        DataAcess.InsertGallerySecurity(_galleryId, Cs.gallery_owner);
                     }
                     else if (groupBox == Cs.gallery_shared)
                     {
-                        Data.DataAcess.InsertGallerySecurity(_galleryId, Cs.gallery_shared);
-                        Data.DataAcess.InsertGallerySecurity(_galleryId, Cs.gallery_shared + _currentUser.UserID.ToString());
+                        DataAcess.InsertGallerySecurity(_galleryId, Cs.gallery_shared);
+                        DataAcess.InsertGallerySecurity(_galleryId, Cs.gallery_shared + _currentUser.UserID.ToString());
                     }
                     else if (groupBox == Cs.authenticated)
                     {
-                        Data.DataAcess.InsertGallerySecurity(_galleryId, Cs.gallery_shared + _currentUser.UserID.ToString());
-                        Data.DataAcess.InsertGallerySecurity(_galleryId, Cs.owner_oauth + _currentUser.UserID.ToString());
-                        Data.DataAcess.InsertGallerySecurity(_galleryId, Cs.authenticated + _currentUser.UserID.ToString());
+                        DataAcess.InsertGallerySecurity(_galleryId, Cs.gallery_shared + _currentUser.UserID.ToString());
+                        DataAcess.InsertGallerySecurity(_galleryId, Cs.owner_oauth + _currentUser.UserID.ToString());
+                        DataAcess.InsertGallerySecurity(_galleryId, Cs.authenticated + _currentUser.UserID.ToString());
                     }
                     else if (groupBox == Cs.everybody)
                     {
-                        Data.DataAcess.InsertGallerySecurity(_galleryId, Cs.gallery_shared + _currentUser.UserID.ToString());
-                        Data.DataAcess.InsertGallerySecurity(_galleryId, Cs.everybody);
+                        DataAcess.InsertGallerySecurity(_galleryId, Cs.gallery_shared + _currentUser.UserID.ToString());
+                        DataAcess.InsertGallerySecurity(_galleryId, Cs.everybody);
                     }
 
                     //Hook up with social group if present
                     if (!string.IsNullOrEmpty(socialGroupId) && socialGroupId != Cs.optionNA)
                     {
-                        Data.DataAcess.InsertGallerySocialGroupSecurity(_galleryId, Convert.ToInt32(socialGroupId));
+                        DataAcess.InsertGallerySocialGroupSecurity(_galleryId, Convert.ToInt32(socialGroupId));
                     }
 
                     if (!gravitySettings.CategoryDisplayAllGalleries)
@@ -698,9 +698,9 @@ namespace LanraVex.Modules.LanraVexGallery.Services
                 //Check permissionss
                 if (!_fullControl)
                 {
-                    _permissions = Data.Permissions.PermissionsDB.GetPermissions(_portalSettings.PortalId, _moduleId, _currentUser.UserID, _fullControl);
+                    _permissions = PermissionsDB.GetPermissions(_portalSettings.PortalId, _moduleId, _currentUser.UserID, _fullControl);
 
-                    if (!_permissions.AllowToUpload || !Permissions.CategoryPermissionsDataDB.GetCategoryEditPermissionbyUserID(_currentUser.UserID, _categoryId))
+                    if (!_permissions.AllowToUpload || !CategoryPermissionsDataDB.GetCategoryEditPermissionbyUserID(_currentUser.UserID, _categoryId))
                     {
                         response = Cs.error_no_permissions;
                         return;
@@ -748,9 +748,9 @@ namespace LanraVex.Modules.LanraVexGallery.Services
                 //Check permissionss
                 if (!_fullControl)
                 {
-                    _permissions = Data.Permissions.PermissionsDB.GetPermissions(_portalSettings.PortalId, _moduleId, _currentUser.UserID, _fullControl);
+                    _permissions = PermissionsDB.GetPermissions(_portalSettings.PortalId, _moduleId, _currentUser.UserID, _fullControl);
 
-                    if (!_permissions.AllowToUpload || !Permissions.CategoryPermissionsDataDB.GetCategoryEditPermissionbyUserID(_currentUser.UserID, _categoryId))
+                    if (!_permissions.AllowToUpload || !CategoryPermissionsDataDB.GetCategoryEditPermissionbyUserID(_currentUser.UserID, _categoryId))
                     {
                         response = Cs.error_no_category_permissions;
                         return;
@@ -770,7 +770,7 @@ namespace LanraVex.Modules.LanraVexGallery.Services
 
                 if (gravitySettings.ModuleID != 0)
                 {
-                    Data.DataAcess.UpdateCategoryData(_categoryId, HttpContext.Current.Server.HtmlEncode(_title), HttpContext.Current.Server.HtmlEncode(_description));
+                    DataAcess.UpdateCategoryData(_categoryId, HttpContext.Current.Server.HtmlEncode(_title), HttpContext.Current.Server.HtmlEncode(_description));
 
                     //Return success message
                     response = Cs.json_open + Cs.json_success + Cs.category_saved_success + Cs.json_close;
@@ -806,9 +806,9 @@ namespace LanraVex.Modules.LanraVexGallery.Services
                 //Check permissionss
                 if (!_fullControl)
                 {
-                    _permissions = Data.Permissions.PermissionsDB.GetPermissions(_portalSettings.PortalId, _moduleId, _currentUser.UserID, _fullControl);
+                    _permissions = PermissionsDB.GetPermissions(_portalSettings.PortalId, _moduleId, _currentUser.UserID, _fullControl);
 
-                    if (!_permissions.AllowToUpload || !Permissions.CategoryPermissionsDataDB.GetCategoryEditPermissionbyUserID(_currentUser.UserID, _categoryId))
+                    if (!_permissions.AllowToUpload || !CategoryPermissionsDataDB.GetCategoryEditPermissionbyUserID(_currentUser.UserID, _categoryId))
                     {
                         response = Cs.error_no_category_permissions;
                         return;
@@ -825,7 +825,7 @@ namespace LanraVex.Modules.LanraVexGallery.Services
 
                     if (_categoryInfo.GalleriesToDisplay == 0)
                     {
-                        Data.DataAcess.DeleteCategory(_categoryId);
+                        DataAcess.DeleteCategory(_categoryId);
                     }
 
                     //Return success message
@@ -857,7 +857,7 @@ namespace LanraVex.Modules.LanraVexGallery.Services
                 //Check permissionss
                 if (!_fullControl)
                 {
-                    _permissions = Data.Permissions.PermissionsDB.GetPermissions(_portalSettings.PortalId, _moduleId, _currentUser.UserID, _fullControl);
+                    _permissions = PermissionsDB.GetPermissions(_portalSettings.PortalId, _moduleId, _currentUser.UserID, _fullControl);
 
                     if (!_permissions.AllowToUpload)
                     {
@@ -879,7 +879,7 @@ namespace LanraVex.Modules.LanraVexGallery.Services
 
                 if (gravitySettings.ModuleID != 0)
                 {
-                    Int32 _categoryId = Data.DataAcess.InsertCategory(_portalSettings.PortalId, HttpContext.Current.Server.HtmlEncode(_title), HttpContext.Current.Server.HtmlEncode(_description), _currentUser.UserID);
+                    Int32 _categoryId = DataAcess.InsertCategory(_portalSettings.PortalId, HttpContext.Current.Server.HtmlEncode(_title), HttpContext.Current.Server.HtmlEncode(_description), _currentUser.UserID);
                     _QController.SaveModuleCategory(_moduleId, _categoryId);
 
                     //Return success message

@@ -14,7 +14,6 @@ using DotNetNuke.Services.FileSystem;
 using DotNetNuke.Security;
 using DotNetNuke.Security.Roles;
 using DotNetNuke.Entities.Users;
-using DotNetNuke.Entities.Profile;
 using LanraVex.Modules.LanraVexGallery;
 using LanraVex.Modules.LanraVexGallery.Services;
 using DotNetNuke.Services.Sitemap;
@@ -39,7 +38,7 @@ namespace LanraVex.Modules.LanraVexGallery.Services
         private UserPremissionClass _ImageUpper;
         private DotNetNuke.Entities.Portals.PortalSettings _objPortalSettings;
         private DotNetNuke.Entities.Users.UserInfo _userInfo;
-        private CommentController _commentController;
+        private CommentsDataDB _commentController;
         private string _feedTitle;
         private string _errorResult;
         private HttpContext _context;
@@ -55,7 +54,7 @@ namespace LanraVex.Modules.LanraVexGallery.Services
         {
             d7Uv8w78EMAEsvh6jN.C8GpwD7zasiMs();
             this._ImageUpper = new UserPremissionClass();
-            this._commentController = new CommentController();
+            this._commentController = new CommentsDataDB();
             this._feedTitle = string.Empty;
             this._errorResult = string.Empty;
             this._statusText = string.Empty;

@@ -34,7 +34,7 @@ namespace LanraVex.Modules.LanraVexGallery.Services {
         private PortalSettings portalSettings;
         private UserInfo user;
         private UserInfo targetUser;
-        private CommentController commentController = new CommentController();
+        private CommentsDataDB commentController = new CommentsDataDB();
         private string localLanguage = "";
         private string result = "";
         private string localResourceFile = "";
@@ -48,7 +48,7 @@ namespace LanraVex.Modules.LanraVexGallery.Services {
 
                 if (int.TryParse(context.Request["j"], out journalId)) {
                     try {
-                        DataSet journalDs = commentController.GetJournalCommentsByJournalID(portalSettings.PortalId, journalId);
+                        DataSet journalDs = CommentsDataDB.GetJournalCommentsByJournalID(portalSettings.PortalId, journalId);
                         if (journalDs.Tables.Count == 0 || journalDs.Tables[0].Rows.Count == 0) {
                             result = "[]";
                         }
@@ -95,7 +95,7 @@ namespace LanraVex.Modules.LanraVexGallery.Services {
                     try {
                         SmbSettings objSmb = SocialMediaBoxController.GetSmbSettings(portalSettings.PortalId, moduleId);
 
-                        DataSet ds = commentController.GetNestedCommentsByPictureID(portalSettings.PortalId, journalId);
+                        DataSet ds = CommentsDataDB.GetNestedCommentsByPictureID(portalSettings.PortalId, journalId);
                         if (ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0) {
                             StringBuilder journalJson = new StringBuilder();
                             journalJson.Append("[");
@@ -386,7 +386,7 @@ namespace LanraVex.Modules.LanraVexGallery.Services {
                     unreg.Approved = false;
                 }
 
-                int c = commentController.Insert(unreg);
+                int c = CommentsDataDB.Insert(unreg);
                 if (c == 0) {
                     result = "{\"Error\":" + JsonConvert.SerializeObject(Localization.GetString("commentedNotAdded.Message.Text", localResourceFile, localLanguage)) + "}";
                     return;
@@ -400,7 +400,7 @@ namespace LanraVex.Modules.LanraVexGallery.Services {
                         GalleryMedia m = DataAcess.LoadSingleMediaWithInfo(unreg.PictureID, string.Empty);
                         int repliedToUserId = 0;
                         if (unreg.ParentCommentID.HasValue && unreg.ParentCommentID.Value > 0) {
-                            var parentComment = commentController.GetComment(unreg.ParentCommentID.Value);
+                            var parentComment = CommentsDataDB.GetComment(unreg.ParentCommentID.Value);
                             if (parentComment != null && parentComment.UserID.HasValue && parentComment.UserID.Value > 0) {
                                 repliedToUserId = parentComment.UserID.Value;
                             }
@@ -520,7 +520,7 @@ namespace LanraVex.Modules.LanraVexGallery.Services {
                     result = "{\"Error\":" + JsonConvert.SerializeObject(Localization.GetString("editCommentNoId.Message.Text", localResourceFile, localLanguage)) + "}";
                     return;
                 }
-                MediaComment theComment = commentController.GetComment(curCommendId);
+                MediaComment theComment = CommentsDataDB.GetComment(curCommendId);
                 if (!theComment.Approved) {
                     result = "{\"Error\":" + JsonConvert.SerializeObject(Localization.GetString("editCommentNotApproved.Message.Text", localResourceFile, localLanguage)) + "}";
                     return;
@@ -545,7 +545,7 @@ namespace LanraVex.Modules.LanraVexGallery.Services {
                 theComment.RawComment = newComment;
                 theComment.FormatedComment = "<p>" + HttpUtility.HtmlEncode(newComment).Replace("\n", "<br/>") + "</p>";
 
-                int uc = commentController.Update(theComment);
+                int uc = CommentsDataDB.Update(theComment);
 
                 if(uc != 0)
                     result = "{\"Error\":\"\","
@@ -571,7 +571,7 @@ namespace LanraVex.Modules.LanraVexGallery.Services {
                     return;
                 }
 
-                MediaComment theComment = commentController.GetComment(curCommendId);
+                MediaComment theComment = CommentsDataDB.GetComment(curCommendId);
 
                 if (theComment.CommentID == 0) {
                     result = "{\"Error\":" + JsonConvert.SerializeObject(Localization.GetString("editCommentNoComment.Message.Text", localResourceFile, localLanguage)) + "}";
@@ -598,7 +598,7 @@ namespace LanraVex.Modules.LanraVexGallery.Services {
                         minus = -1;
                     }
                 }
-                commentController.VoteOnComment(curCommendId, plus, minus);
+                CommentsDataDB.VoteOnComment(curCommendId, plus, minus);
                 if (voteMode == "#vp") {
                     if (plus == 1) {
                         context.Session["edscomments_" + curCommendId.ToString()] = "#vp";
@@ -647,7 +647,7 @@ namespace LanraVex.Modules.LanraVexGallery.Services {
                         result = "[]";
                         return;
                     }
-                    switch (commentController.Delete(curCommendId)) {
+                    switch (CommentsDataDB.Delete(curCommendId)) {
                         case 0:
                             result = "{\"Error\":\"\"}";
                             break;

@@ -13,7 +13,6 @@ using DotNetNuke.Services.Tokens;
 using DotNetNuke.Entities.Host;
 using DotNetNuke.Framework;
 using DotNetNuke.Security.Permissions;
-using DotNetNuke.Entities.Content.Taxonomy;
 using System.Security.Policy;
 using DotNetNuke.Services.Localization;
 using System.Text;

@@ -29,6 +29,7 @@ namespace LanraVex.Modules.LanraVexGallery.SocialMediaStream
     {
         Samll,
         Medium,
-        Large
+        Large,
+        Original
     }
 }

@@ -1,4 +1,3 @@
-using LanraVex.Modules.LanraVexGallery.CarouselGallery.Properties;
 using Newtonsoft.Json;
 using System.Web;
 

@@ -1,10 +1,8 @@
 using System;
 using DotNetNuke.Entities.Portals;
-using DotNetNuke.Web.UI.WebControls;
 using System.Web;
 using DotNetNuke.Entities.Users;
 using DotNetNuke.Web.Client.ClientResourceManagement;
-using DotNetNuke.UI.Modules;
 
 using DotNetNuke.Entities.Modules;
 using System.Linq;

@@ -1,0 +1,5 @@
+// Stand-in for DotNetNuke (DNN host): the assembly's version, which Application.Version reports.
+using System.Reflection;
+
+[assembly: AssemblyVersion("9.4.0.0")]
+[assembly: AssemblyFileVersion("9.4.0.0")]
