@@ -269,6 +269,8 @@ namespace SqlServerStandIn
             if (m.Contains("syntax error")) { int a = m.IndexOf('"'), b = m.LastIndexOf('"'); return new SqlError(102, "Incorrect syntax near '" + (a >= 0 && b > a ? m.Substring(a + 1, b - a - 1) : m) + "'.", 15); }
             if (m.Contains("already exists")) return new SqlError(2714, "There is already an object named '" + m.Split(' ').Skip(1).FirstOrDefault() + "' in the database.");
             if (m.StartsWith("misuse of aggregate")) return new SqlError(147, "An aggregate may not appear in the WHERE clause unless it is in a subquery contained in a HAVING clause or a select list. (" + m + ")", 15);
+            if (m == "datatype mismatch") return new SqlError(1060, "The number of rows provided for a TOP or FETCH clauses row count parameter must be an integer.");
+            if (m.Contains("ORDER BY term does not match")) return new SqlError(104, "ORDER BY items must appear in the select list if the statement contains a UNION, INTERSECT or EXCEPT operator.", 15);
             if (m.Contains("wrong number of arguments")) return new SqlError(174, "The function requires a different number of arguments. (" + m + ")", 15);
             return new SqlError(50000, m);
         }

@@ -52,7 +52,7 @@ namespace SqlServerStandIn
             while (p < t.Count)
             {
                 if (Cur.K == T.Semi) { p++; continue; }
-                if (r.Count == 0 && Cur.K == T.Word && !Starters.Contains(Cur.S) && !Cur.Is("DECLARE") && (At(p + 1) == null || At(p + 1).K != T.LP) && Cur.S.ToUpperInvariant() != "GO")
+                if (r.Count == 0 && (Cur.K == T.Word || Cur.K == T.Name) && !Starters.Contains(Cur.S) && !Cur.Is("DECLARE") && (At(p + 1) == null || At(p + 1).K != T.LP) && Cur.S.ToUpperInvariant() != "GO")
                 { r.Add(Exec(false)); continue; }
                 r.Add(Statement());
             }

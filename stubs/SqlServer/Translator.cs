@@ -314,6 +314,17 @@ namespace SqlServerStandIn
             if (i < l.Count && l[i].Is("AS")) i++;
             if (!target && i < l.Count && (l[i].Kind(T.Name) || l[i].Kind(T.Word) && !KW.Contains(l[i].T.S))) { alias = l[i].T.S; i++; }
             if (a.IsGroup && alias == null && !target) throw Syntax(")");
+            if (a.IsGroup && s.Items != null && !(i < l.Count && l[i].IsGroup))
+            {
+                for (int k = 0; k < s.Items.Count; k++)
+                {
+                    var it = s.Items[k];
+                    if (it.Star) continue;
+                    if (it.Name == "") throw new SqlError(8155, "No column name was specified for column " + (k + 1) + " of '" + alias + "'.");
+                    if (s.Items.Take(k).Any(o => !o.Star && o.Name.Equals(it.Name, StringComparison.OrdinalIgnoreCase)))
+                        throw new SqlError(8156, "The column '" + it.Name + "' was specified multiple times for '" + alias + "'.");
+                }
+            }
             if (alias != null && i < l.Count && l[i].IsGroup)
             {
                 var names = l[i].G.Where(x => x.IsIdent).Select(x => x.T.S).ToList();
@@ -789,7 +800,12 @@ namespace SqlServerStandIn
                     throw new SqlError(1033, "The ORDER BY clause is invalid in views, inline functions, derived tables, subqueries, and common table expressions, unless TOP, OFFSET or FOR XML is also specified.", 15);
             }
             Apply(l);
-            for (int j = 0; j < l.Count; j++) if (l[j].Is("SELECT")) RwSelect(l, j);
+            for (int j = 0; j < l.Count; j++) if (l[j].Is("SELECT")) { Check(l, j); RwSelect(l, j); }
+            int u = l.FindLastIndex(x => x.Is("UNION") || x.Is("EXCEPT") || x.Is("INTERSECT"));
+            int ob = u < 0 ? -1 : l.FindIndex(u, x => x.Is("ORDER"));
+            // ORDER BY t.col after a UNION names a column of the result: SQLite wants the bare name.
+            for (int i = ob + 2; ob >= 0 && i + 2 < l.Count; i++)
+                if (l[i].IsIdent && l[i + 1].Kind(T.Dot) && l[i + 2].IsIdent && (i == 0 || !l[i - 1].Kind(T.Dot))) l.RemoveRange(i, 2);
             Offset(l);
         }
 
@@ -845,6 +861,89 @@ namespace SqlServerStandIn
                 }
                 else l.InsertRange(selEnd, lim);
             }
+        }
+
+        static readonly HashSet<string> Aggregates = new HashSet<string>(StringComparer.OrdinalIgnoreCase) { "count", "sum", "avg", "min", "max", "group_concat" };
+
+        /// <summary>Rejects what SQL Server rejects and SQLite would accept: columns outside GROUP BY, select aliases in
+        /// WHERE / GROUP BY, ORDER BY outside the select list with DISTINCT.</summary>
+        void Check(List<N> l, int sel)
+        {
+            int k = ListStart(l, sel), end = ListEnd(l, k), stop = end;
+            while (stop < l.Count && !(l[stop].Is("UNION") || l[stop].Is("EXCEPT") || l[stop].Is("INTERSECT") || l[stop].Kind(T.Semi))) stop++;
+            int Clause(string w) { for (int i = end; i < stop; i++) if (l[i].Is(w)) return i; return -1; }
+            int ClauseEnd(int from) { for (int i = from + 1; i < stop; i++) if (l[i].Is("GROUP") || l[i].Is("ORDER") || l[i].Is("HAVING") || l[i].Is("WHERE") || l[i].Is("FOR") || l[i].Is("OPTION") || l[i].Is("LIMIT") || l[i].Is("OFFSET")) return i; return stop; }
+            var items = ItemRanges(l, k, end).Select(r => { var e = l.GetRange(r.a, r.b - r.a); var (al, a, b) = SplitAlias(e); return (alias: al, expr: e.GetRange(a, b - a)); }).ToList();
+            var aliases = new HashSet<string>(items.Where(x => x.alias != null).Select(x => x.alias), StringComparer.OrdinalIgnoreCase);
+            bool IsColumnSomewhere(string c) => srcList.Any(x => x.Type(c) != null) || srcList.Any(x => x.Obj == null && x.Items == null);
+            foreach (var w in new[] { "WHERE", "GROUP" })
+            {
+                int at = Clause(w); if (at < 0 || aliases.Count == 0) continue;
+                foreach (var (q, c) in Columns(l.GetRange(at + 1, ClauseEnd(at) - at - 1)))
+                    if (q == null && aliases.Contains(c) && !IsColumnSomewhere(c)) throw new SqlError(207, "Invalid column name '" + c + "'.");
+            }
+            int gb = Clause("GROUP");
+            var groupCols = new List<(string q, string c)>(); var groupText = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+            if (gb >= 0)
+                foreach (var e in SplitComma(l.GetRange(gb + 2, ClauseEnd(gb) - gb - 2))) { groupText.Add(EmitText(e)); groupCols.AddRange(Columns(e)); }
+            bool anyAgg = items.Any(x => HasAggregate(x.expr));
+            if (gb >= 0 || anyAgg)
+                foreach (var (alias, expr) in items)
+                {
+                    if (expr.Count == 0 || expr.Count == 1 && expr[0].IsOp("*") || groupText.Contains(EmitText(expr))) continue;
+                    foreach (var (q, c) in Columns(expr, true))
+                        if (!groupCols.Any(g => g.c.Equals(c, StringComparison.OrdinalIgnoreCase) && (q == null || g.q == null || g.q.Equals(q, StringComparison.OrdinalIgnoreCase))))
+                            throw new SqlError(8120, "Column '" + (q != null ? q + "." : "") + c + "' is invalid in the select list because it is not contained in either an aggregate function or the GROUP BY clause.");
+                }
+            if (k > sel + 1 && l[sel + 1].Is("DISTINCT"))
+            {
+                int ob = Clause("ORDER");
+                if (ob >= 0)
+                    foreach (var e in SplitComma(l.GetRange(ob + 2, ClauseEnd(ob) - ob - 2)))
+                    {
+                        var x = e.Where(n => !n.Is("ASC") && !n.Is("DESC")).ToList();
+                        string txt = EmitText(x);
+                        if (x.Count == 1 && x[0].Kind(T.Num)) continue;
+                        if (items.Any(it => EmitText(it.expr).Equals(txt, StringComparison.OrdinalIgnoreCase) || it.alias != null && it.alias.Equals(txt.Trim('[', ']'), StringComparison.OrdinalIgnoreCase)
+                            || it.expr.Count > 0 && it.expr[it.expr.Count - 1].IsIdent && x.Count > 0 && x[x.Count - 1].IsIdent && it.expr[it.expr.Count - 1].T.S.Equals(x[x.Count - 1].T.S, StringComparison.OrdinalIgnoreCase))) continue;
+                        if (items.Any(it => it.expr.Count == 1 && it.expr[0].IsOp("*") || it.expr.Count == 3 && it.expr[2].IsOp("*"))) continue;
+                        throw new SqlError(145, "ORDER BY items must appear in the select list if SELECT DISTINCT is specified.", 15);
+                    }
+            }
+        }
+
+        static bool HasAggregate(List<N> e)
+        {
+            for (int i = 0; i + 1 < e.Count; i++)
+                if (e[i].Kind(T.Word) && Aggregates.Contains(e[i].T.S) && e[i + 1].IsGroup && !(i + 2 < e.Count && e[i + 2].Is("OVER"))) return true;
+            return false;
+        }
+
+        /// <summary>Column references in an expression (skipping subqueries, and aggregates when asked).</summary>
+        static List<(string q, string c)> Columns(List<N> e, bool skipAggregates = false)
+        {
+            var r = new List<(string, string)>();
+            for (int i = 0; i < e.Count; i++)
+            {
+                var x = e[i];
+                if (x.IsGroup)
+                {
+                    if (x.G.Count > 0 && (x.G[0].Is("SELECT") || x.G[0].Is("WITH"))) continue;
+                    r.AddRange(Columns(x.G, skipAggregates)); continue;
+                }
+                if (x.Kind(T.Word) && i + 1 < e.Count && e[i + 1].IsGroup)
+                {
+                    bool over = i + 2 < e.Count && e[i + 2].Is("OVER");
+                    if (skipAggregates && (Aggregates.Contains(x.T.S) || over)) { i += over ? 3 : 1; continue; }
+                    if (over) { i += 3; continue; }
+                    continue;
+                }
+                if (!x.IsIdent || x.Kind(T.Word) && KW.Contains(x.T.S) || i > 0 && e[i - 1].Kind(T.Dot)) continue;
+                if (i + 2 < e.Count && e[i + 1].Kind(T.Dot) && e[i + 2].IsIdent) { r.Add((x.T.S, e[i + 2].T.S)); i += 2; continue; }
+                if (i + 2 < e.Count && e[i + 1].Kind(T.Dot) && e[i + 2].IsOp("*")) { i += 2; continue; }
+                r.Add((null, x.T.S));
+            }
+            return r;
         }
 
         int ForXml(List<N> l, int sel, int k, int end, int f)
@@ -988,12 +1087,12 @@ namespace SqlServerStandIn
             i++;
             if (i >= l.Count || !l[i].IsIdent) throw Syntax(i < l.Count ? l[i].T?.S ?? "(" : "INSERT");
             var o = E.Find(l[i].T.S); tr.Target = o; i++;
-            List<string> cols;
+            List<string> cols; bool generated = false;
             if (i < l.Count && l[i].IsGroup && l[i].G.Count > 0 && l[i].G[0].IsIdent && !l[i].G[0].Is("SELECT"))
                 cols = l[i].G.Where(x => x.IsIdent).Select(x => x.T.S).ToList();
             else if (o != null && !(i < l.Count && l[i].Is("DEFAULT")))
             {
-                cols = o.Cols.Where(c => !c.Identity && !(c.TypeText ?? "").Contains("GENERATED")).Select(c => c.Name).ToList();
+                cols = o.Cols.Where(c => !c.Identity && !(c.TypeText ?? "").Contains("GENERATED")).Select(c => c.Name).ToList(); generated = true;
                 l.Insert(i, new N(Join(cols.Select(c => new List<N> { N.Nm(c) }).ToList())));
             }
             else cols = new List<string>();
@@ -1007,6 +1106,7 @@ namespace SqlServerStandIn
                 {
                     if (!l[k].IsGroup) continue;
                     var vals = SplitComma(l[k].G);
+                    if (vals.Count != cols.Count && generated) throw new SqlError(213, "Column name or number of supplied values does not match table definition.");
                     if (vals.Count != cols.Count) throw new SqlError(110, "There are fewer columns in the INSERT statement than values specified in the VALUES clause. The number of values in the VALUES clause must match the number of columns specified in the INSERT statement.", 15);
                     for (int c = 0; c < vals.Count; c++)
                         if (vals[c].Count == 1 && vals[c][0].Kind(T.Str)) vals[c][0] = Coerce(vals[c][0], o.Col(cols[c])?.Type);

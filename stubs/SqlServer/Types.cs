@@ -11,7 +11,7 @@ namespace SqlServerStandIn
     /// <summary>A declared T-SQL type: kind, length (nvarchar/varbinary, -1 = MAX) and precision/scale.</summary>
     public sealed class SqlType
     {
-        public TK Kind; public int Len; public byte Prec, Scale;
+        public TK Kind; public int Len; public byte Prec, Scale; public bool Fixed;
         public SqlType(TK k, int len = 0, byte p = 0, byte s = 0) { Kind = k; Len = len; Prec = p; Scale = s; }
 
         public static readonly SqlType Int = new SqlType(TK.Int), BigInt = new SqlType(TK.BigInt), Bit = new SqlType(TK.Bit),
@@ -48,7 +48,7 @@ namespace SqlServerStandIn
                 case "smallmoney": return new SqlType(TK.Decimal, 0, 10, 4);
                 case "datetime": case "datetime2": case "smalldatetime": case "date": case "datetimeoffset": return DateTime;
                 case "nvarchar": case "varchar": case "nchar": case "char": case "sysname": case "character":
-                    { int l = A(0, name == "sysname" ? 128 : 1); return l == -1 || l > 4000 ? NVarMax : new SqlType(TK.NVarChar, l); }
+                    { int l = A(0, name == "sysname" ? 128 : 1); return l == -1 || l > 4000 ? NVarMax : new SqlType(TK.NVarChar, l) { Fixed = name.EndsWith("char") && !name.Contains("var") }; }
                 case "text": case "ntext": case "xml": case "time": return name == "time" ? NVarChar : NVarMax;
                 case "uniqueidentifier": return Guid;
                 case "varbinary": case "binary": case "image": case "timestamp": case "rowversion": case "blob": return Binary;
@@ -190,7 +190,7 @@ namespace SqlServerStandIn
                     if (System.Guid.TryParse(Str(v), out Guid g)) return g;
                     throw new SqlError(8169, "Conversion failed when converting from a character string to uniqueidentifier.");
                 case TK.Binary: return v is byte[] b ? b : Encoding.Unicode.GetBytes(Str(v));
-                default: return Str(v);
+                default: return t.Fixed ? Str(v).PadRight(t.Len) : Str(v);
             }
         }
 

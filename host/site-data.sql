@@ -1,0 +1,96 @@
+/* The example host's plain site data, as DNN's installer leaves it on a new site: one portal (PortalID 0,
+   home folder Portals/0/) with its aliases, the Home tab, the host (superuser), an administrator and a
+   registered user, the Administrators and Registered Users roles, the gallery module installed
+   (DesktopModules, ModuleDefinitions) and one instance of it (ModuleID 10) on the Home tab, viewable by
+   all users and editable by Administrators. Gallery content is not seeded.
+   Run by stubs/DotNetNuke/Host/InstallModule.cs after DNN's and the module's scripts; DNN's tokens; GO batches. */
+
+SET IDENTITY_INSERT {databaseOwner}[{objectQualifier}Users] ON
+INSERT INTO {databaseOwner}[{objectQualifier}Users] ([UserID], [Username], [FirstName], [LastName], [IsSuperUser], [Email], [DisplayName])
+    VALUES (1, 'host', 'SuperUser', 'Account', 1, 'host@example.com', 'SuperUser Account')
+INSERT INTO {databaseOwner}[{objectQualifier}Users] ([UserID], [Username], [FirstName], [LastName], [IsSuperUser], [Email], [DisplayName])
+    VALUES (2, 'admin', 'Administrator', 'Account', 0, 'admin@example.com', 'Administrator Account')
+INSERT INTO {databaseOwner}[{objectQualifier}Users] ([UserID], [Username], [FirstName], [LastName], [IsSuperUser], [Email], [DisplayName])
+    VALUES (3, 'user', 'Registered', 'User', 0, 'user@example.com', 'Registered User')
+SET IDENTITY_INSERT {databaseOwner}[{objectQualifier}Users] OFF
+GO
+
+SET IDENTITY_INSERT {databaseOwner}[{objectQualifier}Portals] ON
+INSERT INTO {databaseOwner}[{objectQualifier}Portals] ([PortalID], [PortalName], [Email], [HomeDirectory], [DefaultLanguage], [AdministratorId],
+    [AdministratorRoleId], [RegisteredRoleId], [HomeTabId], [UserRegistration])
+    VALUES (0, 'My Website', 'admin@example.com', 'Portals/0/', 'en-US', 2, 0, 1, 1, 1)
+SET IDENTITY_INSERT {databaseOwner}[{objectQualifier}Portals] OFF
+GO
+
+INSERT INTO {databaseOwner}[{objectQualifier}PortalAlias] ([PortalID], [HTTPAlias], [IsPrimary]) VALUES (0, '127.0.0.1:8080', 1)
+INSERT INTO {databaseOwner}[{objectQualifier}PortalAlias] ([PortalID], [HTTPAlias], [IsPrimary]) VALUES (0, '127.0.0.1', 0)
+INSERT INTO {databaseOwner}[{objectQualifier}PortalAlias] ([PortalID], [HTTPAlias], [IsPrimary]) VALUES (0, 'localhost', 0)
+GO
+
+SET IDENTITY_INSERT {databaseOwner}[{objectQualifier}Languages] ON
+INSERT INTO {databaseOwner}[{objectQualifier}Languages] ([LanguageID], [CultureCode], [CultureName]) VALUES (1, 'en-US', 'English (United States)')
+SET IDENTITY_INSERT {databaseOwner}[{objectQualifier}Languages] OFF
+INSERT INTO {databaseOwner}[{objectQualifier}PortalLanguages] ([PortalID], [LanguageID]) VALUES (0, 1)
+GO
+
+SET IDENTITY_INSERT {databaseOwner}[{objectQualifier}Roles] ON
+INSERT INTO {databaseOwner}[{objectQualifier}Roles] ([RoleID], [PortalID], [RoleName], [Description], [IsSystemRole])
+    VALUES (0, 0, 'Administrators', 'Administrators of this Website', 1)
+INSERT INTO {databaseOwner}[{objectQualifier}Roles] ([RoleID], [PortalID], [RoleName], [Description], [AutoAssignment], [IsSystemRole])
+    VALUES (1, 0, 'Registered Users', 'Registered Users', 1, 1)
+SET IDENTITY_INSERT {databaseOwner}[{objectQualifier}Roles] OFF
+GO
+
+INSERT INTO {databaseOwner}[{objectQualifier}UserPortals] ([UserId], [PortalId]) VALUES (2, 0)
+INSERT INTO {databaseOwner}[{objectQualifier}UserPortals] ([UserId], [PortalId]) VALUES (3, 0)
+INSERT INTO {databaseOwner}[{objectQualifier}UserRoles] ([UserID], [RoleID], [IsOwner]) VALUES (2, 0, 0)
+INSERT INTO {databaseOwner}[{objectQualifier}UserRoles] ([UserID], [RoleID], [IsOwner]) VALUES (2, 1, 0)
+INSERT INTO {databaseOwner}[{objectQualifier}UserRoles] ([UserID], [RoleID], [IsOwner]) VALUES (3, 1, 0)
+GO
+
+/* Friends and followers, the relationships every DNN portal has. */
+SET IDENTITY_INSERT {databaseOwner}[{objectQualifier}RelationshipTypes] ON
+INSERT INTO {databaseOwner}[{objectQualifier}RelationshipTypes] ([RelationshipTypeID], [Direction], [Name], [Description]) VALUES (1, 2, 'Friends', 'Friends')
+INSERT INTO {databaseOwner}[{objectQualifier}RelationshipTypes] ([RelationshipTypeID], [Direction], [Name], [Description]) VALUES (2, 1, 'Followers', 'Followers')
+SET IDENTITY_INSERT {databaseOwner}[{objectQualifier}RelationshipTypes] OFF
+INSERT INTO {databaseOwner}[{objectQualifier}Relationships] ([RelationshipTypeID], [Name], [Description], [PortalID], [UserID]) VALUES (1, 'Friends', 'Friends', 0, -1)
+INSERT INTO {databaseOwner}[{objectQualifier}Relationships] ([RelationshipTypeID], [Name], [Description], [PortalID], [UserID]) VALUES (2, 'Followers', 'Followers', 0, -1)
+GO
+
+SET IDENTITY_INSERT {databaseOwner}[{objectQualifier}Tabs] ON
+INSERT INTO {databaseOwner}[{objectQualifier}Tabs] ([TabID], [TabOrder], [PortalID], [TabName], [IsVisible], [Level], [Title], [TabPath])
+    VALUES (1, 1, 0, 'Home', 1, 0, 'Home', '//Home')
+SET IDENTITY_INSERT {databaseOwner}[{objectQualifier}Tabs] OFF
+INSERT INTO {databaseOwner}[{objectQualifier}TabPermission] ([TabID], [PermissionID], [AllowAccess], [RoleID])
+    SELECT 1, [PermissionID], 1, -1 FROM {databaseOwner}[{objectQualifier}Permission] WHERE [PermissionCode] = 'SYSTEM_TAB' AND [PermissionKey] = 'VIEW'
+INSERT INTO {databaseOwner}[{objectQualifier}TabPermission] ([TabID], [PermissionID], [AllowAccess], [RoleID])
+    SELECT 1, [PermissionID], 1, 0 FROM {databaseOwner}[{objectQualifier}Permission] WHERE [PermissionCode] = 'SYSTEM_TAB' AND [PermissionKey] = 'EDIT'
+GO
+
+/* The gallery module, installed, and one instance of it on the Home tab. SupportedFeatures: portable (1),
+   searchable (2), upgradeable (4). */
+SET IDENTITY_INSERT {databaseOwner}[{objectQualifier}DesktopModules] ON
+INSERT INTO {databaseOwner}[{objectQualifier}DesktopModules] ([DesktopModuleID], [FriendlyName], [Description], [Version], [BusinessControllerClass],
+    [FolderName], [ModuleName], [SupportedFeatures])
+    VALUES (1, 'LanraVexGallery', 'LanraVex Gallery', '01.00.00', 'LanraVex.Modules.LanraVexGallery.LanraVexGalleryController',
+    'LanraVexGallery', 'LanraVexGallery', 7)
+SET IDENTITY_INSERT {databaseOwner}[{objectQualifier}DesktopModules] OFF
+SET IDENTITY_INSERT {databaseOwner}[{objectQualifier}ModuleDefinitions] ON
+INSERT INTO {databaseOwner}[{objectQualifier}ModuleDefinitions] ([ModuleDefID], [FriendlyName], [DefinitionName], [DesktopModuleID])
+    VALUES (1, 'LanraVexGallery', 'LanraVexGallery', 1)
+SET IDENTITY_INSERT {databaseOwner}[{objectQualifier}ModuleDefinitions] OFF
+GO
+
+SET IDENTITY_INSERT {databaseOwner}[{objectQualifier}Modules] ON
+INSERT INTO {databaseOwner}[{objectQualifier}Modules] ([ModuleID], [ModuleDefID], [DesktopModuleID], [TabID], [ModuleTitle], [FriendlyName], [InheritViewPermissions], [PortalID])
+    VALUES (10, 1, 1, 1, 'Gallery', 'LanraVexGallery', 1, 0)
+SET IDENTITY_INSERT {databaseOwner}[{objectQualifier}Modules] OFF
+SET IDENTITY_INSERT {databaseOwner}[{objectQualifier}TabModules] ON
+INSERT INTO {databaseOwner}[{objectQualifier}TabModules] ([TabModuleID], [TabID], [ModuleID], [ModuleDefID], [PaneName], [ModuleOrder], [ModuleTitle], [CultureCode])
+    VALUES (10, 1, 10, 1, 'ContentPane', 1, 'Gallery', NULL)
+SET IDENTITY_INSERT {databaseOwner}[{objectQualifier}TabModules] OFF
+INSERT INTO {databaseOwner}[{objectQualifier}ModulePermission] ([ModuleID], [PermissionID], [AllowAccess], [RoleID], [PortalID])
+    SELECT 10, [PermissionID], 1, -1, 0 FROM {databaseOwner}[{objectQualifier}Permission] WHERE [PermissionCode] = 'SYSTEM_MODULE_DEFINITION' AND [PermissionKey] = 'VIEW'
+INSERT INTO {databaseOwner}[{objectQualifier}ModulePermission] ([ModuleID], [PermissionID], [AllowAccess], [RoleID], [PortalID])
+    SELECT 10, [PermissionID], 1, 0, 0 FROM {databaseOwner}[{objectQualifier}Permission] WHERE [PermissionCode] = 'SYSTEM_MODULE_DEFINITION' AND [PermissionKey] = 'EDIT'
+GO

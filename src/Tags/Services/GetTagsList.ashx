@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" Class="LanraVex.Modules.LanraVexGallery.Tags.Services.GetTagsList" %>
