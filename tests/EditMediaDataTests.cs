@@ -1,16 +1,17 @@
-using LanraVex.Modules.LanraVexGallery.Services;
 using Xunit;
 
 namespace LanraVexGallery.Tests
 {
     public class EditMediaDataTests
     {
+        const string Handler = "/DesktopModules/LanraVexGallery/Services/EditMediaData.ashx";
+
         [Fact]
-        public void GateRefusesUnknownCommandMissingModuleAndAnonymousUser()
+        public void GateRefusesUnknownCommandBadModuleAndAnonymousUser()
         {
-            Assert.Contains("Unsupported command", HandlerCall.Run(() => new EditMediaData(), "Services/EditMediaData.ashx", "command=Nope&moduleId=1"));
-            Assert.Contains("No module id", HandlerCall.Run(() => new EditMediaData(), "Services/EditMediaData.ashx", "command=GetMediaData&moduleId=x"));
-            Assert.Contains("portal settings were not found", HandlerCall.Run(() => new EditMediaData(), "Services/EditMediaData.ashx", "command=GetMediaData&moduleId=1"));
+            Assert.Contains("Unsupported command", Site.As("admin").Get(Handler + "?command=Nope&moduleId=10"));
+            Assert.Contains("No module id", Site.As("admin").Get(Handler + "?command=GetMediaData&moduleId=x"));
+            Assert.Contains("must be logged in", Site.As(null).Get(Handler + "?command=GetMediaData&moduleId=10"));
         }
     }
 }

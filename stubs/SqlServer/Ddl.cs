@@ -117,7 +117,7 @@ namespace SqlServerStandIn
         public static ObjInfo CreateTable(string name, List<Tok> def, Scope sc, bool temp)
         {
             var e = sc.E; var o = new ObjInfo { Name = name, Kind = temp ? "TT" : "U" };
-            var cols = new List<string>(); var cons = new List<string>(); List<string> pk = null; string inlinePk = null;
+            var cols = new List<string>(); var cons = new List<string>(); List<string> pk = null; string inlinePk = null; long seed = 1;
             foreach (var part in Parser.Split(def))
             {
                 if (part.Count == 0) continue;
@@ -150,7 +150,7 @@ namespace SqlServerStandIn
                     if (x.Is("IDENTITY"))
                     {
                         c.Identity = true; i++;
-                        if (i < part.Count && part[i].K == T.LP) i = Close(part, i) + 1;
+                        if (i < part.Count && part[i].K == T.LP) { if (part[i + 1].K == T.Num) seed = long.Parse(part[i + 1].S); i = Close(part, i) + 1; }
                     }
                     else if (x.Is("NOT") && i + 1 < part.Count && part[i + 1].Is("NULL")) { notNull = true; i += 2; }
                     else if (x.Is("NOT") && i + 3 < part.Count && part[i + 1].Is("FOR")) i += 3;
@@ -204,6 +204,7 @@ namespace SqlServerStandIn
             if (pk != null) foreach (var n in pk) { var c = o.Col(n); if (c != null) c.Nullable = false; }
             string sql = "CREATE " + (temp ? "TEMP " : "") + "TABLE " + Q(name) + " (" + string.Join(", ", cols.Concat(cons)) + ")";
             e.Run(sql, sc);
+            if (seed != 1 && !temp) e.Run("INSERT INTO sqlite_sequence (name, seq) VALUES (@n, @s)", null, Engine.P("@n", name), Engine.P("@s", seed - 1));
             e.AddObject(o, !temp);
             return o;
         }

@@ -303,6 +303,7 @@ namespace SqlServerStandIn
                         Interp.RunBatch(ps[0].Value as string ?? "", sc);
                         return 0;
                     }
+                    if (n.Equals("sp_reset_connection", StringComparison.OrdinalIgnoreCase)) { s.Reset(); return 0; }
                     var args = ps.Where(p => !p.Default).Select(p => (p.Name, (object)Conv.ToSqlite(p.Value), p.Type)).ToList();
                     return Interp.CallProcedure(n, args, sc);
                 }
@@ -410,7 +411,13 @@ namespace SqlServerStandIn
             F(c, "tsql_isdate", a => a[0] is string s && Conv.TryDate(s, out _) && s.Trim().Length > 0 ? 1L : 0L);
             F(c, "tsql_char", a => a[0] == null ? null : ((char)Conv.Long(a[0])).ToString());
             F(c, "tsql_ascii", a => a[0] == null || Conv.Str(a[0]).Length == 0 ? null : (object)(long)Conv.Str(a[0])[0]);
-            F(c, "tsql_xmlattr", a => a[0] == null ? null : System.Security.SecurityElement.Escape(Conv.Str(a[0])));
+            F(c, "tsql_xmlattr", a =>
+            {
+                if (a[0] == null) return null;
+                string v = Conv.Str(a[0]);
+                if (v.Length == 23 && v[4] == '-' && v[10] == ' ' && v[19] == '.' && Conv.TryDate(v, out _)) v = v.Substring(0, 10) + "T" + v.Substring(11).Replace(".000", "");
+                return System.Security.SecurityElement.Escape(v);
+            });
             F(c, "tsql_bitnot", a => a[0] == null ? null : (object)~Conv.Long(a[0]));
             F(c, "tsql_object_id", a =>
             {

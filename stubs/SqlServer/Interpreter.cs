@@ -189,7 +189,8 @@ namespace SqlServerStandIn
                         if (Cur != null && Cur.Is("WITH")) p = ExprEnd(p + 2, false);
                         return s;
                     }
-                case "USE": case "GRANT": case "DENY": case "REVOKE": case "COMMIT": case "ROLLBACK": case "SAVE": case "CHECKPOINT": case "DBCC":
+                case "ROLLBACK": case "SAVE": throw new SqlError(50000, "Transactions are not supported by the SQL Server stand-in (" + k.S + ").");
+                case "USE": case "GRANT": case "DENY": case "REVOKE": case "COMMIT": case "CHECKPOINT": case "DBCC":
                     p = ExprEnd(p + 1, false); return new NoopS();
                 case "GOTO": case "MERGE": throw new SqlError(102, k.Upper + " is not supported by the SQL Server stand-in.", 15);
                 case "CREATE": case "ALTER":

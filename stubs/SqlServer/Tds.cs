@@ -64,7 +64,7 @@ namespace SqlServerStandIn
         {
             string prog = "Microsoft SQL Server";
             B(0xAD); U16(1 + 4 + 1 + prog.Length * 2 + 4);
-            B(1); B(0x74); B(0); B(0); B(4); BVarChar(prog); B(12); B(0); B(0x10); B(0x00);
+            B(1); B(0x74); B(0); B(0); B(4); BVarChar(prog); B(15); B(0); B(0x07); B(0xD0);
         }
 
         public void Info(int number, string msg)
@@ -374,7 +374,8 @@ namespace SqlServerStandIn
                         case 0x01: Batch(msg, w); break;
                         case 0x03: Rpc(msg, w); break;
                         case 0x06: w.DoneToken(0xFD, 0x0020, 0, 0); break;
-                        case 0x0E: w.DoneToken(0xFD, 0, 0, 0); break;
+                        case 0x0E:
+                            w.Error(new SqlError(50000, "Transactions are not supported by the SQL Server stand-in.")); w.DoneToken(0xFD, 2, 0, 0); break;
                         default: w.Error(new SqlError(4002, "The incoming tabular data stream (TDS) protocol stream is incorrect.", 20)); w.DoneToken(0xFD, 2, 0, 0); break;
                     }
                     w.Send(s, packetSize);

@@ -43,6 +43,7 @@ namespace SqlServerStandIn
     sealed class Source
     {
         public ObjInfo Obj; public List<Item> Items;
+        public bool Has(string col) => Obj?.Col(col) != null || Items?.Any(x => !x.Star && string.Equals(x.Name, col, StringComparison.OrdinalIgnoreCase)) == true;
         public SqlType Type(string col) => Obj?.Col(col)?.Type ?? Items?.FirstOrDefault(x => !x.Star && string.Equals(x.Name, col, StringComparison.OrdinalIgnoreCase))?.Type;
     }
 
@@ -132,7 +133,7 @@ namespace SqlServerStandIn
         {
             for (int i = 0; i < l.Count; i++)
                 if (l[i].Is("SELECT") || l[i].Is("INSERT") || l[i].Is("UPDATE") || l[i].Is("DELETE")) return i;
-            return l.Count > 0 && l[0].IsGroup ? -1 : -1;
+            return -1;
         }
 
         // ---- tokens and trees ----
@@ -587,6 +588,7 @@ namespace SqlServerStandIn
             if (t.Count == 0 || !t[0].IsIdent) { if (strict) throw Syntax(t.Count > 0 ? t[0].T?.S ?? "(" : ""); return null; }
             string n = t[0].T.S.ToLowerInvariant();
             if (t.Count > 1 && t[1].IsGroup) n += "(" + string.Join(",", t[1].G.Where(x => !x.Kind(T.Comma)).Select(x => x.T?.S.ToLowerInvariant())) + ")";
+            else if (n.EndsWith("char") || n == "varbinary" || n == "binary") n += "(30)";
             if (SqlType.Parse(n) == null) { if (strict) throw new SqlError(243, "Type " + t[0].T.S + " is not a defined system type.", 16); return null; }
             return n;
         }
@@ -595,11 +597,11 @@ namespace SqlServerStandIn
 
         bool IsCall(List<N> l, int i)
         {
-            if (!l[i].Kind(T.Word) || i + 1 >= l.Count || !l[i + 1].IsGroup) return false;
+            if (!(l[i].Kind(T.Word) || l[i].Kind(T.Name)) || i + 1 >= l.Count || !l[i + 1].IsGroup) return false;
             var w = l[i].T.S;
-            if (KW.Contains(w) && !w.Equals("LEFT", StringComparison.OrdinalIgnoreCase) && !w.Equals("RIGHT", StringComparison.OrdinalIgnoreCase)) return false;
+            if (l[i].Kind(T.Word) && KW.Contains(w) && !w.Equals("LEFT", StringComparison.OrdinalIgnoreCase) && !w.Equals("RIGHT", StringComparison.OrdinalIgnoreCase)) return false;
             if (ctes.ContainsKey(w)) return false;
-            if (i > 0 && (l[i - 1].Is("INTO") || l[i - 1].Is("INSERT") || l[i - 1].Is("UPDATE"))) return false;
+            if (i > 0 && (l[i - 1].Is("INTO") || l[i - 1].Is("INSERT") || l[i - 1].Is("UPDATE") || l[i - 1].Is("AS") || l[i - 1].Is("TABLE"))) return false;
             return true;
         }
 
@@ -692,6 +694,7 @@ namespace SqlServerStandIn
             if (o != null && o.Kind == "TF")
             {
                 var args = g.Count == 0 ? new List<List<N>>() : SplitComma(g);
+                if (args.Any(a => Columns(a).Count > 0)) { CorrelatedTable(l, i, name, o, args); return i; }
                 var values = new List<object>();
                 foreach (var a in args)
                 {
@@ -704,6 +707,37 @@ namespace SqlServerStandIn
                 return i;
             }
             throw new SqlError(195, "'" + name + "' is not a recognized built-in function name.", 15);
+        }
+
+        readonly Dictionary<string, List<List<N>>> applyArgs = new Dictionary<string, List<List<N>>>(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>CROSS APPLY fn(t.col): the function is run for each distinct argument found in t's table, into one
+        /// temporary table with the arguments in columns __a0.., which Apply() then joins on.</summary>
+        void CorrelatedTable(List<N> l, int i, string name, ObjInfo fn, List<List<N>> args)
+        {
+            var refs = args.SelectMany(a => Columns(a)).ToList();
+            string q = refs[0].q;
+            var baseObj = q != null && srcs.TryGetValue(q, out var bs) ? bs.Obj : null;
+            if (q == null || refs.Any(r => r.q != q) || baseObj == null || i == 0 || !l[i - 1].Is("APPLY"))
+                throw new SqlError(50000, "CROSS APPLY " + name + "(...) with these arguments is not supported by the SQL Server stand-in.");
+            foreach (var a in args) Rw(a, false);
+            var tuples = E.Run("SELECT DISTINCT " + string.Join(", ", args.Select(EmitText)) + " FROM [" + baseObj.Name + "] AS [" + q + "]", sc).Rows;
+            string temp = E.NewTempName(); tr.Temps.Add(temp);
+            string argCols = string.Join(", ", args.Select((a, k) => "@a" + k + " AS __a" + k));
+            string shape = Interp.CallTable(E, name, args.Select(a => (object)null).ToList(), sc);
+            E.Run("CREATE TEMP TABLE [" + temp + "] AS SELECT " + argCols + ", * FROM [" + shape + "] WHERE 0", sc, args.Select((a, k) => Engine.P("@a" + k, null)).ToArray());
+            E.DropTemp(shape);
+            foreach (var t in tuples)
+            {
+                string r = Interp.CallTable(E, name, t.ToList(), sc);
+                E.Run("INSERT INTO [" + temp + "] SELECT " + argCols + ", * FROM [" + r + "]", sc, t.Select((v, k) => Engine.P("@a" + k, v)).ToArray());
+                E.DropTemp(r);
+            }
+            var o = new ObjInfo { Name = temp, Kind = "TT" };
+            o.Cols.AddRange(args.Select((a, k) => new ColInfo { Name = "__a" + k })); o.Cols.AddRange(fn.Cols);
+            E.Objects[temp] = o;
+            applyArgs[temp] = args;
+            l[i] = N.Nm(temp); l.RemoveAt(i + 1);
         }
 
         static List<N> Substitute(List<N> l, Dictionary<string, List<N>> map)
@@ -848,6 +882,19 @@ namespace SqlServerStandIn
             end = ListEnd(l, k);
             int selEnd = end;
             while (selEnd < l.Count && !(l[selEnd].Is("UNION") || l[selEnd].Is("EXCEPT") || l[selEnd].Is("INTERSECT") || l[selEnd].Is("FOR") || l[selEnd].Is("OPTION") || l[selEnd].Kind(T.Semi))) selEnd++;
+            // ORDER BY name binds to a select item named so (t.name) before the tables, as SQL Server does.
+            int ob = l.FindIndex(end, x => x.Is("ORDER"));
+            if (ob >= 0 && ob < selEnd && !l.Take(j).Any(x => x.Is("UNION") || x.Is("EXCEPT") || x.Is("INTERSECT")))
+            {
+                var named = ItemRanges(l, k, end).Select(r => l.GetRange(r.a, r.b - r.a)).Where(e => e.Count == 3 && e[0].IsIdent && e[1].Kind(T.Dot) && e[2].IsIdent).ToList();
+                for (int i = ob + 2; i < selEnd; i++)
+                {
+                    if (!(l[i].IsIdent && (i == ob + 2 || l[i - 1].Kind(T.Comma)) && (i + 1 >= selEnd || l[i + 1].Kind(T.Comma) || l[i + 1].Is("ASC") || l[i + 1].Is("DESC")))) continue;
+                    var m = named.Where(e => e[2].T.S.Equals(l[i].T.S, StringComparison.OrdinalIgnoreCase)).ToList();
+                    if (m.Count == 1 && !ItemRanges(l, k, end).Any(r => SplitAlias(l.GetRange(r.a, r.b - r.a)).alias?.Equals(l[i].T.S, StringComparison.OrdinalIgnoreCase) == true))
+                    { l.RemoveAt(i); l.InsertRange(i, Copy(m[0])); i += 2; selEnd += 2; }
+                }
+            }
             if (selEnd < l.Count && l[selEnd].Is("FOR")) selEnd = ForXml(l, j, k, end, selEnd);
             if (selEnd < l.Count && l[selEnd].Is("OPTION")) { int o = selEnd; l.RemoveRange(o, Math.Min(2, l.Count - o)); }
             if (limit != null)
@@ -875,7 +922,7 @@ namespace SqlServerStandIn
             int ClauseEnd(int from) { for (int i = from + 1; i < stop; i++) if (l[i].Is("GROUP") || l[i].Is("ORDER") || l[i].Is("HAVING") || l[i].Is("WHERE") || l[i].Is("FOR") || l[i].Is("OPTION") || l[i].Is("LIMIT") || l[i].Is("OFFSET")) return i; return stop; }
             var items = ItemRanges(l, k, end).Select(r => { var e = l.GetRange(r.a, r.b - r.a); var (al, a, b) = SplitAlias(e); return (alias: al, expr: e.GetRange(a, b - a)); }).ToList();
             var aliases = new HashSet<string>(items.Where(x => x.alias != null).Select(x => x.alias), StringComparer.OrdinalIgnoreCase);
-            bool IsColumnSomewhere(string c) => srcList.Any(x => x.Type(c) != null) || srcList.Any(x => x.Obj == null && x.Items == null);
+            bool IsColumnSomewhere(string c) => srcList.Any(x => x.Has(c)) || srcList.Any(x => x.Obj == null && x.Items == null || x.Items != null && x.Items.Any(it => it.Star));
             foreach (var w in new[] { "WHERE", "GROUP" })
             {
                 int at = Clause(w); if (at < 0 || aliases.Count == 0) continue;
@@ -1047,6 +1094,15 @@ namespace SqlServerStandIn
                 var src = l[i + 2];
                 int a = i + 3; if (a < l.Count && l[a].Is("AS")) a++;
                 string alias = a < l.Count && l[a].IsIdent ? l[a].T.S : null;
+                if (src.Kind(T.Name) && applyArgs.TryGetValue(src.T.S, out var fargs) && alias != null)
+                {
+                    var on = new List<N> { N.W("ON") };
+                    for (int k = 0; k < fargs.Count; k++) { if (k > 0) on.Add(N.W("AND")); on.AddRange(new[] { N.Nm(alias), N.Dot, N.Nm("__a" + k), N.Op("=") }); on.AddRange(fargs[k]); }
+                    l[i] = N.W(outer ? "LEFT" : "INNER"); l[i + 1] = N.W("JOIN");
+                    l.InsertRange(a + 1, on);
+                    applyStars[alias] = E.Find(src.T.S).Cols.Skip(fargs.Count).Select(c => c.Name).ToList();
+                    continue;
+                }
                 if (!src.IsGroup || !Correlated(src.G))
                 {
                     l[i] = N.W(outer ? "LEFT" : "CROSS"); l[i + 1] = N.W("JOIN");

@@ -11,7 +11,7 @@ namespace SqlServerStandIn
     /// <summary>A declared T-SQL type: kind, length (nvarchar/varbinary, -1 = MAX) and precision/scale.</summary>
     public sealed class SqlType
     {
-        public TK Kind; public int Len; public byte Prec, Scale; public bool Fixed;
+        public TK Kind; public int Len; public byte Prec, Scale; public bool Fixed, Time, DateOnly;
         public SqlType(TK k, int len = 0, byte p = 0, byte s = 0) { Kind = k; Len = len; Prec = p; Scale = s; }
 
         public static readonly SqlType Int = new SqlType(TK.Int), BigInt = new SqlType(TK.BigInt), Bit = new SqlType(TK.Bit),
@@ -46,10 +46,12 @@ namespace SqlServerStandIn
                 case "decimal": case "numeric": case "dec": return new SqlType(TK.Decimal, 0, (byte)A(0, 18), (byte)A(1, 0));
                 case "money": return new SqlType(TK.Decimal, 0, 19, 4);
                 case "smallmoney": return new SqlType(TK.Decimal, 0, 10, 4);
-                case "datetime": case "datetime2": case "smalldatetime": case "date": case "datetimeoffset": return DateTime;
+                case "date": return new SqlType(TK.DateTime) { DateOnly = true };
+                case "datetime": case "datetime2": case "smalldatetime": case "datetimeoffset": return DateTime;
                 case "nvarchar": case "varchar": case "nchar": case "char": case "sysname": case "character":
                     { int l = A(0, name == "sysname" ? 128 : 1); return l == -1 || l > 4000 ? NVarMax : new SqlType(TK.NVarChar, l) { Fixed = name.EndsWith("char") && !name.Contains("var") }; }
-                case "text": case "ntext": case "xml": case "time": return name == "time" ? NVarChar : NVarMax;
+                case "time": return new SqlType(TK.NVarChar, 16) { Time = true };
+                case "text": case "ntext": case "xml": return NVarMax;
                 case "uniqueidentifier": return Guid;
                 case "varbinary": case "binary": case "image": case "timestamp": case "rowversion": case "blob": return Binary;
                 default: return null;
@@ -224,11 +226,16 @@ namespace SqlServerStandIn
                 case TK.Float: case TK.Real: return Double(v);
                 case TK.Decimal: { decimal m = Decimal(v, t.Scale); return m == Math.Truncate(m) ? (object)(long)m : (double)m; }
                 case TK.DateTime:
-                    if (TryDate(v, out DateTime d)) return DateText(d);
+                    if (TryDate(v, out DateTime d)) return DateText(t.DateOnly ? d.Date : d);
                     throw new SqlError(241, "Conversion failed when converting date and/or time from character string.");
                 case TK.Guid: return Str(ToClr(v, t)).ToUpperInvariant();
                 case TK.Binary: return v is byte[] ? v : Encoding.Unicode.GetBytes(Str(v));
                 default:
+                    if (t.Time)
+                    {
+                        if (v is string ts && Conv.TryDate(ts, out DateTime tv)) return tv.ToString("HH:mm:ss.fffffff", CultureInfo.InvariantCulture);
+                        throw new SqlError(241, "Conversion failed when converting date and/or time from character string.");
+                    }
                     string r = v is double f ? FloatText(f, style) : Str(v);
                     if (v is string ds && style > 0 && TryDate(ds, out DateTime dv) && ds.Length >= 10 && ds[4] == '-') r = DateStyle(dv, style);
                     return t.Len > 0 && r.Length > t.Len ? r.Substring(0, t.Len) : r;
