@@ -62,8 +62,9 @@ namespace DotNetNuke.Services.Install
                         break;
                     case "import":
                         string content = new StreamReader(request.InputStream).ReadToEnd();
+                        object lastLog = HostData.Scalar("SELECT MAX(LogEventID) FROM {EventLog}");
                         Controller<IPortable>(moduleId).ImportModule(moduleId, content, Version(moduleId), user.UserID);
-                        response.Write("Imported into module " + moduleId + ".\n");
+                        response.Write("ImportModule(" + moduleId + ") returned.\n" + LogsSince(lastLog));
                         break;
                     case "search":
                         ModuleInfo module = new ModuleController().GetModule(moduleId);
@@ -75,7 +76,9 @@ namespace DotNetNuke.Services.Install
                         object type = HostData.Scalar("SELECT BusinessControllerClass FROM {DesktopModules} WHERE ModuleName = @ModuleName", "@ModuleName", name);
                         var upgradeable = Create(type as string) as IUpgradeable;
                         if (upgradeable == null) throw new ArgumentException(name + " has no IUpgradeable business controller");
-                        response.Write(upgradeable.UpgradeModule(request.QueryString["version"]) + "\n");
+                        string version = request.QueryString["version"];
+                        object lastEntry = HostData.Scalar("SELECT MAX(LogEventID) FROM {EventLog}");
+                        response.Write("UpgradeModule(\"" + version + "\") returned \"" + upgradeable.UpgradeModule(version) + "\".\n" + LogsSince(lastEntry));
                         break;
                     default:
                         response.StatusCode = 400;
@@ -99,6 +102,19 @@ namespace DotNetNuke.Services.Install
             var controller = Create(HostData.Str(row, "BusinessControllerClass")) as T;
             if (controller == null) throw new ArgumentException("Module " + moduleId + "'s business controller is not " + typeof(T).Name);
             return controller;
+        }
+
+        /// <summary>The event log entries written after the entry with that id (the module logs the errors it catches there).</summary>
+        private static string LogsSince(object lastLogEventId)
+        {
+            var text = new System.Text.StringBuilder();
+            foreach (DataRow row in HostData.Table("SELECT LogTypeKey, LogProperties FROM {EventLog} WHERE LogEventID > @Last ORDER BY LogEventID",
+                "@Last", lastLogEventId == null ? 0L : Convert.ToInt64(lastLogEventId)).Rows)
+            {
+                text.Append("Event log ").Append(HostData.Str(row, "LogTypeKey")).Append(": ")
+                    .Append(HttpUtility.HtmlDecode(System.Text.RegularExpressions.Regex.Replace(HostData.Str(row, "LogProperties"), "<[^>]+>", " ")).Trim()).Append("\n");
+            }
+            return text.ToString();
         }
 
         private static string Version(int moduleId)
