@@ -94,3 +94,17 @@ INSERT INTO {databaseOwner}[{objectQualifier}ModulePermission] ([ModuleID], [Per
 INSERT INTO {databaseOwner}[{objectQualifier}ModulePermission] ([ModuleID], [PermissionID], [AllowAccess], [RoleID], [PortalID])
     SELECT 10, [PermissionID], 1, 0, 0 FROM {databaseOwner}[{objectQualifier}Permission] WHERE [PermissionCode] = 'SYSTEM_MODULE_DEFINITION' AND [PermissionKey] = 'EDIT'
 GO
+
+/* The gallery instance's settings, as its settings page (not part of this source) would save them: the
+   Default theme under DesktopModules/LanraVexGallery/Templates/Themes/Default/, uploads on, no cache. */
+INSERT INTO {databaseOwner}[{objectQualifier}LanraVexGallery_Settings] ([PortalID], [ModuleID], [ThemeName], [ThemeFolder],
+    [CategoryTemplate], [GalleryTemplate], [ItemTemplate], [DetailsTemplate], [ListItemsSorting], [GalleryItemsSorting],
+    [CategoryItemsSorting], [ListItemsSortingDirection], [GalleryItemsSortingDirection], [CategoryItemsSortingDirection],
+    [LightboxType], [Resizing], [MapsType], [DetailsThumbnailWidth], [DetailsThumbnailHeight], [ItemsListThumbnailWidth],
+    [ItemsListThumbnailHeight], [GalleryThumbnailWidth], [GalleryThumbnailHeight], [CategoryThumbnailWidth],
+    [CategoryThumbnailHeight], [NumberOfItemsListItemsPerPage], [NumberOfItemsListPagingLinks], [Gallery_NumberOfItemsPerPage],
+    [Gallery_NumberOfPagingLinks], [Category_NumberOfItemsPerPage], [CategoryNumberOfPagingLinks], [DisplayCategories],
+    [DisplayItems], [DisplayDetails], [EnableUpload], [ShowImages], [ShowVideos], [ShowAudio], [UseCache], [WebpImageQuality])
+    VALUES (0, 10, 'Default', 'Default', 'Category.html', 'Gallery.html', 'Item.html', 'Details.html', 0, 0, 0, 0, 0, 0,
+    1, 0, 0, 800, 600, 200, 150, 200, 150, 200, 150, 12, 5, 12, 5, 12, 5, 1, 1, 1, 1, 1, 1, 1, 0, 80)
+GO

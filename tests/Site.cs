@@ -4,6 +4,8 @@ using System.Data.SqlClient;
 using System.Net;
 using System.Net.Http;
 
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace LanraVexGallery.Tests
 {
     /// <summary>The example host started by tests/run: requests as a signed-in user, and a look at its database.</summary>
