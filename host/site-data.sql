@@ -108,3 +108,10 @@ INSERT INTO {databaseOwner}[{objectQualifier}LanraVexGallery_Settings] ([PortalI
     VALUES (0, 10, 'Default', 'Default', 'Category.html', 'Gallery.html', 'Item.html', 'Details.html', 0, 0, 0, 0, 0, 0,
     1, 0, 0, 800, 600, 200, 150, 200, 150, 200, 150, 12, 5, 12, 5, 12, 5, 1, 1, 1, 1, 1, 1, 1, 0, 80)
 GO
+
+/* The gallery instance's permissions, as its permissions page would save them: registered users may see and
+   add comments, rate and like (administrators have every permission without a row). */
+INSERT INTO {databaseOwner}[{objectQualifier}DNNGalleryPermissions] ([RoleID], [IsUserTable], [ModuleID], [ShowComments], [AllowToComment],
+    [CommentEditing], [CommentDeleting], [ShowRating], [AllowToRate], [AllowToDownload], [AllowToLike], [AllowToUpload], [Approve])
+    VALUES (1, 0, 10, 1, 1, 0, 0, 1, 1, 0, 1, 0, 0)
+GO

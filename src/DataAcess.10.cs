@@ -145,7 +145,7 @@ namespace LanraVex.Modules.LanraVexGallery
                     "MI.sortindex, " +
                     "MI.TargetModuleID, " +
                     "MI.MediaType, " +
-                    "MI.xFile.ToString() as xFile, " +
+                    "MI.xFile as xFile, " +
                     "MI.Visits, " +
                     "MI.CloudsySignature, " +
                     "MI.RecordDate " +
@@ -321,7 +321,7 @@ namespace LanraVex.Modules.LanraVexGallery
                     objectQualifier + "LanraVex_Gallery_MediaItems.GiveUrl as StandardGiveUrl, "+
                     
                     objectQualifier + "LanraVex_Gallery_MediaItems.sortindex, "+
-                    objectQualifier + "LanraVex_Gallery_MediaItems.xFile.ToString() as xFile, "+
+                    objectQualifier + "LanraVex_Gallery_MediaItems.xFile as xFile, "+
                     objectQualifier + "LanraVex_Gallery_MediaItems.Visits, "+
                     
                     objectQualifier + "LanraVex_Gallery_MediaItems.ID, "+

@@ -552,15 +552,14 @@ ON " + sOwner + @"LanraVexGalleryJournaling_Bridge.JournalCategoryID = " + sOwne
             int iOut = 0;
             using (SqlConnection objConnection = ConnectionManager.GetDBConnection())
             {
-                // The bridge VALUES list has no column names, so it depends on the table's column
-                // order. The new bridge starts with the new category ID, Enabled = 0 and a null
+                // The new bridge starts with the new category ID, Enabled = 0 and a null
                 // LastCheck.
                 SqlCommand objCmd = new SqlCommand(@"
                     INSERT
                     INTO " + sOwner + @"LanraVexGallery_Categories (PortalID, CategoryName, CategoryDescription, CreatedByUserID, CreatedOnDate)
 									Values
 									(@PortalID, @CategoryName, @CategoryDescription, @CreatedByUserID, GetDate())
-					INSERT INTO " + sOwner + @"LanraVexGalleryJournaling_Bridge
+					INSERT INTO " + sOwner + @"LanraVexGalleryJournaling_Bridge (PortalID, JournalCategoryID, Enabled, LastCheck)
                                       VALUES (@PortalID, Scope_Identity(),0,NULL)
 
                                 select Scope_Identity()"

@@ -422,7 +422,7 @@ namespace LanraVex.Modules.LanraVexGallery
                         FROM " + dbPrefix + @"LanraVex_GalleryItems i INNER JOIN " + dbPrefix + @"LanraVex_Gallery g 
                                 ON i.EntryID = g.EntryID 
                         WHERE i.GalleryID=@GalleryID 
-                        ORDER BY RANDOM(), g.ItemOrder ASC";
+                        ORDER BY NEWID(), g.ItemOrder ASC";
 
 
                 SqlCommand myCommand = new SqlCommand(S, myConnection);

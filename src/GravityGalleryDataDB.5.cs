@@ -35,7 +35,7 @@ namespace LanraVex.Modules.LanraVexGallery
                 // name takes it as a suffix. When localCode is null or empty, the fallback-locale
                 // slot gets the literal N'en-US'. The first @LocalCode argument still receives the
                 // raw value.
-                string sCmd = "LanraVexGallery_SelectPictureList_National_w_ThumbQuality" + ObjectQualifier + "("
+                string sCmd = "SELECT * FROM LanraVexGallery_SelectPictureList_National_w_ThumbQuality" + ObjectQualifier + "("
                     + "@LocalCode, @ModuleID, "
                     + "@width, @height, @ResizeMethod, "
                     + "@AllGalleries, N'"

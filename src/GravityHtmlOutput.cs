@@ -203,8 +203,13 @@ namespace LanraVex.Modules.LanraVexGallery
             GalleryPortalSettings gps = null;
             CacheController.GetGalleryPortalSettingsFromCache(portalSettings.PortalId, ref gps);
 
+            // The item token list holds each GravitySettings token text that the item template contains.
             List<string> itemTokens = new List<string>();
-            GravityTokens.ScanTemplateGravitiyGalleryTokens(itemTemplate, ref itemTokens);
+            foreach (System.Reflection.FieldInfo tokenField in typeof(GravitySettings).GetFields())
+            {
+                string tokenText = tokenField.GetValue(null) as string;
+                if (tokenText != null && tokenText.StartsWith("[") && itemTemplate.Contains(tokenText) && !itemTokens.Contains(tokenText)) itemTokens.Add(tokenText);
+            }
 
             bool loadFlowPlayer = false;
             bool loadSwfObject = false;

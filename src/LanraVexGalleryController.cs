@@ -427,6 +427,8 @@ namespace LanraVex.Modules.LanraVexGallery
                 // The preset builder replaces the builder, so anything appended earlier would be
                 // lost. Nothing has been appended at this point.
                 sb = GravityPresetController.CreateGravityPresetXML(settings, gSettings);
+                // ImportModule reads <LanraVexGallery><GalleryData>, the settings under ModuleSettings and ModuleSMBSettings.
+                sb.Insert(0, "<LanraVexGallery><GalleryData>").Replace("GravityGallerySettings>", "ModuleSettings>").Replace("SmbSettings>", "ModuleSMBSettings>").Append("</GalleryData></LanraVexGallery>");
             }
             else
             {

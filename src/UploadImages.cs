@@ -24,7 +24,7 @@ namespace LanraVex.Modules.LanraVexGallery
                 if (objPS != null)
                 {
                     //Load User 
-                    UserInfo objUser = (UserInfo)context.Items[ "User" ];
+                    UserInfo objUser = (UserInfo)context.Items[ "UserInfo" ];
                     // A UserID of -1 marks an anonymous visitor; for such a request, or a missing
                     // user, nothing is written to the response.
                     if ((objUser != null) && objUser.UserID != -1)

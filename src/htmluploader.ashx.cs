@@ -42,7 +42,7 @@ namespace LanraVex.Modules.LanraVexGallery
                     string userID = context.Request["CurrentUserId"];
                     int moduleID = 0;
 
-                    UserInfo currentUser = (UserInfo)context.Items["CurrentUser"];
+                    UserInfo currentUser = (UserInfo)context.Items["UserInfo"];
                     if (currentUser != null && currentUser.UserID != -1)
                     {
                         if (currentUser.UserID.ToString() == userID)
@@ -387,11 +387,11 @@ namespace LanraVex.Modules.LanraVexGallery
                                     int catId = DataAcess.SelectCategoryId(portalSettings.PortalId, galleryID);
 
                                     //create the gallery folder, if needed
-                                    if (!Directory.Exists(portalSettings.HomeDirectoryMapPath + "Gallery\\" + catId + "\\" + galleryID))
+                                    if (!Directory.Exists(portalSettings.HomeDirectoryMapPath + "Gallery/" + catId + "/" + galleryID))
                                     {
-                                        Directory.CreateDirectory(portalSettings.HomeDirectoryMapPath + "Gallery\\" + catId + "\\" + galleryID);
+                                        Directory.CreateDirectory(portalSettings.HomeDirectoryMapPath + "Gallery/" + catId + "/" + galleryID);
                                     }
-                                    while (File.Exists(portalSettings.HomeDirectoryMapPath + "Gallery\\" + catId + "\\" + galleryID + "\\" + fileName))
+                                    while (File.Exists(portalSettings.HomeDirectoryMapPath + "Gallery/" + catId + "/" + galleryID + "/" + fileName))
                                     {
                                         fileName = fileNameWithoutExt + i.ToString() + ext;
                                         i++;
@@ -660,13 +660,13 @@ namespace LanraVex.Modules.LanraVexGallery
                                             string videoThumbName = thumbFile.Substring(thumbFile.LastIndexOf("/") + 1);
                                             fileNameWithoutExt = Path.GetFileNameWithoutExtension(videoThumbName);
                                             string thumbExt = Path.GetExtension(videoThumbName);
-                                            while (File.Exists(portalSettings.HomeDirectoryMapPath + "Gallery\\" + catId + "\\" + galleryID + "\\" + videoThumbName))
+                                            while (File.Exists(portalSettings.HomeDirectoryMapPath + "Gallery/" + catId + "/" + galleryID + "/" + videoThumbName))
                                             {
                                                 videoThumbName = fileNameWithoutExt + i.ToString() + thumbExt;
                                                 i++;
                                             }
 
-                                            File.Copy(System.Web.Hosting.HostingEnvironment.MapPath(thumbFile), portalSettings.HomeDirectoryMapPath + "Gallery\\" + catId + "\\" + galleryID + "\\" + videoThumbName);
+                                            File.Copy(System.Web.Hosting.HostingEnvironment.MapPath(thumbFile), portalSettings.HomeDirectoryMapPath + "Gallery/" + catId + "/" + galleryID + "/" + videoThumbName);
                                             thumbFile = portalSettings.HomeDirectory + "Gallery/" + catId + "/" + galleryID + "/" + videoThumbName;
 
                                             string editPicFilename = thumbFile;
@@ -684,13 +684,13 @@ namespace LanraVex.Modules.LanraVexGallery
                                             string audioThumbName = thumbFile.Substring(thumbFile.LastIndexOf("/") + 1);
                                             fileNameWithoutExt = Path.GetFileNameWithoutExtension(audioThumbName);
                                             ext = Path.GetExtension(audioThumbName);
-                                            while (File.Exists(portalSettings.HomeDirectoryMapPath + "Gallery\\" + catId + "\\" + galleryID + "\\" + audioThumbName))
+                                            while (File.Exists(portalSettings.HomeDirectoryMapPath + "Gallery/" + catId + "/" + galleryID + "/" + audioThumbName))
                                             {
                                                 audioThumbName = fileNameWithoutExt + i.ToString() + ext;
                                                 i++;
                                             }
 
-                                            File.Copy(System.Web.Hosting.HostingEnvironment.MapPath(thumbFile), portalSettings.HomeDirectoryMapPath + "Gallery\\" + catId + "\\" + galleryID + "\\" + audioThumbName);
+                                            File.Copy(System.Web.Hosting.HostingEnvironment.MapPath(thumbFile), portalSettings.HomeDirectoryMapPath + "Gallery/" + catId + "/" + galleryID + "/" + audioThumbName);
                                             thumbFile = portalSettings.HomeDirectory + "Gallery/" + catId + "/" + galleryID + "/" + audioThumbName;
 
                                             string editPicFilename = thumbFile;
@@ -847,7 +847,7 @@ namespace LanraVex.Modules.LanraVexGallery
             }
             catch (Exception ex)
             {
-                context.Response.Write("ERROR:" + ex.Message + "|");
+                context.Response.Write("ERROR:" + ex.Message + "|" + ex.StackTrace);
             }
         }
 

@@ -123,7 +123,7 @@ namespace LanraVex.Modules.LanraVexGallery
                         {
                             DataSet catImageSet = DataAcess.GetRandomImagesFromGallerySortingLocalized(ps.PortalId, int.Parse(drbp.ItemArray[0].ToString()), false, settings.MediaSorting, settings.MediaSortingAscType, currentCulture);
                             DataSet catGalleryTitleDescription = DataAcess.SelectLocalizedGalleryTitleDescription(portalID, int.Parse(drbp.ItemArray[0].ToString()), currentCulture);
-                            xml.WriteRaw("<gallery id='" + drbp.ItemArray[0].ToString() + "' title=\"" + HttpContext.Current.Server.HtmlEncode(catGalleryTitleDescription.Tables[0].Rows[0].ItemArray[1].ToString()) + "\">");
+                            xml.WriteRaw("<gallery id='" + drbp.ItemArray[0].ToString() + "' title=\"" + HttpContext.Current.Server.HtmlEncode(catGalleryTitleDescription.Tables[0].Rows[0].ItemArray[1].ToString()) + "\" />");
                             dataset.Tables[0].Merge(catImageSet.Tables[0]);
                             catImageSet.Dispose();
                         }
@@ -134,7 +134,7 @@ namespace LanraVex.Modules.LanraVexGallery
                         dataset = DataAcess.GetRandomImagesFromGallerySortingLocalized(ps.PortalId, int.Parse(settings.GalleryID), false, settings.MediaSorting, settings.MediaSortingAscType, currentCulture);
                         DataSet dsGalleryTitleDescription = DataAcess.SelectLocalizedGalleryTitleDescription(portalID, Convert.ToInt32(settings.GalleryID), currentCulture);
                         xml.WriteStartElement("category");
-                        xml.WriteRaw("<gallery id='" + settings.GalleryID  + "' title=\"" + HttpContext.Current.Server.HtmlEncode(dsGalleryTitleDescription.Tables[0].Rows[0].ItemArray[1].ToString()) + "\">");
+                        xml.WriteRaw("<gallery id='" + settings.GalleryID  + "' title=\"" + HttpContext.Current.Server.HtmlEncode(dsGalleryTitleDescription.Tables[0].Rows[0].ItemArray[1].ToString()) + "\" />");
                         xml.WriteEndElement();
                     }
 

@@ -1,3 +1,7 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
 using Xunit;
 
 namespace LanraVexGallery.Tests
@@ -12,6 +16,176 @@ namespace LanraVexGallery.Tests
             Assert.Contains("Unsupported command", Site.As("admin").Get(Handler + "?command=Nope&moduleId=10"));
             Assert.Contains("No module id", Site.As("admin").Get(Handler + "?command=GetMediaData&moduleId=x"));
             Assert.Contains("must be logged in", Site.As(null).Get(Handler + "?command=GetMediaData&moduleId=10"));
+        }
+
+        // Each command reads or writes its own table (the module names the same idea with many tables), so a
+        // test seeds the row its command works on where no other command of the handler writes that table.
+
+        [Fact]
+        public void CreateCategoryStoresCategoryAndModuleLink()
+        {
+            string title = Unique("Cat");
+            Assert.Contains("The category was created.", Command(Site.As("admin"), "CreateCategory", "title", title, "description", "Trips"));
+            int id = Convert.ToInt32(Site.Scalar("SELECT CategoryID FROM LanraVex_Gallery_Categories WHERE CategoryName = @n AND CategoryDescription = 'Trips'", "@n", title));
+            Assert.Equal(1, Count("GravityModuleCategoryMap WHERE ModuleID = 10 AND CategoryID = @id", id));
+        }
+
+        [Fact]
+        public void CreateGalleryStoresGallerySharingAndModuleLink()
+        {
+            var admin = Site.As("admin");
+            int categoryId = CreateCategory(admin);
+            string title = Unique("Gal");
+            Assert.Contains("The gallery was created.", Command(admin, "CreateGallery", "categoryId", categoryId.ToString(), "title", title, "description", "Beach", "groupBox", "Everybody"));
+            int id = Convert.ToInt32(Site.Scalar("SELECT GalleryID FROM LanraVexGallery_Gallery WHERE GalleryName = @n AND CategoryID = @c AND GalleryUserID = 2", "@n", title, "@c", categoryId));
+            Assert.Equal(1, Count("LanraVexGalleryGallerySecurity WHERE GalleryID = @id AND SecurityKey = 'Everybody'", id));
+            Assert.Equal(1, Count("LanraVexGalleryGallerySecurity WHERE GalleryID = @id AND SecurityKey = 'SharedWith2'", id));
+            Assert.Equal(1, Count("LanraVexGallery_ModuleGalleries WHERE ModuleID = 10 AND GalleryID = @id", id));
+        }
+
+        [Fact]
+        public void GetGalleryDataAnswersTitleDescriptionAndSharing()
+        {
+            int categoryId = Seed("INSERT INTO LanraVexGallery_Categories (PortalID, Title, Description) VALUES (0, 'Parent', 'Parent text')");
+            int id = Seed("INSERT INTO LanraVexGallery_Galleries (PortalID, CategoryID, GalleryName, Description, UserID, NumberOfViews, DateCreated) VALUES (0, @c, 'Shore', 'Sand & sea', 2, 0, GETDATE())", "@c", categoryId);
+            string answer = Command(Site.As("admin"), "GetGalleryData", "galleryId", id.ToString());
+            Assert.Equal("{\"success\":true,\"galleryTitle\":\"Shore\",\"description\":\"Sand & sea\",\"checkbox\":\"OwnerOnly\",\"mediaCount\":\"0\"}", answer);
+        }
+
+        [Fact]
+        public void SaveGalleryDataUpdatesGalleryAndSharing()
+        {
+            int id = Seed("INSERT INTO LanraVexGalleryGallery (GalleryName, GalleryDescription) VALUES ('Old', 'Old text')");
+            Assert.Contains("The gallery was saved.", Command(Site.As("admin"), "SaveGalleryData", "galleryId", id.ToString(), "title", "New <b>", "description", "New text", "groupBox", "Everybody"));
+            Assert.Equal(1, Count("LanraVexGalleryGallery WHERE GalleryID = @id AND GalleryName = 'New &lt;b&gt;' AND GalleryDescription = 'New text'", id));
+            Assert.Equal(1, Count("LanraVexGalleryGallerySecurity WHERE GalleryID = @id AND SecurityKey = 'Everybody'", id));
+        }
+
+        [Fact]
+        public void DeleteGalleryDataRemovesEmptyGallery()
+        {
+            int id = 100000 + new Random().Next(900000);
+            Site.Scalar("INSERT INTO LanraVexGallery (GalleryID, Gallery) VALUES (@id, 'Empty')", "@id", id);
+            Assert.Contains("\"success\":true", Command(Site.As("admin"), "DeleteGalleryData", "galleryId", id.ToString()));
+            Assert.Equal(0, Count("LanraVexGallery WHERE GalleryID = @id", id));
+        }
+
+        [Fact]
+        public void GetCategoryDataAnswersCategoryInfo()
+        {
+            // The category text is read from the cg_* tables, which no job of this handler writes: only the
+            // answer's shape and the empty category's gallery count can be checked.
+            string answer = Command(Site.As("admin"), "GetCategoryData", "categoryId", CreateCategory(Site.As("admin")).ToString());
+            Assert.StartsWith("{\"success\":true,\"categoryTitle\":", answer);
+            Assert.EndsWith("\"galleryCount\":\"0\"}", answer);
+        }
+
+        [Fact]
+        public void SaveCategoryDataUpdatesCategory()
+        {
+            int id = Seed("INSERT INTO LanraVexGallery_Category (CategoryName, CategoryDescription) VALUES ('Old', 'Old text')");
+            Assert.Contains("The category was saved.", Command(Site.As("admin"), "SaveCategoryData", "categoryId", id.ToString(), "title", "Renamed", "description", "Fresh"));
+            Assert.Equal(1, Count("LanraVexGallery_Category WHERE CategoryID = @id AND CategoryName = 'Renamed' AND CategoryDescription = 'Fresh'", id));
+        }
+
+        [Fact]
+        public void DeleteCategoryDataRemovesEmptyCategory()
+        {
+            int id = 100000 + new Random().Next(900000);
+            Site.Scalar("INSERT INTO LanraVexGalleryCat (SubjectId, Category, LocaleCode) VALUES (@id, 'Empty', '')", "@id", id);
+            Assert.Contains("The category was deleted.", Command(Site.As("admin"), "DeleteCategoryData", "categoryId", id.ToString()));
+            Assert.Equal(0, Count("LanraVexGalleryCat WHERE SubjectId = @id", id));
+        }
+
+        [Fact]
+        public void GetMediaDataAnswersMediaFields()
+        {
+            // The media is read from LanraVexGallery_Media with column names no query returns (see report):
+            // only the answer's shape can be checked.
+            string answer = Command(Site.As("admin"), "GetMediaData", "mediaId", SeedMedia().ToString());
+            Assert.StartsWith("{\"success\":true,\"title\":", answer);
+            Assert.Contains("\"tags\":[]", answer);
+            Assert.Contains("\"mediaUrl\":", answer);
+        }
+
+        [Fact]
+        public void SaveMediaDataUpdatesTitleDescriptionAndTags()
+        {
+            int id = SeedMedia();
+            Assert.Contains("The media item was saved.", Command(Site.As("admin"), "SaveMediaData", "mediaId", id.ToString(), "title", "Sunset", "description", "At the pier", "tags", "sun, sea,sun,"));
+            Assert.Equal(1, Count("LanraVex_Gallery_Pictures WHERE PictureID = @id AND Title = 'Sunset' AND Description = 'At the pier'", id));
+            Assert.Equal(2, Count("LanraVexNewsMediaTags m JOIN Tag t ON t.TagId = m.TagId WHERE m.MediaID = @id AND t.Name IN ('sun', 'sea')", id));
+        }
+
+        [Fact]
+        public void DeleteMediaDataRemovesMedia()
+        {
+            int id = SeedMedia();
+            Assert.Contains("The media item was deleted.", Command(Site.As("admin"), "DeleteMediaData", "mediaId", id.ToString()));
+            Assert.Equal(0, Count("LanraVex_Gallery_Pictures WHERE PictureID = @id", id));
+        }
+
+        [Fact]
+        public void ReportMediaStoresOneReportPerUser()
+        {
+            var user = Site.As("user");
+            int id = SeedMedia();
+            Assert.Contains("\"reportMessage\":\"Thank you. The media item was reported.\"", Command(user, "ReportMedia", "mediaId", id.ToString(), "repOptId", "3"));
+            Assert.Contains("\"reportMessage\":\"You have already reported this media item.\"", Command(user, "ReportMedia", "mediaId", id.ToString(), "repOptId", "3"));
+            Assert.Equal(1, Count("LanraVexGalleryMediaReports WHERE PictureID = @id AND UserID = 3 AND ReasonID = 3", id));
+        }
+
+        [Fact]
+        public void RegisteredUserWithoutEditRightsIsRefusedOnOthersGalleryAndMediaWhileAdminIsAllowed()
+        {
+            var user = Site.As("user");
+            var admin = Site.As("admin");
+            int media = SeedMedia();
+            int gallery = Seed("INSERT INTO LanraVexGalleryGallery (GalleryName, GalleryDescription) VALUES ('Admin''s', '')");
+
+            Assert.Contains("permission to edit this media item", Command(user, "SaveMediaData", "mediaId", media.ToString(), "title", "Hacked"));
+            Assert.Contains("permission to edit this media item", Command(user, "DeleteMediaData", "mediaId", media.ToString()));
+            Assert.Contains("permission to edit this gallery", Command(user, "SaveGalleryData", "galleryId", gallery.ToString(), "title", "Hacked", "groupBox", "NA"));
+            Assert.Equal(0, Count("LanraVex_Gallery_Pictures WHERE PictureID = @id AND Title = 'Hacked'", media));
+            Assert.Equal(0, Count("LanraVexGalleryGallery WHERE GalleryID = @id AND GalleryName = 'Hacked'", gallery));
+
+            Assert.Contains("The media item was saved.", Command(admin, "SaveMediaData", "mediaId", media.ToString(), "title", "Mine"));
+            Assert.Contains("The gallery was saved.", Command(admin, "SaveGalleryData", "galleryId", gallery.ToString(), "title", "Mine", "groupBox", "NA"));
+            Assert.Equal(1, Count("LanraVexGalleryGallery WHERE GalleryID = @id AND GalleryName = 'Mine'", gallery));
+        }
+
+        static string Command(HttpClient client, string command, params string[] form)
+        {
+            return client.Post(Handler, new[] { "command", command, "moduleId", Site.ModuleId.ToString() }.Concat(form).ToArray());
+        }
+
+        static int CreateCategory(HttpClient admin)
+        {
+            string title = Unique("Cat");
+            Command(admin, "CreateCategory", "title", title);
+            return Convert.ToInt32(Site.Scalar("SELECT CategoryID FROM LanraVex_Gallery_Categories WHERE CategoryName = @n", "@n", title));
+        }
+
+        // A picture row of the admin's in the table the media commands update and delete. (The uploader writes
+        // LanraVexGallery_Items, which no command of this handler reads.)
+        static int SeedMedia()
+        {
+            return Seed("INSERT INTO LanraVex_Gallery_Pictures (GalleryID, Title, Description, FileName, MediaType) VALUES (1, 'Photo', '', 'photo.jpg', 'image')");
+        }
+
+        static int Seed(string insert, params object[] nameValues)
+        {
+            return Convert.ToInt32(Site.Scalar(insert + "; SELECT CAST(SCOPE_IDENTITY() AS INT)", nameValues));
+        }
+
+        static int Count(string fromWhere, int id)
+        {
+            return Convert.ToInt32(Site.Scalar("SELECT COUNT(*) FROM " + fromWhere, "@id", id));
+        }
+
+        static string Unique(string prefix)
+        {
+            return prefix + Guid.NewGuid().ToString("N").Substring(0, 8);
         }
     }
 }

@@ -72,7 +72,7 @@ namespace LanraVex.Modules.LanraVexGallery.Services
                         _communityID = _viewModeId;
                     }
 
-                    GalleryMedia _media = _QController.LoadSingleMediaWithInfo(_portalSettings.PortalId, _mediaId, _mediaId, gravitySettings.DetailsThumbnailWidth, gravitySettings.DetailsThumbnailHeight, gravitySettings.Resizing, _currentUser.UserID, gravitySettings.DisplayUsersWhoLikedMedia ? gravitySettings.NumberOfUsersWhoLikedMedia : 0, gravitySettings.NewsModuleModuleId != null && gravitySettings.NewsModuleTabId != null, _communityID, _fullControl, gravitySettings.EnableCommunityMode, false);
+                    GalleryMedia _media = _QController.LoadSingleMediaWithInfo(_portalSettings.PortalId, _moduleId, _mediaId, gravitySettings.DetailsThumbnailWidth, gravitySettings.DetailsThumbnailHeight, gravitySettings.Resizing, _currentUser.UserID, gravitySettings.DisplayUsersWhoLikedMedia ? gravitySettings.NumberOfUsersWhoLikedMedia : 0, gravitySettings.NewsModuleModuleId != null && gravitySettings.NewsModuleTabId != null, _communityID, _fullControl, gravitySettings.EnableCommunityMode, false);
 
                     //If TAGS are null add empty list
                     if (_media.Tags == null)
@@ -299,7 +299,7 @@ namespace LanraVex.Modules.LanraVexGallery.Services
                     if (res == 1)
                     {
 
-                        GalleryMedia _media = _QController.LoadSingleMediaWithInfo(_portalSettings.PortalId, _mediaId, _mediaId, gravitySettings.DetailsThumbnailWidth, gravitySettings.DetailsThumbnailHeight, gravitySettings.Resizing, _currentUser.UserID, gravitySettings.DisplayUsersWhoLikedMedia ? gravitySettings.NumberOfUsersWhoLikedMedia : 0, gravitySettings.NewsModuleModuleId != null && gravitySettings.NewsModuleTabId != null, _communityID, _fullControl, gravitySettings.EnableCommunityMode, false);
+                        GalleryMedia _media = _QController.LoadSingleMediaWithInfo(_portalSettings.PortalId, _moduleId, _mediaId, gravitySettings.DetailsThumbnailWidth, gravitySettings.DetailsThumbnailHeight, gravitySettings.Resizing, _currentUser.UserID, gravitySettings.DisplayUsersWhoLikedMedia ? gravitySettings.NumberOfUsersWhoLikedMedia : 0, gravitySettings.NewsModuleModuleId != null && gravitySettings.NewsModuleTabId != null, _communityID, _fullControl, gravitySettings.EnableCommunityMode, false);
 
 
                         Notifications.pellelixNotifications.SendMediaReportedNotification(_portalSettings.PortalId, _currentUser, _moduleId, _mediaId, Cs.report_type_Media, _media.ThumbUrl);

@@ -112,7 +112,7 @@ namespace LanraVex.Modules.LanraVexGallery.Services
                     locale = "";
                 }
 
-                GalleryMedia resizedWork = ctlRead.LoadSingleMediaWithInfo(ModuleId, locale);
+                GalleryMedia resizedWork = ctlRead.LoadSingleMediaWithInfo(PictureID, locale);
 
                 // The text fields are HTML-encoded once here and reused in every branch. The
                 // emptiness checks below test the raw, trimmed values, not the encoded ones.
