@@ -242,7 +242,7 @@ namespace LanraVex.Modules.LanraVexGallery
             // if it's a specfic request
             if (Request.QueryString["mediatype"] != null && int.TryParse(Request.QueryString["mediaalbumid"], out new_moduleid) && new_moduleid == moduleId)
             {
-                if (Request.QueryString["mediaid"] != null)
+                if (Request.QueryString["mediatype"] == "gallery" && Request.QueryString["mediaid"] != null)
                 {
                     id = Request.QueryString["mediaid"];
                     displayLevel = DisplayLevel.Items;

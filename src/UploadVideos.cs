@@ -61,7 +61,7 @@ namespace LanraVex.Modules.LanraVexGallery
                                 }
 
                                 string title = filename.Replace(" ", "").Replace(".jpg", "");
-                                title = System.Text.RegularExpressions.Regex.Replace(title, "[^A-Za-z0-9 ]", "_");
+                                title = System.Text.RegularExpressions.Regex.Replace(title, "[^A-Za-z0-9 .]", "_");
 
                                 Random rndSeed, rnd;
 

@@ -599,8 +599,8 @@ namespace LanraVex.Modules.LanraVexGallery
 
                                             if (mSettings.ResizeUploadedImages)
                                             {
-                                                string resizeResult = ImageCreation.ResizeMainImage(portalSettings.HomeDirectoryMapPath, portalSettings.HomeDirectory, fileName, catId, galleryID, mSettings.UploadResizeWidth, mSettings.UploadResizeHeight);
-                                                if (resizeResult != "Error")
+                                                string resizeResult = ImageCreation.ResizeMainImage(portalSettings.HomeDirectoryMapPath + "Gallery", portalSettings.HomeDirectory + "Gallery", fileName, catId, galleryID, mSettings.UploadResizeWidth, mSettings.UploadResizeHeight);
+                                                if (resizeResult != "Error" && resizeResult != "none")
                                                 {
                                                     //delete the larger original
                                                     try
@@ -612,7 +612,7 @@ namespace LanraVex.Modules.LanraVexGallery
 
                                                     }
 
-                                                    fileName = fileName.Insert(fileName.LastIndexOf('.'), "_resize");
+                                                    fileName = fileName.Insert(fileName.LastIndexOf('.'), "_resized");
                                                     path = portalSettings.HomeDirectory.ToString() + @"Gallery/" + catId + @"/" + galleryID + @"/" + fileName;
                                                     infoFileUploaded = null;
                                                     infoFileUploaded = new FileInfo(context.Server.MapPath(path));
@@ -620,8 +620,8 @@ namespace LanraVex.Modules.LanraVexGallery
                                             }
                                             else if (settings.EnableAutoResize) // resize to the site wide settings if the auto resize is enabled in the site config
                                             {
-                                                string resizeResult = ImageCreation.ResizeMainImage(portalSettings.HomeDirectoryMapPath, portalSettings.HomeDirectory, fileName, catId, galleryID, settings.ResizeWidth, settings.ResizeHeight);
-                                                if (resizeResult != "Error")
+                                                string resizeResult = ImageCreation.ResizeMainImage(portalSettings.HomeDirectoryMapPath + "Gallery", portalSettings.HomeDirectory + "Gallery", fileName, catId, galleryID, settings.ResizeWidth, settings.ResizeHeight);
+                                                if (resizeResult != "Error" && resizeResult != "none")
                                                 {
                                                     //delete the larger original
                                                     try
@@ -633,14 +633,14 @@ namespace LanraVex.Modules.LanraVexGallery
 
                                                     }
 
-                                                    fileName = fileName.Insert(fileName.LastIndexOf('.'), "_resize");
+                                                    fileName = fileName.Insert(fileName.LastIndexOf('.'), "_resized");
                                                     path = portalSettings.HomeDirectory.ToString() + @"Gallery/" + catId + @"/" + galleryID + @"/" + fileName;
                                                     infoFileUploaded = null;
                                                     infoFileUploaded = new FileInfo(context.Server.MapPath(path));
                                                 }
                                             }
 
-                                            thumbFile = ImageCreation.GenerateMainThumb(portalSettings.HomeDirectoryMapPath, portalSettings.HomeDirectory, fileName, catId, galleryID, 150, 150);
+                                            thumbFile = ImageCreation.GenerateMainThumb(portalSettings.HomeDirectoryMapPath + "Gallery", portalSettings.HomeDirectory + "Gallery", fileName, catId, galleryID, 150, 150);
 
                                             PhotoID = DataAcess.InsertImage(portalSettings.PortalId, moduleID, currentUser.UserID, galleryID, catId, "", "",
                                                                                 path, thumbFile, "/edGalleryThumbs/", "",

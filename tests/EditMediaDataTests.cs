@@ -19,7 +19,7 @@ namespace LanraVexGallery.Tests
         }
 
         // Each command reads or writes its own table (the module names the same idea with many tables), so a
-        // test seeds the row its command works on where no other command of the handler writes that table.
+        // test seeds (Seed) the row its command works on where no command of the handler writes that table.
 
         [Fact]
         public void CreateCategoryStoresCategoryAndModuleLink()
@@ -46,8 +46,8 @@ namespace LanraVexGallery.Tests
         [Fact]
         public void GetGalleryDataAnswersTitleDescriptionAndSharing()
         {
-            int categoryId = Seed("INSERT INTO LanraVexGallery_Categories (PortalID, Title, Description) VALUES (0, 'Parent', 'Parent text')");
-            int id = Seed("INSERT INTO LanraVexGallery_Galleries (PortalID, CategoryID, GalleryName, Description, UserID, NumberOfViews, DateCreated) VALUES (0, @c, 'Shore', 'Sand & sea', 2, 0, GETDATE())", "@c", categoryId);
+            int categoryId = Seed("INSERT INTO LanraVexGallery_Categories (CategoryID, PortalID, Title, Description) VALUES (@id, 0, 'Parent', 'Parent text')");
+            int id = Seed("INSERT INTO LanraVexGallery_Galleries (GalleryID, PortalID, CategoryID, GalleryName, Description, UserID, NumberOfViews, DateCreated) VALUES (@id, 0, @c, 'Shore', 'Sand & sea', 2, 0, GETDATE())", "@c", categoryId);
             string answer = Command(Site.As("admin"), "GetGalleryData", "galleryId", id.ToString());
             Assert.Equal("{\"success\":true,\"galleryTitle\":\"Shore\",\"description\":\"Sand & sea\",\"checkbox\":\"OwnerOnly\",\"mediaCount\":\"0\"}", answer);
         }
@@ -55,7 +55,7 @@ namespace LanraVexGallery.Tests
         [Fact]
         public void SaveGalleryDataUpdatesGalleryAndSharing()
         {
-            int id = Seed("INSERT INTO LanraVexGalleryGallery (GalleryName, GalleryDescription) VALUES ('Old', 'Old text')");
+            int id = Seed("INSERT INTO LanraVexGalleryGallery (GalleryID, GalleryName, GalleryDescription) VALUES (@id, 'Old', 'Old text')");
             Assert.Contains("The gallery was saved.", Command(Site.As("admin"), "SaveGalleryData", "galleryId", id.ToString(), "title", "New <b>", "description", "New text", "groupBox", "Everybody"));
             Assert.Equal(1, Count("LanraVexGalleryGallery WHERE GalleryID = @id AND GalleryName = 'New &lt;b&gt;' AND GalleryDescription = 'New text'", id));
             Assert.Equal(1, Count("LanraVexGalleryGallerySecurity WHERE GalleryID = @id AND SecurityKey = 'Everybody'", id));
@@ -64,8 +64,7 @@ namespace LanraVexGallery.Tests
         [Fact]
         public void DeleteGalleryDataRemovesEmptyGallery()
         {
-            int id = 100000 + new Random().Next(900000);
-            Site.Scalar("INSERT INTO LanraVexGallery (GalleryID, Gallery) VALUES (@id, 'Empty')", "@id", id);
+            int id = Seed("INSERT INTO LanraVexGallery (GalleryID, Gallery) VALUES (@id, 'Empty')");
             Assert.Contains("\"success\":true", Command(Site.As("admin"), "DeleteGalleryData", "galleryId", id.ToString()));
             Assert.Equal(0, Count("LanraVexGallery WHERE GalleryID = @id", id));
         }
@@ -83,7 +82,7 @@ namespace LanraVexGallery.Tests
         [Fact]
         public void SaveCategoryDataUpdatesCategory()
         {
-            int id = Seed("INSERT INTO LanraVexGallery_Category (CategoryName, CategoryDescription) VALUES ('Old', 'Old text')");
+            int id = Seed("INSERT INTO LanraVexGallery_Category (CategoryID, CategoryName, CategoryDescription) VALUES (@id, 'Old', 'Old text')");
             Assert.Contains("The category was saved.", Command(Site.As("admin"), "SaveCategoryData", "categoryId", id.ToString(), "title", "Renamed", "description", "Fresh"));
             Assert.Equal(1, Count("LanraVexGallery_Category WHERE CategoryID = @id AND CategoryName = 'Renamed' AND CategoryDescription = 'Fresh'", id));
         }
@@ -91,8 +90,7 @@ namespace LanraVexGallery.Tests
         [Fact]
         public void DeleteCategoryDataRemovesEmptyCategory()
         {
-            int id = 100000 + new Random().Next(900000);
-            Site.Scalar("INSERT INTO LanraVexGalleryCat (SubjectId, Category, LocaleCode) VALUES (@id, 'Empty', '')", "@id", id);
+            int id = Seed("INSERT INTO LanraVexGalleryCat (SubjectId, Category, LocaleCode) VALUES (@id, 'Empty', '')");
             Assert.Contains("The category was deleted.", Command(Site.As("admin"), "DeleteCategoryData", "categoryId", id.ToString()));
             Assert.Equal(0, Count("LanraVexGalleryCat WHERE SubjectId = @id", id));
         }
@@ -141,7 +139,7 @@ namespace LanraVexGallery.Tests
             var user = Site.As("user");
             var admin = Site.As("admin");
             int media = SeedMedia();
-            int gallery = Seed("INSERT INTO LanraVexGalleryGallery (GalleryName, GalleryDescription) VALUES ('Admin''s', '')");
+            int gallery = Seed("INSERT INTO LanraVexGalleryGallery (GalleryID, GalleryName, GalleryDescription) VALUES (@id, 'Admin''s', '')");
 
             Assert.Contains("permission to edit this media item", Command(user, "SaveMediaData", "mediaId", media.ToString(), "title", "Hacked"));
             Assert.Contains("permission to edit this media item", Command(user, "DeleteMediaData", "mediaId", media.ToString()));
@@ -170,13 +168,21 @@ namespace LanraVexGallery.Tests
         // LanraVexGallery_Items, which no command of this handler reads.)
         static int SeedMedia()
         {
-            return Seed("INSERT INTO LanraVex_Gallery_Pictures (GalleryID, Title, Description, FileName, MediaType) VALUES (1, 'Photo', '', 'photo.jpg', 'image')");
+            return Seed("INSERT INTO LanraVex_Gallery_Pictures (PictureID, GalleryID, Title, Description, FileName, MediaType) VALUES (@id, 1, 'Photo', '', 'photo.jpg', 'image')");
         }
 
+        // Inserts a row under a new random id (@id): ids of the module's many tables share the sharing, tag
+        // and report tables, so counted ids must not meet those of rows that other tests make.
         static int Seed(string insert, params object[] nameValues)
         {
-            return Convert.ToInt32(Site.Scalar(insert + "; SELECT CAST(SCOPE_IDENTITY() AS INT)", nameValues));
+            int id = 100000 + Rng.Next(900000);
+            string table = insert.Split(' ')[2];
+            Site.Scalar("SET IDENTITY_INSERT " + table + " ON; " + insert + "; SET IDENTITY_INSERT " + table + " OFF",
+                new object[] { "@id", id }.Concat(nameValues).ToArray());
+            return id;
         }
+
+        static readonly Random Rng = new Random();
 
         static int Count(string fromWhere, int id)
         {

@@ -34,9 +34,6 @@ namespace LanraVex.Modules.LanraVexGallery.Services
         {
             try
             {
-                // When moduleid, tabid or StreamingButtonWidth is missing or not an integer, the
-                // early return skips the finally-less write below, so the response body stays
-                // empty.
                 if (!int.TryParse(context.Request[ "moduleid" ], out moduleId))
                 {
                     result = Resources.SharedResources.SocialStreamingModuleIDNotPresent;
@@ -60,7 +57,7 @@ namespace LanraVex.Modules.LanraVexGallery.Services
                     return;
                 }
                 //Load User 
-                userInfo = (DotNetNuke.Entities.Users.UserInfo)context.Items[ "User" ];
+                userInfo = (DotNetNuke.Entities.Users.UserInfo)context.Items[ "UserInfo" ];
                 // An anonymous visitor still has a user object, so only a missing one stops the
                 // request.
                 if (userInfo == null)
@@ -96,9 +93,12 @@ namespace LanraVex.Modules.LanraVexGallery.Services
                 // Any exception is returned to the caller as its message with status 0.
                 result = "{\"status\":\"0\",\"message\":" + JsonConvert.SerializeObject(exc.Message) + "}";
             }
+            finally
+            {
             context.Response.ContentType = "application/json";
             context.Response.ContentEncoding = Encoding.UTF8;
             context.Response.Write(result);
+            }
         }
 
         /// <summary>

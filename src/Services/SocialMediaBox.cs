@@ -156,7 +156,6 @@ namespace LanraVex.Modules.LanraVexGallery.Services {
                                 }
                             }
                             journalJson.Remove(journalJson.Length - 1, 1);
-                            journalJson.Append("]}");
                             journalComments.Remove(journalComments.Length - 1, 1);
                             journalComments.Append("]}");
                             if (useComments) {
@@ -1207,10 +1206,12 @@ namespace LanraVex.Modules.LanraVexGallery.Services {
             catch (Exception ex) {
                 result = "{\"Error\":" + JsonConvert.SerializeObject(ex.Message) + "}";
             }
+            finally {
 
             context.Response.ContentType = "application/json";
             context.Response.ContentEncoding = Encoding.UTF8;
             context.Response.Write(result);
+            }
         }
 
         public bool IsReusable {

@@ -1,0 +1,168 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Runtime.CompilerServices;
+using System.Xml.Linq;
+using Xunit;
+
+namespace LanraVexGallery.Tests
+{
+    /// <summary>The jobs that DNN's scheduler and module admin start, run through the host's /Host/Jobs.ashx.</summary>
+    public class HostJobsTests
+    {
+        const string M = "/DesktopModules/LanraVexGallery/";
+
+        // A 16x16 JPEG.
+        static readonly byte[] Jpeg = Convert.FromBase64String(
+            "/9j/4AAQSkZJRgABAQAAAQABAAD/2wBDAAgGBgcGBQgHBwcJCQgKDBQNDAsLDBkSEw8UHRofHh0aHBwgJC4nICIsIxwcKDcpLDAxNDQ0Hyc5PTgyPC4zNDL/2wBDAQkJCQwLDBgNDRgyIRwhMjIyMjIyMjIyMjIyMjIyMjIyMjIyMjIyMjIyMjIyMjIyMjIyMjIyMjIyMjIyMjIyMjL/wAARCAAQABADASIAAhEBAxEB/8QAHwAAAQUBAQEBAQEAAAAAAAAAAAECAwQFBgcICQoL/8QAtRAAAgEDAwIEAwUFBAQAAAF9AQIDAAQRBRIhMUEGE1FhByJxFDKBkaEII0KxwRVS0fAkM2JyggkKFhcYGRolJicoKSo0NTY3ODk6Q0RFRkdISUpTVFVWV1hZWmNkZWZnaGlqc3R1dnd4eXqDhIWGh4iJipKTlJWWl5iZmqKjpKWmp6ipqrKztLW2t7i5usLDxMXGx8jJytLT1NXW19jZ2uHi4+Tl5ufo6erx8vP09fb3+Pn6/8QAHwEAAwEBAQEBAQEBAQAAAAAAAAECAwQFBgcICQoL/8QAtREAAgECBAQDBAcFBAQAAQJ3AAECAxEEBSExBhJBUQdhcRMiMoEIFEKRobHBCSMzUvAVYnLRChYkNOEl8RcYGRomJygpKjU2Nzg5OkNERUZHSElKU1RVVldYWVpjZGVmZ2hpanN0dXZ3eHl6goOEhYaHiImKkpOUlZaXmJmaoqOkpaanqKmqsrO0tba3uLm6wsPExcbHyMnK0tPU1dbX2Nna4uPk5ebn6Onq8vP09fb3+Pn6/9oADAMBAAIRAxEAPwCrRRRXvngn/9k=");
+
+        [Fact] // B1
+        public void UpgradeStep06RunsOnceWhenItsMarkerRowIsAlone()
+        {
+            Site.Scalar("DELETE FROM LanraVexGallery WHERE GalleryId = 6; DELETE FROM LanraVexGalleryInstallSettings WHERE EntryID = 8; "
+                + "INSERT INTO LanraVexGallery (GalleryId) VALUES (6)");
+            Assert.Contains("UpgradeModule(\"06\") returned \"\"", Jobs("job=upgrade&version=06"));
+            Assert.Equal("Default", Site.Scalar("SELECT Value FROM LanraVexGalleryInstallSettings WHERE EntryID = 8"));
+            Assert.Equal(2, Convert.ToInt32(Site.Scalar("SELECT COUNT(*) FROM LanraVexGallery WHERE GalleryId = 6")));
+
+            Jobs("job=upgrade&version=06"); // two marker rows: the step is done and does not run again
+            Assert.Equal(2, Convert.ToInt32(Site.Scalar("SELECT COUNT(*) FROM LanraVexGallery WHERE GalleryId = 6")));
+        }
+
+        [Fact] // B2
+        public void SearchListsTheModulesMedia()
+        {
+            var admin = Site.As("admin");
+            string name;
+            int category, gallery = NewGallery(admin, "Search", out category, out name);
+            int picture = Upload(admin, gallery);
+            XElement item = XDocument.Parse(Jobs("job=search&moduleId=10")).Root.Elements("item")
+                .Single(i => (string)i.Attribute("searchKey") == picture + ":10");
+            Assert.Equal(name, (string)item.Element("title")); // a media item without a title is found by its gallery's name
+            Assert.Equal("2", (string)item.Attribute("author"));
+        }
+
+        [Fact] // B3
+        public void ExportWritesTheModulesSettingsInTheFormImportReads()
+        {
+            XElement data = XDocument.Parse(Jobs("job=export&moduleId=10")).Root.Element("GalleryData");
+            Assert.Equal("10", (string)data.Element("ModuleSettings").Element("ModuleID"));
+            Assert.Equal("Default", (string)data.Element("ModuleSettings").Element("ThemeFolder"));
+            Assert.NotNull(data.Element("ModuleSMBSettings").Element("ShowTitle"));
+            Assert.Equal(Site.Scalar("SELECT GUID FROM Portals WHERE PortalID = 0").ToString(), (string)data.Element("Theme").Elements("string").Last());
+        }
+
+        [Fact] // B4
+        public void ImportWritesTheExportedSettingsIntoAnotherModule()
+        {
+            int module = Convert.ToInt32(Site.Scalar("INSERT INTO Modules (ModuleDefID, DesktopModuleID, TabID, ModuleTitle, FriendlyName, InheritViewPermissions, PortalID) "
+                + "VALUES (1, 1, 1, 'Gallery copy', 'LanraVexGallery', 1, 0); SELECT CAST(SCOPE_IDENTITY() AS INT)"));
+            string export = Jobs("job=export&moduleId=10").Replace("<ShowTitle>false</ShowTitle>", "<ShowTitle>true</ShowTitle>");
+            var content = new StringContent(export, System.Text.Encoding.UTF8, "text/xml");
+            string reply = Site.As("host").Post("/Host/Jobs.ashx?job=import&moduleId=" + module, content);
+            Assert.Equal("ImportModule(" + module + ") returned.", reply.Trim()); // no error logged
+            Assert.Equal(true, Site.Scalar("SELECT ShowTitle FROM gallery_Social WHERE ModuleID = @m", "@m", module));
+        }
+
+        [Fact] // S1
+        public void VideoThumbnailJobKeepsWaitingItemsAndDropsThoseOfDeletedMedia()
+        {
+            var admin = Site.As("admin");
+            string name;
+            int category, gallery = NewGallery(admin, "Video", out category, out name);
+            int picture = Upload(admin, gallery);
+            int gone = picture + 100000;
+            Site.Scalar("INSERT INTO LanraVexGallery_VideoServiceScheduler (PictureID, VideoID, VideoService, DateUploaded) VALUES (@p, 'w1', 0, GETDATE()); "
+                + "INSERT INTO LanraVexGallery_VideoServiceScheduler (PictureID, VideoID, VideoService, DateUploaded) VALUES (@g, 'v1', 1, GETDATE())", "@p", picture, "@g", gone);
+
+            Assert.Contains("): succeeded", Jobs("job=schedule&type=LanraVex.Modules.LanraVexGallery.VideoServiceScheduler"));
+            // Wistia has no stand-in: no thumbnail yet, so the item waits for the next run.
+            Assert.Equal(1, Convert.ToInt32(Site.Scalar("SELECT COUNT(*) FROM LanraVexGallery_VideoServiceScheduler WHERE PictureID = @p", "@p", picture)));
+            Assert.Equal(0, Convert.ToInt32(Site.Scalar("SELECT COUNT(*) FROM LanraVexGallery_VideoServiceScheduler WHERE PictureID = @g", "@g", gone)));
+        }
+
+        [Fact] // S2
+        public void JournalJobBringsAJournalPhotoIntoThePostersGallery()
+        {
+            string file = "journal-" + Guid.NewGuid().ToString("N") + ".jpg";
+            WriteSiteFile("Portals/0/" + file, Jpeg);
+            Site.Scalar("DELETE FROM LanraVexGalleryJournaling_Bridge WHERE PortalID = 0; "
+                + "INSERT INTO LanraVexGalleryJournaling_Bridge (PortalID, JournalCategoryID, Enabled, LastCheck, UserGalleriesCategoryID) VALUES (0, 0, 1, NULL, 0)");
+            int journal = Convert.ToInt32(Site.Scalar("INSERT INTO Journal (JournalTypeId, UserId, PortalId, ProfileId, Title, Summary, ItemData, ImageURL) "
+                + "VALUES (3, 3, 0, 3, 'Sunset', 'From the pier', @data, @url); SELECT CAST(SCOPE_IDENTITY() AS INT)",
+                "@data", "{\"ImageUrl\":\"/Portals/0/" + file + "\",\"Title\":\"Sunset\",\"Description\":\"From the pier\"}", "@url", "/Portals/0/" + file));
+
+            Assert.Contains("): succeeded", Jobs("job=schedule&type=LanraVex.Modules.LanraVexGallery.LanraVexGalleryJournalScheduler"));
+            string path = (string)Site.Scalar("SELECT I.FileName FROM LanraVexGallery_Items I INNER JOIN LanraVexGallery_Gallery G ON G.GalleryID = I.GalleryID "
+                + "WHERE I.JournalId = @j AND I.UserID = 3 AND G.GalleryUserID = 3 AND I.Title = 'Sunset'", "@j", journal);
+            Assert.EndsWith("/" + file, path);
+            Assert.True(File.Exists(SitePath(path.TrimStart('/'))));
+            Assert.NotNull(Site.Scalar("SELECT LastCheck FROM LanraVexGalleryJournaling_Bridge WHERE PortalID = 0"));
+        }
+
+        [Fact] // S3
+        public void RssJobImportsEachNewFeedItemOnce()
+        {
+            string name;
+            int category, gallery = NewGallery(Site.As("admin"), "Rss", out category, out name);
+            string id = Guid.NewGuid().ToString("N");
+            WriteSiteFile("Portals/0/rss-" + id + ".jpg", Jpeg);
+            WriteSiteFile("Portals/0/feed-" + id + ".xml", System.Text.Encoding.UTF8.GetBytes(
+                "<?xml version=\"1.0\" encoding=\"utf-8\"?><rss version=\"2.0\"><channel><title>Photos</title><link>" + Site.Url + "/</link><description>d</description>"
+                + "<item><title>Harbour " + id + "</title><link>" + Site.Url + "/p/" + id + "</link><description>Boats at dawn</description>"
+                + "<pubDate>Mon, 07 Dec 2026 10:00:00 GMT</pubDate><enclosure url=\"" + Site.Url + "/Portals/0/rss-" + id + ".jpg\" length=\"" + Jpeg.Length + "\" type=\"image/jpeg\"/></item>"
+                + "</channel></rss>"));
+            int feed = Convert.ToInt32(Site.Scalar("INSERT INTO LanraVexnews_Rss_Imports (PortalID, UserID, RSSFeedURL, CategoryID, GalleryID, Active, PortalHomeDir, UseTitle, "
+                + "UseDescription, LimitNumberOfImages, RSSType, SummaryLimit, ModuleID, ImportYouTubeStats, DownloadEnclosureMedia, ImportOriginalUrl) "
+                + "VALUES (0, 2, @url, @c, @g, 1, '/Portals/0/', 1, 1, 0, 'rss', 0, 10, 0, 0, 0); SELECT CAST(SCOPE_IDENTITY() AS INT)",
+                "@url", Site.Url + "/Portals/0/feed-" + id + ".xml", "@c", category, "@g", gallery));
+
+            for (int run = 0; run < 2; run++) // the second run finds the item imported already
+            {
+                Assert.Contains("): succeeded", Jobs("job=schedule&type=LanraVex.Modules.LanraVexGallery.RSSFeedImporter"));
+                Assert.Equal(1, Convert.ToInt32(Site.Scalar("SELECT COUNT(*) FROM LanraVexGallery_Items WHERE GalleryID = @g AND Title = @t AND Description = 'Boats at dawn'",
+                    "@g", gallery, "@t", "Harbour " + id)));
+            }
+            Assert.Equal(Convert.ToInt32(Site.Scalar("SELECT MAX(PictureID) FROM LanraVexGallery_Items WHERE GalleryID = @g", "@g", gallery)),
+                Convert.ToInt32(Site.Scalar("SELECT PictureID FROM LanraVexnews_Rss_ImportedFeeds WHERE RssID = @r", "@r", feed)));
+        }
+
+        static string Jobs(string query)
+        {
+            return Site.As("host").Get("/Host/Jobs.ashx?" + query);
+        }
+
+        static int NewGallery(HttpClient admin, string title, out int category, out string name)
+        {
+            name = title + " " + Guid.NewGuid().ToString("N");
+            admin.Get(M + "Services/EditMediaData.ashx?command=CreateCategory&moduleId=10&title=" + Uri.EscapeDataString(name) + "&description=d");
+            category = Convert.ToInt32(Site.Scalar("SELECT MAX(CategoryID) FROM LanraVex_Gallery_Categories WHERE CategoryName = @n", "@n", name));
+            admin.Get(M + "Services/EditMediaData.ashx?command=CreateGallery&moduleId=10&categoryId=" + category + "&title=" + Uri.EscapeDataString(name) + "&description=d");
+            return Convert.ToInt32(Site.Scalar("SELECT MAX(GalleryID) FROM LanraVexGallery_Gallery WHERE GalleryName = @n", "@n", name));
+        }
+
+        static int Upload(HttpClient admin, int gallery)
+        {
+            var form = new MultipartFormDataContent();
+            form.Add(new ByteArrayContent(Jpeg), "file", "photo.jpg");
+            Assert.Contains("The file has been uploaded.", admin.Post(M + "htmluploader.ashx?catID=Album&albID=10&albumID=" + gallery + "&CurrentUserId=2&tabid=1", form));
+            return Convert.ToInt32(Site.Scalar("SELECT MAX(PictureID) FROM LanraVexGallery_Items WHERE GalleryID = @g", "@g", gallery));
+        }
+
+        // The site folder: LVG_HOST_SITE, else host/site of this repository.
+        static string SitePath(string path, [CallerFilePath] string thisFile = "")
+        {
+            string site = Environment.GetEnvironmentVariable("LVG_HOST_SITE")
+                ?? Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(thisFile)), "host", "site");
+            return Path.Combine(site, path);
+        }
+
+        static void WriteSiteFile(string path, byte[] content)
+        {
+            string file = SitePath(path);
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllBytes(file, content);
+        }
+    }
+}
