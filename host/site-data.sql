@@ -115,3 +115,8 @@ INSERT INTO {databaseOwner}[{objectQualifier}DNNGalleryPermissions] ([RoleID], [
     [CommentEditing], [CommentDeleting], [ShowRating], [AllowToRate], [AllowToDownload], [AllowToLike], [AllowToUpload], [Approve])
     VALUES (1, 0, 10, 1, 1, 0, 0, 1, 1, 0, 1, 0, 0)
 GO
+
+/* New uploads notify the Administrators role, as the module's notification settings would save it. */
+UPDATE {databaseOwner}[{objectQualifier}LanraVexGallery_Settings] SET [SendApproveNotification] = 1 WHERE [ModuleID] = 10
+INSERT INTO {databaseOwner}[{objectQualifier}LanraVexGallery_NotificationRolesSettings] ([ModuleID], [RoleID], [NewImage]) VALUES (10, 0, 0)
+GO

@@ -54,7 +54,7 @@ namespace LanraVex.Modules.LanraVexGallery
 									filename = filename.Replace("C:\\", "").Replace("c:\\", "");
 
 									//Remove the unwanted punctuation.
-									filename = System.Text.RegularExpressions.Regex.Replace(filename, @"[&'!\â#,+=\[\]()$~%\:*?<>{}]", "");
+									filename = System.Text.RegularExpressions.Regex.Replace(filename, @"[&'!â#,+=\[\]()$~%\:*?<>{}]", "");
 
 										Random ran1;
 										Random ran2;

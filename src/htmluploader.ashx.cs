@@ -847,7 +847,7 @@ namespace LanraVex.Modules.LanraVexGallery
             }
             catch (Exception ex)
             {
-                context.Response.Write("ERROR:" + ex.Message + "|" + ex.StackTrace);
+                context.Response.Write("ERROR:" + ex.Message + "|");
             }
         }
 

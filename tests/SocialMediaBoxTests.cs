@@ -30,7 +30,7 @@ namespace LanraVexGallery.Tests
         {
             var admin = Site.As("admin");
             int media = NewMedia(admin);
-            int id = AddComment(admin, media, "Nice colours");
+            int id = NewComment(admin, media, "Nice colours");
             string answer = admin.Post(Box, "hh", "#media", "p", media.ToString());
             Assert.StartsWith("[{\"id\":2,\"Text\":\"Administrator Account\"", answer);
             Assert.Contains("}],\"Field\":[{\"Id\":" + id + ",\"UserId\":\"2\",", answer);
@@ -41,7 +41,7 @@ namespace LanraVexGallery.Tests
         public void EditComment()
         {
             var admin = Site.As("admin");
-            int id = AddComment(admin, NewMedia(admin), "Draft");
+            int id = NewComment(admin, NewMedia(admin), "Draft");
             Assert.Contains("\"Text\":\"<p>Final</p>\"", admin.Post(Box, "hh", "#gc", "cId", id.ToString(), "nc", "Final"));
             Assert.Equal("Final", Site.Scalar("SELECT RawComment FROM MediaComments WHERE CommentID = @c", "@c", id));
         }
@@ -50,7 +50,7 @@ namespace LanraVexGallery.Tests
         public void DeleteComment()
         {
             var admin = Site.As("admin");
-            int id = AddComment(admin, NewMedia(admin), "Soon gone");
+            int id = NewComment(admin, NewMedia(admin), "Soon gone");
             Assert.Equal("{\"Error\":\"\"}", admin.Post(Box, "hh", "#dc", "cId", id.ToString()));
             Assert.Null(Site.Scalar("SELECT CommentID FROM MediaComments WHERE CommentID = @c", "@c", id));
         }
@@ -68,7 +68,7 @@ namespace LanraVexGallery.Tests
         public void VoteOnComment()
         {
             var admin = Site.As("admin");
-            int id = AddComment(admin, NewMedia(admin), "Vote for me");
+            int id = NewComment(admin, NewMedia(admin), "Vote for me");
             Assert.Equal("{\"Error\":\"\"}", admin.Post(Box, "hh", "#vote", "cId", id.ToString(), "v", "#vp"));
             Assert.Equal(1, Convert.ToInt32(Site.Scalar("SELECT GoodVotes FROM MediaComments WHERE CommentID = @c", "@c", id)));
         }
@@ -111,7 +111,7 @@ namespace LanraVexGallery.Tests
         {
             var user = Site.As("user");
             int media = NewMedia(Site.As("admin"));
-            int id = AddComment(user, media, "From a registered user");
+            int id = NewComment(user, media, "From a registered user");
             Assert.Equal("[]", user.Post(Box, "hh", "#dc", "cId", id.ToString()));
             Assert.Equal("[]", user.Post(Box, "hh", "#gc", "cId", id.ToString(), "nc", "Changed"));
             Assert.Equal("From a registered user", Site.Scalar("SELECT RawComment FROM MediaComments WHERE CommentID = @c", "@c", id));
@@ -135,7 +135,7 @@ namespace LanraVexGallery.Tests
             Assert.Equal("The module id is missing from the request.", anonymous.Get(path + "x"));
         }
 
-        static int AddComment(HttpClient client, int media, string text)
+        static int NewComment(HttpClient client, int media, string text)
         {
             return CommentId(client.Post(Box, "hh", "#ac", "p", media.ToString(), "nc", text, "hn", "#media"));
         }
