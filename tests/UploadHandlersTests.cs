@@ -1,0 +1,213 @@
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Net.Http;
+using System.Runtime.CompilerServices;
+using System.Text;
+using Xunit;
+
+namespace LanraVexGallery.Tests
+{
+    /// <summary>The upload handlers (htmluploader, UploadAudio, UploadImages, UploadVideos) and PostJournalInfo.</summary>
+    public class UploadHandlersTests
+    {
+        const string M = "/DesktopModules/LanraVexGallery/";
+
+        [Fact] // H2
+        public void ImageUploadSavesTheImageAThumbnailARowAJournalPostAndANotification()
+        {
+            var admin = Site.As("admin");
+            int gallery = NewGallery(admin, "Photos");
+            Assert.Equal("The file has been uploaded.", Upload(admin, Album(gallery) + "&postToJournal=vid", "file", "photo.jpg", Jpeg(400, 300)));
+
+            int picture = Newest(gallery);
+            string file = Item(picture, "FileName"), name = file.Substring(file.LastIndexOf('/') + 1);
+            Assert.Matches("^/Portals/0/Gallery/\\d+/" + gallery + "/photo\\d*\\.jpg$", file);
+            Assert.Equal(file.Substring(0, file.Length - name.Length) + "thumb_" + name, Item(picture, "ThumbUrl"));
+            Assert.Equal("/edGalleryThumbs/", Item(picture, "MediaType"));
+            Assert.True(File.Exists(SitePath(file)));
+            using (var thumb = Image.FromFile(SitePath(Item(picture, "ThumbUrl")))) Assert.Equal(new Size(150, 112), thumb.Size);
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM Journal WHERE ImageURL = @p AND JournalTypeId = 3 AND UserId = 2", file));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM CoreMessaging_Messages WHERE Context = @p", "ModuleId_10_MediaID_" + picture + "_UserID_2"));
+        }
+
+        [Fact] // H3
+        public void VideoAndAudioUploadsGetThePlaceholderThumbnails()
+        {
+            var admin = Site.As("admin");
+            int gallery = NewGallery(admin, "Clips");
+            foreach (var media in new[] { new[] { "clip.mp4", "/videoThumbs/", "video.png" }, new[] { "song.mp3", "/content/thumbs/", "audio.png" } })
+            {
+                Assert.Equal("The file has been uploaded.", Upload(admin, Album(gallery), "file", media[0], new byte[1500]));
+                int picture = Newest(gallery);
+                Assert.Matches("^/Portals/0/Gallery/\\d+/" + gallery + "/" + media[0].Replace(".", "\\d*\\."), Item(picture, "FileName"));
+                Assert.Equal(media[1], Item(picture, "MediaType"));
+                Assert.Equal(File.ReadAllBytes(SitePath("edGalleryThumbs/" + media[2])), File.ReadAllBytes(SitePath(Item(picture, "ThumbUrl"))));
+            }
+        }
+
+        [Fact] // H4
+        public void VideoLinkIsEmbeddedWithItsThumbnailOrThePlaceholder()
+        {
+            var admin = Site.As("admin");
+            int gallery = NewGallery(admin, "Links");
+            string id = "v" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            string link = "https://www.youtube.com/watch?v=" + id;
+            Assert.Equal("The file has been uploaded.", admin.Post(M + "htmluploader.ashx?" + Album(gallery) + "&type=vid&VideoUrl=" + Uri.EscapeDataString(link)));
+
+            int picture = Newest(gallery);
+            Assert.Equal("YouTube", Item(picture, "Info"));
+            Assert.Equal(link, Item(picture, "ShortEmbedUrl"));
+            Assert.Contains("youtube.com/embed/" + id + "?", Item(picture, "FileName"));
+            Assert.Matches("^/Portals/0/Gallery/\\d+/" + gallery + "/" + id + "\\.jpg$", Item(picture, "ThumbUrl"));
+            Assert.True(File.Exists(SitePath(Item(picture, "ThumbUrl"))));
+
+            Assert.Equal("ERROR:Invalied Server URL", admin.Post(M + "htmluploader.ashx?" + Album(gallery) + "&type=vid&VideoUrl=" + Uri.EscapeDataString("https://example.com/v/1")));
+        }
+
+        [Fact] // H5, H6: Wistia and Vimeo have no stand-in; the handler goes as far as calling them
+        public void VideoServiceUploadsGoAsFarAsTheService()
+        {
+            var admin = Site.As("admin");
+            int gallery = NewGallery(admin, "Services");
+            // the portal's keys for both services; its own settings row (if any) is set aside meanwhile
+            Site.Scalar("UPDATE sggal_PortalSettings SET PortalID = -1 WHERE PortalID = 0; "
+                + "INSERT INTO sggal_PortalSettings (PortalID, WistiaAPIKey, VimeoAPIToken) VALUES (0, 'key', 'token')");
+            try
+            {
+                Assert.StartsWith("ERROR:", Upload(admin, Album(gallery) + "&imageCaption=vid", "file", "clip.mp4", new byte[1500]));
+                Assert.Equal("The file has been uploaded.", Upload(admin, Album(gallery) + "&imageLink=vid", "file", "clip.mp4", new byte[1500]));
+                Assert.Equal(0, Count("SELECT COUNT(*) FROM LanraVexGallery_Items WHERE GalleryID = @p", gallery));
+            }
+            finally
+            {
+                Site.Scalar("DELETE FROM sggal_PortalSettings WHERE PortalID = 0; UPDATE sggal_PortalSettings SET PortalID = 0 WHERE PortalID = -1");
+            }
+        }
+
+        [Fact] // H7
+        public void UploadWithoutAGalleryIsSavedAsAProfileImage()
+        {
+            string name = "p" + Guid.NewGuid().ToString("N") + ".jpg";
+            Assert.Equal("The file has been uploaded.", Upload(Site.As("admin"), "albID=7&CurrentUserId=2", "file", name, Jpeg(40, 40)));
+            Assert.True(File.Exists(SitePath("Portals/0/Profiles/Thumbs/72" + name)));
+        }
+
+        [Fact]
+        public void UploaderRefusesOtherUsersUnpermittedUsersBadGalleriesAndOtherFileTypes()
+        {
+            var admin = Site.As("admin");
+            int gallery = NewGallery(admin, "Refusals");
+            Assert.Equal("ERROR:Invalid user", Upload(Site.As(null), Album(gallery), "file", "a.jpg", Jpeg(20, 20)));
+            Assert.Equal("ERROR:Invalid user", Upload(admin, Album(gallery).Replace("CurrentUserId=2", "CurrentUserId=3"), "file", "a.jpg", Jpeg(20, 20)));
+            Assert.Equal("ERROR:Access denied", Upload(Site.As("user"), Album(gallery).Replace("CurrentUserId=2", "CurrentUserId=3"), "file", "a.jpg", Jpeg(20, 20)));
+            Assert.Equal("ERROR:Invalid parameters", Upload(admin, Album(gallery).Replace("albumID=", "albumID=x"), "file", "a.jpg", Jpeg(20, 20)));
+            Assert.Equal("ERROR:File type not accepted", Upload(admin, Album(gallery), "file", "a.exe", new byte[100]));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM LanraVexGallery_Items WHERE GalleryID = @p", gallery));
+        }
+
+        [Fact] // H37
+        public void PostJournalInfoPostsOneJournalItemForABatchOfPhotos()
+        {
+            var admin = Site.As("admin");
+            string link = "/Portals/0/journal-" + Guid.NewGuid().ToString("N") + ".jpg";
+            string item = "{\"PortalId\":0,\"ModuleId\":10,\"TabId\":1,\"UserId\":2,\"JournalImageLink\":\"" + link + "\",\"GalleryID\":1,\"IsGravity\":true}";
+            string path = M + "Services/PostJournalInfo.ashx?userId=2&ModuleId=10";
+            Assert.Equal("sucsecc", admin.Post(path, new StringContent("[" + item + "," + item + "]", Encoding.UTF8, "application/json")));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM Journal WHERE ImageURL = @p AND JournalTypeId = 3 AND UserId = 2 AND ProfileId = 2", link));
+
+            // an entry posted for another user is refused
+            Assert.Equal("403", admin.Post(path, new StringContent("[" + item.Replace("\"UserId\":2", "\"UserId\":3") + "]", Encoding.UTF8, "application/json")));
+        }
+
+        [Fact] // H39
+        public void UploadAudioSavesTheMp3UnderAudio()
+        {
+            string saveas = new Random().Next(100000, 999999).ToString();
+            Assert.Equal("1|done", Upload(Site.As("admin"), "mw=4&saveas=" + saveas, "file", "song.mp3", new byte[1500], "UploadAudio.ashx"));
+            Assert.Single(Directory.GetFiles(SitePath("Portals/0/audio"), "4" + saveas + "song?????.mp3"));
+        }
+
+        [Fact] // H40
+        public void UploadImagesSavesTheThumbnailUnderThumbs()
+        {
+            string y = new Random().Next(100000, 999999).ToString();
+            Assert.Equal("{\"status\":\"1\",\"message\":\"upload_thumb_success\"}", Upload(Site.As("admin"), "x=11&y=" + y, "Filedata", "photo.jpg", Jpeg(20, 20), "UploadImages.ashx"));
+            Assert.Single(Directory.GetFiles(SitePath("Portals/0/Thumbs"), "11" + y + "photo?????.jpg"));
+        }
+
+        [Fact] // H41
+        public void UploadVideosSavesTheStillUnderTheModulesFolder()
+        {
+            string gallery = new Random().Next(100000, 999999).ToString();
+            Assert.Equal("Video successfully uploaded!", Upload(Site.As("admin"), "posStripRight=" + gallery + "&posStripLeft=2", "fileUpload", "still.png", Png(), "UploadVideos.ashx"));
+            Assert.Single(Directory.GetFiles(SitePath("Portals/0/LanraVexGallery"), gallery + "2still?????.png"));
+        }
+
+        static string Album(int gallery)
+        {
+            return "catID=Album&albID=10&albumID=" + gallery + "&CurrentUserId=2&tabid=1";
+        }
+
+        static string Upload(HttpClient client, string query, string field, string name, byte[] content, string handler = "htmluploader.ashx")
+        {
+            var form = new MultipartFormDataContent();
+            form.Add(new ByteArrayContent(content), field, name);
+            return client.Post(M + handler + "?" + query, form);
+        }
+
+        static int NewGallery(HttpClient admin, string title)
+        {
+            string name = title + " " + Guid.NewGuid().ToString("N");
+            admin.Get(M + "Services/EditMediaData.ashx?command=CreateCategory&moduleId=10&title=" + Uri.EscapeDataString(name) + "&description=d");
+            int category = Count("SELECT MAX(CategoryID) FROM LanraVex_Gallery_Categories WHERE CategoryName = @p", name);
+            admin.Get(M + "Services/EditMediaData.ashx?command=CreateGallery&moduleId=10&categoryId=" + category + "&title=" + Uri.EscapeDataString(name) + "&description=d");
+            return Count("SELECT MAX(GalleryID) FROM LanraVexGallery_Gallery WHERE GalleryName = @p", name);
+        }
+
+        static int Newest(int gallery)
+        {
+            return Count("SELECT MAX(PictureID) FROM LanraVexGallery_Items WHERE GalleryID = @p", gallery);
+        }
+
+        static string Item(int picture, string column)
+        {
+            return Convert.ToString(Site.Scalar("SELECT " + column + " FROM LanraVexGallery_Items WHERE PictureID = @p", "@p", picture));
+        }
+
+        static int Count(string sql, object value)
+        {
+            return Convert.ToInt32(Site.Scalar(sql, "@p", value));
+        }
+
+        static byte[] Jpeg(int width, int height)
+        {
+            return Picture(width, height, ImageFormat.Jpeg);
+        }
+
+        static byte[] Png()
+        {
+            return Picture(20, 20, ImageFormat.Png);
+        }
+
+        static byte[] Picture(int width, int height, ImageFormat format)
+        {
+            using (var bitmap = new Bitmap(width, height))
+            using (var stream = new MemoryStream())
+            {
+                using (var graphics = Graphics.FromImage(bitmap)) graphics.Clear(Color.SteelBlue);
+                bitmap.Save(stream, format);
+                return stream.ToArray();
+            }
+        }
+
+        // The site folder: LVG_HOST_SITE, else host/site of this repository.
+        static string SitePath(string path, [CallerFilePath] string thisFile = "")
+        {
+            string site = Environment.GetEnvironmentVariable("LVG_HOST_SITE")
+                ?? Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(thisFile)), "host", "site");
+            return Path.Combine(site, path.TrimStart('/'));
+        }
+    }
+}
