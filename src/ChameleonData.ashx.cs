@@ -11,7 +11,6 @@ using DotNetNuke.Entities.Users;
 using DotNetNuke.Entities.Portals;
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using DotNetNuke.Services.FileSystem;
 
 namespace LanraVex.Modules.LanraVexGallery
 {

@@ -3,7 +3,6 @@ using System.Data;
 using System.Web;
 using System.Xml;
 using DotNetNuke.Entities.Users;
-using DotNetNuke.Services.FileSystem;
 using System.Linq;
 using DotNetNuke.Common;
 using System.IO;

@@ -3,7 +3,6 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Collections.Generic;
 using DotNetNuke.Common.Utilities;
-using DotNetNuke.Services.Cache;
 using DotNetNuke.Common;
 using System.Web;
 

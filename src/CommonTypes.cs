@@ -12,17 +12,12 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using DotNetNuke.Entities.Users;
 
-using DotNetNuke.Services.Mail;
 using DotNetNuke.Common;
 using DotNetNuke.Common.Utilities;
 using DotNetNuke.Data;
-using DotNetNuke.Services.Social.Messaging;
 using DotNetNuke.Framework;
 using DotNetNuke.Services.Social.Notifications;
 using DotNetNuke.Services.Log.EventLog;
-using Memory = DotNetNuke.Services.Social.Messaging.Internal.Views;
-using DotNetNuke.Services.Social.Internal;
-using DotNetNuke.Services.Social.Messaging.Internal.Views;
 using System.Data.SqlClient;
 using DotNetNuke.Entities.Host;
 using DotNetNuke.Entities.Portals;

@@ -1,5 +1,4 @@
 using DotNetNuke.Common.Utilities;
-using DotNetNuke.Services.Exceptions;
 using System;
 using System.Data;
 using System.Data.SqlClient;

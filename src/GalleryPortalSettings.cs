@@ -4,7 +4,6 @@ using System.Web.UI;
 using DotNetNuke.Common;
 using DotNetNuke.Entities;
 using DotNetNuke.Services;
-using DotNetNuke.Services.Exceptions;
 using DotNetNuke.Entities.Portals;
 using DotNetNuke.Security;
 

@@ -12,7 +12,6 @@ using System.Globalization;
 
 using DotNetNuke;
 using DotNetNuke.Services;
-using DotNetNuke.Services.Exceptions;
 using DotNetNuke.Common;
 using DotNetNuke.Entities.Modules;
 using DotNetNuke.Entities.Users;

@@ -8,8 +8,6 @@ using DotNetNuke.Common;
 using DotNetNuke.Entities.Portals;
 using DotNetNuke.Entities.Users;
 using DotNetNuke.Entities.Modules;
-using DotNetNuke.Services.Authentication;
-using DotNetNuke.Services.Tokens;
 using DotNetNuke.Services.Journal;
 using DotNetNuke.Framework;
 

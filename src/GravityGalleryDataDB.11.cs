@@ -1,7 +1,5 @@
 using DotNetNuke.Entities.Portals;
 using DotNetNuke.Security;
-using DotNetNuke.Services.FileSystem;
-using DotNetNuke.Services.ClientCapability;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -12,7 +12,6 @@ using System.Web.UI.WebControls;
 using System.Net.Mail;
 using System.Security.Cryptography;
 using System.Net.Mime;
-using DotNetNuke.Services.Mail;
 using DotNetNuke.Entities.Host;
 using ImageProcessor;
 using ImageProcessor.Imaging.Formats;

@@ -4,7 +4,6 @@ using System.Web;
 using System.Web.SessionState;
 using System.Data.SqlClient;
 using System.Data;
-using DotNetNuke.Services.FileSystem;
 using System.Web.Script.Serialization;
 using DotNetNuke.Entities.Users;
 using System.Xml;

@@ -24,7 +24,6 @@ using System.Linq.Expressions;
 using System.Xml.XPath;
 using System.Web.UI;
 using System.Drawing;
-using DotNetNuke.Tokens;
 using System.Xml.Linq;
 using DotNetNuke.Common;
 using DotNetNuke.Framework;
@@ -34,7 +33,6 @@ using DotNetNuke.Entities.Controllers;
 using DotNetNuke.Security.Permissions;
 using DotNetNuke.Security.Roles;
 using DotNetNuke.Security;
-using DotNetNuke.Services.FileSystem;
 using DotNetNuke.Web.Client;
 
 

@@ -19,7 +19,6 @@ using DotNetNuke.Entities.Modules;
 using System.Web.UI.HtmlControls;
 using System.Data.SqlClient;
 using System.Linq;
-using DotNetNuke.Services.FileSystem;
 using DotNetNuke.Entities.Tabs;
 using LanraVex.Modules.LanraVexGallery.Common;
 

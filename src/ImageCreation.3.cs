@@ -14,7 +14,6 @@ using DotNetNuke.Entities.Users;
 
 using DotNetNuke.Security;
 using DotNetNuke.Security.Permissions;
-using DotNetNuke.Services.Exceptions;
 using System.Web.UI;
 using System.Linq.Expressions;
 using System.Xml.Linq;

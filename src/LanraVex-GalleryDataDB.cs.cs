@@ -10,13 +10,11 @@ using System.Web.UI.HtmlControls;
 using DotNetNuke.Entities.Users;
 
 
-using DotNetNuke.Services.Exceptions;
 using DotNetNuke.Common.Utilities;
 using DotNetNuke.Security.Roles;
 using DotNetNuke.Security.Roles.Internal;
 using DotNetNuke.Entities.Portals;
 using DotNetNuke.Data;
-using DotNetNuke.Services.FileSystem;
 using DotNetNuke.Framework;
 using ImageProcessor;
 using ImageProcessor.Imaging;

@@ -8,7 +8,6 @@ using DotNetNuke.Services.Localization;
 using DotNetNuke.Common.Utilities;
 using Argotic.Xml;
 using Argotic.Syndication;
-using DotNetNuke.Services.FileSystem;
 using ImageProcessor;
 using ImageProcessor.Plugins.WebP;
 using System.Security.Cryptography;
@@ -19,7 +18,6 @@ using DotNetNuke.Entities.Portals;
 using DotNetNuke.Entities.Host;
 using System.IO.Compression;
 using Newtonsoft.Json;
-using DotNetNuke.Services.Exceptions;
 using System.Web.Hosting;
 
 namespace LanraVex.Modules.LanraVexGallery

@@ -10,7 +10,6 @@ namespace LanraVex.Modules.LanraVexGallery
     using Newtonsoft.Json;
 
     using DotNetNuke.Entities.Tabs;
-    using DotNetNuke.Services.FileSystem;
     using DotNetNuke.Services.Localization;
     using DotNetNuke.Services.Url.FriendlyUrl;
 

@@ -1,6 +1,5 @@
 using DotNetNuke.Entities.Portals;
 using DotNetNuke.Entities.Modules;
-using DotNetNuke.Services.Exceptions;
 
 namespace LanraVex.Modules.LanraVexGallery
 {

@@ -11,7 +11,6 @@ using DotNetNuke.Entities.Host;
 using System.Web.Script.Serialization;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using DotNetNuke.Services.FileSystem;
 
 
 namespace LanraVex.Modules.LanraVexGallery

@@ -7,7 +7,6 @@ using DotNetNuke.Common;
 using DotNetNuke.Common.Utilities;
 using DotNetNuke.Security;
 using DotNetNuke.Services;
-using DotNetNuke.Services.Exceptions;
 using DotNetNuke.Entities.Users;
 using DotNetNuke.Entities.Portals;
 using DotNetNuke.Security.Roles;

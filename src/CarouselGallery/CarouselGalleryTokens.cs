@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using DotNetNuke.Entities.Portals;
-using DotNetNuke.Services.FileSystem;
 using LanraVex.Modules.LanraVexGallery.Common;
 using LanraVex.Modules.LanraVexGallery.CarouselGallery.Models;
 using LanraVex.Modules.LanraVexGallery.GravityGallery.Helpers;

@@ -4,7 +4,6 @@ using DotNetNuke.Entities.Portals;
 using DotNetNuke.Entities.Users;
 using DotNetNuke.Security;
 using DotNetNuke.Security.Permissions;
-using DotNetNuke.Services.FileSystem;
 using LanraVex.Modules.LanraVexGallery;
 using LanraVex.Modules.LanraVexGallery.Models;
 using Newtonsoft.Json;

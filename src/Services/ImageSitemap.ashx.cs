@@ -10,13 +10,11 @@ using System.Xml;
 using System.Web.UI.WebControls;
 using DotNetNuke.Entities.Tabs;
 using ImageProcessor;
-using DotNetNuke.Services.FileSystem;
 using DotNetNuke.Security;
 using DotNetNuke.Security.Roles;
 using DotNetNuke.Entities.Users;
 using LanraVex.Modules.LanraVexGallery;
 using LanraVex.Modules.LanraVexGallery.Services;
-using DotNetNuke.Services.Sitemap;
 using da9ppXZmLtJx6BPDX4;
 using CJSUD5kV1lPxc1ZDAx;
 

@@ -1,6 +1,5 @@
 using DotNetNuke.Entities.Host;
 using DotNetNuke.Entities.Portals;
-using DotNetNuke.Services.Exceptions;
 using LanraVex.Modules.LanraVexGallery.SocialMediaStream;
 using Newtonsoft.Json;
 using System;

@@ -13,7 +13,6 @@ using System.IO;
 using System.Xml.Serialization;
 using System.Xml.XPath;
 using System.Xml.Schema;
-using DotNetNuke.Services.FileSystem;
 using Newtonsoft.Json;
 using Argotic.Syndication;
 

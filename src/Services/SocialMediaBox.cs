@@ -25,7 +25,6 @@ using DotNetNuke.Security.Roles;
 using DotNetNuke.Entities.Controllers;
 
 using LanraVex.Modules.LanraVexGallery.FrameworkHelpers;
-using DotNetNuke.Services.Images;
 
 #region Social Media Box webservice
 namespace LanraVex.Modules.LanraVexGallery.Services {

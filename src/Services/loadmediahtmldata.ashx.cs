@@ -9,7 +9,6 @@ using DotNetNuke.Common;
 using DotNetNuke.Entities.Tabs;
 using DotNetNuke.Security.Roles;
 using DotNetNuke.Entities.Modules;
-using DotNetNuke.Services.Tokens;
 using DotNetNuke.Entities.Host;
 using DotNetNuke.Framework;
 using DotNetNuke.Security.Permissions;
