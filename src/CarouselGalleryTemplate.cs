@@ -10,7 +10,6 @@ using DotNetNuke.Entities.Users;
 using DotNetNuke.Security;
 using DotNetNuke.Security.Roles;
 using ImageProcessor;
-using ImageProcessor.Imaging;
 
 namespace LanraVex.Modules.LanraVexGallery
 {

@@ -14,7 +14,6 @@ using System.Security.Cryptography;
 using System.Net.Mime;
 using DotNetNuke.Entities.Host;
 using ImageProcessor;
-using ImageProcessor.Imaging.Formats;
 using System.Drawing.Drawing2D;
 
 namespace LanraVex.Modules.LanraVexGallery

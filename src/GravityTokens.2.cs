@@ -18,8 +18,6 @@ using DotNetNuke.Security;
 using DotNetNuke.Entities.Tabs;
 using DotNetNuke.Services.Url.FriendlyUrl;
 using DotNetNuke.Common;
-using Argotic.Common;
-using Argotic.Syndication.Specialized;
 using System.Web.UI;
 
 

@@ -9,7 +9,6 @@ using DotNetNuke.Entities.Users;
 using DotNetNuke.Security;
 using DotNetNuke.Security.Roles;
 using DotNetNuke.Services.Localization;
-using ImageProcessor.Processors;
 using WebControl = System.Web.UI.WebControls.WebControl;
 using System.Web.UI.WebControls;
 using Newtonsoft.Json;

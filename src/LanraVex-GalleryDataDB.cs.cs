@@ -17,8 +17,6 @@ using DotNetNuke.Entities.Portals;
 using DotNetNuke.Data;
 using DotNetNuke.Framework;
 using ImageProcessor;
-using ImageProcessor.Imaging;
-using ImageProcessor.Imaging.Formats;
 using System.ComponentModel;
 using DotNetNuke.Framework.Providers;
 using DotNetNuke.Entities.Modules;

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Argotic.Common;
 using Argotic.Syndication;
 using Argotic.Extensions.Core;
 using LanraVex.Modules.LanraVexGallery.Facebook;

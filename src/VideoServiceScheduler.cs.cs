@@ -7,7 +7,6 @@ using DotNetNuke.Entities.Modules;
 using DotNetNuke.Entities.Portals;
 using DotNetNuke.Common.Utilities;
 using DotNetNuke.Entities.Host;
-using ImageProcessor.Configuration;
 using DotNetNuke.Web.Client.ClientResourceManagement;
 using DotNetNuke.Web.Client;
 using DotNetNuke.Security;

@@ -21,7 +21,6 @@ using DotNetNuke.Entities.Portals;
 using DotNetNuke.Entities.Host;
 using DotNetNuke.Security;
 using ImageProcessor;
-using ImageProcessor.Imaging;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;

@@ -1,44 +1,30 @@
 // Stand-in for the ImageProcessor library (not served here): the members the gallery module calls, over System.Drawing.
 using System;
 using System.Drawing;
-using System.Drawing.Imaging;
 using System.IO;
-using ImageProcessor.Configuration;
-using ImageProcessor.Imaging;
-using ImageProcessor.Imaging.Formats;
-using ImageProcessor.Processors;
+using ImageProcessor.Plugins.WebP.Imaging.Formats;
 
 namespace ImageProcessor
 {
     /// <summary>
-    /// Loads an image, changes it step by step (each step returns the factory) and saves it.
+    /// Loads an image, sets the format and quality it is saved in (each step returns the factory) and saves it.
     /// </summary>
     public class ImageFactory : IDisposable
     {
-        private Color backgroundColor = Color.Transparent;
+        private Image image;
 
-        /// <param name="preserveExifData">Whether the EXIF property items of the loaded image are kept.</param>
+        private WebPFormat format;
+
+        private int quality = 90;
+
+        /// <param name="preserveExifData">Whether EXIF data is kept; the WebP written here carries none either way.</param>
         public ImageFactory(bool preserveExifData = false)
         {
-            this.PreserveExifData = preserveExifData;
         }
-
-        public bool PreserveExifData { get; set; }
-
-        /// <summary>The image as it stands after the steps so far.</summary>
-        public Image Image { get; private set; }
-
-        /// <summary>The format the image will be saved in: that of the loaded file unless Format was called.</summary>
-        public ISupportedImageFormat CurrentImageFormat { get; private set; }
-
-        /// <summary>The path the image was loaded from, if any.</summary>
-        public string ImagePath { get; private set; }
 
         public ImageFactory Load(string imagePath)
         {
-            byte[] bytes = File.ReadAllBytes(imagePath);
-            this.ImagePath = imagePath;
-            return this.Load(bytes);
+            return this.Load(File.ReadAllBytes(imagePath));
         }
 
         public ImageFactory Load(Stream stream)
@@ -54,49 +40,11 @@ namespace ImageProcessor
             return this.Load(buffer.ToArray());
         }
 
-        public ImageFactory Load(byte[] bytes)
-        {
-            ISupportedImageFormat format = ImageProcessorBootstrapper.Instance.DetectFormat(bytes);
-            Image loaded;
-            using (var stream = new MemoryStream(bytes))
-            {
-                if (format == null)
-                {
-                    // Not a known header: GDI+ may still read it (TIFF, ICO...); it is saved as PNG unless Format is called.
-                    format = new PngFormat();
-                    using (Image decoded = Image.FromStream(stream))
-                    {
-                        loaded = this.CopyImage(decoded);
-                    }
-                }
-                else if (format is FormatBase)
-                {
-                    using (Image decoded = Image.FromStream(stream))
-                    {
-                        loaded = this.CopyImage(decoded);
-                    }
-                }
-                else
-                {
-                    loaded = format.Load(stream);
-                }
-            }
-
-            this.SetImage(loaded);
-            this.CurrentImageFormat = format;
-            return this;
-        }
-
-        /// <summary>Sets the format the image is saved in; the quality set so far carries over.</summary>
-        public ImageFactory Format(ISupportedImageFormat format)
+        /// <summary>Sets the format the image is saved in.</summary>
+        public ImageFactory Format(WebPFormat format)
         {
             this.EnsureLoaded();
-            if (this.CurrentImageFormat != null)
-            {
-                format.Quality = this.CurrentImageFormat.Quality;
-            }
-
-            this.CurrentImageFormat = format;
+            this.format = format;
             return this;
         }
 
@@ -104,34 +52,7 @@ namespace ImageProcessor
         public ImageFactory Quality(int percentage)
         {
             this.EnsureLoaded();
-            this.CurrentImageFormat.Quality = percentage;
-            return this;
-        }
-
-        /// <summary>Sets the colour used for padding and, in formats without transparency, under transparent pixels.</summary>
-        public ImageFactory BackgroundColor(Color color)
-        {
-            this.EnsureLoaded();
-            this.backgroundColor = color;
-            return this;
-        }
-
-        /// <summary>Resizes to the size keeping the ratio (a zero side follows from the other).</summary>
-        public ImageFactory Resize(Size size)
-        {
-            return this.Resize(new ResizeLayer(size));
-        }
-
-        public ImageFactory Resize(ResizeLayer resizeLayer)
-        {
-            this.EnsureLoaded();
-            Bitmap resized = Resizer.Resize(this.Image, resizeLayer, this.backgroundColor);
-            if (resized != null)
-            {
-                this.CopyExif(this.Image, resized);
-                this.SetImage(resized);
-            }
-
+            this.quality = percentage;
             return this;
         }
 
@@ -157,86 +78,50 @@ namespace ImageProcessor
         public ImageFactory Save(Stream stream)
         {
             this.EnsureLoaded();
-            if (this.CurrentImageFormat is JpegFormat || this.CurrentImageFormat is BitmapFormat)
+            if (this.format == null)
             {
-                // No transparency in these formats: transparent pixels go onto the background colour, or white.
-                Color under = this.backgroundColor.A == 0 ? Color.White : this.backgroundColor;
-                using (var flat = new Bitmap(this.Image.Width, this.Image.Height, PixelFormat.Format24bppRgb))
-                {
-                    Resizer.CopyResolution(this.Image, flat);
-                    using (Graphics graphics = Graphics.FromImage(flat))
-                    {
-                        graphics.Clear(under);
-                        graphics.DrawImage(this.Image, 0, 0, this.Image.Width, this.Image.Height);
-                    }
-
-                    this.CopyExif(this.Image, flat);
-                    this.CurrentImageFormat.Save(stream, flat);
-                }
-            }
-            else
-            {
-                this.CurrentImageFormat.Save(stream, this.Image);
+                throw new InvalidOperationException("No format to save in: call Format first.");
             }
 
+            this.format.Save(stream, this.image, this.quality);
             return this;
         }
 
         public void Dispose()
         {
-            if (this.Image != null)
+            if (this.image != null)
             {
-                this.Image.Dispose();
-                this.Image = null;
+                this.image.Dispose();
+                this.image = null;
             }
         }
 
-        private Image CopyImage(Image decoded)
+        private ImageFactory Load(byte[] bytes)
         {
-            var copy = new Bitmap(decoded.Width, decoded.Height, PixelFormat.Format32bppArgb);
-            Resizer.CopyResolution(decoded, copy);
-            using (Graphics graphics = Graphics.FromImage(copy))
+            Image loaded;
+            if (WebPFormat.IsWebP(bytes))
             {
-                graphics.DrawImage(decoded, 0, 0, decoded.Width, decoded.Height);
+                loaded = WebPFormat.Load(bytes);
             }
-
-            this.CopyExif(decoded, copy);
-            return copy;
-        }
-
-        private void CopyExif(Image from, Image to)
-        {
-            if (!this.PreserveExifData)
+            else
             {
-                return;
-            }
-
-            try
-            {
-                foreach (PropertyItem item in from.PropertyItems)
+                // Any format GDI+ reads (JPEG, PNG, GIF, BMP, TIFF...). The decoded image stays tied
+                // to its stream, so the pixels are copied into a bitmap of their own.
+                using (var stream = new MemoryStream(bytes))
+                using (Image decoded = Image.FromStream(stream))
                 {
-                    to.SetPropertyItem(item);
+                    loaded = new Bitmap(decoded);
                 }
             }
-            catch (Exception)
-            {
-                // Some decoders offer no property items; the image is kept without them.
-            }
-        }
 
-        private void SetImage(Image image)
-        {
-            if (this.Image != null && !ReferenceEquals(this.Image, image))
-            {
-                this.Image.Dispose();
-            }
-
-            this.Image = image;
+            this.Dispose();
+            this.image = loaded;
+            return this;
         }
 
         private void EnsureLoaded()
         {
-            if (this.Image == null)
+            if (this.image == null)
             {
                 throw new InvalidOperationException("No image is loaded: call Load first.");
             }

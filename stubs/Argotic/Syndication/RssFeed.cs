@@ -5,22 +5,22 @@ using System.Collections.ObjectModel;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.ServiceModel.Syndication;
 using System.Xml;
 using System.Xml.Linq;
-using Argotic.Common;
 using Argotic.Extensions.Core;
-using Argotic.Syndication.Specialized;
 
 namespace Argotic.Syndication
 {
     /// <summary>
-    /// A feed read from a URL or stream: RSS 2.0 (also 0.9x) or Atom 1.0, each given as a channel
+    /// A feed read from a stream: RSS 2.0 (also 0.9x) or Atom 1.0, each given as a channel
     /// with items.
     /// </summary>
     public class RssFeed
     {
+        /// <summary>Media RSS (media:thumbnail, media:content, media:group).</summary>
+        private const string MediaNamespace = "http://search.yahoo.com/mrss/";
+
         public RssFeed()
         {
             this.Channel = new RssChannel();
@@ -28,64 +28,18 @@ namespace Argotic.Syndication
 
         public RssChannel Channel { get; private set; }
 
-        /// <summary>The feed read from the URL (http, https or file).</summary>
-        public static RssFeed Create(Uri source)
-        {
-            return Create(source, null);
-        }
-
-        public static RssFeed Create(Uri source, SyndicationResourceLoadSettings settings)
-        {
-            var feed = new RssFeed();
-            feed.Load(source, settings);
-            return feed;
-        }
-
-        public void Load(Uri source, SyndicationResourceLoadSettings settings)
-        {
-            if (source == null)
-            {
-                throw new ArgumentNullException("source");
-            }
-
-            settings = settings ?? new SyndicationResourceLoadSettings();
-            WebRequest request = WebRequest.Create(source);
-            request.Timeout = (int)settings.Timeout.TotalMilliseconds;
-            var http = request as HttpWebRequest;
-            if (http != null)
-            {
-                http.AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate;
-                http.UserAgent = "Mozilla/5.0 (compatible; feed reader)";
-            }
-
-            using (WebResponse response = request.GetResponse())
-            using (Stream stream = response.GetResponseStream())
-            {
-                this.Load(stream, settings);
-            }
-        }
-
         public void Load(Stream stream)
         {
-            this.Load(stream, null);
-        }
-
-        public void Load(Stream stream, SyndicationResourceLoadSettings settings)
-        {
             var readerSettings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Ignore, XmlResolver = null };
+            XDocument document;
             using (XmlReader reader = XmlReader.Create(stream, readerSettings))
             {
-                this.Load(reader, settings);
+                document = XDocument.Load(reader);
             }
-        }
 
-        public void Load(XmlReader reader, SyndicationResourceLoadSettings settings)
-        {
-            settings = settings ?? new SyndicationResourceLoadSettings();
-            XDocument document = XDocument.Load(reader);
             try
             {
-                this.Channel = ReadChannel(document, settings);
+                this.Channel = ReadChannel(document);
             }
             catch (XmlException)
             {
@@ -93,11 +47,11 @@ namespace Argotic.Syndication
                 // "PDT"...): such dates are rewritten, or dropped when unreadable, and the feed is
                 // read again.
                 NormaliseRssDates(document);
-                this.Channel = ReadChannel(document, settings);
+                this.Channel = ReadChannel(document);
             }
         }
 
-        private static RssChannel ReadChannel(XDocument document, SyndicationResourceLoadSettings settings)
+        private static RssChannel ReadChannel(XDocument document)
         {
             // Read back from text: the formatter takes whitespace from an XNodeReader for content.
             SyndicationFeed source;
@@ -106,20 +60,9 @@ namespace Argotic.Syndication
                 source = SyndicationFeed.Load(reader);
             }
 
-            var channel = new RssChannel
-            {
-                Title = TextOf(source.Title),
-                Description = TextOf(source.Description),
-                Link = AlternateLink(source.Links),
-                LastBuildDate = source.LastUpdatedTime == DateTimeOffset.MinValue ? DateTime.MinValue : source.LastUpdatedTime.UtcDateTime
-            };
+            var channel = new RssChannel();
             foreach (SyndicationItem item in source.Items)
             {
-                if (settings.RetrievalLimit > 0 && channel.Items.Count >= settings.RetrievalLimit)
-                {
-                    break;
-                }
-
                 channel.Items.Add(ToItem(item));
             }
 
@@ -135,26 +78,96 @@ namespace Argotic.Syndication
                 description = TextOf(source.Content as TextSyndicationContent);
             }
 
+            SyndicationLink alternate = source.Links.FirstOrDefault(l => string.IsNullOrEmpty(l.RelationshipType) || l.RelationshipType == "alternate");
             var item = new RssItem
             {
                 Title = TextOf(source.Title),
                 Description = description,
-                Link = AlternateLink(source.Links),
+                Link = alternate == null ? null : alternate.Uri,
                 PublicationDate = published == DateTimeOffset.MinValue ? DateTime.MinValue : published.UtcDateTime,
-                Guid = string.IsNullOrEmpty(source.Id) ? null : new RssGuid(source.Id)
+                Media = ReadMedia(source)
             };
             foreach (SyndicationLink link in source.Links.Where(l => l.RelationshipType == "enclosure"))
             {
-                item.Enclosures.Add(new RssEnclosure(link.Length, link.MediaType ?? string.Empty, link.Uri));
-            }
-
-            YahooMediaSyndicationExtension media = YahooMediaReader.Read(source);
-            if (media != null)
-            {
-                item.Extensions.Add(media);
+                item.Enclosures.Add(new RssEnclosure { Url = link.Uri, ContentType = link.MediaType ?? string.Empty });
             }
 
             return item;
+        }
+
+        /// <summary>The item's media:* data, or null when it has none.</summary>
+        private static YahooMediaSyndicationExtension ReadMedia(SyndicationItem item)
+        {
+            YahooMediaSyndicationExtension extension = null;
+            foreach (SyndicationElementExtension element in item.ElementExtensions)
+            {
+                if (element.OuterNamespace != MediaNamespace)
+                {
+                    continue;
+                }
+
+                XElement xml;
+                using (XmlReader reader = element.GetReader())
+                {
+                    // Read just the element: the reader given here need not end where the element does.
+                    reader.MoveToContent();
+                    xml = (XElement)XNode.ReadFrom(reader);
+                }
+
+                if (extension == null)
+                {
+                    extension = new YahooMediaSyndicationExtension();
+                }
+
+                AddMedia(extension, xml);
+            }
+
+            return extension;
+        }
+
+        private static void AddMedia(YahooMediaSyndicationExtension extension, XElement xml)
+        {
+            XNamespace media = MediaNamespace;
+            if (xml.Name == media + "thumbnail")
+            {
+                Uri url = ToUri((string)xml.Attribute("url"));
+                if (url != null)
+                {
+                    extension.Thumbnails.Add(new YahooMediaThumbnail { Url = url });
+                }
+            }
+            else if (xml.Name == media + "content")
+            {
+                Uri url = ToUri((string)xml.Attribute("url"));
+                if (url != null)
+                {
+                    extension.Contents.Add(new YahooMediaContent
+                    {
+                        Url = url,
+                        ContentType = (string)xml.Attribute("type") ?? string.Empty,
+                        Medium = (string)xml.Attribute("medium") ?? string.Empty
+                    });
+                }
+
+                // A media:content may hold its own thumbnails.
+                foreach (XElement child in xml.Elements(media + "thumbnail"))
+                {
+                    AddMedia(extension, child);
+                }
+            }
+            else if (xml.Name == media + "group")
+            {
+                foreach (XElement child in xml.Elements().Where(e => e.Name.Namespace == media))
+                {
+                    AddMedia(extension, child);
+                }
+            }
+        }
+
+        private static Uri ToUri(string value)
+        {
+            Uri url;
+            return !string.IsNullOrWhiteSpace(value) && Uri.TryCreate(value.Trim(), UriKind.RelativeOrAbsolute, out url) ? url : null;
         }
 
         private static void NormaliseRssDates(XDocument document)
@@ -197,31 +210,14 @@ namespace Argotic.Syndication
         {
             return content == null ? string.Empty : content.Text ?? string.Empty;
         }
-
-        private static Uri AlternateLink(Collection<SyndicationLink> links)
-        {
-            SyndicationLink link = links.FirstOrDefault(l => string.IsNullOrEmpty(l.RelationshipType) || l.RelationshipType == "alternate");
-            return link == null ? null : link.Uri;
-        }
     }
 
     public class RssChannel
     {
         public RssChannel()
         {
-            this.Title = string.Empty;
-            this.Description = string.Empty;
             this.Items = new Collection<RssItem>();
         }
-
-        public string Title { get; set; }
-
-        public string Description { get; set; }
-
-        public Uri Link { get; set; }
-
-        /// <summary>UTC; DateTime.MinValue when the feed gives none.</summary>
-        public DateTime LastBuildDate { get; set; }
 
         public Collection<RssItem> Items { get; private set; }
     }
@@ -230,66 +226,36 @@ namespace Argotic.Syndication
     {
         public RssItem()
         {
-            this.Title = string.Empty;
-            this.Description = string.Empty;
             this.Enclosures = new Collection<RssEnclosure>();
-            this.Extensions = new Collection<ISyndicationExtension>();
         }
 
-        public string Title { get; set; }
+        public string Title { get; internal set; }
 
         /// <summary>The description (Atom: the summary, else the text content), usually HTML.</summary>
-        public string Description { get; set; }
+        public string Description { get; internal set; }
 
-        public Uri Link { get; set; }
+        public Uri Link { get; internal set; }
 
         /// <summary>pubDate in UTC (Atom: published, else updated); DateTime.MinValue when the item has none.</summary>
-        public DateTime PublicationDate { get; set; }
-
-        /// <summary>null when the item has no guid (Atom: id).</summary>
-        public RssGuid Guid { get; set; }
+        public DateTime PublicationDate { get; internal set; }
 
         public Collection<RssEnclosure> Enclosures { get; private set; }
 
-        public Collection<ISyndicationExtension> Extensions { get; private set; }
+        /// <summary>The item's Media RSS data, or null.</summary>
+        internal YahooMediaSyndicationExtension Media { get; set; }
 
-        /// <summary>The first extension of type T (e.g. YahooMediaSyndicationExtension), or null.</summary>
-        public T FindExtension<T>() where T : class, ISyndicationExtension
+        /// <summary>The extension of type T (here YahooMediaSyndicationExtension), or null.</summary>
+        public T FindExtension<T>() where T : class
         {
-            return this.Extensions.OfType<T>().FirstOrDefault();
-        }
-    }
-
-    public class RssGuid
-    {
-        public RssGuid(string value)
-        {
-            this.Value = value;
-        }
-
-        public string Value { get; set; }
-
-        public override string ToString()
-        {
-            return this.Value;
+            return this.Media as T;
         }
     }
 
     public class RssEnclosure
     {
-        public RssEnclosure(long length, string contentType, Uri url)
-        {
-            this.Length = length;
-            this.ContentType = contentType;
-            this.Url = url;
-        }
-
-        public Uri Url { get; set; }
+        public Uri Url { get; internal set; }
 
         /// <summary>MIME type, e.g. "image/jpeg".</summary>
-        public string ContentType { get; set; }
-
-        /// <summary>Size in bytes; 0 when the feed does not give it.</summary>
-        public long Length { get; set; }
+        public string ContentType { get; internal set; }
     }
 }

@@ -1,23 +1,16 @@
 // Stand-in for the Argotic syndication library (not served here): the plain members an RSS import needs, over System.ServiceModel.Syndication.
 using System;
 using System.Collections.ObjectModel;
-using Argotic.Common;
-using Argotic.Xml;
 
 namespace Argotic.Extensions.Core
 {
     /// <summary>The Media RSS elements of one item: media:thumbnail and media:content, also inside media:group.</summary>
-    public class YahooMediaSyndicationExtension : ISyndicationExtension
+    public class YahooMediaSyndicationExtension
     {
         public YahooMediaSyndicationExtension()
         {
             this.Thumbnails = new Collection<YahooMediaThumbnail>();
             this.Contents = new Collection<YahooMediaContent>();
-        }
-
-        public string XmlNamespace
-        {
-            get { return SyndicationNamespaces.Media; }
         }
 
         public Collection<YahooMediaThumbnail> Thumbnails { get; private set; }
@@ -28,31 +21,18 @@ namespace Argotic.Extensions.Core
     /// <summary>media:thumbnail.</summary>
     public class YahooMediaThumbnail
     {
-        public Uri Url { get; set; }
-
-        /// <summary>0 when not given.</summary>
-        public int Width { get; set; }
-
-        /// <summary>0 when not given.</summary>
-        public int Height { get; set; }
+        public Uri Url { get; internal set; }
     }
 
     /// <summary>media:content.</summary>
     public class YahooMediaContent
     {
-        public Uri Url { get; set; }
+        public Uri Url { get; internal set; }
 
         /// <summary>MIME type, e.g. "image/jpeg"; empty when not given.</summary>
-        public string ContentType { get; set; }
+        public string ContentType { get; internal set; }
 
         /// <summary>"image", "video", "audio"...; empty when not given.</summary>
-        public string Medium { get; set; }
-
-        /// <summary>Size in bytes; 0 when not given.</summary>
-        public long FileSize { get; set; }
-
-        public int Width { get; set; }
-
-        public int Height { get; set; }
+        public string Medium { get; internal set; }
     }
 }

@@ -4,72 +4,65 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
-using ImageProcessor.Imaging.Formats;
 using SkiaSharp;
 
 namespace ImageProcessor.Plugins.WebP.Imaging.Formats
 {
-    public class WebPFormat : ISupportedImageFormat
+    /// <summary>The WebP format, for ImageFactory.Format; ImageFactory.Load also reads it.</summary>
+    public class WebPFormat
     {
-        public WebPFormat()
+        /// <summary>Whether the bytes start as a WebP file does: "RIFF", a size, "WEBP".</summary>
+        internal static bool IsWebP(byte[] bytes)
         {
-            this.Quality = 90;
+            return bytes.Length >= 12
+                && bytes[0] == 0x52 && bytes[1] == 0x49 && bytes[2] == 0x46 && bytes[3] == 0x46
+                && bytes[8] == 0x57 && bytes[9] == 0x45 && bytes[10] == 0x42 && bytes[11] == 0x50;
         }
 
-        public byte[][] FileHeaders
+        internal static Image Load(byte[] bytes)
         {
-            // "RIFF"; the "WEBP" tag at offset 8 is checked in Load.
-            get { return new[] { new byte[] { 0x52, 0x49, 0x46, 0x46 } }; }
-        }
-
-        public string DefaultExtension
-        {
-            get { return "webp"; }
-        }
-
-        public string MimeType
-        {
-            get { return "image/webp"; }
-        }
-
-        public int Quality { get; set; }
-
-        public Image Load(Stream stream)
-        {
-            using (SKBitmap decoded = Decode(stream))
-            using (SKBitmap bgra = new SKBitmap(new SKImageInfo(decoded.Width, decoded.Height, SKColorType.Bgra8888, SKAlphaType.Unpremul)))
+            using (SKBitmap decoded = SKBitmap.Decode(bytes))
             {
-                if (!decoded.CopyTo(bgra, SKColorType.Bgra8888))
+                if (decoded == null)
                 {
-                    // Fall back to drawing when a direct pixel conversion is not offered.
-                    using (var canvas = new SKCanvas(bgra))
-                    {
-                        canvas.Clear(SKColors.Transparent);
-                        canvas.DrawBitmap(decoded, 0, 0);
-                    }
+                    throw new ArgumentException("The WebP image could not be decoded.");
                 }
 
-                var bitmap = new Bitmap(bgra.Width, bgra.Height, PixelFormat.Format32bppArgb);
-                BitmapData data = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.WriteOnly, PixelFormat.Format32bppArgb);
-                try
+                using (SKBitmap bgra = new SKBitmap(new SKImageInfo(decoded.Width, decoded.Height, SKColorType.Bgra8888, SKAlphaType.Unpremul)))
                 {
-                    byte[] row = new byte[bgra.Width * 4];
-                    for (int y = 0; y < bgra.Height; y++)
+                    if (!decoded.CopyTo(bgra, SKColorType.Bgra8888))
                     {
-                        System.Runtime.InteropServices.Marshal.Copy(bgra.GetPixels() + (y * bgra.RowBytes), row, 0, row.Length);
-                        System.Runtime.InteropServices.Marshal.Copy(row, 0, data.Scan0 + (y * data.Stride), row.Length);
+                        // Fall back to drawing when a direct pixel conversion is not offered.
+                        using (var canvas = new SKCanvas(bgra))
+                        {
+                            canvas.Clear(SKColors.Transparent);
+                            canvas.DrawBitmap(decoded, 0, 0);
+                        }
                     }
-                }
-                finally
-                {
-                    bitmap.UnlockBits(data);
-                }
 
-                return bitmap;
+                    var bitmap = new Bitmap(bgra.Width, bgra.Height, PixelFormat.Format32bppArgb);
+                    BitmapData data = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.WriteOnly, PixelFormat.Format32bppArgb);
+                    try
+                    {
+                        byte[] row = new byte[bgra.Width * 4];
+                        for (int y = 0; y < bgra.Height; y++)
+                        {
+                            System.Runtime.InteropServices.Marshal.Copy(bgra.GetPixels() + (y * bgra.RowBytes), row, 0, row.Length);
+                            System.Runtime.InteropServices.Marshal.Copy(row, 0, data.Scan0 + (y * data.Stride), row.Length);
+                        }
+                    }
+                    finally
+                    {
+                        bitmap.UnlockBits(data);
+                    }
+
+                    return bitmap;
+                }
             }
         }
 
-        public void Save(Stream stream, Image image)
+        /// <summary>Encodes the image as WebP at the quality, 0 to 100.</summary>
+        internal void Save(Stream stream, Image image, int quality)
         {
             using (var source = new Bitmap(image.Width, image.Height, PixelFormat.Format32bppArgb))
             {
@@ -84,7 +77,7 @@ namespace ImageProcessor.Plugins.WebP.Imaging.Formats
                     // GDI+'s 32bpp ARGB is B, G, R, A in memory, not premultiplied.
                     var info = new SKImageInfo(source.Width, source.Height, SKColorType.Bgra8888, SKAlphaType.Unpremul);
                     using (SKImage skImage = SKImage.FromPixelCopy(info, data.Scan0, data.Stride))
-                    using (SKData encoded = skImage.Encode(SKEncodedImageFormat.Webp, Math.Max(0, Math.Min(100, this.Quality))))
+                    using (SKData encoded = skImage.Encode(SKEncodedImageFormat.Webp, Math.Max(0, Math.Min(100, quality))))
                     {
                         if (encoded == null)
                         {
@@ -99,25 +92,6 @@ namespace ImageProcessor.Plugins.WebP.Imaging.Formats
                     source.UnlockBits(data);
                 }
             }
-        }
-
-        private static SKBitmap Decode(Stream stream)
-        {
-            var buffer = new MemoryStream();
-            stream.CopyTo(buffer);
-            byte[] bytes = buffer.ToArray();
-            if (bytes.Length < 12 || bytes[8] != 0x57 || bytes[9] != 0x45 || bytes[10] != 0x42 || bytes[11] != 0x50)
-            {
-                throw new ArgumentException("The stream does not hold a WebP image.");
-            }
-
-            SKBitmap decoded = SKBitmap.Decode(bytes);
-            if (decoded == null)
-            {
-                throw new ArgumentException("The WebP image could not be decoded.");
-            }
-
-            return decoded;
         }
     }
 }
