@@ -12,7 +12,6 @@ using DotNetNuke.Entities.Users;
 
 using DotNetNuke.Common.Utilities;
 using DotNetNuke.Security.Roles;
-using DotNetNuke.Security.Roles.Internal;
 using DotNetNuke.Entities.Portals;
 using DotNetNuke.Data;
 using DotNetNuke.Framework;

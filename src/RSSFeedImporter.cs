@@ -1,6 +1,5 @@
 using System.Web;
 using DotNetNuke.Services.Scheduling;
-using DotNetNuke.Instrumentation;
 using DotNetNuke.Services.Log.EventLog;
 using System;
 using System.Collections.Generic;

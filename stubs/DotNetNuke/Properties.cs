@@ -1,4 +1,4 @@
-// Stand-in for DotNetNuke (DNN host): the assembly's version, which Application.Version reports.
+// Stand-in for DotNetNuke (DNN host): the assembly's version, which the module reads.
 using System.Reflection;
 
 [assembly: AssemblyVersion("9.4.0.0")]

@@ -21,9 +21,6 @@ namespace DotNetNuke.Common
         public const string glbDefaultPage = "Default.aspx";
         public const string glbRoleAllUsersName = "All Users";
         public const string glbRoleUnauthUserName = "Unauthenticated Users";
-        public const string glbRoleSuperUserName = "Superuser";
-        public const string glbRoleAllUsers = "-1";
-        public const string glbRoleUnauthUser = "-3";
 
         /// <summary>The site's virtual path without a trailing slash ("" at the root).</summary>
         public static string ApplicationPath
@@ -45,27 +42,6 @@ namespace DotNetNuke.Common
                 if (string.IsNullOrEmpty(path)) path = AppDomain.CurrentDomain.BaseDirectory;
                 return path.TrimEnd('\\', '/');
             }
-        }
-
-        public static string HostPath
-        {
-            get { return ApplicationPath + "/Portals/_default/"; }
-        }
-
-        public static string HostMapPath
-        {
-            get { return ApplicationMapPath + "/Portals/_default/"; }
-        }
-
-        public static string NavigateURL()
-        {
-            PortalSettings settings = PortalSettings.Current;
-            return NavigateURL(settings != null && settings.ActiveTab != null ? settings.ActiveTab.TabID : -1, string.Empty);
-        }
-
-        public static string NavigateURL(int tabID)
-        {
-            return NavigateURL(tabID, string.Empty);
         }
 
         public static string NavigateURL(string controlKey, params string[] additionalParameters)
@@ -141,11 +117,6 @@ namespace DotNetNuke.Common
             if (string.IsNullOrEmpty(contentType)) return document.DocumentElement;
             if (document.DocumentElement.Name == contentType) return document.DocumentElement;
             return document.DocumentElement.SelectSingleNode("descendant::" + contentType);
-        }
-
-        public static bool IsHostTab(int tabId)
-        {
-            return false;
         }
     }
 }

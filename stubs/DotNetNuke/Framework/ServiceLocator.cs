@@ -1,9 +1,8 @@
 // Stand-in for DotNetNuke (DNN host): ServiceLocator<TContract, TSelf>, written from the module's calls.
-using System;
 
 namespace DotNetNuke.Framework
 {
-    /// <summary>One shared instance per controller type: Instance is built on first use by GetFactory.</summary>
+    /// <summary>One shared instance per controller type: Instance is the TSelf object (which implements TContract), built on first use.</summary>
     public abstract class ServiceLocator<TContract, TSelf> where TSelf : ServiceLocator<TContract, TSelf>, new()
     {
         private static readonly object _lock = new object();
@@ -20,37 +19,13 @@ namespace DotNetNuke.Framework
                     {
                         if (!_created)
                         {
-                            _instance = new TSelf().GetFactory()();
+                            _instance = (TContract)(object)new TSelf();
                             _created = true;
                         }
                     }
                 }
                 return _instance;
             }
-        }
-
-        public static void SetTestableInstance(TContract instance)
-        {
-            lock (_lock)
-            {
-                _instance = instance;
-                _created = true;
-            }
-        }
-
-        public static void ClearInstance()
-        {
-            lock (_lock)
-            {
-                _instance = default(TContract);
-                _created = false;
-            }
-        }
-
-        /// <summary>Builds the instance; by default the TSelf object itself, which must implement TContract.</summary>
-        protected virtual Func<TContract> GetFactory()
-        {
-            return () => (TContract)(object)new TSelf();
         }
     }
 }

@@ -20,10 +20,5 @@ namespace DotNetNuke.Common.Utilities
             }
             return ConfigurationManager.AppSettings[name] ?? string.Empty;
         }
-
-        public static string GetSetting(string setting)
-        {
-            return ConfigurationManager.AppSettings[setting];
-        }
     }
 }

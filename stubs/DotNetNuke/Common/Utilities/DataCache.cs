@@ -14,28 +14,10 @@ namespace DotNetNuke.Common.Utilities
             return string.IsNullOrEmpty(cacheKey) ? null : HttpRuntime.Cache.Get(cacheKey);
         }
 
-        public static T GetCache<T>(string cacheKey)
-        {
-            object value = GetCache(cacheKey);
-            return value is T ? (T)value : default(T);
-        }
-
-        public static void SetCache(string cacheKey, object objObject)
-        {
-            if (objObject == null) { RemoveCache(cacheKey); return; }
-            HttpRuntime.Cache.Insert(cacheKey, objObject);
-        }
-
         public static void SetCache(string cacheKey, object objObject, TimeSpan slidingExpiration)
         {
             if (objObject == null) { RemoveCache(cacheKey); return; }
             HttpRuntime.Cache.Insert(cacheKey, objObject, null, Cache.NoAbsoluteExpiration, slidingExpiration);
-        }
-
-        public static void SetCache(string cacheKey, object objObject, DateTime absoluteExpiration)
-        {
-            if (objObject == null) { RemoveCache(cacheKey); return; }
-            HttpRuntime.Cache.Insert(cacheKey, objObject, null, absoluteExpiration, Cache.NoSlidingExpiration);
         }
 
         public static void RemoveCache(string cacheKey)
@@ -54,11 +36,6 @@ namespace DotNetNuke.Common.Utilities
                 if (key != null && key.StartsWith(cachePrefix ?? string.Empty, StringComparison.Ordinal)) keys.Add(key);
             }
             foreach (string key in keys) HttpRuntime.Cache.Remove(key);
-        }
-
-        public static void ClearCache()
-        {
-            ClearCache(string.Empty);
         }
     }
 }

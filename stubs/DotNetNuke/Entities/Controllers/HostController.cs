@@ -10,12 +10,8 @@ namespace DotNetNuke.Entities.Controllers
 {
     public interface IHostController
     {
-        Dictionary<string, string> GetSettingsDictionary();
-        string GetString(string key);
         string GetString(string key, string defaultValue);
         bool GetBoolean(string key, bool defaultValue);
-        int GetInteger(string key, int defaultValue);
-        void Update(string key, string value);
     }
 
     public class HostController : ServiceLocator<IHostController, HostController>, IHostController
@@ -45,11 +41,6 @@ namespace DotNetNuke.Entities.Controllers
             return settings;
         }
 
-        public string GetString(string key)
-        {
-            return GetString(key, string.Empty);
-        }
-
         public string GetString(string key, string defaultValue)
         {
             string value;
@@ -62,24 +53,6 @@ namespace DotNetNuke.Entities.Controllers
             if (string.IsNullOrEmpty(value)) return defaultValue;
             value = value.Trim().ToUpperInvariant();
             return value == "Y" || value == "TRUE" || value == "1" || value == "YES";
-        }
-
-        public int GetInteger(string key, int defaultValue)
-        {
-            int value;
-            return int.TryParse(GetString(key, null), out value) ? value : defaultValue;
-        }
-
-        public void Update(string key, string value)
-        {
-            int updated = HostData.Execute("UPDATE {HostSettings} SET SettingValue = @SettingValue, LastModifiedOnDate = @Now WHERE SettingName = @SettingName",
-                "@SettingValue", value, "@Now", DateTime.Now, "@SettingName", key);
-            if (updated == 0)
-            {
-                HostData.Execute("INSERT INTO {HostSettings} (SettingName, SettingValue, SettingIsSecure, CreatedOnDate, LastModifiedOnDate) VALUES (@SettingName, @SettingValue, 0, @Now, @Now)",
-                    "@SettingName", key, "@SettingValue", value, "@Now", DateTime.Now);
-            }
-            DataCache.RemoveCache(CacheKey);
         }
     }
 }

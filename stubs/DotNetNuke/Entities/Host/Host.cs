@@ -28,25 +28,5 @@ namespace DotNetNuke.Entities.Host
         {
             get { return HostController.Instance.GetString("GUID", string.Empty); }
         }
-
-        public static string HostTitle
-        {
-            get { return HostController.Instance.GetString("HostTitle", string.Empty); }
-        }
-
-        public static string HostEmail
-        {
-            get { return HostController.Instance.GetString("HostEmail", string.Empty); }
-        }
-
-        public static string SMTPServer
-        {
-            get { return HostController.Instance.GetString("SMTPServer", string.Empty); }
-        }
-
-        public static int HostPortalID
-        {
-            get { return HostController.Instance.GetInteger("HostPortalId", 0); }
-        }
     }
 }

@@ -5,22 +5,12 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using System.Web;
 using DotNetNuke.Common.Utilities;
 using DotNetNuke.Data;
-using DotNetNuke.Framework;
 
 namespace DotNetNuke.Entities.Portals
 {
-    public interface IPortalController
-    {
-        PortalInfo GetPortal(int portalId);
-        ArrayList GetPortals();
-        PortalSettings GetCurrentPortalSettings();
-        Dictionary<string, string> GetPortalSettings(int portalId);
-    }
-
-    public class PortalController : ServiceLocator<IPortalController, PortalController>, IPortalController
+    public class PortalController
     {
         private const string PortalCacheKey = "DNN_Portal_{0}";
         private const string SettingsCacheKey = "DNN_PortalSettings_{0}";
@@ -29,11 +19,6 @@ namespace DotNetNuke.Entities.Portals
         public static PortalSettings GetCurrentPortalSettings()
         {
             return PortalSettings.Current;
-        }
-
-        PortalSettings IPortalController.GetCurrentPortalSettings()
-        {
-            return GetCurrentPortalSettings();
         }
 
         public PortalInfo GetPortal(int portalId)
@@ -52,30 +37,13 @@ namespace DotNetNuke.Entities.Portals
             return portals;
         }
 
-        /// <summary>SettingName to SettingValue of the PortalSettings table for a portal, cached.</summary>
-        public Dictionary<string, string> GetPortalSettings(int portalId)
-        {
-            return GetPortalSettingsDictionary(portalId);
-        }
-
         public static string GetPortalSetting(string settingName, int portalId, string defaultValue)
         {
             string value;
             return GetPortalSettingsDictionary(portalId).TryGetValue(settingName, out value) && !string.IsNullOrEmpty(value) ? value : defaultValue;
         }
 
-        public static void UpdatePortalSetting(int portalId, string settingName, string settingValue)
-        {
-            int updated = HostData.Execute("UPDATE {PortalSettings} SET SettingValue = @SettingValue, LastModifiedOnDate = @Now WHERE PortalID = @PortalID AND SettingName = @SettingName",
-                "@SettingValue", settingValue, "@Now", DateTime.Now, "@PortalID", portalId, "@SettingName", settingName);
-            if (updated == 0)
-            {
-                HostData.Execute("INSERT INTO {PortalSettings} (PortalID, SettingName, SettingValue, CreatedOnDate, LastModifiedOnDate) VALUES (@PortalID, @SettingName, @SettingValue, @Now, @Now)",
-                    "@PortalID", portalId, "@SettingName", settingName, "@SettingValue", settingValue, "@Now", DateTime.Now);
-            }
-            DataCache.RemoveCache(string.Format(SettingsCacheKey, portalId));
-        }
-
+        /// <summary>SettingName to SettingValue of the PortalSettings table for a portal, cached.</summary>
         private static Dictionary<string, string> GetPortalSettingsDictionary(int portalId)
         {
             string key = string.Format(SettingsCacheKey, portalId);
@@ -117,9 +85,6 @@ namespace DotNetNuke.Entities.Portals
                 if (localized != null)
                 {
                     if (string.IsNullOrEmpty(portal.PortalName)) portal.PortalName = HostData.Str(localized, "PortalName");
-                    if (string.IsNullOrEmpty(portal.Description)) portal.Description = HostData.Str(localized, "Description");
-                    if (portal.HomeTabId < 0) portal.HomeTabId = HostData.Int(localized, "HomeTabId");
-                    if (portal.LoginTabId < 0) portal.LoginTabId = HostData.Int(localized, "LoginTabId");
                     if (portal.UserTabId < 0) portal.UserTabId = HostData.Int(localized, "UserTabId");
                 }
             }
@@ -128,7 +93,6 @@ namespace DotNetNuke.Entities.Portals
                 // PortalLocalization is optional.
             }
             portal.AdministratorRoleName = RoleName(portal.AdministratorRoleId) ?? "Administrators";
-            portal.RegisteredRoleName = RoleName(portal.RegisteredRoleId) ?? "Registered Users";
             DataCache.SetCache(key, portal, TimeSpan.FromMinutes(20));
             return portal;
         }
@@ -140,27 +104,8 @@ namespace DotNetNuke.Entities.Portals
         }
     }
 
-    public interface IPortalAliasController
+    public class PortalAliasController
     {
-        PortalAliasInfo GetPortalAlias(string alias);
-        IEnumerable<PortalAliasInfo> GetPortalAliasesByPortalId(int portalId);
-    }
-
-    public class PortalAliasController : ServiceLocator<IPortalAliasController, PortalAliasController>, IPortalAliasController
-    {
-        /// <summary>The alias row whose HTTPAlias equals alias (case-insensitive); null when none.</summary>
-        public PortalAliasInfo GetPortalAlias(string alias)
-        {
-            if (string.IsNullOrEmpty(alias)) return null;
-            DataRow row = HostData.Row("SELECT * FROM {PortalAlias} WHERE LOWER(HTTPAlias) = @HTTPAlias", "@HTTPAlias", alias.ToLowerInvariant());
-            return row == null ? null : PortalAliasInfo.FromRow(row);
-        }
-
-        public IEnumerable<PortalAliasInfo> GetPortalAliasesByPortalId(int portalId)
-        {
-            return HostData.List(PortalAliasInfo.FromRow, "SELECT * FROM {PortalAlias} WHERE PortalID = @PortalID ORDER BY PortalAliasID", "@PortalID", portalId);
-        }
-
         /// <summary>
         /// The alias that best matches a request URL's host and path: the longest HTTPAlias that equals
         /// "host/path..." up to a segment boundary.

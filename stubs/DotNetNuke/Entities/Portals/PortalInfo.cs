@@ -11,31 +11,18 @@ namespace DotNetNuke.Entities.Portals
     {
         public PortalInfo()
         {
-            PortalID = -1;
-            AdministratorId = -1;
-            AdministratorRoleId = -1;
-            RegisteredRoleId = -1;
-            HomeTabId = -1;
-            LoginTabId = -1;
-            UserTabId = -1;
             DefaultLanguage = "en-US";
             HomeDirectory = "Portals/0";
         }
 
         public int PortalID { get; set; }
         public string PortalName { get; set; }
-        public string Description { get; set; }
-        public string Email { get; set; }
         public Guid GUID { get; set; }
         public string DefaultLanguage { get; set; }
         public string CultureCode { get; set; }
         public int AdministratorId { get; set; }
         public int AdministratorRoleId { get; set; }
         public string AdministratorRoleName { get; set; }
-        public int RegisteredRoleId { get; set; }
-        public string RegisteredRoleName { get; set; }
-        public int HomeTabId { get; set; }
-        public int LoginTabId { get; set; }
         public int UserTabId { get; set; }
 
         /// <summary>The portal's folder relative to the site root, as stored: "Portals/0".</summary>
@@ -57,8 +44,6 @@ namespace DotNetNuke.Entities.Portals
             var portal = new PortalInfo();
             portal.PortalID = HostData.Int(row, "PortalID");
             portal.PortalName = HostData.Str(row, "PortalName");
-            portal.Description = HostData.Str(row, "Description");
-            portal.Email = HostData.Str(row, "Email");
             portal.GUID = HostData.Guid(row, "GUID");
             string language = HostData.Str(row, "DefaultLanguage");
             if (language != string.Empty) portal.DefaultLanguage = language;
@@ -66,9 +51,6 @@ namespace DotNetNuke.Entities.Portals
             if (portal.CultureCode == string.Empty) portal.CultureCode = portal.DefaultLanguage;
             portal.AdministratorId = HostData.Int(row, "AdministratorId");
             portal.AdministratorRoleId = HostData.Int(row, "AdministratorRoleId");
-            portal.RegisteredRoleId = HostData.Int(row, "RegisteredRoleId");
-            portal.HomeTabId = HostData.Int(row, "HomeTabId");
-            portal.LoginTabId = HostData.Int(row, "LoginTabId");
             portal.UserTabId = HostData.Int(row, "UserTabId");
             string home = HostData.Str(row, "HomeDirectory");
             portal.HomeDirectory = home != string.Empty ? home : "Portals/" + portal.PortalID;
@@ -78,27 +60,15 @@ namespace DotNetNuke.Entities.Portals
 
     public class PortalAliasInfo
     {
-        public PortalAliasInfo()
-        {
-            PortalAliasID = -1;
-            PortalID = -1;
-        }
-
-        public int PortalAliasID { get; set; }
         public int PortalID { get; set; }
         public string HTTPAlias { get; set; }
-        public string CultureCode { get; set; }
-        public bool IsPrimary { get; set; }
 
         internal static PortalAliasInfo FromRow(DataRow row)
         {
             return new PortalAliasInfo
             {
-                PortalAliasID = HostData.Int(row, "PortalAliasID"),
                 PortalID = HostData.Int(row, "PortalID"),
-                HTTPAlias = HostData.Str(row, "HTTPAlias"),
-                CultureCode = HostData.Str(row, "CultureCode"),
-                IsPrimary = HostData.Bool(row, "IsPrimary")
+                HTTPAlias = HostData.Str(row, "HTTPAlias")
             };
         }
     }

@@ -12,24 +12,14 @@ namespace DotNetNuke.Entities.Portals
         public PortalSettings()
         {
             PortalId = -1;
-            AdministratorId = -1;
-            AdministratorRoleId = -1;
-            RegisteredRoleId = -1;
-            HomeTabId = -1;
-            LoginTabId = -1;
             UserTabId = -1;
             DefaultLanguage = "en-US";
             CultureCode = "en-US";
             HomeDirectory = Globals.ApplicationPath + "/Portals/0/";
             HomeDirectoryMapPath = new PortalInfo().HomeDirectoryMapPath;
             AdministratorRoleName = "Administrators";
-            RegisteredRoleName = "Registered Users";
             ActiveTab = new TabInfo();
             TimeZone = TimeZoneInfo.Local;
-        }
-
-        public PortalSettings(int portalId) : this(-1, portalId)
-        {
         }
 
         /// <summary>Settings of portal portalId with tab tabId active; unknown ids keep the defaults.</summary>
@@ -60,18 +50,10 @@ namespace DotNetNuke.Entities.Portals
         {
             PortalId = portal.PortalID;
             PortalName = portal.PortalName;
-            Description = portal.Description;
-            Email = portal.Email;
             GUID = portal.GUID;
             DefaultLanguage = portal.DefaultLanguage;
             CultureCode = string.IsNullOrEmpty(portal.CultureCode) ? portal.DefaultLanguage : portal.CultureCode;
-            AdministratorId = portal.AdministratorId;
-            AdministratorRoleId = portal.AdministratorRoleId;
             if (!string.IsNullOrEmpty(portal.AdministratorRoleName)) AdministratorRoleName = portal.AdministratorRoleName;
-            RegisteredRoleId = portal.RegisteredRoleId;
-            if (!string.IsNullOrEmpty(portal.RegisteredRoleName)) RegisteredRoleName = portal.RegisteredRoleName;
-            HomeTabId = portal.HomeTabId;
-            LoginTabId = portal.LoginTabId;
             UserTabId = portal.UserTabId;
             HomeDirectory = Globals.ApplicationPath + "/" + portal.HomeDirectory.Replace('\\', '/').Trim('/') + "/";
             HomeDirectoryMapPath = portal.HomeDirectoryMapPath;
@@ -95,18 +77,10 @@ namespace DotNetNuke.Entities.Portals
 
         public int PortalId { get; set; }
         public string PortalName { get; set; }
-        public string Description { get; set; }
-        public string Email { get; set; }
         public Guid GUID { get; set; }
         public string DefaultLanguage { get; set; }
         public string CultureCode { get; set; }
-        public int AdministratorId { get; set; }
-        public int AdministratorRoleId { get; set; }
         public string AdministratorRoleName { get; set; }
-        public int RegisteredRoleId { get; set; }
-        public string RegisteredRoleName { get; set; }
-        public int HomeTabId { get; set; }
-        public int LoginTabId { get; set; }
         public int UserTabId { get; set; }
 
         /// <summary>The portal folder as a URL path with a trailing slash: "/Portals/0/".</summary>
@@ -118,7 +92,5 @@ namespace DotNetNuke.Entities.Portals
         public TimeZoneInfo TimeZone { get; set; }
         public PortalAliasInfo PortalAlias { get; set; }
         public TabInfo ActiveTab { get; set; }
-
-        public bool EnablePopUps { get { return false; } }
     }
 }

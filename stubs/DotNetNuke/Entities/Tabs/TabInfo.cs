@@ -1,7 +1,6 @@
 // Stand-in for DotNetNuke (DNN host): TabInfo and TabController over the Tabs table, written from the module's calls.
 using System;
 using System.Data;
-using DotNetNuke.Common;
 using DotNetNuke.Common.Utilities;
 using DotNetNuke.Data;
 
@@ -14,29 +13,12 @@ namespace DotNetNuke.Entities.Tabs
         public TabInfo()
         {
             TabID = -1;
-            PortalID = -1;
-            ParentId = -1;
             TabName = string.Empty;
-            TabPath = string.Empty;
         }
 
         public int TabID { get; set; }
         public int PortalID { get; set; }
-        public int ParentId { get; set; }
-        public int TabOrder { get; set; }
         public string TabName { get; set; }
-        public string Title { get; set; }
-        public string Description { get; set; }
-        public string TabPath { get; set; }
-        public string CultureCode { get; set; }
-        public bool IsVisible { get; set; }
-        public bool IsDeleted { get; set; }
-
-        /// <summary>The tab's plain URL, "{ApplicationPath}/Default.aspx?tabid=N".</summary>
-        public string FullUrl
-        {
-            get { return Globals.NavigateURL(TabID); }
-        }
 
         internal static TabInfo FromRow(DataRow row)
         {
@@ -44,15 +26,7 @@ namespace DotNetNuke.Entities.Tabs
             {
                 TabID = HostData.Int(row, "TabID"),
                 PortalID = HostData.Int(row, "PortalID"),
-                ParentId = HostData.Int(row, "ParentId"),
-                TabOrder = HostData.Int(row, "TabOrder", 0),
-                TabName = HostData.Str(row, "TabName"),
-                Title = HostData.Str(row, "Title"),
-                Description = HostData.Str(row, "Description"),
-                TabPath = HostData.Str(row, "TabPath"),
-                CultureCode = HostData.Str(row, "CultureCode"),
-                IsVisible = HostData.Bool(row, "IsVisible"),
-                IsDeleted = HostData.Bool(row, "IsDeleted")
+                TabName = HostData.Str(row, "TabName")
             };
         }
     }
@@ -76,17 +50,6 @@ namespace DotNetNuke.Entities.Tabs
             }
             if (portalId > -1 && tab.PortalID > -1 && tab.PortalID != portalId) return null;
             return tab;
-        }
-
-        public TabInfo GetTab(int tabId, int portalId)
-        {
-            return GetTab(tabId, portalId, false);
-        }
-
-        public TabInfo GetTabByName(string tabName, int portalId)
-        {
-            DataRow row = HostData.Row("SELECT * FROM {Tabs} WHERE TabName = @TabName AND PortalID = @PortalID AND IsDeleted = 0", "@TabName", tabName, "@PortalID", portalId);
-            return row == null ? null : TabInfo.FromRow(row);
         }
     }
 }

@@ -13,17 +13,13 @@ namespace DotNetNuke.Entities.Users
     public class UserInfo
     {
         private string[] _roles;
-        private UserProfile _profile;
 
         public UserInfo()
         {
             UserID = -1;
             PortalID = -1;
-            AffiliateID = -1;
             Username = string.Empty;
             DisplayName = string.Empty;
-            FirstName = string.Empty;
-            LastName = string.Empty;
             Email = string.Empty;
         }
 
@@ -31,19 +27,9 @@ namespace DotNetNuke.Entities.Users
         public int PortalID { get; set; }
         public string Username { get; set; }
         public string DisplayName { get; set; }
-        public string FirstName { get; set; }
-        public string LastName { get; set; }
         public string Email { get; set; }
         public bool IsSuperUser { get; set; }
         public bool IsDeleted { get; set; }
-        public int AffiliateID { get; set; }
-        public DateTime CreatedOnDate { get; set; }
-        public DateTime LastModifiedOnDate { get; set; }
-
-        public string FullName
-        {
-            get { return (FirstName + " " + LastName).Trim(); }
-        }
 
         /// <summary>Names of the user's roles in its portal (UserRoles joined to Roles), read on first use.</summary>
         public string[] Roles
@@ -58,7 +44,6 @@ namespace DotNetNuke.Entities.Users
                 }
                 return _roles;
             }
-            set { _roles = value; }
         }
 
         /// <summary>True for the administrators role when the user is a superuser, for "All Users",
@@ -83,31 +68,16 @@ namespace DotNetNuke.Entities.Users
             }
         }
 
-        public UserProfile Profile
-        {
-            get
-            {
-                if (_profile == null) _profile = UserProfile.Load(this);
-                return _profile;
-            }
-            set { _profile = value; }
-        }
-
         internal static UserInfo FromRow(DataRow row, int portalId)
         {
             var user = new UserInfo();
             user.UserID = HostData.Int(row, "UserID");
             user.PortalID = row.Table.Columns.Contains("PortalId") && row["PortalId"] != DBNull.Value ? Convert.ToInt32(row["PortalId"]) : portalId;
             user.Username = HostData.Str(row, "Username");
-            user.FirstName = HostData.Str(row, "FirstName");
-            user.LastName = HostData.Str(row, "LastName");
             user.DisplayName = HostData.Str(row, "DisplayName");
             user.Email = HostData.Str(row, "Email");
             user.IsSuperUser = HostData.Bool(row, "IsSuperUser");
             user.IsDeleted = HostData.Bool(row, "IsDeleted");
-            user.AffiliateID = HostData.Int(row, "AffiliateId");
-            user.CreatedOnDate = HostData.Date(row, "CreatedOnDate");
-            user.LastModifiedOnDate = HostData.Date(row, "LastModifiedOnDate");
             return user;
         }
     }

@@ -21,8 +21,6 @@ namespace DotNetNuke.Framework.Providers
             }
         }
 
-        public string Name { get { return _attributes["name"]; } }
-        public string Type { get { return _attributes["type"]; } }
         public NameValueCollection Attributes { get { return _attributes; } }
     }
 

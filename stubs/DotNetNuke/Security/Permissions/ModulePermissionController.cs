@@ -4,30 +4,16 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using DotNetNuke.Common;
 using DotNetNuke.Data;
-using DotNetNuke.Entities.Modules;
 using DotNetNuke.Entities.Users;
 
 namespace DotNetNuke.Security.Permissions
 {
-    [Serializable]
-    public class PermissionInfo
-    {
-        public int PermissionID { get; set; }
-        public string PermissionCode { get; set; }
-        public string PermissionKey { get; set; }
-        public string PermissionName { get; set; }
-        public int ModuleDefID { get; set; }
-    }
-
     /// <summary>One grant or denial of a permission key to a role (RoleID, -1 all users, -3 anonymous) or a user.</summary>
     [Serializable]
-    public class ModulePermissionInfo : PermissionInfo
+    public class ModulePermissionInfo
     {
-        public int ModulePermissionID { get; set; }
-        public int ModuleID { get; set; }
-        public int PortalID { get; set; }
+        public string PermissionKey { get; set; }
         public int RoleID { get; set; }
         public string RoleName { get; set; }
         public int UserID { get; set; }
@@ -35,25 +21,14 @@ namespace DotNetNuke.Security.Permissions
 
         internal static ModulePermissionInfo FromRow(DataRow row)
         {
-            var permission = new ModulePermissionInfo
+            return new ModulePermissionInfo
             {
-                ModulePermissionID = HostData.Int(row, "ModulePermissionID"),
-                ModuleID = HostData.Int(row, "ModuleID"),
-                PortalID = HostData.Int(row, "PortalID"),
-                PermissionID = HostData.Int(row, "PermissionID"),
-                PermissionCode = HostData.Str(row, "PermissionCode"),
                 PermissionKey = HostData.Str(row, "PermissionKey"),
-                PermissionName = HostData.Str(row, "PermissionName"),
-                ModuleDefID = HostData.Int(row, "ModuleDefID"),
                 RoleID = HostData.Int(row, "RoleID", int.MinValue),
                 RoleName = HostData.Str(row, "RoleName"),
                 UserID = HostData.Int(row, "UserID"),
                 AllowAccess = HostData.Bool(row, "AllowAccess")
             };
-            if (permission.RoleID == int.MinValue) permission.RoleID = -4;
-            if (permission.RoleID == -1) permission.RoleName = Globals.glbRoleAllUsersName;
-            if (permission.RoleID == -3) permission.RoleName = Globals.glbRoleUnauthUserName;
-            return permission;
         }
     }
 
@@ -67,12 +42,6 @@ namespace DotNetNuke.Security.Permissions
         public ModulePermissionCollection(IEnumerable<ModulePermissionInfo> permissions) : base(permissions)
         {
         }
-
-        /// <summary>The permission rows of one key ("VIEW", "EDIT", ...).</summary>
-        public List<ModulePermissionInfo> ToList(string permissionKey)
-        {
-            return this.Where(p => string.Equals(p.PermissionKey, permissionKey, StringComparison.OrdinalIgnoreCase)).ToList();
-        }
     }
 
     public class ModulePermissionController
@@ -83,12 +52,8 @@ namespace DotNetNuke.Security.Permissions
         /// </summary>
         public static bool HasModulePermission(ModulePermissionCollection modulePermissions, string permissionKey)
         {
-            return HasModulePermission(modulePermissions, permissionKey, UserController.GetCurrentUserInfo());
-        }
-
-        internal static bool HasModulePermission(ModulePermissionCollection modulePermissions, string permissionKey, UserInfo user)
-        {
-            if (user != null && user.IsSuperUser) return true;
+            UserInfo user = UserController.GetCurrentUserInfo();
+            if (user.IsSuperUser) return true;
             if (modulePermissions == null || string.IsNullOrEmpty(permissionKey)) return false;
             var keys = permissionKey.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(k => k.Trim());
             bool granted = false;
@@ -104,29 +69,11 @@ namespace DotNetNuke.Security.Permissions
 
         private static bool Applies(ModulePermissionInfo permission, UserInfo user)
         {
-            int userId = user == null ? -1 : user.UserID;
+            int userId = user.UserID;
             if (permission.UserID > -1) return permission.UserID == userId && userId > -1;
             if (permission.RoleID == -1) return true;
             if (permission.RoleID == -3) return userId < 0;
-            return user != null && !string.IsNullOrEmpty(permission.RoleName) && user.IsInRole(permission.RoleName);
-        }
-
-        public static bool CanViewModule(ModuleInfo module)
-        {
-            return module != null && HasModulePermission(module.ModulePermissions, "VIEW");
-        }
-
-        /// <summary>True for superusers, portal administrators and holders of the module's EDIT permission.</summary>
-        public static bool CanEditModuleContent(ModuleInfo module)
-        {
-            if (module == null) return false;
-            UserInfo user = UserController.GetCurrentUserInfo();
-            return user.IsSuperUser || user.IsAdmin || HasModulePermission(module.ModulePermissions, "EDIT", user);
-        }
-
-        public static bool CanAdminModule(ModuleInfo module)
-        {
-            return CanEditModuleContent(module);
+            return !string.IsNullOrEmpty(permission.RoleName) && user.IsInRole(permission.RoleName);
         }
 
         /// <summary>The ModulePermission rows of a module with their Permission and role names.</summary>
@@ -136,7 +83,7 @@ namespace DotNetNuke.Security.Permissions
             try
             {
                 return new ModulePermissionCollection(HostData.List(ModulePermissionInfo.FromRow,
-                    "SELECT mp.*, p.PermissionCode, p.PermissionKey, p.PermissionName, p.ModuleDefID, r.RoleName FROM {ModulePermission} mp " +
+                    "SELECT mp.*, p.PermissionKey, r.RoleName FROM {ModulePermission} mp " +
                     "INNER JOIN {Permission} p ON p.PermissionID = mp.PermissionID " +
                     "LEFT OUTER JOIN {Roles} r ON r.RoleID = mp.RoleID " +
                     "WHERE mp.ModuleID = @ModuleID", "@ModuleID", moduleId));

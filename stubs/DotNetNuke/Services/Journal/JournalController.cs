@@ -86,8 +86,6 @@ namespace DotNetNuke.Services.Journal
             {
                 XmlNode body = item.JournalXML.DocumentElement.SelectSingleNode("body");
                 if (body != null) item.Body = body.InnerText;
-                item.CurrentUserLikes = currentUserId > 0 &&
-                    item.JournalXML.DocumentElement.SelectSingleNode("likes/like[@UserId='" + currentUserId + "']") != null;
             }
             return item;
         }

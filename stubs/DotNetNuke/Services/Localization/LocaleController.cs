@@ -8,11 +8,8 @@ namespace DotNetNuke.Services.Localization
 {
     public class Locale
     {
-        public int LanguageId { get; set; }
         /// <summary>Culture code, e.g. "en-US".</summary>
         public string Code { get; set; }
-        public string Text { get; set; }
-        public string Fallback { get; set; }
     }
 
     public class LocaleController
@@ -22,18 +19,12 @@ namespace DotNetNuke.Services.Localization
         {
             var locales = new Dictionary<string, Locale>(StringComparer.OrdinalIgnoreCase);
             DataTable rows = portalID < 0
-                ? HostData.Table("SELECT L.LanguageID, L.CultureCode, L.CultureName, L.FallbackCulture FROM {Languages} L")
-                : HostData.Table("SELECT L.LanguageID, L.CultureCode, L.CultureName, L.FallbackCulture FROM {Languages} L INNER JOIN {PortalLanguages} PL ON PL.LanguageID = L.LanguageID WHERE PL.PortalID = @PortalID",
+                ? HostData.Table("SELECT L.CultureCode FROM {Languages} L")
+                : HostData.Table("SELECT L.CultureCode FROM {Languages} L INNER JOIN {PortalLanguages} PL ON PL.LanguageID = L.LanguageID WHERE PL.PortalID = @PortalID",
                     "@PortalID", portalID);
             foreach (DataRow row in rows.Rows)
             {
-                var locale = new Locale
-                {
-                    LanguageId = HostData.Int(row, "LanguageID"),
-                    Code = HostData.Str(row, "CultureCode"),
-                    Text = HostData.Str(row, "CultureName"),
-                    Fallback = HostData.Str(row, "FallbackCulture")
-                };
+                var locale = new Locale { Code = HostData.Str(row, "CultureCode") };
                 locales[locale.Code] = locale;
             }
             return locales;

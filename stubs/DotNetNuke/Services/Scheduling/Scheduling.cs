@@ -1,6 +1,6 @@
 // Stand-in for DotNetNuke (DNN host): the scheduler's ScheduleItem, ScheduleHistoryItem, SchedulerClient and SchedulingProvider, written from the module's calls.
 // Schedules are rows of DNN's Schedule table, runs are rows of ScheduleHistory. There is no timer: the host runs
-// a job once with SchedulingProvider.Instance().RunScheduleItemNow(item) or Scheduler.RunOnce(typeFullName).
+// a job once with Scheduler.RunOnce(typeFullName).
 using System;
 using System.Data;
 using System.Linq;
@@ -73,25 +73,16 @@ namespace DotNetNuke.Services.Scheduling
     {
         public ScheduleHistoryItem ScheduleHistoryItem { get; set; }
 
-        /// <summary>"Started", "Progressing", "Completed" or "Errored".</summary>
-        public string Status { get; private set; }
-
         public abstract void DoWork();
 
+        /// <summary>Reports progress; nothing reads it here.</summary>
         public void Progressing()
         {
-            Status = "Progressing";
-        }
-
-        public void Completed()
-        {
-            Status = "Completed";
         }
 
         /// <summary>Marks the run failed, notes the exception on it and writes it to the event log.</summary>
         public void Errored(ref Exception objException)
         {
-            Status = "Errored";
             if (ScheduleHistoryItem != null)
             {
                 ScheduleHistoryItem.Succeeded = false;
@@ -115,9 +106,6 @@ namespace DotNetNuke.Services.Scheduling
 
         /// <summary>Stores a new schedule and returns its ScheduleID.</summary>
         public abstract int AddSchedule(ScheduleItem scheduleItem);
-
-        /// <summary>Runs the schedule's job once, now, on this thread, recording the run in ScheduleHistory.</summary>
-        public abstract void RunScheduleItemNow(ScheduleItem scheduleItem);
     }
 
     internal class TableSchedulingProvider : SchedulingProvider
@@ -132,11 +120,6 @@ namespace DotNetNuke.Services.Scheduling
                 "@RetainHistoryNum", scheduleItem.RetainHistoryNum, "@Enabled", scheduleItem.Enabled, "@FriendlyName", scheduleItem.FriendlyName);
             scheduleItem.ScheduleID = Convert.ToInt32(id);
             return scheduleItem.ScheduleID;
-        }
-
-        public override void RunScheduleItemNow(ScheduleItem scheduleItem)
-        {
-            Scheduler.Run(scheduleItem);
         }
     }
 
@@ -193,7 +176,6 @@ namespace DotNetNuke.Services.Scheduling
                 var client = (SchedulerClient)Activator.CreateInstance(type, history);
                 client.ScheduleHistoryItem = history;
                 client.DoWork();
-                client.Completed();
             }
             catch (Exception ex)
             {

@@ -10,7 +10,6 @@ namespace DotNetNuke.Entities.Users.Social
 {
     public enum RelationshipStatus
     {
-        None = 0,
         Pending = 1,
         Accepted = 2
     }
@@ -19,28 +18,18 @@ namespace DotNetNuke.Entities.Users.Social
     public enum DefaultRelationshipTypes
     {
         Friends = 1,
-        Followers = 2,
-        CustomList = 3
+        Followers = 2
     }
 
-    /// <summary>One relationship between two users: UserId initiated it towards RelatedUserId.</summary>
+    /// <summary>One relationship between two users: UserId initiated it.</summary>
     [Serializable]
     public class UserRelationship
     {
-        public UserRelationship()
-        {
-            UserRelationshipId = -1;
-        }
-
         public int UserRelationshipId { get; set; }
         public int UserId { get; set; }
-        public int RelatedUserId { get; set; }
         public int RelationshipId { get; set; }
         public RelationshipStatus Status { get; set; }
         public int CreatedByUserID { get; set; }
-        public DateTime CreatedOnDate { get; set; }
-        public int LastModifiedByUserID { get; set; }
-        public DateTime LastModifiedOnDate { get; set; }
 
         internal static UserRelationship FromRow(DataRow row)
         {
@@ -48,13 +37,9 @@ namespace DotNetNuke.Entities.Users.Social
             {
                 UserRelationshipId = HostData.Int(row, "UserRelationshipID"),
                 UserId = HostData.Int(row, "UserID"),
-                RelatedUserId = HostData.Int(row, "RelatedUserID"),
                 RelationshipId = HostData.Int(row, "RelationshipID"),
                 Status = (RelationshipStatus)HostData.Int(row, "Status", 0),
-                CreatedByUserID = HostData.Int(row, "CreatedByUserID"),
-                CreatedOnDate = HostData.Date(row, "CreatedOnDate"),
-                LastModifiedByUserID = HostData.Int(row, "LastModifiedByUserID"),
-                LastModifiedOnDate = HostData.Date(row, "LastModifiedOnDate")
+                CreatedByUserID = HostData.Int(row, "CreatedByUserID")
             };
         }
     }
@@ -66,9 +51,6 @@ namespace DotNetNuke.Entities.Users.Social
 
         /// <summary>The row in which targetUser follows initiatingUser; null when none.</summary>
         UserRelationship GetFollowingRelationship(UserInfo initiatingUser, UserInfo targetUser);
-
-        /// <summary>The row in which initiatingUser follows targetUser; null when none.</summary>
-        UserRelationship GetFollowerRelationship(UserInfo initiatingUser, UserInfo targetUser);
     }
 
     public class RelationshipController : ServiceLocator<IRelationshipController, RelationshipController>, IRelationshipController
@@ -88,12 +70,6 @@ namespace DotNetNuke.Entities.Users.Social
         {
             if (initiatingUser == null || targetUser == null) return null;
             return GetDirected(DefaultRelationshipTypes.Followers, targetUser.UserID, initiatingUser.UserID, initiatingUser);
-        }
-
-        public UserRelationship GetFollowerRelationship(UserInfo initiatingUser, UserInfo targetUser)
-        {
-            if (initiatingUser == null || targetUser == null) return null;
-            return GetDirected(DefaultRelationshipTypes.Followers, initiatingUser.UserID, targetUser.UserID, initiatingUser);
         }
 
         internal static UserRelationship GetDirected(DefaultRelationshipTypes type, int userId, int relatedUserId, UserInfo portalUser)

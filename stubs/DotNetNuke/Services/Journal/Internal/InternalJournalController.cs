@@ -11,13 +11,6 @@ namespace DotNetNuke.Services.Journal.Internal
 {
     public interface IInternalJournalController
     {
-        void SaveComment(CommentInfo comment);
-
-        CommentInfo GetComment(int commentId);
-
-        void DeleteComment(int journalId, int commentId);
-
-        void LikeJournalItem(int journalId, int userId, string displayName);
     }
 
     public class InternalJournalController : ServiceLocator<IInternalJournalController, InternalJournalController>, IInternalJournalController

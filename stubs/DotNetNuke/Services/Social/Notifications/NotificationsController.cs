@@ -13,11 +13,6 @@ namespace DotNetNuke.Services.Social.Notifications
 {
     public class Notification
     {
-        public Notification()
-        {
-            NotificationID = -1;
-        }
-
         public int NotificationID { get; set; }
         public int NotificationTypeID { get; set; }
         public string To { get; set; }

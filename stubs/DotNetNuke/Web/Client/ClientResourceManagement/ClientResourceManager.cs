@@ -44,11 +44,6 @@ namespace DotNetNuke.Web.Client.ClientResourceManagement
         public const string DefaultScriptProvider = "DnnPageHeaderProvider";
         public const string DefaultCssProvider = "DnnPageHeaderProvider";
 
-        public static void RegisterScript(Page page, string filePath)
-        {
-            RegisterScript(page, filePath, (int)FileOrder.Js.DefaultPriority);
-        }
-
         public static void RegisterScript(Page page, string filePath, int priority)
         {
             RegisterScript(page, filePath, priority, DefaultScriptProvider);
