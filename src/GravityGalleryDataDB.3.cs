@@ -409,6 +409,7 @@ FROM               " + dbOwner + @"LanraVexGallery_Media AS m
                    m.CreatedByDate, 
                    m.UpdatedByUserID, 
                    m.UpdatedByDate,
+                   m.PictureID, m.UploaderUserID, m.FileName, m.ThumbUrl, m.ShortEmbedUrl, m.ViewerThumb, m.Info, m.StartupImage, m.HiResVersion, m.JournalId, m.RatingCount, m.RatingValue, m.DateUploaded,
 	               g.Title AS 'GalleryTitle', 
 
                    (SELECT COUNT(*) AS Expr1 FROM " + dbOwner + @"LanraVexGallery_Media_Rates WHERE " + (!isAdmin ? "Active = 1 AND" : "") + @" (MediaID = m.ID)) AS NumberOfRates, 
@@ -418,10 +419,10 @@ FROM               " + dbOwner + @"LanraVexGallery_Media AS m
                    (SELECT NotificationViewed FROM " + dbOwner + @"LanraVexGallery_News WHERE (UserID = @UserID) AND (MediaID = m.ID)) AS NotificationViewed,
                    
 				   (SELECT TOP 1 Rate FROM " + dbOwner + @"LanraVexGallery_Media_Rates WHERE (" + (!isAdmin ? "Active = 1 AND" : "") + @" MediaID = m.ID) AND (UserID = @UserID)) AS RateValue,
-				   (SELECT TOP 1 DATEDIFF(s, '19700101', ISNULL(CreatedByDate,0))*1000 FROM " + dbOwner + @"LanraVexGallery_Media_Comments WHERE " + (!isAdmin ? "Active = 1 AND" : "") + @" (MediaID = m.ID) order by ID desc) AS CommentLastDate,
-				   (SELECT TOP 1 DATEDIFF(s, '19700101', ISNULL(CreatedByDate,0))*1000 FROM " + dbOwner + @"LanraVexGallery_Media_Favorites WHERE (MediaID = m.ID)  AND (UserID = @UserID) order by ID desc) AS FavoriteLastDate,
-				   (SELECT TOP 1 DATEDIFF(s, '19700101', ISNULL(CreatedByDate,0))*1000 FROM " + dbOwner + @"LanraVexGallery_Media_Views WHERE (MediaID = m.ID) AND (UserID = @UserID) order by ID desc) AS ViewLastDate,
-				   ISNULL((SELECT TOP 1 Rate FROM " + dbOwner + @"LanraVexGallery_Media_Rates WHERE (" + (!isAdmin ? "Active = 1 AND" : "") + " MediaID = m.ID) AND (UserID = @UserID)),-1) * DATEDIFF(s, '19700101', ISNULL((SELECT TOP 1 CreatedByDate FROM " + dbOwner + @"LanraVexGallery_Media_Rates WHERE (" + (!isAdmin ? "Active = 1 AND" : "") + @" MediaID = m.ID) AND (UserID = @UserID)),0)) AS RateLastDate,
+				   (SELECT TOP 1 DATEDIFF_BIG(s, '19700101', ISNULL(CreatedByDate,0))*1000 FROM " + dbOwner + @"LanraVexGallery_Media_Comments WHERE " + (!isAdmin ? "Active = 1 AND" : "") + @" (MediaID = m.ID) order by ID desc) AS CommentLastDate,
+				   (SELECT TOP 1 DATEDIFF_BIG(s, '19700101', ISNULL(CreatedByDate,0))*1000 FROM " + dbOwner + @"LanraVexGallery_Media_Favorites WHERE (MediaID = m.ID)  AND (UserID = @UserID) order by ID desc) AS FavoriteLastDate,
+				   (SELECT TOP 1 DATEDIFF_BIG(s, '19700101', ISNULL(CreatedByDate,0))*1000 FROM " + dbOwner + @"LanraVexGallery_Media_Views WHERE (MediaID = m.ID) AND (UserID = @UserID) order by ID desc) AS ViewLastDate,
+				   ISNULL((SELECT TOP 1 Rate FROM " + dbOwner + @"LanraVexGallery_Media_Rates WHERE (" + (!isAdmin ? "Active = 1 AND" : "") + " MediaID = m.ID) AND (UserID = @UserID)),-1) * DATEDIFF_BIG(s, '19700101', ISNULL((SELECT TOP 1 CreatedByDate FROM " + dbOwner + @"LanraVexGallery_Media_Rates WHERE (" + (!isAdmin ? "Active = 1 AND" : "") + @" MediaID = m.ID) AND (UserID = @UserID)),0)) AS RateLastDate,
 
                    thumb.ID AS MediaThumbnailID, CAST(ISNULL(thumb.Width, 0) * 10000 + ISNULL(thumb.Height,0) AS int) AS MediaThumbnailDimension, thumb.ListItemThumbnail AS MediaThumbnailPath,
                    purl.ID AS MediaPreviewURLID, CAST(ISNULL(purl.Width, 0) * 10000 + ISNULL(purl.Height,0) AS int) AS MediaPreviewURLDimension, purl.ListItemThumbnail AS MediaPreviewURLPath,
@@ -489,6 +490,7 @@ FROM               " + dbOwner + @"LanraVexGallery_Media AS m
                    LEFT OUTER JOIN " + dbOwner + @"LanraVexGallery_Media_Thumbnails AS p ON m.ID = p.MediaID AND p.LocalResourceFile = @localCode
 				   WHERE    mg.ModuleID = @ModuleID " + mediaCondition + @"
                    GROUP BY m.ID, m.Title, m.Description, m.MediaType, m.URL, m.Source, m.GalleryID, m.Position, m.Active, m.[Views], m.NewsExpiryDate, m.CreatedByUserID, m.CreatedByDNNUserID, m.CreatedByDate, 
+                   m.PictureID, m.UploaderUserID, m.FileName, m.ThumbUrl, m.ShortEmbedUrl, m.ViewerThumb, m.Info, m.StartupImage, m.HiResVersion, m.JournalId, m.RatingCount, m.RatingValue, m.DateUploaded,
                    m.UpdatedByUserID, m.UpdatedByDate, g.Title, thumb.ID, thumb.ListItemThumbnail, purl.ID, purl.ListItemThumbnail, small.ID, small.ListItemThumbnail, medium.ID, medium.ListItemThumbnail, large.ID, large.ListItemThumbnail, original.ID, original.ListItemThumbnail, 
                    thumb.Width, thumb.Height, purl.Width,  purl.Height, small.Width, small.Height, medium.Width, medium.Height, large.Width, large.Height, original.Width, original.Height, 
                    
@@ -509,7 +511,7 @@ FROM               " + dbOwner + @"LanraVexGallery_Media AS m
                                        Enum.GetName(typeof(ListItemsSortingTypes), ListItemsSortingTypes.Position) + " " + Enum.GetName(typeof(SortingDirectionTypes), ggs.ListItemsSortingDirection) + " "
                   : Enum.GetName(typeof(ListItemsSortingTypes), ggs.ListItemsSorting) + " " + Enum.GetName(typeof(SortingDirectionTypes), ggs.ListItemsSortingDirection) + @", m.ID DESC") + @"
 
-                   OFFSET @ETag ROWS FETCH NEXT @AllGalleries ROWS ONLY                   
+                   OFFSET @ETag ROWS FETCH NEXT 500 ROWS ONLY                   
                    
 
                    " + (checkNews ? @";
@@ -574,7 +576,7 @@ FROM               " + dbOwner + @"LanraVexGallery_Media AS m
                 SqlCommand cmd = new SqlCommand(sql, cn);
 
                 // The parameters mirror the gallery version, minus @GalleryID, which this query
-                // does not use. @ETag and @AllGalleries feed OFFSET and FETCH NEXT.
+                // does not use. @ETag feeds OFFSET.
                 cmd.Parameters.Add("@localCode", System.Data.SqlDbType.NVarChar, 20).Value = localCode;
                 cmd.Parameters.Add("@UserID", System.Data.SqlDbType.Int).Value = UserID;
                 cmd.Parameters.Add("@userDNNID", System.Data.SqlDbType.Int).Value = userDNNID;

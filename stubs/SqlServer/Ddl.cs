@@ -32,7 +32,7 @@ namespace SqlServerStandIn
             int j = 1; bool alter = w == "ALTER";
             if (t.Count > j + 1 && t[j].Is("OR") && t[j + 1].Is("ALTER")) { j += 2; alter = true; }
             if (t.Count <= j) throw Syntax(null);
-            var what = t[j].Upper;
+            var what = t[j].Upper; Cov.Hit("ddl:" + w + " " + what);
             switch (what)
             {
                 case "TABLE":
@@ -123,7 +123,7 @@ namespace SqlServerStandIn
                 if (part.Count == 0) continue;
                 int i = 0;
                 if (part[0].Is("CONSTRAINT")) i = 2;
-                var k = part[i];
+                var k = part[i]; Cov.Hit("ctpart:" + (i > 0 ? "CONSTRAINT " : "") + (k.Is("PRIMARY") || k.Is("UNIQUE") || k.Is("FOREIGN") || k.Is("CHECK") || k.Is("INDEX") ? k.S : "col"));
                 if (k.Is("PRIMARY") || k.Is("UNIQUE"))
                 {
                     int g = part.FindIndex(i, x => x.K == T.LP); if (g < 0) throw Syntax(k);
@@ -134,6 +134,7 @@ namespace SqlServerStandIn
                 if (k.Is("FOREIGN") || k.Is("CHECK") || k.Is("INDEX")) continue;
                 var c = new ColInfo { Name = k.S }; i++;
                 var sb = new StringBuilder(Q(c.Name));
+                if (i < part.Count && part[i].Is("AS")) Cov.Hit("computed");
                 if (i < part.Count && part[i].Is("AS"))
                 {
                     var expr = part.GetRange(i + 1, part.Count - i - 1).TakeWhile(x => !x.Is("PERSISTED")).ToList();
@@ -146,7 +147,7 @@ namespace SqlServerStandIn
                 string dflt = null; bool notNull = false, colPk = false;
                 while (i < part.Count)
                 {
-                    var x = part[i];
+                    var x = part[i]; Cov.Hit("ctopt:" + x.S.ToUpperInvariant() + (x.Is("DEFAULT") && i + 1 < part.Count ? " " + part[i + 1].K : ""));
                     if (x.Is("IDENTITY"))
                     {
                         c.Identity = true; i++;
@@ -204,6 +205,7 @@ namespace SqlServerStandIn
             if (pk != null) foreach (var n in pk) { var c = o.Col(n); if (c != null) c.Nullable = false; }
             string sql = "CREATE " + (temp ? "TEMP " : "") + "TABLE " + Q(name) + " (" + string.Join(", ", cols.Concat(cons)) + ")";
             e.Run(sql, sc);
+            if (seed != 1) Cov.Hit("seed");
             if (seed != 1 && !temp) e.Run("INSERT INTO sqlite_sequence (name, seq) VALUES (@n, @s)", null, Engine.P("@n", name), Engine.P("@s", seed - 1));
             e.AddObject(o, !temp);
             return o;
@@ -214,6 +216,8 @@ namespace SqlServerStandIn
             var t = d.Toks; var e = sc.E; int i = j + 1;
             string name = Name(t, ref i);
             List<string> colNames = null;
+            if (i < t.Count && t[i].K == T.LP) Cov.Hit("viewcols");
+            if (i < t.Count && t[i].Is("WITH")) Cov.Hit("viewwith");
             if (i < t.Count && t[i].K == T.LP) { int c = Close(t, i); colNames = t.GetRange(i + 1, c - i - 1).Where(x => x.IsIdent).Select(x => x.S).ToList(); i = c + 1; }
             if (i < t.Count && t[i].Is("WITH")) { i++; while (i < t.Count && !t[i].Is("AS")) i++; }
             if (i >= t.Count || !t[i].Is("AS")) throw Syntax(t.ElementAtOrDefault(i));

@@ -259,6 +259,7 @@ namespace SqlServerStandIn
             string After(string prefix) => m.Substring(m.IndexOf(prefix, StringComparison.Ordinal) + prefix.Length).Trim();
             string Last(string s) => s.Contains('.') ? s.Substring(s.LastIndexOf('.') + 1) : s;
             if (Program.Verbose && sql != null) Console.Error.WriteLine("sqlite error: " + m + "\n  in: " + sql);
+            Cov.Hit("maperr:" + (m.Length > 40 ? m.Substring(0, 40) : m));
             if (m.StartsWith("no such table: ")) return new SqlError(208, "Invalid object name '" + Last(After("no such table: ")) + "'.");
             if (m.StartsWith("no such column: ")) return new SqlError(207, "Invalid column name '" + Last(After("no such column: ")) + "'.");
             if (m.StartsWith("no such function: ")) return new SqlError(195, "'" + After("no such function: ") + "' is not a recognized built-in function name.", 15);
@@ -303,6 +304,7 @@ namespace SqlServerStandIn
                         Interp.RunBatch(ps[0].Value as string ?? "", sc);
                         return 0;
                     }
+                    Cov.Hit("rpcname:" + n);
                     if (n.Equals("sp_reset_connection", StringComparison.OrdinalIgnoreCase)) { s.Reset(); return 0; }
                     var args = ps.Where(p => !p.Default).Select(p => (p.Name, (object)Conv.ToSqlite(p.Value), p.Type)).ToList();
                     return Interp.CallProcedure(n, args, sc);

@@ -53,7 +53,7 @@ namespace SqlServerStandIn
             {
                 if (Cur.K == T.Semi) { p++; continue; }
                 if (r.Count == 0 && (Cur.K == T.Word || Cur.K == T.Name) && !Starters.Contains(Cur.S) && !Cur.Is("DECLARE") && (At(p + 1) == null || At(p + 1).K != T.LP) && Cur.S.ToUpperInvariant() != "GO")
-                { r.Add(Exec(false)); continue; }
+                { Cov.Hit("bareexec"); r.Add(Exec(false)); continue; }
                 r.Add(Statement());
             }
             return r;
@@ -135,6 +135,7 @@ namespace SqlServerStandIn
             if (k == null) throw Syntax(null);
             if (k.K == T.LP) { int e = SqlEnd(p); var s = new SqlS { Toks = Slice(p, e) }; p = e; return s; }
             if (k.K != T.Word) throw Syntax(k);
+            Cov.Hit("stmt:" + k.Upper + " " + (At(p + 1)?.S ?? ""));
             switch (k.Upper)
             {
                 case "BEGIN":
@@ -322,6 +323,7 @@ namespace SqlServerStandIn
                     int e = p + 1; if (At(e)?.K == T.Op && At(e).S == "-") e++; e++;
                     d.Default = Slice(p + 1, e); p = e;
                 }
+                if (Cur != null && (Cur.Is("OUTPUT") || Cur.Is("OUT") || Cur.Is("READONLY"))) Cov.Hit("param:" + Cur.S);
                 while (Cur != null && (Cur.Is("OUTPUT") || Cur.Is("OUT") || Cur.Is("READONLY"))) { d.Output = !Cur.Is("READONLY"); p++; }
                 r.Add(d);
                 if (Cur?.K == T.Comma) p++; else break;
@@ -332,7 +334,7 @@ namespace SqlServerStandIn
 
         void SkipWith()
         {
-            if (Cur != null && Cur.Is("WITH")) { p++; while (Cur != null && (Cur.IsIdent || Cur.K == T.Comma) && !Cur.Is("AS")) p++; }
+            if (Cur != null && Cur.Is("WITH")) { Cov.Hit("skipwith"); p++; while (Cur != null && (Cur.IsIdent || Cur.K == T.Comma) && !Cur.Is("AS")) p++; }
         }
 
         /// <summary>Parses CREATE PROCEDURE / FUNCTION text into a routine (body statements parsed too).</summary>
@@ -414,7 +416,7 @@ namespace SqlServerStandIn
                 case IfS i:
                     if (EvalBool(i.Cond, sc)) Exec(i.Then, sc); else if (i.Else != null) Exec(i.Else, sc);
                     break;
-                case WhileS w:
+                case WhileS w: Cov.Hit("while");
                     for (int guard = 0; EvalBool(w.Cond, sc); guard++)
                     {
                         if (guard > 1000000) throw new SqlError(50000, "WHILE loop ran too long.");
@@ -428,7 +430,7 @@ namespace SqlServerStandIn
                 case DeclS d:
                     foreach (var v in d.Vars)
                     {
-                        if (v.Table != null) { DeclareTable(v.Name, v.Table, sc); continue; }
+                        Cov.Hit("declare" + (v.Table != null ? " table" : v.Init != null ? " init" : "")); if (v.Table != null) { DeclareTable(v.Name, v.Table, sc); continue; }
                         var type = SqlType.Parse(string.Concat(v.Type.Select(x => x.S)));
                         if (type == null) throw new SqlError(2715, "Column, parameter, or variable " + v.Name + ": Cannot find data type " + v.Type[0].S + ".");
                         if (sc.Vars.ContainsKey(v.Name)) throw new SqlError(134, "The variable name '" + v.Name + "' has already been declared. Variable names must be unique within a query batch or stored procedure.", 15);
@@ -442,6 +444,7 @@ namespace SqlServerStandIn
                     {
                         var var = sc.Find(st.Var) ?? throw new SqlError(137, "Must declare the scalar variable \"" + st.Var + "\".", 15);
                         var expr = st.Expr;
+                        if (st.Op != "=") Cov.Hit("setop:" + st.Op);
                         if (st.Op != "=")
                         {
                             expr = new List<Tok> { new Tok(T.Var, st.Var), new Tok(T.Op, st.Op.Substring(0, 1)), new Tok(T.LP, "(") };
@@ -456,7 +459,7 @@ namespace SqlServerStandIn
                     sc.Returned = true;
                     break;
                 case DdlS d: Ddl.Run(d, sc); break;
-                case RaiseS r:
+                case RaiseS r: Cov.Hit("raise");
                     {
                         var args = Parser.Split(r.Args.Count > 0 && r.Args[0].K == T.LP ? r.Args.GetRange(1, r.Args.Count - 2) : r.Args);
                         var msg = args.Count > 0 ? Conv.Str(Eval(args[args.Count >= 2 && args[0].Count == 1 && args[0][0].K == T.Num ? 1 : 0], sc).v) : "";
@@ -472,7 +475,7 @@ namespace SqlServerStandIn
         static void SetOption(List<Tok> o, Scope sc)
         {
             if (o.Count == 0) throw new SqlError(102, "Incorrect syntax near 'SET'.", 15);
-            bool on = o[o.Count - 1].Is("ON");
+            bool on = o[o.Count - 1].Is("ON"); Cov.Hit("set:" + o[0].S);
             if (o[0].Is("NOCOUNT")) sc.S.NoCount = on;
             else if (o[0].Is("IDENTITY_INSERT"))
             {
@@ -596,7 +599,7 @@ namespace SqlServerStandIn
 
         static void RunExec(ExecS e, Scope sc)
         {
-            if (e.Dynamic != null) { RunBatch(Conv.Str(Eval(e.Dynamic, sc).v) ?? "", new Scope(sc.S, sc.Sink)); return; }
+            if (e.Dynamic != null) { Cov.Hit("exec:dynamic"); RunBatch(Conv.Str(Eval(e.Dynamic, sc).v) ?? "", new Scope(sc.S, sc.Sink)); return; }
             var args = new List<(string, object, SqlType)>();
             foreach (var a in e.Args)
             {
@@ -604,7 +607,7 @@ namespace SqlServerStandIn
                 if (a.Expr.Count == 1 && a.Expr[0].Is("DEFAULT")) continue;
                 var v = Eval(a.Expr, sc); args.Add((a.Name, v.v, v.t));
             }
-            string name = e.Proc;
+            string name = e.Proc; Cov.Hit("exec:" + name + (e.RetVar != null ? " retvar" : "") + " args" + e.Args.Count);
             if (name.StartsWith("@")) name = Conv.Str(sc.Find(name)?.Value);
             if (name.Equals("sp_executesql", StringComparison.OrdinalIgnoreCase))
             {
@@ -634,6 +637,7 @@ namespace SqlServerStandIn
                 int k = args.FindIndex(a => a.Name != null && a.Name.Equals(d.Name, StringComparison.OrdinalIgnoreCase));
                 if (k < 0 && i < args.Count && args[i].Name == null) k = i;
                 object v;
+                Cov.Hit("bind:" + (k >= 0 ? "arg" : d.Default != null ? "default" : "missing"));
                 if (k >= 0) v = args[k].Value;
                 else if (d.Default != null) v = Eval(d.Default, outer).v;
                 else throw new SqlError(201, "Procedure or function '" + r.Name + "' expects parameter '" + d.Name + "', which was not supplied.");

@@ -106,7 +106,7 @@ namespace SqlServerStandIn
             for (int i = 0; i < cols.Count; i++)
             {
                 I32(0); U16(0x0001 | 0x0008);
-                var t = cols[i].Type;
+                var t = cols[i].Type; Cov.Hit("out:" + t.Kind);
                 switch (t.Kind)
                 {
                     case TK.Int: B(0x26); B(4); break;
@@ -227,7 +227,7 @@ namespace SqlServerStandIn
         /// <summary>Reads TYPE_INFO and the value of one RPC parameter.</summary>
         public void ParamValue(Param p)
         {
-            byte t = U8();
+            byte t = U8(); Cov.Hit("ptype:" + t.ToString("X2") + ":" + (P < b.Length ? b[P] : 0));
             switch (t)
             {
                 case 0x26: case 0x68: case 0x6D: case 0x6F: case 0x6E: case 0x24: case 0x7A: case 0x3C:
@@ -366,7 +366,7 @@ namespace SqlServerStandIn
                     byte[] msg = ReadMessage(out byte type, out bool reset);
                     if (msg == null) return;
                     if (reset) session.Reset();
-                    var w = new TdsWriter();
+                    var w = new TdsWriter(); Cov.Hit("msg:" + type + (reset ? " reset" : ""));
                     switch (type)
                     {
                         case 0x12: PreLogin(w); break;
@@ -442,6 +442,7 @@ namespace SqlServerStandIn
                     name = id == 10 ? "sp_executesql" : "#" + id;
                 }
                 else name = r.Ucs2(nl);
+                Cov.Hit("rpc:" + name);
                 r.U16();
                 var ps = new List<Param>();
                 while (r.More)
@@ -450,7 +451,7 @@ namespace SqlServerStandIn
                     if (b0 == 0x80 || b0 == 0xFF) break;
                     r.P--;
                     var p = new Param { Name = r.Ucs2(r.U8()) };
-                    byte status = r.U8(); p.Output = (status & 1) != 0; p.Default = (status & 2) != 0;
+                    byte status = r.U8(); Cov.Hit("pstatus:" + status); p.Output = (status & 1) != 0; p.Default = (status & 2) != 0;
                     r.ParamValue(p);
                     ps.Add(p);
                 }

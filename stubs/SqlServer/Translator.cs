@@ -157,6 +157,7 @@ namespace SqlServerStandIn
                 {
                     if (x.S.StartsWith("@@"))
                     {
+                        Cov.Hit("var:" + x.S.ToUpperInvariant());
                         switch (x.S.ToUpperInvariant())
                         {
                             case "@@IDENTITY": r.Add(new Tok(T.Var, "@__identity", x.Pos)); continue;
@@ -174,8 +175,14 @@ namespace SqlServerStandIn
                     var v = sc?.Find(x.S);
                     if (v?.Table != null) { r.Add(new Tok(T.Name, v.Table, x.Pos)); continue; }
                 }
+                if (x.K == T.Word && Hints.Contains(x.S) && i > 0) Cov.Hit("hint?:" + x.S + " after " + t[i-1].S);
                 if (x.Is("CURRENT_TIMESTAMP")) { r.Add(new Tok(T.Word, "tsql_getdate")); r.Add(new Tok(T.LP, "(")); r.Add(new Tok(T.RP, ")")); continue; }
                 if ((x.Is("TRUE") || x.Is("FALSE")) && !(i + 1 < t.Count && t[i + 1].K == T.LP)) { r.Add(new Tok(T.Name, x.S, x.Pos)); continue; }
+                if (x.Is("LIMIT")) Cov.Hit("limit");
+                if (x.Is("TRUE") || x.Is("FALSE")) Cov.Hit("truefalse");
+                if (x.K == T.Num && x.S.StartsWith("0x")) Cov.Hit("hex");
+                if (x.K == T.Op) Cov.Hit("op:" + x.S);
+                if (x.K == T.Name && i < t.Count && x.Pos >= 0) { }
                 if (x.Is("LIMIT")) throw Syntax(x.S);
                 if (x.Is("WITH") && i + 2 < t.Count && t[i + 1].K == T.LP && t[i + 2].K == T.Word && Hints.Contains(t[i + 2].S)) { i = SkipGroup(t, i + 1); continue; }
                 if (x.K == T.LP && i > 0 && t[i - 1].IsIdent && i + 1 < t.Count && t[i + 1].K == T.Word && Hints.Contains(t[i + 1].S) && i + 2 < t.Count && (t[i + 2].K == T.RP || t[i + 2].K == T.Comma)) { i = SkipGroup(t, i); continue; }
@@ -622,7 +629,7 @@ namespace SqlServerStandIn
 
         int RwCall(List<N> l, int i)
         {
-            string name = l[i].T.S, U = name.ToUpperInvariant();
+            string name = l[i].T.S, U = name.ToUpperInvariant(); Cov.Hit("fn:" + U + ":" + SplitComma(l[i + 1].G).Count);
             var g = l[i + 1].G;
             if (i > 0 && l[i - 1].Kind(T.Dot))
             {
@@ -835,7 +842,7 @@ namespace SqlServerStandIn
             }
             Apply(l);
             for (int j = 0; j < l.Count; j++) if (l[j].Is("SELECT")) { Check(l, j); RwSelect(l, j); }
-            int u = l.FindLastIndex(x => x.Is("UNION") || x.Is("EXCEPT") || x.Is("INTERSECT"));
+            int u = l.FindLastIndex(x => x.Is("UNION") || x.Is("EXCEPT") || x.Is("INTERSECT")); if (u >= 0) Cov.Hit("setop:" + l[u].T.S);
             int ob = u < 0 ? -1 : l.FindIndex(u, x => x.Is("ORDER"));
             // ORDER BY t.col after a UNION names a column of the result: SQLite wants the bare name.
             for (int i = ob + 2; ob >= 0 && i + 2 < l.Count; i++)
@@ -853,7 +860,8 @@ namespace SqlServerStandIn
                 int a = k; k++;
                 if (k >= l.Count) throw Syntax("TOP");
                 var arg = l[k++]; bool percent = false;
-                if (k < l.Count && l[k].Is("PERCENT")) { percent = true; k++; }
+                if (k < l.Count && l[k].Is("PERCENT")) { Cov.Hit("percent"); percent = true; k++; }
+                if (k + 1 < l.Count && l[k].Is("WITH")) Cov.Hit("ties");
                 if (k + 1 < l.Count && l[k].Is("WITH") && l[k + 1].Is("TIES")) k += 2;
                 l.RemoveRange(a, k - a); k = a;
                 if (!percent) limit = new List<N> { arg };
@@ -896,7 +904,7 @@ namespace SqlServerStandIn
                 }
             }
             if (selEnd < l.Count && l[selEnd].Is("FOR")) selEnd = ForXml(l, j, k, end, selEnd);
-            if (selEnd < l.Count && l[selEnd].Is("OPTION")) { int o = selEnd; l.RemoveRange(o, Math.Min(2, l.Count - o)); }
+            if (selEnd < l.Count && l[selEnd].Is("OPTION")) { Cov.Hit("option"); int o = selEnd; l.RemoveRange(o, Math.Min(2, l.Count - o)); }
             if (limit != null)
             {
                 var lim = new List<N> { N.W("LIMIT") }; lim.AddRange(limit);
@@ -998,7 +1006,7 @@ namespace SqlServerStandIn
             if (f + 2 >= l.Count || !l[f + 1].Is("XML") || !l[f + 2].Is("RAW")) throw new SqlError(50000, "Only FOR XML RAW is supported by the SQL Server stand-in.");
             string tag = "row"; int q = f + 3;
             if (q < l.Count && l[q].IsGroup) { tag = l[q].G.FirstOrDefault()?.T?.S ?? "row"; q++; }
-            bool elements = false;
+            bool elements = false; Cov.Hit("forxml:" + string.Join(" ", l.Skip(f).Take(6).Select(x => x.T?.S ?? "()")));
             while (q < l.Count && (l[q].Kind(T.Comma) || l[q].Is("ELEMENTS") || l[q].Is("TYPE") || l[q].Is("ROOT") || l[q].IsGroup)) { if (l[q].Is("ELEMENTS")) elements = true; q++; }
             var parts = new List<string>();
             foreach (var (a, b) in ItemRanges(l, k, end))
@@ -1026,7 +1034,7 @@ namespace SqlServerStandIn
         void Offset(List<N> l)
         {
             int o = l.FindIndex(x => x.Is("OFFSET"));
-            if (o < 0) return;
+            if (o < 0) return; Cov.Hit("offset");
             int r = l.FindIndex(o, x => x.Is("ROW") || x.Is("ROWS"));
             if (r < 0) throw Syntax("OFFSET");
             var off = l.GetRange(o + 1, r - o - 1);
@@ -1094,6 +1102,7 @@ namespace SqlServerStandIn
                 var src = l[i + 2];
                 int a = i + 3; if (a < l.Count && l[a].Is("AS")) a++;
                 string alias = a < l.Count && l[a].IsIdent ? l[a].T.S : null;
+                Cov.Hit("apply:" + (outer ? "outer " : "cross ") + (src.Kind(T.Name) && applyArgs.ContainsKey(src.T.S) ? "fnargs" : !src.IsGroup || !Correlated(src.G) ? "plain" : "correlated"));
                 if (src.Kind(T.Name) && applyArgs.TryGetValue(src.T.S, out var fargs) && alias != null)
                 {
                     var on = new List<N> { N.W("ON") };

@@ -34,6 +34,7 @@ namespace SqlServerStandIn
             if (p >= 0) { name = s.Substring(0, p).Trim(); args = s.Substring(p + 1).TrimEnd(')', ' '); }
             string[] a = args?.Split(',');
             int A(int i, int d) => a != null && a.Length > i && int.TryParse(a[i].Trim(), out int v) ? v : (a != null && a.Length > i && a[i].Trim() == "max" ? -1 : d);
+            Cov.Hit("type:" + name.Split(' ')[0]);
             switch (name.Split(' ')[0])
             {
                 case "int": case "integer": return Int;
@@ -186,7 +187,7 @@ namespace SqlServerStandIn
                 case TK.Float: return Double(v);
                 case TK.Real: return (float)Double(v);
                 case TK.Decimal: return Decimal(v, t.Scale);
-                case TK.DateTime: if (TryDate(v, out DateTime d)) return d; throw new SqlError(241, "Conversion failed when converting date and/or time from character string.");
+                case TK.DateTime: Cov.Hit("toclr-dt:" + v.GetType().Name); if (TryDate(v, out DateTime d)) return d; throw new SqlError(241, "Conversion failed when converting date and/or time from character string.");
                 case TK.Guid:
                     if (v is byte[] gb && gb.Length == 16) return new Guid(gb);
                     if (System.Guid.TryParse(Str(v), out Guid g)) return g;
@@ -216,7 +217,7 @@ namespace SqlServerStandIn
         /// <summary>T-SQL CAST/CONVERT to a type, giving the value as SQLite stores it.</summary>
         public static object Cast(object v, SqlType t, int style = 0)
         {
-            if (v == null) return null;
+            if (v == null) return null; Cov.Hit("cast:" + t.Kind + (t.Time ? " time" : t.DateOnly ? " date" : "") + " style" + style + " from " + v.GetType().Name);
             switch (t.Kind)
             {
                 case TK.Int: case TK.BigInt: case TK.SmallInt: case TK.TinyInt:
