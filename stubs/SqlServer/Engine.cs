@@ -31,9 +31,8 @@ namespace SqlServerStandIn
 
     public sealed class Session
     {
-        public Engine E; public object LastIdentity; public bool NoCount; public string IdentityInsert;
+        public Engine E; public object LastIdentity; public string IdentityInsert;
         public Session(Engine e) { E = e; }
-        public void Reset() { LastIdentity = null; NoCount = false; IdentityInsert = null; }
     }
 
     /// <summary>A batch, procedure or function body: its variables and SCOPE_IDENTITY().</summary>
@@ -41,8 +40,8 @@ namespace SqlServerStandIn
     {
         public Session S; public ISink Sink; public Engine E => S.E;
         public Dictionary<string, Var> Vars = new Dictionary<string, Var>(StringComparer.OrdinalIgnoreCase);
-        public object ScopeIdentity; public long RowCount; public bool InFunction;
-        public bool Returned, Breaking, Continuing; public object ReturnValue;
+        public object ScopeIdentity; public bool InFunction;
+        public bool Returned; public object ReturnValue;
         public List<string> Temps = new List<string>();
         public Scope(Session s, ISink sink) { S = s; Sink = sink; }
         public Var Find(string name) => Vars.TryGetValue(name, out var v) ? v : null;
@@ -86,7 +85,6 @@ namespace SqlServerStandIn
                 var o = new ObjInfo { Name = (string)r[0], Id = (int)(long)r[1], Kind = (string)r[2], Definition = r[3] as string };
                 if (r[4] is string c && Conv.TryDate(c, out var d)) o.Created = d;
                 Objects[o.Name] = o; nextId = Math.Max(nextId, o.Id + 1);
-                if (o.Kind == "SCHEMA") Schemas.Add(o.Name);
             }
             foreach (var r in Run("SELECT obj, col, type, ident, nullable FROM __tsql_columns ORDER BY obj, ord", null).Rows)
                 if (Objects.TryGetValue((string)r[0], out var o))
@@ -114,13 +112,6 @@ namespace SqlServerStandIn
                     P("@t", c.TypeText ?? c.Type?.ToString()), P("@i", c.Identity ? 1L : 0L), P("@n", c.Nullable ? 1L : 0L));
         }
 
-        public void RemoveObject(string name)
-        {
-            Objects.Remove(name);
-            Run("DELETE FROM __tsql_objects WHERE name = @n", null, P("@n", name));
-            Run("DELETE FROM __tsql_columns WHERE obj = @n", null, P("@n", name));
-        }
-
         public string NewTempName() => "__tv" + (++tempSeq);
 
         public void DropTemp(string name)
@@ -129,27 +120,15 @@ namespace SqlServerStandIn
             try { Run("DROP TABLE IF EXISTS temp.[" + name + "]", null); } catch (SqlError) { }
         }
 
-        /// <summary>Views over the catalog that stand for SQL Server's system views (sysobjects, sys.*, INFORMATION_SCHEMA.*).</summary>
+        /// <summary>Views over the catalog that stand for SQL Server's system views (sysobjects, INFORMATION_SCHEMA.TABLES).</summary>
         void SystemViews()
         {
             string xt = "CASE kind WHEN 'TT' THEN 'U' ELSE kind END";
             var views = new (string name, string sql, string cols)[] {
-                ("sysobjects", "SELECT name, id, " + xt + " AS xtype, " + xt + " AS type, 1 AS uid, 0 AS parent_obj, created AS crdate, 0 AS category FROM __tsql_objects WHERE kind <> 'SCHEMA'",
-                    "name nvarchar(128), id int, xtype nvarchar(2), type nvarchar(2), uid smallint, parent_obj int, crdate datetime, category int"),
-                ("sys_objects", "SELECT name, id AS object_id, 1 AS schema_id, kind AS type, CASE kind WHEN 'U' THEN 'USER_TABLE' WHEN 'V' THEN 'VIEW' WHEN 'P' THEN 'SQL_STORED_PROCEDURE' WHEN 'FN' THEN 'SQL_SCALAR_FUNCTION' WHEN 'IF' THEN 'SQL_INLINE_TABLE_VALUED_FUNCTION' ELSE 'SQL_TABLE_VALUED_FUNCTION' END AS type_desc, created AS create_date, created AS modify_date, 0 AS parent_object_id, 0 AS is_ms_shipped FROM __tsql_objects WHERE kind <> 'SCHEMA'",
-                    "name nvarchar(128), object_id int, schema_id int, type nvarchar(2), type_desc nvarchar(60), create_date datetime, modify_date datetime, parent_object_id int, is_ms_shipped bit"),
-                ("sys_tables", "SELECT name, id AS object_id, 1 AS schema_id, 'U' AS type, created AS create_date FROM __tsql_objects WHERE kind = 'U'", "name nvarchar(128), object_id int, schema_id int, type nvarchar(2), create_date datetime"),
-                ("sys_views", "SELECT name, id AS object_id, 1 AS schema_id, 'V' AS type, created AS create_date FROM __tsql_objects WHERE kind = 'V'", "name nvarchar(128), object_id int, schema_id int, type nvarchar(2), create_date datetime"),
-                ("sys_procedures", "SELECT name, id AS object_id, 1 AS schema_id, 'P' AS type, created AS create_date FROM __tsql_objects WHERE kind = 'P'", "name nvarchar(128), object_id int, schema_id int, type nvarchar(2), create_date datetime"),
-                ("sys_schemas", "SELECT 'dbo' AS name, 1 AS schema_id UNION ALL SELECT name, id FROM __tsql_objects WHERE kind = 'SCHEMA'", "name nvarchar(128), schema_id int"),
-                ("sys_columns", "SELECT o.id AS object_id, c.col AS name, c.ord + 1 AS column_id, c.ident AS is_identity, c.nullable AS is_nullable FROM __tsql_columns c JOIN __tsql_objects o ON o.name = c.obj",
-                    "object_id int, name nvarchar(128), column_id int, is_identity bit, is_nullable bit"),
+                ("sysobjects", "SELECT name, id, " + xt + " AS xtype, " + xt + " AS type, 0 AS parent_obj, created AS crdate, 0 AS category FROM __tsql_objects",
+                    "name nvarchar(128), id int, xtype nvarchar(2), type nvarchar(2), parent_obj int, crdate datetime, category int"),
                 ("INFORMATION_SCHEMA_TABLES", "SELECT 'dnn' AS TABLE_CATALOG, 'dbo' AS TABLE_SCHEMA, name AS TABLE_NAME, CASE kind WHEN 'V' THEN 'VIEW' ELSE 'BASE TABLE' END AS TABLE_TYPE FROM __tsql_objects WHERE kind IN ('U', 'V')",
                     "TABLE_CATALOG nvarchar(128), TABLE_SCHEMA nvarchar(128), TABLE_NAME nvarchar(128), TABLE_TYPE nvarchar(10)"),
-                ("INFORMATION_SCHEMA_COLUMNS", "SELECT 'dnn' AS TABLE_CATALOG, 'dbo' AS TABLE_SCHEMA, obj AS TABLE_NAME, col AS COLUMN_NAME, ord + 1 AS ORDINAL_POSITION, CASE WHEN instr(type, '(') > 0 THEN substr(type, 1, instr(type, '(') - 1) ELSE type END AS DATA_TYPE, CASE nullable WHEN 1 THEN 'YES' ELSE 'NO' END AS IS_NULLABLE, NULL AS COLUMN_DEFAULT, NULL AS CHARACTER_MAXIMUM_LENGTH FROM __tsql_columns",
-                    "TABLE_CATALOG nvarchar(128), TABLE_SCHEMA nvarchar(128), TABLE_NAME nvarchar(128), COLUMN_NAME nvarchar(128), ORDINAL_POSITION int, DATA_TYPE nvarchar(128), IS_NULLABLE nvarchar(3), COLUMN_DEFAULT nvarchar(4000), CHARACTER_MAXIMUM_LENGTH int"),
-                ("INFORMATION_SCHEMA_ROUTINES", "SELECT 'dnn' AS ROUTINE_CATALOG, 'dbo' AS ROUTINE_SCHEMA, name AS ROUTINE_NAME, CASE kind WHEN 'P' THEN 'PROCEDURE' ELSE 'FUNCTION' END AS ROUTINE_TYPE FROM __tsql_objects WHERE kind IN ('P','FN','IF','TF')",
-                    "ROUTINE_CATALOG nvarchar(128), ROUTINE_SCHEMA nvarchar(128), ROUTINE_NAME nvarchar(128), ROUTINE_TYPE nvarchar(20)"),
             };
             foreach (var v in views)
             {
@@ -187,7 +166,6 @@ namespace SqlServerStandIn
                         {
                             case "@__scope_identity": v = sc.ScopeIdentity; found = true; break;
                             case "@__identity": v = sc.S.LastIdentity; found = true; break;
-                            case "@__rowcount": v = sc.RowCount; found = true; break;
                             default: var var = sc.Find(name); if (var != null) { v = var.Value; found = true; } break;
                         }
                     }
@@ -236,7 +214,6 @@ namespace SqlServerStandIn
                 case null: raw.sqlite3_bind_null(st, i); break;
                 case long l: raw.sqlite3_bind_int64(st, i, l); break;
                 case double d: raw.sqlite3_bind_double(st, i, d); break;
-                case byte[] b: raw.sqlite3_bind_blob(st, i, b); break;
                 default: raw.sqlite3_bind_text(st, i, Conv.Str(v)); break;
             }
         }
@@ -248,7 +225,6 @@ namespace SqlServerStandIn
                 case raw.SQLITE_INTEGER: return raw.sqlite3_column_int64(st, i);
                 case raw.SQLITE_FLOAT: return raw.sqlite3_column_double(st, i);
                 case raw.SQLITE_TEXT: return raw.sqlite3_column_text(st, i).utf8_to_string();
-                case raw.SQLITE_BLOB: return raw.sqlite3_column_blob(st, i).ToArray();
                 default: return null;
             }
         }
@@ -259,7 +235,6 @@ namespace SqlServerStandIn
             string After(string prefix) => m.Substring(m.IndexOf(prefix, StringComparison.Ordinal) + prefix.Length).Trim();
             string Last(string s) => s.Contains('.') ? s.Substring(s.LastIndexOf('.') + 1) : s;
             if (Program.Verbose && sql != null) Console.Error.WriteLine("sqlite error: " + m + "\n  in: " + sql);
-            Cov.Hit("maperr:" + (m.Length > 40 ? m.Substring(0, 40) : m));
             if (m.StartsWith("no such table: ")) return new SqlError(208, "Invalid object name '" + Last(After("no such table: ")) + "'.");
             if (m.StartsWith("no such column: ")) return new SqlError(207, "Invalid column name '" + Last(After("no such column: ")) + "'.");
             if (m.StartsWith("no such function: ")) return new SqlError(195, "'" + After("no such function: ") + "' is not a recognized built-in function name.", 15);
@@ -304,8 +279,6 @@ namespace SqlServerStandIn
                         Interp.RunBatch(ps[0].Value as string ?? "", sc);
                         return 0;
                     }
-                    Cov.Hit("rpcname:" + n);
-                    if (n.Equals("sp_reset_connection", StringComparison.OrdinalIgnoreCase)) { s.Reset(); return 0; }
                     var args = ps.Where(p => !p.Default).Select(p => (p.Name, (object)Conv.ToSqlite(p.Value), p.Type)).ToList();
                     return Interp.CallProcedure(n, args, sc);
                 }
@@ -318,7 +291,6 @@ namespace SqlServerStandIn
     /// <summary>T-SQL built-in functions that SQLite lacks, registered on the connection (names start with tsql_).</summary>
     public static class Builtins
     {
-        static readonly Random rnd = new Random();
         static object N(object v) => v is DBNull ? null : v;
         static object R(object v) => v ?? DBNull.Value;
 
@@ -338,12 +310,10 @@ namespace SqlServerStandIn
         {
             var c = e.Conn;
             F(c, "tsql_getdate", a => Conv.DateText(DateTime.Now));
-            F(c, "tsql_getutcdate", a => Conv.DateText(DateTime.UtcNow));
             F(c, "tsql_newid", a => Guid.NewGuid().ToString("D").ToUpperInvariant());
-            F(c, "tsql_cast", a => Conv.Cast(a[0], SqlType.Parse((string)a[1]), a.Length > 2 && a[2] != null ? (int)Conv.Long(a[2]) : 0));
-            F(c, "tsql_trycast", a => { try { return Conv.Cast(a[0], SqlType.Parse((string)a[1]), a.Length > 2 && a[2] != null ? (int)Conv.Long(a[2]) : 0); } catch (SqlError) { return null; } });
+            F(c, "tsql_cast", a => Conv.Cast(a[0], SqlType.Parse((string)a[1])));
+            F(c, "tsql_trycast", a => { try { return Conv.Cast(a[0], SqlType.Parse((string)a[1])); } catch (SqlError) { return null; } });
             F(c, "tsql_len", a => a[0] == null ? null : (object)(long)Conv.Str(a[0]).TrimEnd(' ').Length);
-            F(c, "tsql_datalength", a => a[0] == null ? null : (object)(long)(a[0] is byte[] b ? b.Length : a[0] is string s ? s.Length * 2 : 8));
             F(c, "tsql_charindex", a =>
             {
                 if (AnyNull(a, 2)) return null;
@@ -351,15 +321,6 @@ namespace SqlServerStandIn
                 if (start > s.Length + 1) return 0L;
                 return (long)(s.IndexOf(sub, start - 1, StringComparison.OrdinalIgnoreCase) + 1);
             });
-            F(c, "tsql_patindex", a =>
-            {
-                if (AnyNull(a, 2)) return null;
-                string p = Conv.Str(a[0]), s = Conv.Str(a[1]);
-                var re = new System.Text.RegularExpressions.Regex(LikeToRegex(p.Trim('%')), System.Text.RegularExpressions.RegexOptions.IgnoreCase);
-                var m = re.Match(s); return m.Success ? (long)(m.Index + 1) : 0L;
-            });
-            F(c, "tsql_left", a => AnyNull(a, 2) ? null : Left(Conv.Str(a[0]), (int)Conv.Long(a[1])));
-            F(c, "tsql_right", a => { if (AnyNull(a, 2)) return null; string s = Conv.Str(a[0]); int n = Math.Max(0, (int)Conv.Long(a[1])); return n >= s.Length ? s : s.Substring(s.Length - n); });
             F(c, "tsql_substring", a =>
             {
                 if (AnyNull(a, 3)) return null;
@@ -368,51 +329,10 @@ namespace SqlServerStandIn
                 long from = Math.Max(1, st), to = Math.Min(s.Length + 1, st + len);
                 return to <= from ? "" : s.Substring((int)from - 1, (int)(to - from));
             });
-            F(c, "tsql_space", a => a[0] == null ? null : new string(' ', Math.Max(0, (int)Conv.Long(a[0]))));
-            F(c, "tsql_replicate", a => AnyNull(a, 2) ? null : string.Concat(Enumerable.Repeat(Conv.Str(a[0]), Math.Max(0, (int)Conv.Long(a[1])))));
-            F(c, "tsql_reverse", a => a[0] == null ? null : new string(Conv.Str(a[0]).Reverse().ToArray()));
-            F(c, "tsql_stuff", a =>
-            {
-                if (AnyNull(a, 3)) return null;
-                string s = Conv.Str(a[0]); int st = (int)Conv.Long(a[1]), len = (int)Conv.Long(a[2]);
-                if (st < 1 || st > s.Length) return null;
-                return s.Substring(0, st - 1) + Conv.Str(a[3]) + s.Substring(Math.Min(s.Length, st - 1 + len));
-            });
             F(c, "tsql_concat", a => string.Concat(a.Select(x => x == null ? "" : Conv.Str(x))));
-            F(c, "tsql_str", a => a[0] == null ? null : Math.Round(Conv.Double(a[0]), a.Length > 2 ? (int)Conv.Long(a[2]) : 0).ToString(CultureInfo.InvariantCulture).PadLeft(a.Length > 1 ? (int)Conv.Long(a[1]) : 10));
-            F(c, "tsql_quotename", a => a[0] == null ? null : "[" + Conv.Str(a[0]).Replace("]", "]]") + "]");
-            F(c, "tsql_round", a =>
-            {
-                if (AnyNull(a, 2)) return null;
-                int d = (int)Conv.Long(a[1]); bool trunc = a.Length > 2 && a[2] != null && Conv.Long(a[2]) != 0;
-                if (a[0] is long l) { if (d >= 0) return l; long p = (long)Math.Pow(10, -d); return trunc ? l / p * p : (long)Math.Round((double)l / p, MidpointRounding.AwayFromZero) * p; }
-                double x = Conv.Double(a[0]);
-                if (d >= 0) return trunc ? Math.Truncate(x * Math.Pow(10, d)) / Math.Pow(10, d) : Math.Round(x, Math.Min(d, 15), MidpointRounding.AwayFromZero);
-                double q = Math.Pow(10, -d); return (trunc ? Math.Truncate(x / q) : Math.Round(x / q, MidpointRounding.AwayFromZero)) * q;
-            });
-            Math1(c, "tsql_floor", Math.Floor, true); Math1(c, "tsql_ceiling", Math.Ceiling, true); Math1(c, "tsql_abs", Math.Abs, true);
-            Math1(c, "tsql_sign", x => Math.Sign(x), true);
-            Math1(c, "tsql_sqrt", Math.Sqrt); Math1(c, "tsql_square", x => x * x); Math1(c, "tsql_sin", Math.Sin); Math1(c, "tsql_cos", Math.Cos);
-            Math1(c, "tsql_tan", Math.Tan); Math1(c, "tsql_cot", x => 1 / Math.Tan(x)); Math1(c, "tsql_asin", Math.Asin); Math1(c, "tsql_acos", Math.Acos);
-            Math1(c, "tsql_atan", Math.Atan); Math1(c, "tsql_exp", Math.Exp); Math1(c, "tsql_log10", Math.Log10);
-            Math1(c, "tsql_radians", x => x * Math.PI / 180, true); Math1(c, "tsql_degrees", x => x * 180 / Math.PI, true);
-            F(c, "tsql_log", a => a[0] == null ? null : a.Length > 1 ? Math.Log(Conv.Double(a[0]), Conv.Double(a[1])) : (object)Math.Log(Conv.Double(a[0])));
-            F(c, "tsql_atn2", a => AnyNull(a, 2) ? null : (object)Math.Atan2(Conv.Double(a[0]), Conv.Double(a[1])));
-            F(c, "tsql_power", a => { if (AnyNull(a, 2)) return null; var r = Math.Pow(Conv.Double(a[0]), Conv.Double(a[1])); return a[0] is long ? (object)(long)r : r; });
-            F(c, "tsql_pi", a => Math.PI);
-            F(c, "tsql_rand", a => { lock (rnd) return rnd.NextDouble(); });
+            Math1(c, "tsql_sin", Math.Sin); Math1(c, "tsql_cos", Math.Cos); Math1(c, "tsql_acos", Math.Acos);
+            Math1(c, "tsql_radians", x => x * Math.PI / 180, true);
             F(c, "tsql_datediff", a => AnyNull(a, 3) ? null : (object)DateDiff((string)a[0], D(a[1]), D(a[2])));
-            F(c, "tsql_dateadd", a => AnyNull(a, 3) ? null : Conv.DateText(DateAdd((string)a[0], Conv.Long(a[1] is double f ? (long)f : a[1]), D(a[2]))));
-            F(c, "tsql_datepart", a => AnyNull(a, 2) ? null : (object)DatePart((string)a[0], D(a[1])));
-            F(c, "tsql_datename", a => AnyNull(a, 2) ? null : DateName((string)a[0], D(a[1])));
-            F(c, "tsql_year", a => a[0] == null ? null : (object)(long)D(a[0]).Year);
-            F(c, "tsql_month", a => a[0] == null ? null : (object)(long)D(a[0]).Month);
-            F(c, "tsql_day", a => a[0] == null ? null : (object)(long)D(a[0]).Day);
-            F(c, "tsql_eomonth", a => { if (a[0] == null) return null; var d = D(a[0]); return Conv.DateText(new DateTime(d.Year, d.Month, 1).AddMonths(1).AddDays(-1)); });
-            F(c, "tsql_isnumeric", a => a[0] is long || a[0] is double || a[0] is string s && double.TryParse(s, NumberStyles.Any, CultureInfo.InvariantCulture, out _) ? 1L : 0L);
-            F(c, "tsql_isdate", a => a[0] is string s && Conv.TryDate(s, out _) && s.Trim().Length > 0 ? 1L : 0L);
-            F(c, "tsql_char", a => a[0] == null ? null : ((char)Conv.Long(a[0])).ToString());
-            F(c, "tsql_ascii", a => a[0] == null || Conv.Str(a[0]).Length == 0 ? null : (object)(long)Conv.Str(a[0])[0]);
             F(c, "tsql_xmlattr", a =>
             {
                 if (a[0] == null) return null;
@@ -420,69 +340,10 @@ namespace SqlServerStandIn
                 if (v.Length == 23 && v[4] == '-' && v[10] == ' ' && v[19] == '.' && Conv.TryDate(v, out _)) v = v.Substring(0, 10) + "T" + v.Substring(11).Replace(".000", "");
                 return System.Security.SecurityElement.Escape(v);
             });
-            F(c, "tsql_bitnot", a => a[0] == null ? null : (object)~Conv.Long(a[0]));
-            F(c, "tsql_object_id", a =>
-            {
-                if (a[0] == null) return null;
-                var o = e.Find(Interp.StripSchema(Conv.Str(a[0])));
-                if (o == null || (a.Length > 1 && a[1] != null && !string.Equals(Conv.Str(a[1]).Trim(), o.Kind == "TT" ? "U" : o.Kind, StringComparison.OrdinalIgnoreCase))) return null;
-                return (long)o.Id;
-            });
-            F(c, "tsql_objectproperty", a =>
-            {
-                if (AnyNull(a, 2)) return null;
-                var o = e.Objects.Values.FirstOrDefault(x => x.Id == Conv.Long(a[0]) && x.Kind != "S");
-                if (o == null) return null;
-                switch (Conv.Str(a[1]).ToLowerInvariant())
-                {
-                    case "isusertable": case "istable": return o.Kind == "U" ? 1L : 0L;
-                    case "isview": return o.Kind == "V" ? 1L : 0L;
-                    case "isprocedure": return o.Kind == "P" ? 1L : 0L;
-                    case "isscalarfunction": return o.Kind == "FN" ? 1L : 0L;
-                    case "istablefunction": return o.Kind == "IF" || o.Kind == "TF" ? 1L : 0L;
-                    case "isinlinefunction": return o.Kind == "IF" ? 1L : 0L;
-                    case "ismsshipped": return 0L;
-                    default: return null;
-                }
-            });
-            F(c, "tsql_col_length", a =>
-            {
-                if (AnyNull(a, 2)) return null;
-                var col = e.Find(Interp.StripSchema(Conv.Str(a[0])))?.Col(Conv.Str(a[1]));
-                if (col == null) return null;
-                var t = col.Type;
-                return (long)(t.Kind switch { TK.NVarChar => t.Len < 0 ? -1 : t.Len * 2, TK.Int => 4, TK.BigInt => 8, TK.SmallInt => 2, TK.TinyInt => 1, TK.Bit => 1, TK.Guid => 16, TK.Binary => -1, TK.Decimal => 9, _ => 8 });
-            });
-            F(c, "tsql_ident_current", a =>
-            {
-                var o = a[0] == null ? null : e.Find(Interp.StripSchema(Conv.Str(a[0])));
-                if (o?.IdentityCol == null) return null;
-                var r = e.Run("SELECT seq FROM sqlite_sequence WHERE name = @n", null, Engine.P("@n", o.Name)).Rows;
-                return r.Count > 0 ? r[0][0] : 1L;
-            });
-            F(c, "tsql_db_name", a => "dnn");
-            F(c, "tsql_user_name", a => "dbo");
-            F(c, "tsql_serverproperty", a => a.Length > 0 && Conv.Str(a[0])?.ToLowerInvariant() == "productversion" ? "15.0.2000.5" : "Standard Edition");
         }
 
         static void Math1(SqliteConnection c, string name, Func<double, double> f, bool keepInt = false) =>
             F(c, name, a => a[0] == null ? null : keepInt && a[0] is long ? (object)(long)f(Conv.Long(a[0])) : f(Conv.Double(a[0])));
-
-        static string Left(string s, int n) { if (n < 0) throw new SqlError(537, "Invalid length parameter passed to the LEFT or SUBSTRING function."); return n >= s.Length ? s : s.Substring(0, n); }
-
-        public static string LikeToRegex(string p)
-        {
-            var sb = new StringBuilder();
-            for (int i = 0; i < p.Length; i++)
-            {
-                char ch = p[i];
-                if (ch == '%') sb.Append(".*");
-                else if (ch == '_') sb.Append('.');
-                else if (ch == '[') { int j = p.IndexOf(']', i); if (j < 0) { sb.Append("\\["); continue; } sb.Append('[').Append(p.Substring(i + 1, j - i - 1).Replace("^", "\\^").Replace("\\", "\\\\")).Append(']'); i = j; }
-                else sb.Append(System.Text.RegularExpressions.Regex.Escape(ch.ToString()));
-            }
-            return sb.ToString();
-        }
 
         static DateTime D(object v)
         {
@@ -490,78 +351,16 @@ namespace SqlServerStandIn
             throw new SqlError(241, "Conversion failed when converting date and/or time from character string.");
         }
 
-        static string Unit(string u)
-        {
-            switch (u.ToLowerInvariant())
-            {
-                case "year": case "yy": case "yyyy": return "year";
-                case "quarter": case "qq": case "q": return "quarter";
-                case "month": case "mm": case "m": return "month";
-                case "dayofyear": case "dy": case "y": return "dayofyear";
-                case "day": case "dd": case "d": return "day";
-                case "week": case "wk": case "ww": return "week";
-                case "weekday": case "dw": case "w": return "weekday";
-                case "hour": case "hh": return "hour";
-                case "minute": case "mi": case "n": return "minute";
-                case "second": case "ss": case "s": return "second";
-                case "millisecond": case "ms": return "millisecond";
-                default: throw new SqlError(155, "'" + u + "' is not a recognized datepart option.", 15);
-            }
-        }
-
+        // DATEDIFF in seconds is the only form this project's SQL uses.
         static long DateDiff(string unit, DateTime a, DateTime b)
         {
-            switch (Unit(unit))
+            switch (unit.ToLowerInvariant())
             {
-                case "year": return b.Year - a.Year;
-                case "quarter": return (b.Year - a.Year) * 4 + (b.Month - 1) / 3 - (a.Month - 1) / 3;
-                case "month": return (b.Year - a.Year) * 12 + b.Month - a.Month;
-                case "week": return (long)((b.Date.AddDays(-(int)b.DayOfWeek) - a.Date.AddDays(-(int)a.DayOfWeek)).TotalDays / 7);
-                case "hour": return (long)(Trunc(b, TimeSpan.TicksPerHour) - Trunc(a, TimeSpan.TicksPerHour)) / TimeSpan.TicksPerHour;
-                case "minute": return (long)(Trunc(b, TimeSpan.TicksPerMinute) - Trunc(a, TimeSpan.TicksPerMinute)) / TimeSpan.TicksPerMinute;
-                case "second": return (long)(Trunc(b, TimeSpan.TicksPerSecond) - Trunc(a, TimeSpan.TicksPerSecond)) / TimeSpan.TicksPerSecond;
-                case "millisecond": return (long)(b - a).TotalMilliseconds;
-                default: return (long)(b.Date - a.Date).TotalDays;
+                case "second": case "ss": case "s": return (Trunc(b, TimeSpan.TicksPerSecond) - Trunc(a, TimeSpan.TicksPerSecond)) / TimeSpan.TicksPerSecond;
+                default: throw new SqlError(155, "'" + unit + "' is not a recognized datepart option.", 15);
             }
         }
 
         static long Trunc(DateTime d, long unit) => d.Ticks / unit * unit;
-
-        static DateTime DateAdd(string unit, long n, DateTime d)
-        {
-            switch (Unit(unit))
-            {
-                case "year": return d.AddYears((int)n);
-                case "quarter": return d.AddMonths((int)n * 3);
-                case "month": return d.AddMonths((int)n);
-                case "week": return d.AddDays(n * 7);
-                case "hour": return d.AddHours(n);
-                case "minute": return d.AddMinutes(n);
-                case "second": return d.AddSeconds(n);
-                case "millisecond": return d.AddMilliseconds(n);
-                default: return d.AddDays(n);
-            }
-        }
-
-        static long DatePart(string unit, DateTime d)
-        {
-            switch (Unit(unit))
-            {
-                case "year": return d.Year;
-                case "quarter": return (d.Month - 1) / 3 + 1;
-                case "month": return d.Month;
-                case "dayofyear": return d.DayOfYear;
-                case "week": return CultureInfo.InvariantCulture.Calendar.GetWeekOfYear(d, CalendarWeekRule.FirstDay, DayOfWeek.Sunday);
-                case "weekday": return (int)d.DayOfWeek + 1;
-                case "hour": return d.Hour;
-                case "minute": return d.Minute;
-                case "second": return d.Second;
-                case "millisecond": return d.Millisecond;
-                default: return d.Day;
-            }
-        }
-
-        static string DateName(string unit, DateTime d) =>
-            Unit(unit) switch { "month" => d.ToString("MMMM", CultureInfo.InvariantCulture), "weekday" => d.DayOfWeek.ToString(), _ => DatePart(unit, d).ToString(CultureInfo.InvariantCulture) };
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for SQL Server: the procedural part of T-SQL. A batch is split into statements
-// (IF/ELSE, BEGIN/END, WHILE, DECLARE, SET, EXEC, RETURN, DDL and plain SQL statements); the
+// (IF/ELSE, BEGIN/END, WHILE, DECLARE, SET, EXEC, RETURN, CREATE and plain SQL statements); the
 // control flow and variables run here, each SQL statement is translated for SQLite and run.
 // Stored procedures and functions are kept as text and run here when called.
 using System;
@@ -13,16 +13,13 @@ namespace SqlServerStandIn
     public sealed class IfS : Stmt { public List<Tok> Cond; public Stmt Then, Else; }
     public sealed class WhileS : Stmt { public List<Tok> Cond; public Stmt Body; }
     public sealed class BlockS : Stmt { public List<Stmt> Body = new List<Stmt>(); }
-    public sealed class DeclS : Stmt { public List<(string Name, List<Tok> Type, List<Tok> Init, List<Tok> Table)> Vars = new List<(string, List<Tok>, List<Tok>, List<Tok>)>(); }
-    public sealed class SetS : Stmt { public string Var, Op; public List<Tok> Expr, Option; }
-    public sealed class ExecS : Stmt { public string RetVar, Proc; public List<Tok> Dynamic; public List<(string Name, List<Tok> Expr)> Args = new List<(string, List<Tok>)>(); }
+    public sealed class DeclS : Stmt { public List<(string Name, List<Tok> Type, List<Tok> Table)> Vars = new List<(string, List<Tok>, List<Tok>)>(); }
+    public sealed class SetS : Stmt { public string Var; public List<Tok> Expr, Option; }
+    public sealed class ExecS : Stmt { public string Proc; public List<(string Name, List<Tok> Expr)> Args = new List<(string, List<Tok>)>(); }
     public sealed class ReturnS : Stmt { public List<Tok> Expr; }
-    public sealed class FlowS : Stmt { public bool Break; }
     public sealed class DdlS : Stmt { public List<Tok> Toks; public string Text; }
-    public sealed class RaiseS : Stmt { public List<Tok> Args; }
-    public sealed class NoopS : Stmt { }
 
-    public sealed class ParamDef { public string Name; public SqlType Type; public List<Tok> Default; public bool Output; }
+    public sealed class ParamDef { public string Name; public SqlType Type; public List<Tok> Default; }
 
     public sealed class Routine
     {
@@ -35,9 +32,7 @@ namespace SqlServerStandIn
     {
         readonly List<Tok> t; readonly string src; int p;
         public static readonly HashSet<string> Starters = new HashSet<string>(StringComparer.OrdinalIgnoreCase) {
-            "SELECT", "INSERT", "UPDATE", "DELETE", "IF", "ELSE", "BEGIN", "END", "DECLARE", "SET", "EXEC", "EXECUTE", "RETURN", "WHILE",
-            "BREAK", "CONTINUE", "PRINT", "CREATE", "ALTER", "DROP", "TRUNCATE", "RAISERROR", "USE", "GRANT", "DENY", "REVOKE", "COMMIT",
-            "ROLLBACK", "GOTO", "MERGE", "THROW", "WITH", "SAVE", "DBCC", "CHECKPOINT" };
+            "SELECT", "INSERT", "UPDATE", "DELETE", "IF", "ELSE", "BEGIN", "END", "DECLARE", "SET", "EXEC", "RETURN", "WHILE", "CREATE", "WITH" };
 
         public Parser(string sql) { src = sql; t = Lexer.Lex(sql); }
         public Parser(List<Tok> toks, string text) { t = toks; src = text; }
@@ -52,8 +47,8 @@ namespace SqlServerStandIn
             while (p < t.Count)
             {
                 if (Cur.K == T.Semi) { p++; continue; }
-                if (r.Count == 0 && (Cur.K == T.Word || Cur.K == T.Name) && !Starters.Contains(Cur.S) && !Cur.Is("DECLARE") && (At(p + 1) == null || At(p + 1).K != T.LP) && Cur.S.ToUpperInvariant() != "GO")
-                { Cov.Hit("bareexec"); r.Add(Exec(false)); continue; }
+                if (r.Count == 0 && (Cur.K == T.Word || Cur.K == T.Name) && !Starters.Contains(Cur.S) && (At(p + 1) == null || At(p + 1).K != T.LP) && Cur.S.ToUpperInvariant() != "GO")
+                { r.Add(Exec()); continue; }
                 r.Add(Statement());
             }
             return r;
@@ -135,14 +130,10 @@ namespace SqlServerStandIn
             if (k == null) throw Syntax(null);
             if (k.K == T.LP) { int e = SqlEnd(p); var s = new SqlS { Toks = Slice(p, e) }; p = e; return s; }
             if (k.K != T.Word) throw Syntax(k);
-            Cov.Hit("stmt:" + k.Upper + " " + (At(p + 1)?.S ?? ""));
             switch (k.Upper)
             {
                 case "BEGIN":
                     {
-                        var n = At(p + 1);
-                        if (n != null && (n.Is("TRAN") || n.Is("TRANSACTION") || n.Is("DISTRIBUTED"))) { p = ExprEnd(p + 2, false); return new NoopS(); }
-                        if (n != null && n.Is("TRY")) throw new SqlError(102, "TRY/CATCH is not supported by the SQL Server stand-in.", 15);
                         p++;
                         var b = new BlockS();
                         while (true)
@@ -173,41 +164,23 @@ namespace SqlServerStandIn
                         s.Body = Statement();
                         return s;
                     }
-                case "BREAK": case "CONTINUE": p++; return new FlowS { Break = k.Is("BREAK") };
                 case "DECLARE": return Declare();
                 case "SET": return Set();
-                case "EXEC": case "EXECUTE": p++; return Exec(true);
+                case "EXEC": p++; return Exec();
                 case "RETURN":
                     {
                         p++;
                         if (Cur == null || Cur.K == T.Semi || Cur.Is("END") || IsStarter(p)) return new ReturnS();
                         int e = ExprEnd(p, false); var s = new ReturnS { Expr = Slice(p, e) }; p = e; return s;
                     }
-                case "PRINT": p = ExprEnd(p + 1, false); return new NoopS();
-                case "RAISERROR": case "THROW":
+                case "CREATE":
                     {
-                        int e = ExprEnd(p + 1, false); var s = new RaiseS { Args = Slice(p + 1, e) }; p = e;
-                        if (Cur != null && Cur.Is("WITH")) p = ExprEnd(p + 2, false);
-                        return s;
-                    }
-                case "ROLLBACK": case "SAVE": throw new SqlError(50000, "Transactions are not supported by the SQL Server stand-in (" + k.S + ").");
-                case "USE": case "GRANT": case "DENY": case "REVOKE": case "COMMIT": case "CHECKPOINT": case "DBCC":
-                    p = ExprEnd(p + 1, false); return new NoopS();
-                case "GOTO": case "MERGE": throw new SqlError(102, k.Upper + " is not supported by the SQL Server stand-in.", 15);
-                case "CREATE": case "ALTER":
-                    {
-                        int j = p + 1;
-                        if (At(j) != null && At(j).Is("OR") && At(j + 1) != null && At(j + 1).Is("ALTER")) j += 2;
-                        var w = At(j);
-                        if (w != null && (w.Is("PROC") || w.Is("PROCEDURE") || w.Is("FUNCTION") || w.Is("VIEW") || w.Is("TRIGGER")))
+                        var w = At(p + 1);
+                        if (w != null && (w.Is("PROC") || w.Is("PROCEDURE") || w.Is("FUNCTION") || w.Is("VIEW")))
                         {
                             var s = new DdlS { Toks = Slice(p, t.Count), Text = src.Substring(k.Pos) }; p = t.Count; return s;
                         }
-                        goto case "DROP";
-                    }
-                case "DROP": case "TRUNCATE":
-                    {
-                        int e = SqlEnd(p); var s = new DdlS { Toks = Slice(p, e) }; p = e; return s;
+                        int e = SqlEnd(p); var d = new DdlS { Toks = Slice(p, e) }; p = e; return d;
                     }
                 case "SELECT": case "INSERT": case "UPDATE": case "DELETE": case "WITH":
                     {
@@ -229,15 +202,13 @@ namespace SqlServerStandIn
                 if (Cur != null && Cur.Is("TABLE"))
                 {
                     p++; if (Cur?.K != T.LP) throw Syntax(Cur);
-                    int e = ParenEnd(p); s.Vars.Add((name, null, null, Slice(p + 1, e))); p = e + 1;
+                    int e = ParenEnd(p); s.Vars.Add((name, null, Slice(p + 1, e))); p = e + 1;
                 }
                 else
                 {
                     int a = p; if (Cur == null || !Cur.IsIdent) throw Syntax(Cur);
                     p++; if (Cur?.K == T.LP) p = ParenEnd(p) + 1;
-                    var type = Slice(a, p); List<Tok> init = null;
-                    if (Cur != null && Cur.IsOp("=")) { int e = ExprEnd(p + 1, true); init = Slice(p + 1, e); p = e; }
-                    s.Vars.Add((name, type, init, null));
+                    s.Vars.Add((name, Slice(a, p), null));
                 }
                 if (Cur?.K == T.Comma) { p++; continue; }
                 return s;
@@ -250,23 +221,18 @@ namespace SqlServerStandIn
             if (Cur?.K == T.Var)
             {
                 var s = new SetS { Var = Cur.S }; p++;
-                if (Cur?.K != T.Op || !(Cur.S == "=" || Cur.S.Length == 2 && Cur.S[1] == '=')) throw Syntax(Cur);
-                s.Op = Cur.S; int e = ExprEnd(p + 1, false); s.Expr = Slice(p + 1, e); p = e;
+                if (Cur == null || !Cur.IsOp("=")) throw Syntax(Cur);
+                int e = ExprEnd(p + 1, false); s.Expr = Slice(p + 1, e); p = e;
                 return s;
             }
             int end = ExprEnd(p, false); var o = new SetS { Option = Slice(p, end) }; p = end;
             return o;
         }
 
-        Stmt Exec(bool afterKeyword)
+        Stmt Exec()
         {
             var s = new ExecS();
-            if (Cur?.K == T.LP)
-            {
-                int e = ParenEnd(p); s.Dynamic = Slice(p + 1, e); p = e + 1; return s;
-            }
-            if (Cur?.K == T.Var && At(p + 1) != null && At(p + 1).IsOp("=")) { s.RetVar = Cur.S; p += 2; }
-            if (Cur == null || !(Cur.IsIdent || Cur.K == T.Var)) throw Syntax(Cur);
+            if (Cur == null || !Cur.IsIdent) throw Syntax(Cur);
             string name = Cur.S; p++;
             while (Cur?.K == T.Dot && At(p + 1) != null && At(p + 1).IsIdent) { name = At(p + 1).S; p += 2; }
             s.Proc = name;
@@ -274,7 +240,6 @@ namespace SqlServerStandIn
             foreach (var a in Split(Slice(p, end)))
             {
                 var x = a;
-                if (x.Count > 0 && (x[x.Count - 1].Is("OUTPUT") || x[x.Count - 1].Is("OUT"))) x = x.GetRange(0, x.Count - 1);
                 if (x.Count >= 2 && x[0].K == T.Var && x[1].IsOp("=")) s.Args.Add((x[0].S, x.GetRange(2, x.Count - 2)));
                 else s.Args.Add((null, x));
             }
@@ -323,8 +288,7 @@ namespace SqlServerStandIn
                     int e = p + 1; if (At(e)?.K == T.Op && At(e).S == "-") e++; e++;
                     d.Default = Slice(p + 1, e); p = e;
                 }
-                if (Cur != null && (Cur.Is("OUTPUT") || Cur.Is("OUT") || Cur.Is("READONLY"))) Cov.Hit("param:" + Cur.S);
-                while (Cur != null && (Cur.Is("OUTPUT") || Cur.Is("OUT") || Cur.Is("READONLY"))) { d.Output = !Cur.Is("READONLY"); p++; }
+                if (Cur != null && Cur.Is("OUTPUT")) p++;
                 r.Add(d);
                 if (Cur?.K == T.Comma) p++; else break;
             }
@@ -332,26 +296,18 @@ namespace SqlServerStandIn
             return r;
         }
 
-        void SkipWith()
-        {
-            if (Cur != null && Cur.Is("WITH")) { Cov.Hit("skipwith"); p++; while (Cur != null && (Cur.IsIdent || Cur.K == T.Comma) && !Cur.Is("AS")) p++; }
-        }
-
         /// <summary>Parses CREATE PROCEDURE / FUNCTION text into a routine (body statements parsed too).</summary>
         public Routine Routine()
         {
             p = 0;
-            if (!Cur.Is("CREATE") && !Cur.Is("ALTER")) throw Syntax(Cur);
+            if (!Cur.Is("CREATE")) throw Syntax(Cur);
             p++;
-            if (Cur.Is("OR")) p += 2;
             var r = new Routine();
             bool fn = Cur.Is("FUNCTION"); p++;
             r.Name = ObjectName();
             r.Params = Params(fn);
             if (!fn)
             {
-                SkipWith();
-                if (Cur != null && Cur.Is("FOR")) p += 2;
                 if (Cur == null || !Cur.Is("AS")) throw Syntax(Cur);
                 p++; r.Kind = "P"; r.Body = Rest();
                 return r;
@@ -363,12 +319,12 @@ namespace SqlServerStandIn
                 r.Kind = "TF"; r.ReturnVar = Cur.S; p++;
                 if (!Cur.Is("TABLE")) throw Syntax(Cur);
                 p++; int e = ParenEnd(p); r.ReturnTable = Slice(p + 1, e); p = e + 1;
-                SkipWith(); if (Cur != null && Cur.Is("AS")) p++;
+                if (Cur != null && Cur.Is("AS")) p++;
                 r.Body = Rest(); return r;
             }
             if (Cur.Is("TABLE"))
             {
-                r.Kind = "IF"; p++; SkipWith(); if (Cur != null && Cur.Is("AS")) p++;
+                r.Kind = "IF"; p++; if (Cur != null && Cur.Is("AS")) p++;
                 if (Cur == null || !Cur.Is("RETURN")) throw Syntax(Cur);
                 p++;
                 var body = Slice(p, t.Count);
@@ -379,7 +335,7 @@ namespace SqlServerStandIn
             {
                 r.Kind = "FN"; int a = p; p++; if (Cur?.K == T.LP) p = ParenEnd(p) + 1;
                 r.Returns = SqlType.Parse(string.Concat(Slice(a, p).Select(x => x.S)));
-                SkipWith(); if (Cur != null && Cur.Is("AS")) p++;
+                if (Cur != null && Cur.Is("AS")) p++;
                 r.Body = Rest(); return r;
             }
         }
@@ -411,46 +367,35 @@ namespace SqlServerStandIn
             {
                 case SqlS q: ExecSql(q.Toks, sc); break;
                 case BlockS b:
-                    foreach (var x in b.Body) { Exec(x, sc); if (sc.Returned || sc.Breaking || sc.Continuing) break; }
+                    foreach (var x in b.Body) { Exec(x, sc); if (sc.Returned) break; }
                     break;
                 case IfS i:
                     if (EvalBool(i.Cond, sc)) Exec(i.Then, sc); else if (i.Else != null) Exec(i.Else, sc);
                     break;
-                case WhileS w: Cov.Hit("while");
+                case WhileS w:
                     for (int guard = 0; EvalBool(w.Cond, sc); guard++)
                     {
                         if (guard > 1000000) throw new SqlError(50000, "WHILE loop ran too long.");
                         Exec(w.Body, sc);
-                        sc.Continuing = false;
-                        if (sc.Breaking) { sc.Breaking = false; break; }
                         if (sc.Returned) break;
                     }
                     break;
-                case FlowS f: if (f.Break) sc.Breaking = true; else sc.Continuing = true; break;
                 case DeclS d:
                     foreach (var v in d.Vars)
                     {
-                        Cov.Hit("declare" + (v.Table != null ? " table" : v.Init != null ? " init" : "")); if (v.Table != null) { DeclareTable(v.Name, v.Table, sc); continue; }
+                        if (v.Table != null) { DeclareTable(v.Name, v.Table, sc); continue; }
                         var type = SqlType.Parse(string.Concat(v.Type.Select(x => x.S)));
                         if (type == null) throw new SqlError(2715, "Column, parameter, or variable " + v.Name + ": Cannot find data type " + v.Type[0].S + ".");
                         if (sc.Vars.ContainsKey(v.Name)) throw new SqlError(134, "The variable name '" + v.Name + "' has already been declared. Variable names must be unique within a query batch or stored procedure.", 15);
                         var var = new Var { Name = v.Name, Type = type };
                         sc.Vars[v.Name] = var;
-                        if (v.Init != null) var.Value = Conv.Cast(Eval(v.Init, sc).v, type);
                     }
                     break;
                 case SetS st:
                     if (st.Var == null) { SetOption(st.Option, sc); break; }
                     {
                         var var = sc.Find(st.Var) ?? throw new SqlError(137, "Must declare the scalar variable \"" + st.Var + "\".", 15);
-                        var expr = st.Expr;
-                        if (st.Op != "=") Cov.Hit("setop:" + st.Op);
-                        if (st.Op != "=")
-                        {
-                            expr = new List<Tok> { new Tok(T.Var, st.Var), new Tok(T.Op, st.Op.Substring(0, 1)), new Tok(T.LP, "(") };
-                            expr.AddRange(st.Expr); expr.Add(new Tok(T.RP, ")"));
-                        }
-                        var.Value = Conv.Cast(Eval(expr, sc).v, var.Type);
+                        var.Value = Conv.Cast(Eval(st.Expr, sc).v, var.Type);
                     }
                     break;
                 case ExecS e: RunExec(e, sc); break;
@@ -459,25 +404,14 @@ namespace SqlServerStandIn
                     sc.Returned = true;
                     break;
                 case DdlS d: Ddl.Run(d, sc); break;
-                case RaiseS r: Cov.Hit("raise");
-                    {
-                        var args = Parser.Split(r.Args.Count > 0 && r.Args[0].K == T.LP ? r.Args.GetRange(1, r.Args.Count - 2) : r.Args);
-                        var msg = args.Count > 0 ? Conv.Str(Eval(args[args.Count >= 2 && args[0].Count == 1 && args[0][0].K == T.Num ? 1 : 0], sc).v) : "";
-                        int sev = args.Count > 1 ? (int)Conv.Long(Eval(args[1], sc).v) : 16;
-                        if (args.Count >= 2 && args[0].Count == 1 && args[0][0].K == T.Num) sev = 16;
-                        if (sev >= 11) throw new SqlError(50000, msg, (byte)Math.Min(sev, 25));
-                        break;
-                    }
-                case NoopS _: break;
             }
         }
 
         static void SetOption(List<Tok> o, Scope sc)
         {
             if (o.Count == 0) throw new SqlError(102, "Incorrect syntax near 'SET'.", 15);
-            bool on = o[o.Count - 1].Is("ON"); Cov.Hit("set:" + o[0].S);
-            if (o[0].Is("NOCOUNT")) sc.S.NoCount = on;
-            else if (o[0].Is("IDENTITY_INSERT"))
+            bool on = o[o.Count - 1].Is("ON");
+            if (o[0].Is("IDENTITY_INSERT"))
             {
                 string table = StripSchema(string.Concat(o.Skip(1).Take(o.Count - 2).Select(x => x.ToString())));
                 if (sc.E.Find(table) == null) throw new SqlError(1088, "Cannot find the object \"" + table + "\" because it does not exist or you do not have permissions.");
@@ -521,11 +455,9 @@ namespace SqlServerStandIn
             try
             {
                 var r = sc.E.Run(tr.Sql, sc);
-                bool counted = !sc.S.NoCount;
                 switch (tr.Kind)
                 {
                     case "SELECT":
-                        sc.RowCount = r.Rows.Count;
                         if (tr.Assign != null)
                         {
                             if (r.Rows.Count == 0) return;
@@ -547,16 +479,15 @@ namespace SqlServerStandIn
                             rows.Add(row);
                         }
                         sc.Sink.Result(cols, rows);
-                        sc.Sink.Done(Cmd.Select, rows.Count, counted);
+                        sc.Sink.Done(Cmd.Select, rows.Count);
                         break;
                     default:
-                        sc.RowCount = r.Changes;
                         if (tr.Kind == "INSERT" && tr.Target?.IdentityCol != null && r.Changes > 0)
                         {
                             object id = sc.E.LastRowId;
                             sc.ScopeIdentity = id; sc.S.LastIdentity = id;
                         }
-                        sc.Sink?.Done(tr.Kind == "INSERT" ? Cmd.Insert : tr.Kind == "UPDATE" ? Cmd.Update : Cmd.Delete, r.Changes, counted);
+                        sc.Sink?.Done(tr.Kind == "INSERT" ? Cmd.Insert : tr.Kind == "UPDATE" ? Cmd.Update : Cmd.Delete, r.Changes);
                         break;
                 }
             }
@@ -599,7 +530,6 @@ namespace SqlServerStandIn
 
         static void RunExec(ExecS e, Scope sc)
         {
-            if (e.Dynamic != null) { Cov.Hit("exec:dynamic"); RunBatch(Conv.Str(Eval(e.Dynamic, sc).v) ?? "", new Scope(sc.S, sc.Sink)); return; }
             var args = new List<(string, object, SqlType)>();
             foreach (var a in e.Args)
             {
@@ -607,19 +537,7 @@ namespace SqlServerStandIn
                 if (a.Expr.Count == 1 && a.Expr[0].Is("DEFAULT")) continue;
                 var v = Eval(a.Expr, sc); args.Add((a.Name, v.v, v.t));
             }
-            string name = e.Proc; Cov.Hit("exec:" + name + (e.RetVar != null ? " retvar" : "") + " args" + e.Args.Count);
-            if (name.StartsWith("@")) name = Conv.Str(sc.Find(name)?.Value);
-            if (name.Equals("sp_executesql", StringComparison.OrdinalIgnoreCase))
-            {
-                var inner = new Scope(sc.S, sc.Sink);
-                foreach (var a in args.Skip(2)) inner.Vars[a.Item1] = new Var { Name = a.Item1, Type = a.Item3, Value = a.Item2 };
-                RunBatch(Conv.Str(args[0].Item2), inner);
-                return;
-            }
-            if (name.Equals("sp_rename", StringComparison.OrdinalIgnoreCase)) { Ddl.Rename(Conv.Str(args[0].Item2), Conv.Str(args[1].Item2), args.Count > 2 ? Conv.Str(args[2].Item2) : null, sc); return; }
-            if (name.StartsWith("sp_addextendedproperty", StringComparison.OrdinalIgnoreCase) || name.StartsWith("sp_updateextendedproperty", StringComparison.OrdinalIgnoreCase)) return;
-            int rs = CallProcedure(name, args, sc);
-            if (e.RetVar != null) (sc.Find(e.RetVar) ?? throw new SqlError(137, "Must declare the scalar variable \"" + e.RetVar + "\".", 15)).Value = (long)rs;
+            CallProcedure(e.Proc, args, sc);
         }
 
         static Routine GetRoutine(Engine e, string name, params string[] kinds)
@@ -637,7 +555,6 @@ namespace SqlServerStandIn
                 int k = args.FindIndex(a => a.Name != null && a.Name.Equals(d.Name, StringComparison.OrdinalIgnoreCase));
                 if (k < 0 && i < args.Count && args[i].Name == null) k = i;
                 object v;
-                Cov.Hit("bind:" + (k >= 0 ? "arg" : d.Default != null ? "default" : "missing"));
                 if (k >= 0) v = args[k].Value;
                 else if (d.Default != null) v = Eval(d.Default, outer).v;
                 else throw new SqlError(201, "Procedure or function '" + r.Name + "' expects parameter '" + d.Name + "', which was not supplied.");
@@ -654,9 +571,7 @@ namespace SqlServerStandIn
             var r = GetRoutine(caller.E, name, "P") ?? throw new SqlError(2812, "Could not find stored procedure '" + name + "'.");
             using var sc = new Scope(caller.S, caller.Sink);
             BindParams(r, args, sc, caller);
-            bool nocount = caller.S.NoCount;
-            try { foreach (var s in r.Body) { Exec(s, sc); if (sc.Returned) break; } }
-            finally { caller.S.NoCount = nocount; }
+            foreach (var s in r.Body) { Exec(s, sc); if (sc.Returned) break; }
             return sc.ReturnValue == null ? 0 : (int)Conv.Long(sc.ReturnValue);
         }
 

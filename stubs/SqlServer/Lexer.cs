@@ -77,16 +77,7 @@ namespace SqlServerStandIn
                 }
                 if (char.IsDigit(c) || (c == '.' && i + 1 < n && char.IsDigit(s[i + 1])))
                 {
-                    if (c == '0' && i + 1 < n && (s[i + 1] == 'x' || s[i + 1] == 'X'))
-                    {
-                        i += 2; while (i < n && Uri.IsHexDigit(s[i])) i++;
-                    }
-                    else
-                    {
-                        while (i < n && (char.IsDigit(s[i]) || s[i] == '.')) i++;
-                        if (i < n && (s[i] == 'e' || s[i] == 'E') && i + 1 < n && (char.IsDigit(s[i + 1]) || ((s[i + 1] == '-' || s[i + 1] == '+') && i + 2 < n && char.IsDigit(s[i + 2]))))
-                        { i += 2; while (i < n && char.IsDigit(s[i])) i++; }
-                    }
+                    while (i < n && (char.IsDigit(s[i]) || s[i] == '.')) i++;
                     r.Add(new Tok(T.Num, s.Substring(st, i - st), st)); continue;
                 }
                 i++;
@@ -102,7 +93,7 @@ namespace SqlServerStandIn
                 if (i < n)
                 {
                     string two = s.Substring(st, 2);
-                    if (two == "<>" || two == "!=" || two == "<=" || two == ">=" || two == "!<" || two == "!>" || two == "+=" || two == "-=" || two == "*=" || two == "/=" || two == "::")
+                    if (two == "<>" || two == "!=" || two == "<=" || two == ">=")
                     { op = two; i++; }
                 }
                 r.Add(new Tok(T.Op, op, st));

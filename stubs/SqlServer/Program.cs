@@ -9,11 +9,6 @@ using System.Threading;
 
 namespace SqlServerStandIn
 {
-    public static class Cov
-    {
-        static readonly System.Collections.Generic.HashSet<string> seen = new System.Collections.Generic.HashSet<string>();
-        public static void Hit(string k) { lock (seen) { if (seen.Add(k)) System.IO.File.AppendAllText("/tmp/sqltrim/cov.txt", k + "\n"); } }
-    }
     public static class Program
     {
         public static bool Verbose;

@@ -17,14 +17,14 @@ namespace SqlServerStandIn
 
     public sealed class Param
     {
-        public string Name; public SqlType Type; public object Value; public bool Output, Default;
+        public string Name; public SqlType Type; public object Value; public bool Default;
     }
 
     /// <summary>Where statements send what they produce.</summary>
     public interface ISink
     {
         void Result(List<Col> cols, List<object[]> rows);
-        void Done(ushort curCmd, long count, bool counted);
+        void Done(ushort curCmd, long count);
         void Error(SqlError e);
         void ReturnStatus(int v);
         bool InProc { get; set; }
@@ -67,11 +67,6 @@ namespace SqlServerStandIn
             B(1); B(0x74); B(0); B(0); B(4); BVarChar(prog); B(15); B(0); B(0x07); B(0xD0);
         }
 
-        public void Info(int number, string msg)
-        {
-            WriteMessage(0xAB, number, 1, 0, msg);
-        }
-
         void WriteMessage(byte token, int number, byte state, byte cls, string msg)
         {
             msg = msg ?? ""; if (msg.Length > 2000) msg = msg.Substring(0, 2000);
@@ -82,8 +77,8 @@ namespace SqlServerStandIn
 
         public void Error(SqlError e) { HadError = true; WriteMessage(0xAA, e.Number, 1, e.Class, e.Message); }
 
-        public void Done(ushort curCmd, long count, bool counted) =>
-            DoneToken(InProc ? (byte)0xFF : (byte)0xFD, (ushort)(0x0001 | (counted ? 0x0010 : 0)), curCmd, count);
+        public void Done(ushort curCmd, long count) =>
+            DoneToken(InProc ? (byte)0xFF : (byte)0xFD, 0x0011, curCmd, count);
 
         public void DoneToken(byte token, ushort status, ushort curCmd, long count)
         {
@@ -99,27 +94,24 @@ namespace SqlServerStandIn
             for (int i = 0; i < cols.Count; i++)
             {
                 var t = cols[i].Type;
-                if (t.Kind == TK.NVarChar || t.Kind == TK.Binary)
-                    plp[i] = t.Len < 0 || t.Len > 4000 || rows.Exists(r => r[i] is string s && s.Length > 4000 || r[i] is byte[] b && b.Length > 8000);
+                if (t.Kind == TK.NVarChar)
+                    plp[i] = t.Len < 0 || t.Len > 4000 || rows.Exists(r => r[i] is string s && s.Length > 4000);
             }
             B(0x81); U16(cols.Count);
             for (int i = 0; i < cols.Count; i++)
             {
                 I32(0); U16(0x0001 | 0x0008);
-                var t = cols[i].Type; Cov.Hit("out:" + t.Kind);
+                var t = cols[i].Type;
                 switch (t.Kind)
                 {
                     case TK.Int: B(0x26); B(4); break;
                     case TK.BigInt: B(0x26); B(8); break;
-                    case TK.SmallInt: B(0x26); B(2); break;
                     case TK.TinyInt: B(0x26); B(1); break;
                     case TK.Bit: B(0x68); B(1); break;
                     case TK.Float: B(0x6D); B(8); break;
-                    case TK.Real: B(0x6D); B(4); break;
                     case TK.Decimal: B(0x6A); B(DecLen(t.Prec)); B(Math.Max((byte)1, t.Prec)); B(t.Scale); break;
                     case TK.DateTime: B(0x6F); B(8); break;
                     case TK.Guid: B(0x24); B(16); break;
-                    case TK.Binary: B(0xA5); U16(plp[i] ? 0xFFFF : 8000); break;
                     default: B(0xE7); U16(plp[i] ? 0xFFFF : 8000); Bytes(Collation); break;
                 }
                 BVarChar(cols[i].Name);
@@ -139,11 +131,9 @@ namespace SqlServerStandIn
             {
                 case TK.Int: if (v == null) B(0); else { B(4); I32((int)v); } return;
                 case TK.BigInt: if (v == null) B(0); else { B(8); I64((long)v); } return;
-                case TK.SmallInt: if (v == null) B(0); else { B(2); U16((short)v); } return;
                 case TK.TinyInt: if (v == null) B(0); else { B(1); B((byte)v); } return;
                 case TK.Bit: if (v == null) B(0); else { B(1); B((bool)v ? 1 : 0); } return;
                 case TK.Float: if (v == null) B(0); else { B(8); Bytes(BitConverter.GetBytes((double)v)); } return;
-                case TK.Real: if (v == null) B(0); else { B(4); Bytes(BitConverter.GetBytes((float)v)); } return;
                 case TK.Guid: if (v == null) B(0); else { B(16); Bytes(((Guid)v).ToByteArray()); } return;
                 case TK.DateTime:
                     if (v == null) { B(0); return; }
@@ -165,7 +155,7 @@ namespace SqlServerStandIn
                     }
                 default:
                     {
-                        byte[] b = v == null ? null : v as byte[] ?? Encoding.Unicode.GetBytes((string)v);
+                        byte[] b = v == null ? null : Encoding.Unicode.GetBytes((string)v);
                         if (plp)
                         {
                             if (b == null) { I64(-1); return; }
@@ -224,25 +214,19 @@ namespace SqlServerStandIn
             return ms.ToArray();
         }
 
-        /// <summary>Reads TYPE_INFO and the value of one RPC parameter.</summary>
+        /// <summary>Reads TYPE_INFO and the value of one RPC parameter, for the types SqlClient sends here
+        /// (int, bigint, tinyint, bit, float, datetime, decimal, nvarchar (also MAX), nchar, ntext).</summary>
         public void ParamValue(Param p)
         {
-            byte t = U8(); Cov.Hit("ptype:" + t.ToString("X2") + ":" + (P < b.Length ? b[P] : 0));
+            byte t = U8();
             switch (t)
             {
-                case 0x26: case 0x68: case 0x6D: case 0x6F: case 0x6E: case 0x24: case 0x7A: case 0x3C:
+                case 0x26: case 0x68: case 0x6D: case 0x6F:
                     {
                         int tl = U8(); int l = U8(); if (l == 0) { p.Type = FixedType(t, tl); return; }
                         byte[] v = Take(l); p.Type = FixedType(t, l); p.Value = Fixed(t, v); return;
                     }
-                case 0x30: case 0x32: case 0x34: case 0x38: case 0x7F: case 0x3E: case 0x3B: case 0x3D: case 0x3A:
-                    {
-                        int l = t switch { 0x30 => 1, 0x32 => 1, 0x34 => 2, 0x38 => 4, 0x3B => 4, 0x3A => 4, _ => 8 };
-                        byte nt = t switch { 0x32 => (byte)0x68, 0x3E => (byte)0x6D, 0x3B => (byte)0x6D, 0x3D => (byte)0x6F, 0x3A => (byte)0x6F, _ => (byte)0x26 };
-                        p.Type = FixedType(nt, l); p.Value = Fixed(nt, Take(l)); return;
-                    }
-                case 0x1F: p.Type = SqlType.Int; return;
-                case 0x6A: case 0x6C:
+                case 0x6A:
                     {
                         U8(); byte prec = U8(), scale = U8(); p.Type = new SqlType(TK.Decimal, 0, prec, scale);
                         int l = U8(); if (l == 0) return;
@@ -250,50 +234,21 @@ namespace SqlServerStandIn
                         for (int i = 0; i < mag.Length / 4 && i < 4; i++) ints[i] = BitConverter.ToInt32(mag, i * 4);
                         p.Value = new decimal(ints[0], ints[1], ints[2], !pos, scale); return;
                     }
-                case 0xE7: case 0xEF: case 0xA7: case 0xAF:
+                case 0xE7: case 0xEF:
                     {
                         int max = U16(); Take(5);
-                        bool wide = t == 0xE7 || t == 0xEF;
-                        p.Type = max == 0xFFFF ? SqlType.NVarMax : new SqlType(TK.NVarChar, wide ? max / 2 : max);
+                        p.Type = max == 0xFFFF ? SqlType.NVarMax : new SqlType(TK.NVarChar, max / 2);
                         byte[] v;
                         if (max == 0xFFFF) v = Plp(); else { int l = U16(); v = l == 0xFFFF ? null : Take(l); }
-                        if (v != null) p.Value = wide ? Encoding.Unicode.GetString(v) : Encoding.Latin1.GetString(v);
+                        if (v != null) p.Value = Encoding.Unicode.GetString(v);
                         return;
                     }
-                case 0xA5: case 0xAD:
+                case 0x63:
                     {
-                        int max = U16(); p.Type = SqlType.Binary;
-                        if (max == 0xFFFF) p.Value = Plp(); else { int l = U16(); if (l != 0xFFFF) p.Value = Take(l); }
+                        I32(); Take(5);
+                        int l = I32(); p.Type = SqlType.NVarMax;
+                        if (l != -1) p.Value = Encoding.Unicode.GetString(Take(l));
                         return;
-                    }
-                case 0x63: case 0x23: case 0x22:
-                    {
-                        I32(); if (t != 0x22) Take(5);
-                        int l = I32(); p.Type = t == 0x22 ? SqlType.Binary : SqlType.NVarMax;
-                        if (l == -1) return;
-                        var v = Take(l); p.Value = t == 0x63 ? Encoding.Unicode.GetString(v) : t == 0x23 ? Encoding.Latin1.GetString(v) : (object)v;
-                        return;
-                    }
-                case 0xF1:
-                    {
-                        if (U8() != 0) { Take(U8() * 2); Take(U8() * 2); Take(U16() * 2); }
-                        p.Type = SqlType.NVarMax; var v = Plp(); if (v != null) p.Value = Encoding.Unicode.GetString(v); return;
-                    }
-                case 0x28:
-                    {
-                        p.Type = SqlType.DateTime; int l = U8(); if (l == 0) return;
-                        var v = Take(3); p.Value = new DateTime(1, 1, 1).AddDays(v[0] | v[1] << 8 | v[2] << 16); return;
-                    }
-                case 0x29: case 0x2A: case 0x2B:
-                    {
-                        int scale = U8(); p.Type = t == 0x29 ? SqlType.NVarChar : SqlType.DateTime;
-                        int l = U8(); if (l == 0) return;
-                        var v = Take(l); int tl = scale <= 2 ? 3 : scale <= 4 ? 4 : 5;
-                        long units = 0; for (int i = tl - 1; i >= 0; i--) units = units << 8 | v[i];
-                        long ticks = units * (long)Math.Pow(10, 7 - scale);
-                        if (t == 0x29) { p.Value = new TimeSpan(ticks).ToString(); return; }
-                        int days = v[tl] | v[tl + 1] << 8 | v[tl + 2] << 16;
-                        p.Value = new DateTime(1, 1, 1).AddDays(days).AddTicks(ticks); return;
                     }
                 default: throw new SqlError(8016, "The incoming tabular data stream (TDS) remote procedure call (RPC) protocol stream is incorrect. Parameter " + p.Name + ": data type 0x" + t.ToString("X2") + " is unknown.");
             }
@@ -301,28 +256,20 @@ namespace SqlServerStandIn
 
         static SqlType FixedType(byte t, int l) => t switch
         {
-            0x26 => l == 8 ? SqlType.BigInt : l == 2 ? SqlType.SmallInt : l == 1 ? SqlType.TinyInt : SqlType.Int,
+            0x26 => l == 8 ? SqlType.BigInt : l == 1 ? SqlType.TinyInt : SqlType.Int,
             0x68 => SqlType.Bit,
-            0x6D => l == 4 ? new SqlType(TK.Real) : SqlType.Float,
-            0x6F => SqlType.DateTime,
-            0x24 => SqlType.Guid,
-            _ => new SqlType(TK.Decimal, 0, 19, 4),
+            0x6D => SqlType.Float,
+            _ => SqlType.DateTime,
         };
 
         static object Fixed(byte t, byte[] v)
         {
             switch (t)
             {
-                case 0x26: return v.Length == 8 ? BitConverter.ToInt64(v, 0) : v.Length == 4 ? BitConverter.ToInt32(v, 0) : v.Length == 2 ? BitConverter.ToInt16(v, 0) : (object)v[0];
+                case 0x26: return v.Length == 8 ? BitConverter.ToInt64(v, 0) : v.Length == 4 ? BitConverter.ToInt32(v, 0) : (object)v[0];
                 case 0x68: return v[0] != 0;
-                case 0x6D: return v.Length == 4 ? BitConverter.ToSingle(v, 0) : BitConverter.ToDouble(v, 0);
-                case 0x24: return new Guid(v);
-                case 0x6F:
-                    if (v.Length == 4) return new DateTime(1900, 1, 1).AddDays(BitConverter.ToUInt16(v, 0)).AddMinutes(BitConverter.ToUInt16(v, 2));
-                    return new DateTime(1900, 1, 1).AddDays(BitConverter.ToInt32(v, 0)).AddMilliseconds(Math.Round(BitConverter.ToUInt32(v, 4) / 0.3));
-                default:
-                    long m = v.Length == 4 ? BitConverter.ToInt32(v, 0) : ((long)BitConverter.ToInt32(v, 0) << 32) | BitConverter.ToUInt32(v, 4);
-                    return m / 10000m;
+                case 0x6D: return BitConverter.ToDouble(v, 0);
+                default: return new DateTime(1900, 1, 1).AddDays(BitConverter.ToInt32(v, 0)).AddMilliseconds(Math.Round(BitConverter.ToUInt32(v, 4) / 0.3));
             }
         }
     }
@@ -342,13 +289,13 @@ namespace SqlServerStandIn
             return true;
         }
 
-        byte[] ReadMessage(out byte type, out bool reset)
+        byte[] ReadMessage(out byte type)
         {
-            var ms = new MemoryStream(); var h = new byte[8]; type = 0; reset = false;
+            var ms = new MemoryStream(); var h = new byte[8]; type = 0;
             while (true)
             {
                 if (!ReadFull(h, 8)) return null;
-                type = h[0]; if ((h[1] & 0x08) != 0) reset = true;
+                type = h[0];
                 int len = h[2] << 8 | h[3];
                 var body = new byte[len - 8];
                 if (!ReadFull(body, body.Length)) return null;
@@ -363,10 +310,9 @@ namespace SqlServerStandIn
             {
                 while (true)
                 {
-                    byte[] msg = ReadMessage(out byte type, out bool reset);
+                    byte[] msg = ReadMessage(out byte type);
                     if (msg == null) return;
-                    if (reset) session.Reset();
-                    var w = new TdsWriter(); Cov.Hit("msg:" + type + (reset ? " reset" : ""));
+                    var w = new TdsWriter();
                     switch (type)
                     {
                         case 0x12: PreLogin(w); break;
@@ -374,8 +320,6 @@ namespace SqlServerStandIn
                         case 0x01: Batch(msg, w); break;
                         case 0x03: Rpc(msg, w); break;
                         case 0x06: w.DoneToken(0xFD, 0x0020, 0, 0); break;
-                        case 0x0E:
-                            w.Error(new SqlError(50000, "Transactions are not supported by the SQL Server stand-in.")); w.DoneToken(0xFD, 2, 0, 0); break;
                         default: w.Error(new SqlError(4002, "The incoming tabular data stream (TDS) protocol stream is incorrect.", 20)); w.DoneToken(0xFD, 2, 0, 0); break;
                     }
                     w.Send(s, packetSize);
@@ -442,7 +386,6 @@ namespace SqlServerStandIn
                     name = id == 10 ? "sp_executesql" : "#" + id;
                 }
                 else name = r.Ucs2(nl);
-                Cov.Hit("rpc:" + name);
                 r.U16();
                 var ps = new List<Param>();
                 while (r.More)
@@ -451,7 +394,7 @@ namespace SqlServerStandIn
                     if (b0 == 0x80 || b0 == 0xFF) break;
                     r.P--;
                     var p = new Param { Name = r.Ucs2(r.U8()) };
-                    byte status = r.U8(); Cov.Hit("pstatus:" + status); p.Output = (status & 1) != 0; p.Default = (status & 2) != 0;
+                    byte status = r.U8(); p.Default = (status & 2) != 0;
                     r.ParamValue(p);
                     ps.Add(p);
                 }

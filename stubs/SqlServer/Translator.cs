@@ -65,22 +65,12 @@ namespace SqlServerStandIn
             "FOR", "WHEN", "THEN", "ELSE", "END", "CASE", "IN", "IS", "NULL", "LIKE", "BETWEEN", "EXISTS", "DISTINCT", "TOP", "OFFSET", "FETCH", "ROWS",
             "ROW", "ONLY", "NEXT", "ASC", "DESC", "OVER", "PARTITION", "IF", "BEGIN", "DECLARE", "EXEC", "EXECUTE", "RETURN", "WHILE", "COLLATE",
             "ESCAPE", "PERCENT", "TIES", "PIVOT", "UNPIVOT", "USING", "OUTPUT", "DEFAULT", "RAW", "XML", "ANY", "SOME", "TABLE", "PRINT" };
-        static readonly HashSet<string> Hints = new HashSet<string>(StringComparer.OrdinalIgnoreCase) {
-            "NOLOCK", "READUNCOMMITTED", "UPDLOCK", "HOLDLOCK", "ROWLOCK", "PAGLOCK", "TABLOCK", "TABLOCKX", "XLOCK", "READPAST", "NOWAIT",
-            "SERIALIZABLE", "REPEATABLEREAD", "READCOMMITTED", "INDEX", "FORCESEEK", "NOEXPAND" };
         static readonly HashSet<string> Registered = new HashSet<string>(StringComparer.OrdinalIgnoreCase) {
-            "LEN", "DATALENGTH", "CHARINDEX", "PATINDEX", "LEFT", "RIGHT", "SUBSTRING", "SPACE", "REPLICATE", "REVERSE", "STUFF", "CONCAT", "STR",
-            "QUOTENAME", "ROUND", "FLOOR", "CEILING", "SIGN", "SQRT", "SQUARE", "SIN", "COS", "TAN", "COT", "ASIN", "ACOS", "ATAN", "ATN2", "EXP", "LOG",
-            "LOG10", "RADIANS", "DEGREES", "POWER", "PI", "RAND", "YEAR", "MONTH", "DAY", "EOMONTH", "ISNUMERIC", "ISDATE", "ASCII", "OBJECT_ID",
-            "OBJECTPROPERTY", "COL_LENGTH", "IDENT_CURRENT", "DB_NAME", "USER_NAME", "SERVERPROPERTY" };
+            "LEN", "CHARINDEX", "SUBSTRING", "CONCAT", "SIN", "COS", "ACOS", "RADIANS" };
         static readonly Dictionary<string, string> Native = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase) {
-            ["ISNULL"] = "ifnull", ["COALESCE"] = "coalesce", ["NULLIF"] = "nullif", ["IIF"] = "iif", ["COUNT"] = "count", ["COUNT_BIG"] = "count",
-            ["SUM"] = "sum", ["AVG"] = "avg", ["MIN"] = "min", ["MAX"] = "max", ["ROW_NUMBER"] = "row_number", ["RANK"] = "rank", ["DENSE_RANK"] = "dense_rank",
-            ["NTILE"] = "ntile", ["LAG"] = "lag", ["LEAD"] = "lead", ["FIRST_VALUE"] = "first_value", ["LAST_VALUE"] = "last_value", ["ABS"] = "abs",
-            ["UPPER"] = "upper", ["LOWER"] = "lower", ["LTRIM"] = "ltrim", ["RTRIM"] = "rtrim", ["TRIM"] = "trim", ["REPLACE"] = "replace",
-            ["STRING_AGG"] = "group_concat", ["UNICODE"] = "unicode", ["GETDATE"] = "tsql_getdate", ["SYSDATETIME"] = "tsql_getdate",
-            ["GETUTCDATE"] = "tsql_getutcdate", ["SYSUTCDATETIME"] = "tsql_getutcdate", ["NEWID"] = "tsql_newid", ["CHAR"] = "tsql_char",
-            ["NCHAR"] = "tsql_char", ["SUSER_SNAME"] = "tsql_user_name", ["SCHEMA_NAME"] = "tsql_user_name" };
+            ["ISNULL"] = "ifnull", ["COALESCE"] = "coalesce", ["COUNT"] = "count", ["SUM"] = "sum", ["AVG"] = "avg", ["MIN"] = "min", ["MAX"] = "max",
+            ["ROW_NUMBER"] = "row_number", ["ABS"] = "abs", ["LOWER"] = "lower", ["LTRIM"] = "ltrim", ["RTRIM"] = "rtrim", ["REPLACE"] = "replace",
+            ["GETDATE"] = "tsql_getdate", ["NEWID"] = "tsql_newid" };
 
         static SqlError Syntax(string near) => new SqlError(102, "Incorrect syntax near '" + near + "'.", 15);
 
@@ -149,7 +139,7 @@ namespace SqlServerStandIn
                 {
                     if (i + 4 < t.Count && t[i + 3].K == T.Dot && t[i + 4].IsIdent && E.Schemas.Contains(t[i + 2].S) && !E.Schemas.Contains(x.S)) { i += 3; continue; }
                     if (E.Schemas.Contains(x.S)) { i++; continue; }
-                    if (x.S.Equals("sys", StringComparison.OrdinalIgnoreCase) || x.S.Equals("INFORMATION_SCHEMA", StringComparison.OrdinalIgnoreCase))
+                    if (x.S.Equals("INFORMATION_SCHEMA", StringComparison.OrdinalIgnoreCase))
                     { r.Add(new Tok(T.Name, x.S + "_" + t[i + 2].S, x.Pos)); i += 2; continue; }
                 }
                 if (x.IsIdent && dotted && t[i + 2].K == T.Dot) { i += 2; continue; }
@@ -157,35 +147,14 @@ namespace SqlServerStandIn
                 {
                     if (x.S.StartsWith("@@"))
                     {
-                        Cov.Hit("var:" + x.S.ToUpperInvariant());
-                        switch (x.S.ToUpperInvariant())
-                        {
-                            case "@@IDENTITY": r.Add(new Tok(T.Var, "@__identity", x.Pos)); continue;
-                            case "@@ROWCOUNT": r.Add(new Tok(T.Var, "@__rowcount", x.Pos)); continue;
-                            case "@@VERSION": r.Add(new Tok(T.Str, "Microsoft SQL Server 2019 (RTM) - 15.0.2000.5 (stand-in on SQLite)", x.Pos)); continue;
-                            case "@@SERVERNAME": case "@@SERVICENAME": r.Add(new Tok(T.Str, "STANDIN", x.Pos)); continue;
-                            case "@@LANGUAGE": r.Add(new Tok(T.Str, "us_english", x.Pos)); continue;
-                            case "@@SPID": r.Add(new Tok(T.Num, "51", x.Pos)); continue;
-                            case "@@DATEFIRST": r.Add(new Tok(T.Num, "7", x.Pos)); continue;
-                            case "@@MAX_PRECISION": r.Add(new Tok(T.Num, "38", x.Pos)); continue;
-                            case "@@ERROR": case "@@TRANCOUNT": case "@@FETCH_STATUS": case "@@NESTLEVEL": r.Add(new Tok(T.Num, "0", x.Pos)); continue;
-                            default: throw new SqlError(137, "Must declare the scalar variable \"" + x.S + "\".", 15);
-                        }
+                        if (x.S.Equals("@@IDENTITY", StringComparison.OrdinalIgnoreCase)) { r.Add(new Tok(T.Var, "@__identity", x.Pos)); continue; }
+                        throw new SqlError(137, "Must declare the scalar variable \"" + x.S + "\".", 15);
                     }
                     var v = sc?.Find(x.S);
                     if (v?.Table != null) { r.Add(new Tok(T.Name, v.Table, x.Pos)); continue; }
                 }
-                if (x.K == T.Word && Hints.Contains(x.S) && i > 0) Cov.Hit("hint?:" + x.S + " after " + t[i-1].S);
-                if (x.Is("CURRENT_TIMESTAMP")) { r.Add(new Tok(T.Word, "tsql_getdate")); r.Add(new Tok(T.LP, "(")); r.Add(new Tok(T.RP, ")")); continue; }
                 if ((x.Is("TRUE") || x.Is("FALSE")) && !(i + 1 < t.Count && t[i + 1].K == T.LP)) { r.Add(new Tok(T.Name, x.S, x.Pos)); continue; }
-                if (x.Is("LIMIT")) Cov.Hit("limit");
-                if (x.Is("TRUE") || x.Is("FALSE")) Cov.Hit("truefalse");
-                if (x.K == T.Num && x.S.StartsWith("0x")) Cov.Hit("hex");
-                if (x.K == T.Op) Cov.Hit("op:" + x.S);
-                if (x.K == T.Name && i < t.Count && x.Pos >= 0) { }
-                if (x.Is("LIMIT")) throw Syntax(x.S);
-                if (x.Is("WITH") && i + 2 < t.Count && t[i + 1].K == T.LP && t[i + 2].K == T.Word && Hints.Contains(t[i + 2].S)) { i = SkipGroup(t, i + 1); continue; }
-                if (x.K == T.LP && i > 0 && t[i - 1].IsIdent && i + 1 < t.Count && t[i + 1].K == T.Word && Hints.Contains(t[i + 1].S) && i + 2 < t.Count && (t[i + 2].K == T.RP || t[i + 2].K == T.Comma)) { i = SkipGroup(t, i); continue; }
+                if (x.Is("WITH") && i + 2 < t.Count && t[i + 1].K == T.LP && t[i + 2].Is("NOLOCK")) { i = SkipGroup(t, i + 1); continue; }
                 r.Add(x);
             }
             return r;
@@ -228,11 +197,6 @@ namespace SqlServerStandIn
                 {
                     case T.Name: sb.Append('[').Append(t.S).Append(']'); break;
                     case T.Str: sb.Append('\'').Append(t.S.Replace("'", "''")).Append('\''); break;
-                    case T.Num:
-                        if (t.S.StartsWith("0x", StringComparison.OrdinalIgnoreCase)) sb.Append("X'").Append(t.S.Substring(2)).Append(t.S.Length % 2 == 1 ? "0" : "").Append('\'');
-                        else sb.Append(t.S);
-                        break;
-                    case T.Op: sb.Append(t.S == "!<" ? ">=" : t.S == "!>" ? "<=" : t.S); break;
                     default: sb.Append(t.S); break;
                 }
             }
@@ -365,7 +329,6 @@ namespace SqlServerStandIn
             switch (name.ToLowerInvariant())
             {
                 case "@__scope_identity": case "@__identity": return SqlType.Identity;
-                case "@__rowcount": return SqlType.Int;
             }
             return sc?.Find(name)?.Type ?? Params?.FirstOrDefault(p => p.Name.Equals(name, StringComparison.OrdinalIgnoreCase))?.Type;
         }
@@ -378,12 +341,7 @@ namespace SqlServerStandIn
         {
             int k = sel + 1;
             if (k < l.Count && (l[k].Is("DISTINCT") || l[k].Is("ALL"))) k++;
-            if (k < l.Count && l[k].Is("TOP"))
-            {
-                k += 2;
-                if (k < l.Count && l[k].Is("PERCENT")) k++;
-                if (k + 1 < l.Count && l[k].Is("WITH") && l[k + 1].Is("TIES")) k += 2;
-            }
+            if (k < l.Count && l[k].Is("TOP")) k += 2;
             return k;
         }
 
@@ -425,7 +383,7 @@ namespace SqlServerStandIn
         {
             if (e.Count == 1 && e[0].IsOp("*")) return new Item { Star = true };
             if (e.Count == 3 && e[0].IsIdent && e[1].Kind(T.Dot) && e[2].IsOp("*")) return new Item { Star = true, StarQual = e[0].T.S };
-            if (e.Count > 2 && e[0].Kind(T.Var) && e[1].T?.K == T.Op && e[1].T.S.EndsWith("=")) return new Item { Name = "", Type = VarType(e[0].T.S) };
+            if (e.Count > 2 && e[0].Kind(T.Var) && e[1].IsOp("=")) return new Item { Name = "", Type = VarType(e[0].T.S) };
             var (alias, s, f) = SplitAlias(e);
             var expr = e.GetRange(s, f - s);
             string name = alias;
@@ -437,15 +395,14 @@ namespace SqlServerStandIn
         {
             int k = ListStart(l, sel), end = ListEnd(l, k);
             var ranges = ItemRanges(l, k, end);
-            int assigns = ranges.Count(r => r.b - r.a > 2 && l[r.a].Kind(T.Var) && l[r.a + 1].T?.K == T.Op && l[r.a + 1].T.S.EndsWith("="));
+            int assigns = ranges.Count(r => r.b - r.a > 2 && l[r.a].Kind(T.Var) && l[r.a + 1].IsOp("="));
             if (assigns == 0) return null;
             if (assigns != ranges.Count) throw new SqlError(141, "A SELECT statement that assigns a value to a variable must not be combined with data-retrieval operations.", 15);
             var names = new List<string>();
             for (int i = ranges.Count - 1; i >= 0; i--)
             {
-                var (a, b) = ranges[i]; string op = l[a + 1].T.S;
+                var (a, b) = ranges[i];
                 names.Insert(0, l[a].T.S);
-                if (op != "=") throw new SqlError(50000, "SELECT @v " + op + " is not supported by the SQL Server stand-in.");
                 l.RemoveRange(a, 2);
             }
             return names;
@@ -453,8 +410,6 @@ namespace SqlServerStandIn
 
         static SqlType LiteralType(string s)
         {
-            if (s.StartsWith("0x", StringComparison.OrdinalIgnoreCase)) return SqlType.Binary;
-            if (s.IndexOfAny(new[] { 'e', 'E' }) >= 0) return SqlType.Float;
             int dot = s.IndexOf('.');
             if (dot >= 0) { int sc = s.Length - dot - 1; return new SqlType(TK.Decimal, 0, (byte)Math.Max(s.Length - 1, sc), (byte)sc); }
             return long.TryParse(s, out long v) && v <= int.MaxValue ? SqlType.Int : new SqlType(TK.Decimal, 0, (byte)Math.Max(19, s.Length), 0);
@@ -483,7 +438,7 @@ namespace SqlServerStandIn
                 if (nonText.Count == 0) return parts.Any(p => p != null) ? SqlType.NVarChar : null;
                 return nonText.OrderByDescending(p => p.Rank).First();
             }
-            if (e[0].IsOp("-") || e[0].IsOp("+") || e[0].IsOp("~")) return InferType(e.GetRange(1, e.Count - 1));
+            if (e[0].IsOp("-") || e[0].IsOp("+")) return InferType(e.GetRange(1, e.Count - 1));
             if (e.Count == 1)
             {
                 var x = e[0];
@@ -545,7 +500,7 @@ namespace SqlServerStandIn
             switch (name.ToUpperInvariant())
             {
                 case "COUNT": return SqlType.Int;
-                case "COUNT_BIG": case "ROW_NUMBER": case "RANK": case "DENSE_RANK": case "NTILE": return SqlType.BigInt;
+                case "ROW_NUMBER": return SqlType.BigInt;
                 case "SUM": case "AVG":
                     {
                         var a = A(0); if (a == null) return null;
@@ -554,34 +509,27 @@ namespace SqlServerStandIn
                         if (a.Kind == TK.Decimal) return new SqlType(TK.Decimal, 0, 38, name.ToUpperInvariant() == "AVG" ? Math.Max(a.Scale, (byte)6) : a.Scale);
                         return SqlType.Float;
                     }
-                case "MAX": case "MIN": case "NULLIF": case "ABS": case "FLOOR": case "CEILING": case "ROUND": case "LAG": case "LEAD": case "FIRST_VALUE": case "LAST_VALUE":
-                case "POWER": case "RADIANS": case "DEGREES": case "SIGN":
+                case "MAX": case "MIN": case "ABS": case "RADIANS":
                     {
                         var a = A(0);
                         if (a != null && a.Kind == TK.Bit && name.ToUpperInvariant() != "MAX" && name.ToUpperInvariant() != "MIN") return SqlType.Int;
-                        if (a != null && a.Kind == TK.Decimal && (name.ToUpperInvariant() == "FLOOR" || name.ToUpperInvariant() == "CEILING")) return new SqlType(TK.Decimal, 0, a.Prec, 0);
                         return a;
                     }
                 case "ISNULL": return A(0) ?? A(1);
                 case "COALESCE": for (int i = 0; i < args.Count; i++) { var t = A(i); if (t != null) return t; } return null;
-                case "IIF": return A(1) ?? A(2);
-                case "LEN": case "CHARINDEX": case "PATINDEX": case "DATEDIFF": case "DATEPART": case "YEAR": case "MONTH": case "DAY": case "DATALENGTH":
-                case "ASCII": case "UNICODE": case "OBJECT_ID": case "COL_LENGTH": case "ISNUMERIC": case "ISDATE": case "OBJECTPROPERTY": return SqlType.Int;
+                case "LEN": case "CHARINDEX": case "DATEDIFF": return SqlType.Int;
                 case "DATEDIFF_BIG": return SqlType.BigInt;
-                case "GETDATE": case "GETUTCDATE": case "SYSDATETIME": case "SYSUTCDATETIME": case "DATEADD": case "EOMONTH": return SqlType.DateTime;
+                case "GETDATE": return SqlType.DateTime;
                 case "NEWID": return SqlType.Guid;
-                case "SCOPE_IDENTITY": case "IDENT_CURRENT": return SqlType.Identity;
-                case "CAST": case "TRY_CAST":
+                case "SCOPE_IDENTITY": return SqlType.Identity;
+                case "CAST":
                     {
                         int a = g.FindLastIndex(x => x.Is("AS"));
                         return a >= 0 ? SqlType.Parse(TypeText(g.GetRange(a + 1, g.Count - a - 1), false)) : null;
                     }
                 case "CONVERT": case "TRY_CONVERT": return args.Count > 0 ? SqlType.Parse(TypeText(args[0], false)) : null;
-                case "SQRT": case "SQUARE": case "SIN": case "COS": case "TAN": case "COT": case "ASIN": case "ACOS": case "ATAN": case "ATN2": case "EXP":
-                case "LOG": case "LOG10": case "PI": case "RAND": return SqlType.Float;
-                case "UPPER": case "LOWER": case "LTRIM": case "RTRIM": case "TRIM": case "REPLACE": case "SUBSTRING": case "LEFT": case "RIGHT": case "CONCAT":
-                case "STUFF": case "REPLICATE": case "REVERSE": case "SPACE": case "STR": case "QUOTENAME": case "DB_NAME": case "DATENAME": case "CHAR": case "NCHAR":
-                case "STRING_AGG": case "USER_NAME": case "SUSER_SNAME": case "SCHEMA_NAME": case "SERVERPROPERTY": case "FORMAT":
+                case "SIN": case "COS": case "ACOS": return SqlType.Float;
+                case "LOWER": case "LTRIM": case "RTRIM": case "REPLACE": case "SUBSTRING": case "CONCAT":
                     { var a = A(0); return a != null && a.IsText && a.Len < 0 ? SqlType.NVarMax : SqlType.NVarChar; }
             }
             var o = E.Find(name);
@@ -606,7 +554,7 @@ namespace SqlServerStandIn
         {
             if (!(l[i].Kind(T.Word) || l[i].Kind(T.Name)) || i + 1 >= l.Count || !l[i + 1].IsGroup) return false;
             var w = l[i].T.S;
-            if (l[i].Kind(T.Word) && KW.Contains(w) && !w.Equals("LEFT", StringComparison.OrdinalIgnoreCase) && !w.Equals("RIGHT", StringComparison.OrdinalIgnoreCase)) return false;
+            if (l[i].Kind(T.Word) && KW.Contains(w)) return false;
             if (ctes.ContainsKey(w)) return false;
             if (i > 0 && (l[i - 1].Is("INTO") || l[i - 1].Is("INSERT") || l[i - 1].Is("UPDATE") || l[i - 1].Is("AS") || l[i - 1].Is("TABLE"))) return false;
             return true;
@@ -629,7 +577,7 @@ namespace SqlServerStandIn
 
         int RwCall(List<N> l, int i)
         {
-            string name = l[i].T.S, U = name.ToUpperInvariant(); Cov.Hit("fn:" + U + ":" + SplitComma(l[i + 1].G).Count);
+            string name = l[i].T.S, U = name.ToUpperInvariant();
             var g = l[i + 1].G;
             if (i > 0 && l[i - 1].Kind(T.Dot))
             {
@@ -638,34 +586,33 @@ namespace SqlServerStandIn
             }
             switch (U)
             {
-                case "CAST": case "TRY_CAST":
+                case "CAST":
                     {
                         int a = g.FindLastIndex(x => x.Is("AS"));
                         if (a < 0) throw Syntax(name);
                         string type = TypeText(g.GetRange(a + 1, g.Count - a - 1));
                         var expr = g.GetRange(0, a); Rw(expr, false);
                         expr.Add(N.Comma); expr.Add(N.Str(type));
-                        l[i] = N.W(U == "CAST" ? "tsql_cast" : "tsql_trycast"); l[i + 1] = new N(expr);
+                        l[i] = N.W("tsql_cast"); l[i + 1] = new N(expr);
                         return i + 1;
                     }
                 case "CONVERT": case "TRY_CONVERT":
                     {
                         var args = SplitComma(g);
-                        if (args.Count < 2) throw new SqlError(174, "The convert function requires 2 to 3 arguments.", 15);
+                        if (args.Count != 2) throw new SqlError(174, "The convert function requires 2 to 3 arguments.", 15);
                         string type = TypeText(args[0]);
                         var na = new List<List<N>> { args[1], new List<N> { N.Str(type) } };
-                        if (args.Count > 2) na.Add(args[2]);
                         foreach (var p in na) Rw(p, false);
                         l[i] = N.W(U == "CONVERT" ? "tsql_cast" : "tsql_trycast"); l[i + 1] = new N(Join(na));
                         return i + 1;
                     }
-                case "DATEADD": case "DATEDIFF": case "DATEDIFF_BIG": case "DATEPART": case "DATENAME":
+                case "DATEDIFF": case "DATEDIFF_BIG":
                     {
                         var args = SplitComma(g);
                         if (args.Count == 0 || args[0].Count != 1) throw Syntax(name);
                         args[0] = new List<N> { N.Str(args[0][0].T.S) };
                         for (int k = 1; k < args.Count; k++) Rw(args[k], false);
-                        l[i] = N.W("tsql_" + (U == "DATEDIFF_BIG" ? "datediff" : U.ToLowerInvariant())); l[i + 1] = new N(Join(args));
+                        l[i] = N.W("tsql_datediff"); l[i + 1] = new N(Join(args));
                         return i + 1;
                     }
                 case "SCOPE_IDENTITY":
@@ -842,7 +789,7 @@ namespace SqlServerStandIn
             }
             Apply(l);
             for (int j = 0; j < l.Count; j++) if (l[j].Is("SELECT")) { Check(l, j); RwSelect(l, j); }
-            int u = l.FindLastIndex(x => x.Is("UNION") || x.Is("EXCEPT") || x.Is("INTERSECT")); if (u >= 0) Cov.Hit("setop:" + l[u].T.S);
+            int u = l.FindLastIndex(x => x.Is("UNION") || x.Is("EXCEPT") || x.Is("INTERSECT"));
             int ob = u < 0 ? -1 : l.FindIndex(u, x => x.Is("ORDER"));
             // ORDER BY t.col after a UNION names a column of the result: SQLite wants the bare name.
             for (int i = ob + 2; ob >= 0 && i + 2 < l.Count; i++)
@@ -859,14 +806,9 @@ namespace SqlServerStandIn
             {
                 int a = k; k++;
                 if (k >= l.Count) throw Syntax("TOP");
-                var arg = l[k++]; bool percent = false;
-                if (k < l.Count && l[k].Is("PERCENT")) { Cov.Hit("percent"); percent = true; k++; }
-                if (k + 1 < l.Count && l[k].Is("WITH")) Cov.Hit("ties");
-                if (k + 1 < l.Count && l[k].Is("WITH") && l[k + 1].Is("TIES")) k += 2;
+                var arg = l[k++];
                 l.RemoveRange(a, k - a); k = a;
-                if (!percent) limit = new List<N> { arg };
-                else if (!(arg.Kind(T.Num) && arg.T.S == "100" || arg.IsGroup && arg.G.Count == 1 && arg.G[0].T?.S == "100"))
-                    throw new SqlError(50000, "TOP n PERCENT is not supported by the SQL Server stand-in.");
+                limit = new List<N> { arg };
             }
             int end = ListEnd(l, k);
             var ranges = ItemRanges(l, k, end);
@@ -904,7 +846,7 @@ namespace SqlServerStandIn
                 }
             }
             if (selEnd < l.Count && l[selEnd].Is("FOR")) selEnd = ForXml(l, j, k, end, selEnd);
-            if (selEnd < l.Count && l[selEnd].Is("OPTION")) { Cov.Hit("option"); int o = selEnd; l.RemoveRange(o, Math.Min(2, l.Count - o)); }
+            if (selEnd < l.Count && l[selEnd].Is("OPTION")) { int o = selEnd; l.RemoveRange(o, Math.Min(2, l.Count - o)); }
             if (limit != null)
             {
                 var lim = new List<N> { N.W("LIMIT") }; lim.AddRange(limit);
@@ -1006,8 +948,6 @@ namespace SqlServerStandIn
             if (f + 2 >= l.Count || !l[f + 1].Is("XML") || !l[f + 2].Is("RAW")) throw new SqlError(50000, "Only FOR XML RAW is supported by the SQL Server stand-in.");
             string tag = "row"; int q = f + 3;
             if (q < l.Count && l[q].IsGroup) { tag = l[q].G.FirstOrDefault()?.T?.S ?? "row"; q++; }
-            bool elements = false; Cov.Hit("forxml:" + string.Join(" ", l.Skip(f).Take(6).Select(x => x.T?.S ?? "()")));
-            while (q < l.Count && (l[q].Kind(T.Comma) || l[q].Is("ELEMENTS") || l[q].Is("TYPE") || l[q].Is("ROOT") || l[q].IsGroup)) { if (l[q].Is("ELEMENTS")) elements = true; q++; }
             var parts = new List<string>();
             foreach (var (a, b) in ItemRanges(l, k, end))
             {
@@ -1017,14 +957,12 @@ namespace SqlServerStandIn
                 string name = alias ?? (expr.Count > 0 && expr[expr.Count - 1].IsIdent ? expr[expr.Count - 1].T.S : null);
                 if (name == null) throw new SqlError(6864, "Column expressions and data sources without names or aliases cannot be formatted as XML using FOR XML.", 16);
                 string v = "tsql_xmlattr(" + EmitText(expr) + ")";
-                parts.Add(elements ? "ifnull('<" + name + ">' || " + v + " || '</" + name + ">', '')" : "ifnull(' " + name + "=\"' || " + v + " || '\"', '')");
+                parts.Add("ifnull(' " + name + "=\"' || " + v + " || '\"', '')");
             }
             string order = "";
             int ob = l.FindIndex(end, x => x.Is("ORDER"));
             if (ob >= 0 && ob < f) { order = " " + EmitText(l.GetRange(ob, f - ob)); l.RemoveRange(ob, f - ob); q -= f - ob; f = ob; }
-            string agg = elements
-                ? "group_concat('<" + tag + ">' || " + string.Join(" || ", parts) + " || '</" + tag + ">', ''" + order + ")"
-                : "group_concat('<" + tag + "' || " + string.Join(" || ", parts) + " || '/>', ''" + order + ")";
+            string agg = "group_concat('<" + tag + "' || " + string.Join(" || ", parts) + " || '/>', ''" + order + ")";
             l.RemoveRange(f, q - f);
             l.RemoveRange(k, end - k);
             l.Insert(k, N.W(agg));
@@ -1034,7 +972,7 @@ namespace SqlServerStandIn
         void Offset(List<N> l)
         {
             int o = l.FindIndex(x => x.Is("OFFSET"));
-            if (o < 0) return; Cov.Hit("offset");
+            if (o < 0) return;
             int r = l.FindIndex(o, x => x.Is("ROW") || x.Is("ROWS"));
             if (r < 0) throw Syntax("OFFSET");
             var off = l.GetRange(o + 1, r - o - 1);
@@ -1102,7 +1040,6 @@ namespace SqlServerStandIn
                 var src = l[i + 2];
                 int a = i + 3; if (a < l.Count && l[a].Is("AS")) a++;
                 string alias = a < l.Count && l[a].IsIdent ? l[a].T.S : null;
-                Cov.Hit("apply:" + (outer ? "outer " : "cross ") + (src.Kind(T.Name) && applyArgs.ContainsKey(src.T.S) ? "fnargs" : !src.IsGroup || !Correlated(src.G) ? "plain" : "correlated"));
                 if (src.Kind(T.Name) && applyArgs.TryGetValue(src.T.S, out var fargs) && alias != null)
                 {
                     var on = new List<N> { N.W("ON") };
@@ -1178,12 +1115,10 @@ namespace SqlServerStandIn
                     l[k] = new N(Join(vals));
                 }
             }
-            if (i < l.Count && (l[i].Is("EXEC") || l[i].Is("EXECUTE"))) throw new SqlError(50000, "INSERT ... EXEC is not supported by the SQL Server stand-in.");
         }
 
         void Update(List<N> l, int m)
         {
-            if (m + 1 < l.Count && l[m + 1].Is("TOP")) throw new SqlError(50000, "UPDATE TOP is not supported by the SQL Server stand-in.");
             if (m + 2 >= l.Count || !l[m + 1].IsIdent || !l[m + 2].Is("SET")) throw Syntax("UPDATE");
             string target = l[m + 1].T.S;
             int set = m + 2;
@@ -1223,7 +1158,6 @@ namespace SqlServerStandIn
         void Delete(List<N> l, int m)
         {
             int i = m + 1;
-            if (i < l.Count && l[i].Is("TOP")) throw new SqlError(50000, "DELETE TOP is not supported by the SQL Server stand-in.");
             bool hadFrom = i < l.Count && l[i].Is("FROM");
             if (hadFrom) i++;
             if (i >= l.Count || !l[i].IsIdent) throw Syntax("DELETE");
