@@ -37,12 +37,6 @@ namespace LanraVex.Modules.LanraVexGallery.FacebookVideo
         [JsonProperty("id")]
         public string id { get; set; }
 
-        [JsonProperty("created_time")]
-        public string created_time { get; set; }
-
-        [JsonProperty("description")]
-        public string description { get; set; }
-
         [JsonProperty("name")]
         public string Title { get; set; }
 
@@ -70,9 +64,6 @@ namespace LanraVex.Modules.LanraVexGallery.FacebookVideo
     [Serializable]
     public class ThumbnailsData
     {
-        [JsonProperty("id")]
-        public string id { get; set; }
-
         [JsonProperty("width")]
         public int width { get; set; }
 
@@ -81,8 +72,5 @@ namespace LanraVex.Modules.LanraVexGallery.FacebookVideo
 
         [JsonProperty("uri")]
         public string uri { get; set; }
-
-        [JsonProperty("is_preferred")]
-        public bool is_preferred { get; set; }
     }
 }

@@ -7,39 +7,25 @@ namespace LanraVex.Modules.LanraVexGallery.Flickr
     /// <summary>
     /// Reply of flickr.photosets.getList (format=json):
     /// {"photosets":{"page":…, "pages":…, "perpage":…, "total":…, "photoset":[…]}, "stat":"ok"}.
+    /// Only the fields the module reads are mapped.
     /// </summary>
     [Serializable]
     public class PhotosetListResult
     {
         [JsonProperty("photosets")]
         public Photosets Photosets { get; set; }
-
-        [JsonProperty("stat")]
-        public string Stat { get; set; }
     }
 
     [Serializable]
     public class Photosets
     {
-        [JsonProperty("page")]
-        public long Page { get; set; }
-
-        [JsonProperty("pages")]
-        public long Pages { get; set; }
-
-        [JsonProperty("perpage")]
-        public long Perpage { get; set; }
-
-        [JsonProperty("total")]
-        public long Total { get; set; }
-
         [JsonProperty("photoset")]
         public List<Photoset> Photoset { get; set; }
     }
 
     /// <summary>
-    /// One album of the list. Title and description come as {"_content": text}; the primary
-    /// photo's size urls are in primary_photo_extras.
+    /// One album of the list. Its title comes as {"_content": text}; the primary photo's size
+    /// urls are in primary_photo_extras.
     /// </summary>
     [Serializable]
     public class Photoset
@@ -47,35 +33,11 @@ namespace LanraVex.Modules.LanraVexGallery.Flickr
         [JsonProperty("id")]
         public string Id { get; set; }
 
-        [JsonProperty("primary")]
-        public string Primary { get; set; }
-
-        [JsonProperty("secret")]
-        public string Secret { get; set; }
-
-        [JsonProperty("server")]
-        public string Server { get; set; }
-
-        [JsonProperty("farm")]
-        public long Farm { get; set; }
-
         [JsonProperty("photos")]
         public long Photos { get; set; }
 
-        [JsonProperty("videos")]
-        public long Videos { get; set; }
-
         [JsonProperty("title")]
         public PhotosetContent Title { get; set; }
-
-        [JsonProperty("description")]
-        public PhotosetContent Description { get; set; }
-
-        [JsonProperty("date_create")]
-        public string DateCreate { get; set; }
-
-        [JsonProperty("date_update")]
-        public string DateUpdate { get; set; }
 
         [JsonProperty("primary_photo_extras")]
         public PrimaryPhotoExtras PrimaryPhotoExtras { get; set; }
@@ -98,25 +60,16 @@ namespace LanraVex.Modules.LanraVexGallery.Flickr
         [JsonProperty("width_s")]
         public string WidthS { get; set; }
 
-        [JsonProperty("height_s")]
-        public string HeightS { get; set; }
-
         [JsonProperty("url_n")]
         public string UrlN { get; set; }
 
         [JsonProperty("width_n")]
         public string WidthN { get; set; }
 
-        [JsonProperty("height_n")]
-        public string HeightN { get; set; }
-
         [JsonProperty("url_l")]
         public string UrlL { get; set; }
 
         [JsonProperty("width_l")]
         public string WidthL { get; set; }
-
-        [JsonProperty("height_l")]
-        public string HeightL { get; set; }
     }
 }
