@@ -116,6 +116,11 @@ INSERT INTO {databaseOwner}[{objectQualifier}DNNGalleryPermissions] ([RoleID], [
     VALUES (1, 0, 10, 1, 1, 0, 0, 1, 1, 0, 1, 0, 0)
 GO
 
+/* The items list shows each item's likes, rating and comments, as the settings page would save it. */
+UPDATE {databaseOwner}[{objectQualifier}LanraVexGallery_Settings] SET [ItemsListDisplayNumberOfLikes] = 1, [ItemsListDisplayMediaRatingValue] = 1,
+    [ItemsListDisplayNumberOfComments] = 1 WHERE [ModuleID] = 10
+GO
+
 /* New uploads notify the Administrators role, as the module's notification settings would save it. */
 UPDATE {databaseOwner}[{objectQualifier}LanraVexGallery_Settings] SET [SendApproveNotification] = 1 WHERE [ModuleID] = 10
 INSERT INTO {databaseOwner}[{objectQualifier}LanraVexGallery_NotificationRolesSettings] ([ModuleID], [RoleID], [NewImage]) VALUES (10, 0, 0)

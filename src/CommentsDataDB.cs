@@ -224,13 +224,13 @@ namespace LanraVex.Modules.LanraVexGallery
 
         /// <summary>
         /// The result is cached per portal and picture under
-        /// "{PortalID}_{PictureID}_NestedComments". For example, portal 0 and picture 15 use
-        /// "0_15_NestedComments". Later calls return the cached DataSet without going to the
-        /// database.
+        /// "OTM={PortalID}_{PictureID}_NestedComments". For example, portal 0 and picture 15 use
+        /// "OTM=0_15_NestedComments". Later calls return the cached DataSet without going to the
+        /// database, until a write clears the portal's gallery cache.
         /// </summary>
         public static DataSet GetNestedCommentsByPictureID(int PortalID, int PictureID)
         {
-            string cacheKey = string.Format("{0}_{1}_NestedComments", PortalID, PictureID);
+            string cacheKey = string.Format("OTM={0}_{1}_NestedComments", PortalID, PictureID);
             DataSet dsResult = (DataSet)DataCache.GetCache(cacheKey);
             if (dsResult != null)
             {

@@ -409,7 +409,7 @@ FROM               " + dbOwner + @"LanraVexGallery_Media AS m
                    m.CreatedByDate, 
                    m.UpdatedByUserID, 
                    m.UpdatedByDate,
-                   m.PictureID, m.UploaderUserID, m.FileName, m.ThumbUrl, m.ShortEmbedUrl, m.ViewerThumb, m.Info, m.StartupImage, m.HiResVersion, m.JournalId, m.RatingCount, m.RatingValue, m.DateUploaded,
+                   m.PictureID, m.UploaderUserID, m.FileName, m.ThumbUrl, m.ShortEmbedUrl, m.ViewerThumb, m.Info, m.StartupImage, m.HiResVersion, m.JournalId, m.RatingCount, m.RatingValue, m.NumberOfLikes, m.DateUploaded,
 	               g.Title AS 'GalleryTitle', 
 
                    (SELECT COUNT(*) AS Expr1 FROM " + dbOwner + @"LanraVexGallery_Media_Rates WHERE " + (!isAdmin ? "Active = 1 AND" : "") + @" (MediaID = m.ID)) AS NumberOfRates, 
@@ -490,7 +490,7 @@ FROM               " + dbOwner + @"LanraVexGallery_Media AS m
                    LEFT OUTER JOIN " + dbOwner + @"LanraVexGallery_Media_Thumbnails AS p ON m.ID = p.MediaID AND p.LocalResourceFile = @localCode
 				   WHERE    mg.ModuleID = @ModuleID " + mediaCondition + @"
                    GROUP BY m.ID, m.Title, m.Description, m.MediaType, m.URL, m.Source, m.GalleryID, m.Position, m.Active, m.[Views], m.NewsExpiryDate, m.CreatedByUserID, m.CreatedByDNNUserID, m.CreatedByDate, 
-                   m.PictureID, m.UploaderUserID, m.FileName, m.ThumbUrl, m.ShortEmbedUrl, m.ViewerThumb, m.Info, m.StartupImage, m.HiResVersion, m.JournalId, m.RatingCount, m.RatingValue, m.DateUploaded,
+                   m.PictureID, m.UploaderUserID, m.FileName, m.ThumbUrl, m.ShortEmbedUrl, m.ViewerThumb, m.Info, m.StartupImage, m.HiResVersion, m.JournalId, m.RatingCount, m.RatingValue, m.NumberOfLikes, m.DateUploaded,
                    m.UpdatedByUserID, m.UpdatedByDate, g.Title, thumb.ID, thumb.ListItemThumbnail, purl.ID, purl.ListItemThumbnail, small.ID, small.ListItemThumbnail, medium.ID, medium.ListItemThumbnail, large.ID, large.ListItemThumbnail, original.ID, original.ListItemThumbnail, 
                    thumb.Width, thumb.Height, purl.Width,  purl.Height, small.Width, small.Height, medium.Width, medium.Height, large.Width, large.Height, original.Width, original.Height, 
                    
