@@ -5,6 +5,7 @@
 //   job=import&moduleId=N            IPortable.ImportModule with the POST body as the content
 //   job=search&moduleId=N            ISearchable.GetSearchItems, listed as XML
 //   job=upgrade&version=V[&module=ModuleName]   IUpgradeable.UpgradeModule of the desktop module
+//   job=copy&moduleId=N&pictureId=P&galleryId=G&categoryId=C   the module view's copy action, MediaController.CopyMedia
 // The business controller is built, as DNN does, from DesktopModules.BusinessControllerClass.
 using System;
 using System.Data;
@@ -24,9 +25,11 @@ namespace DotNetNuke.Services.Install
     public class JobsHandler : IHttpHandler
     {
         private const string ControllerSql =
-            "SELECT dm.BusinessControllerClass, dm.Version FROM {Modules} m " +
+            "SELECT dm.BusinessControllerClass, dm.Version, dm.FolderName FROM {Modules} m " +
             "INNER JOIN {ModuleDefinitions} md ON md.ModuleDefID = m.ModuleDefID " +
             "INNER JOIN {DesktopModules} dm ON dm.DesktopModuleID = md.DesktopModuleID WHERE m.ModuleID = @ModuleID";
+
+        private const string CopyMediaType = "LanraVex.Modules.LanraVexGallery.MediaController";
 
         public bool IsReusable
         {
@@ -80,9 +83,16 @@ namespace DotNetNuke.Services.Install
                         object lastEntry = HostData.Scalar("SELECT MAX(LogEventID) FROM {EventLog}");
                         response.Write("UpgradeModule(\"" + version + "\") returned \"" + upgradeable.UpgradeModule(version) + "\".\n" + LogsSince(lastEntry));
                         break;
+                    case "copy":
+                        string modulePath = Common.Globals.ApplicationPath + "/DesktopModules/" + HostData.Str(HostData.Row(ControllerSql, "@ModuleID", moduleId), "FolderName") + "/";
+                        object[] ids = { int.Parse(request.QueryString["pictureId"]), int.Parse(request.QueryString["galleryId"]), int.Parse(request.QueryString["categoryId"]) };
+                        object lastCopyLog = HostData.Scalar("SELECT MAX(LogEventID) FROM {EventLog}");
+                        FindType(CopyMediaType).GetMethod("CopyMedia").Invoke(null, new object[] { Entities.Portals.PortalSettings.Current, moduleId, user.UserID, modulePath, ids[0], ids[1], ids[2] });
+                        response.Write("CopyMedia(" + string.Join(", ", ids) + ") returned.\n" + LogsSince(lastCopyLog));
+                        break;
                     default:
                         response.StatusCode = 400;
-                        response.Write("job=schedule&type=..., export&moduleId=N, import&moduleId=N (POST), search&moduleId=N, upgrade&version=V\n");
+                        response.Write("job=schedule&type=..., export&moduleId=N, import&moduleId=N (POST), search&moduleId=N, upgrade&version=V, copy&moduleId=N&pictureId=P&galleryId=G&categoryId=C\n");
                         break;
                 }
             }
@@ -125,10 +135,15 @@ namespace DotNetNuke.Services.Install
         private static object Create(string typeName)
         {
             if (string.IsNullOrEmpty(typeName)) return null;
+            return Activator.CreateInstance(FindType(typeName));
+        }
+
+        private static Type FindType(string typeName)
+        {
             Type type = BuildManager.GetType(typeName, false)
                         ?? AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(typeName.Split(',')[0].Trim(), false)).FirstOrDefault(t => t != null);
-            if (type == null) throw new TypeLoadException("Business controller not found: " + typeName);
-            return Activator.CreateInstance(type);
+            if (type == null) throw new TypeLoadException("Type not found: " + typeName);
+            return type;
         }
 
         private static void WriteSearchItems(HttpResponse response, SearchItemInfoCollection items)

@@ -1,0 +1,10 @@
+<%@ Page Language="C#" AutoEventWireup="false" Inherits="DotNetNuke.Framework.DefaultPage" %>
+<!DOCTYPE html>
+<html>
+<head runat="server"><title>DNN</title></head>
+<body>
+<form id="Form" runat="server">
+<asp:PlaceHolder ID="ContentPane" runat="server" />
+</form>
+</body>
+</html>
