@@ -202,20 +202,20 @@ public class GravityTagCloudHtmlOutput : IRequiresSessionState
 
                     if (galleryContentBorderTemplate.Contains("<%GalleryItemsBegine%>") && galleryContentBorderTemplate.Contains("<%GalleryItemsEnd%>"))
                     {
-                        galleryItemHTMLTemplate = galleryContentBorderTemplate.Substring(galleryContentBorderTemplate.IndexOf("<%GalleryItemsBegine%>") + 26);
+                        galleryItemHTMLTemplate = galleryContentBorderTemplate.Substring(galleryContentBorderTemplate.IndexOf("<%GalleryItemsBegine%>") + 22);
                         galleryItemHTMLTemplate = galleryItemHTMLTemplate.Substring(0, galleryItemHTMLTemplate.IndexOf("<%GalleryItemsEnd%>"));
                     }
 
 
                     if (galleryContentBorderTemplate.Contains("<%TagCloudInnerTemplateBegin%>") && galleryContentBorderTemplate.Contains("<%TagCloudInnerTemplateEnd%>"))
                     {
-                        galleryInnerTemplate = galleryContentBorderTemplate.Substring(galleryContentBorderTemplate.IndexOf("<%TagCloudInnerTemplateBegin%>") + 24);
+                        galleryInnerTemplate = galleryContentBorderTemplate.Substring(galleryContentBorderTemplate.IndexOf("<%TagCloudInnerTemplateBegin%>") + 30);
                         galleryInnerTemplate = galleryInnerTemplate.Substring(0, galleryInnerTemplate.IndexOf("<%TagCloudInnerTemplateEnd%>"));
                     }
 
                     if (galleryContentBorderTemplate.Contains("<%TagTemplateHeaderBegine%>") && galleryContentBorderTemplate.Contains("<%TagTemplateHeaderEnd%>"))
                     {
-                        galleryTitleBorder2 = galleryContentBorderTemplate.Substring(galleryContentBorderTemplate.IndexOf("<%TagTemplateHeaderBegine%>") + 26);
+                        galleryTitleBorder2 = galleryContentBorderTemplate.Substring(galleryContentBorderTemplate.IndexOf("<%TagTemplateHeaderBegine%>") + 27);
                         galleryTitleBorder2 = galleryTitleBorder2.Substring(0, galleryTitleBorder2.IndexOf("<%TagTemplateHeaderEnd%>"));
                     }
                 

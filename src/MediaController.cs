@@ -54,7 +54,7 @@ namespace LanraVex.Modules.LanraVexGallery
                     source = source.Substring( 0, source.IndexOf( "?" ) );
                 }
                 string filename_only = Path.GetFileName(source);
-                string destination = portalSettings.HomeDirectory + "galleries/" + categoryIDToCopyTo + "/" + galleryIDToCopyTo + "/" + Path.GetFileName( filename_only );
+                string destination = portalSettings.HomeDirectory + "Gallery/" + categoryIDToCopyTo + "/" + galleryIDToCopyTo + "/" + Path.GetFileName( filename_only );
                 // Renaming happens only when the target equals the source, i.e. copying into the
                 // same gallery; otherwise File.Copy overwrites any file of that name in the target
                 // folder.
@@ -63,14 +63,14 @@ namespace LanraVex.Modules.LanraVexGallery
                     int counter = 1;
                     string filename_without_ext = Path.GetFileNameWithoutExtension( filename_only );
                     string ext = Path.GetExtension( filename_only );
-                    while ( File.Exists( HostingEnvironment.MapPath( portalSettings.HomeDirectory + "galleries/" + categoryIDToCopyTo + "/" + galleryIDToCopyTo + "/" + filename_only ) ) )
+                    while ( File.Exists( HostingEnvironment.MapPath( portalSettings.HomeDirectory + "Gallery/" + categoryIDToCopyTo + "/" + galleryIDToCopyTo + "/" + filename_only ) ) )
                     {
                         // Tries "name1.ext", "name2.ext" and so on until no file exists, e.g.
                         // "a.jpg" becomes "a1.jpg" if "a1.jpg" is free.
                         filename_only = filename_without_ext + ( counter ).ToString() + ext;
                         counter++;
                     }
-                    destination = portalSettings.HomeDirectory + "galleries/" + categoryIDToCopyTo + "/" + galleryIDToCopyTo + "/" + Path.GetFileName(filename_only);
+                    destination = portalSettings.HomeDirectory + "Gallery/" + categoryIDToCopyTo + "/" + galleryIDToCopyTo + "/" + Path.GetFileName(filename_only);
                 }
                 File.Copy( HostingEnvironment.MapPath( source ),HostingEnvironment.MapPath( destination ),true);
                 // The file size stored for the new item comes from the source file, which equals
@@ -83,18 +83,18 @@ namespace LanraVex.Modules.LanraVexGallery
                     source = source.Substring( 0, source.IndexOf( "?" ) );
                 }
                 string thumb_filename_only = Path.GetFileName(source);
-                string thumb_destination = portalSettings.HomeDirectory + "galleries/" + categoryIDToCopyTo + "/" + galleryIDToCopyTo + "/" + Path.GetFileName( thumb_filename_only );
+                string thumb_destination = portalSettings.HomeDirectory + "Gallery/" + categoryIDToCopyTo + "/" + galleryIDToCopyTo + "/" + Path.GetFileName( thumb_filename_only );
                 if ( source.ToLowerInvariant() == thumb_destination.ToLowerInvariant() )
                 {
                     int counter = 1;
                     string thumb_filename_without_ext = Path.GetFileNameWithoutExtension( thumb_filename_only );
                     string thumb_ext = Path.GetExtension( thumb_filename_only );
-                    while ( File.Exists( HostingEnvironment.MapPath( portalSettings.HomeDirectory + "galleries/" + categoryIDToCopyTo + "/" + galleryIDToCopyTo + "/" + thumb_filename_only ) ) )
+                    while ( File.Exists( HostingEnvironment.MapPath( portalSettings.HomeDirectory + "Gallery/" + categoryIDToCopyTo + "/" + galleryIDToCopyTo + "/" + thumb_filename_only ) ) )
                     {
                         thumb_filename_only = thumb_filename_without_ext + ( counter ).ToString() + thumb_ext;
                         counter++;
                     }
-                    thumb_destination = portalSettings.HomeDirectory + "galleries/" + categoryIDToCopyTo + "/" + galleryIDToCopyTo + "/" + Path.GetFileName(thumb_filename_only);
+                    thumb_destination = portalSettings.HomeDirectory + "Gallery/" + categoryIDToCopyTo + "/" + galleryIDToCopyTo + "/" + Path.GetFileName(thumb_filename_only);
                 }
                 File.Copy( HostingEnvironment.MapPath( source ), HostingEnvironment.MapPath( thumb_destination ), true );
                 // The new row keeps title, texts, EXIF and GPS of the original but gets the
@@ -119,18 +119,18 @@ namespace LanraVex.Modules.LanraVexGallery
                     source = source.Substring( 0, source.IndexOf( "?" ) );
                 }
                 string thumb_filename_only = Path.GetFileName(source);
-                string thumb_destination = portalSettings.HomeDirectory + "galleries/" + categoryIDToCopyTo + "/" + galleryIDToCopyTo + "/" + Path.GetFileName( thumb_filename_only );
+                string thumb_destination = portalSettings.HomeDirectory + "Gallery/" + categoryIDToCopyTo + "/" + galleryIDToCopyTo + "/" + Path.GetFileName( thumb_filename_only );
                 if ( source.ToLowerInvariant() == thumb_destination.ToLowerInvariant() )
                 {
                     int counter = 1;
                     string thumb_filename_without_ext = Path.GetFileNameWithoutExtension( thumb_filename_only );
                     string thumb_ext = Path.GetExtension( thumb_filename_only );
-                    while ( File.Exists( HostingEnvironment.MapPath( portalSettings.HomeDirectory + "galleries/" + categoryIDToCopyTo + "/" + galleryIDToCopyTo + "/" + thumb_filename_only ) ) )
+                    while ( File.Exists( HostingEnvironment.MapPath( portalSettings.HomeDirectory + "Gallery/" + categoryIDToCopyTo + "/" + galleryIDToCopyTo + "/" + thumb_filename_only ) ) )
                     {
                         thumb_filename_only = thumb_filename_without_ext + ( counter ).ToString() + thumb_ext;
                         counter++;
                     }
-                    thumb_destination = portalSettings.HomeDirectory + "galleries/" + categoryIDToCopyTo + "/" + galleryIDToCopyTo + "/" + Path.GetFileName(thumb_filename_only);
+                    thumb_destination = portalSettings.HomeDirectory + "Gallery/" + categoryIDToCopyTo + "/" + galleryIDToCopyTo + "/" + Path.GetFileName(thumb_filename_only);
                 }
                 File.Copy( HostingEnvironment.MapPath( source ), HostingEnvironment.MapPath( thumb_destination ), true );
                 // The main file name is reused unchanged here, and the file size is stored as 0

@@ -84,7 +84,7 @@ namespace LanraVex.Modules.LanraVexGallery.CarouselGallery
             using (SqlConnection conn = ConnectionManager.GetDBConnection())
             {
                 //init Command object
-                SqlCommand cmd = new SqlCommand("SELECT * FROM" + Qualifier + "LanraVexGallery_CarouselGallerySetting WHERE ModuleID = @ModuleID", conn);
+                SqlCommand cmd = new SqlCommand("SELECT * FROM " + Qualifier + "LanraVexGallery_CarouselGallerySetting WHERE ModuleID = @ModuleID", conn);
                 
                 //specify params
                 cmd.Parameters.Add("@ModuleID", SqlDbType.Int).Value = ModuleID;
