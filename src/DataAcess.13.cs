@@ -330,7 +330,7 @@ namespace LanraVex.Modules.LanraVexGallery
             {
                 // This query selects CategoryID, so the method returns the category of the
                 // gallery, or 0 when the gallery is not found.
-                SqlCommand cmd = new SqlCommand("SELECT CategoryID FROM " + ConnectionManager.GetObjectQualifier() + "LanraVexGalleryIndex WHERE (GalleryID = @GalleryID)", conn);
+                SqlCommand cmd = new SqlCommand("SELECT CategoryID FROM " + ConnectionManager.GetObjectQualifier() + "LanraVexGallery_Gallery WHERE (GalleryID = @GalleryID)", conn);
                 cmd.Parameters.Add("@GalleryID", SqlDbType.Int).Value = GalleryID;
 
                 Object position = cmd.ExecuteScalar();
@@ -472,7 +472,7 @@ namespace LanraVex.Modules.LanraVexGallery
             int returnValue = 0;
             using (SqlConnection conn = ConnectionManager.GetDBConnection())
             {
-                SqlCommand cmd = new SqlCommand("SELECT CategoryID FROM " + ConnectionManager.GetObjectQualifier() + "LanraVexGalleryIndex WHERE (GalleryID = @GalleryID)", conn);
+                SqlCommand cmd = new SqlCommand("SELECT CategoryID FROM " + ConnectionManager.GetObjectQualifier() + "LanraVexGallery_Gallery WHERE (GalleryID = @GalleryID)", conn);
                 cmd.Parameters.Add("@GalleryID", SqlDbType.Int).Value = GalleryID;
 
 

@@ -406,7 +406,7 @@ namespace LanraVex.Modules.LanraVexGallery
             Int32 tempReturnValue = 0;
 
             using (SqlConnection dbConnection = ConnectionManager.GetDBConnection()) {
-                SqlCommand dbCommand = new SqlCommand("delete from " + ConnectionManager.GetObjectQualifier() + "LanraVexGallery where GalleryId = @GalleryId", dbConnection);
+                SqlCommand dbCommand = new SqlCommand("delete from " + ConnectionManager.GetObjectQualifier() + "LanraVexGallery_Gallery where GalleryId = @GalleryId", dbConnection);
                 dbCommand.Parameters.Add("@GalleryId", SqlDbType.Int).Value = GalleryID;
                 tempReturnValue = dbCommand.ExecuteNonQuery();
             }
@@ -428,7 +428,7 @@ namespace LanraVex.Modules.LanraVexGallery
             {
                 using (SqlConnection dbConnection = ConnectionManager.GetDBConnection())
                 {
-                    SqlCommand dbCommand = new SqlCommand("delete from " + ConnectionManager.GetObjectQualifier() + "LanraVexGalleryCat where SubjectId = @SubjectId", dbConnection);
+                    SqlCommand dbCommand = new SqlCommand("delete from " + ConnectionManager.GetObjectQualifier() + "LanraVex_Gallery_Categories where CategoryID = @SubjectId", dbConnection);
                     dbCommand.Parameters.Add("@SubjectId", SqlDbType.Int).Value = CategoryID;
                     tempReturnValue = dbCommand.ExecuteNonQuery();
                 }

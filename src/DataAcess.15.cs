@@ -179,7 +179,7 @@ WHERE     (" + sOwner + "LanraVexGallery_PortalSharing.PortalIDFrom = @PortalIDF
             {
                 SqlCommand objCmd = new SqlCommand(@"
                     INSERT
-                    INTO " + ConnectionManager.GetObjectQualifier() + @"LanraVexGallery_ModuleCategories
+                    INTO " + ConnectionManager.GetObjectQualifier() + @"GravityModuleCategoryMap
                     (ModuleID, CategoryID)
                     VALUES (@ModuleID, @CategoryID)"
                     , objConnection);
@@ -199,7 +199,7 @@ WHERE     (" + sOwner + "LanraVexGallery_PortalSharing.PortalIDFrom = @PortalIDF
             {
                 SqlCommand objCmd = new SqlCommand(@"
                     Delete
-                    From " + ConnectionManager.GetObjectQualifier() + @"LanraVexGallery_ModuleCategories
+                    From " + ConnectionManager.GetObjectQualifier() + @"GravityModuleCategoryMap
                     WHERE ModuleID=@ModuleID"
                     , objConnection);
                 objCmd.Parameters.Add("@ModuleID", SqlDbType.Int).Value = ModuleID;
@@ -221,7 +221,7 @@ WHERE     (" + sOwner + "LanraVexGallery_PortalSharing.PortalIDFrom = @PortalIDF
             using (SqlConnection objConnection = ConnectionManager.GetDBConnection())
             {
                 string sQuery = @"Select *                    
-                    From " + ConnectionManager.GetObjectQualifier() + @"LanraVexGallery_ModuleCategories
+                    From " + ConnectionManager.GetObjectQualifier() + @"GravityModuleCategoryMap
                     WHERE ModuleID=@ModuleID";
                 SqlCommand objCmd = new SqlCommand(sQuery, objConnection);
                 objCmd.Parameters.Add("@ModuleID", SqlDbType.Int).Value = ModuleID;
@@ -556,7 +556,7 @@ ON " + sOwner + @"LanraVexGalleryJournaling_Bridge.JournalCategoryID = " + sOwne
                 // LastCheck.
                 SqlCommand objCmd = new SqlCommand(@"
                     INSERT
-                    INTO " + sOwner + @"LanraVexGallery_Categories (PortalID, CategoryName, CategoryDescription, CreatedByUserID, CreatedOnDate)
+                    INTO " + sOwner + @"LanraVex_Gallery_Categories (PortalID, CategoryName, CategoryDescription, CreatedByUserID, CreatedOnDate)
 									Values
 									(@PortalID, @CategoryName, @CategoryDescription, @CreatedByUserID, GetDate())
 					INSERT INTO " + sOwner + @"LanraVexGalleryJournaling_Bridge (PortalID, JournalCategoryID, Enabled, LastCheck)

@@ -22,7 +22,7 @@ namespace LanraVex.Modules.LanraVexGallery
             {
                 using (SqlConnection conn = ConnectionManager.GetDBConnection())
                 {
-                    SqlCommand cmd = new SqlCommand("SELECT GalleryID FROM " + ConnectionManager.GetObjectQualifier() + "LanraVexGallerys WHERE CategoryID = @CategoryID" + " AND UserID = @UserID", conn);
+                    SqlCommand cmd = new SqlCommand("SELECT GalleryID FROM " + ConnectionManager.GetObjectQualifier() + "LanraVexGallery_Gallery WHERE CategoryID = @CategoryID" + " AND UserID = @UserID", conn);
 
                     cmd.Parameters.Add("@CategoryID", SqlDbType.Int).Value = CategoryID;
                     cmd.Parameters.Add("@UserID", SqlDbType.Int).Value = UserID;

@@ -395,7 +395,7 @@ namespace LanraVex.Modules.LanraVexGallery
             {
                 // This write leaves cached data alone. Clear any caches that hold category data
                 // after calling it.
-                System.Data.SqlClient.SqlCommand cmd = new System.Data.SqlClient.SqlCommand("UPDATE " + ConnectionManager.GetObjectQualifier() + "LanraVexGallery_Categories SET AllUsersView = @AllUsersView, AllUsersEdit = @AllUsersEdit WHERE CategoryID = @CategoryID", con);
+                System.Data.SqlClient.SqlCommand cmd = new System.Data.SqlClient.SqlCommand("UPDATE " + ConnectionManager.GetObjectQualifier() + "LanraVex_Gallery_Categories SET AllUsersView = @AllUsersView, AllUsersEdit = @AllUsersEdit WHERE CategoryID = @CategoryID", con);
                 cmd.Parameters.Add("@CategoryID", System.Data.SqlDbType.Int).Value = CategoryID;
                 cmd.Parameters.Add("@AllUsersView", System.Data.SqlDbType.Bit).Value = AllUsersView;
                 cmd.Parameters.Add("@AllUsersEdit", System.Data.SqlDbType.Bit).Value = AllUsersEdit;
@@ -415,7 +415,7 @@ namespace LanraVex.Modules.LanraVexGallery
 
             using (System.Data.SqlClient.SqlConnection con = ConnectionManager.GetDBConnection())
             {
-                System.Data.SqlClient.SqlCommand cmd = new System.Data.SqlClient.SqlCommand("UPDATE " + ConnectionManager.GetObjectQualifier() + "LanraVexGallery_Galleries SET AllUsersView = @AllUsersView, AllUsersEdit = @AllUsersEdit WHERE GalleryID = @GalleryID", con);
+                System.Data.SqlClient.SqlCommand cmd = new System.Data.SqlClient.SqlCommand("UPDATE " + ConnectionManager.GetObjectQualifier() + "LanraVexGallery_Gallery SET AllUsersView = @AllUsersView, AllUsersEdit = @AllUsersEdit WHERE GalleryID = @GalleryID", con);
                 cmd.Parameters.Add("@GalleryID", System.Data.SqlDbType.Int).Value = GalleryID;
                 cmd.Parameters.Add("@AllUsersView", System.Data.SqlDbType.Bit).Value = AllUsersView;
                 cmd.Parameters.Add("@AllUsersEdit", System.Data.SqlDbType.Bit).Value = AllUsersEdit;

@@ -104,7 +104,7 @@ namespace LanraVex.Modules.LanraVexGallery
 		{
             using (SqlConnection myConnection = ConnectionManager.GetDBConnection()) {
 
-                string sql = "UPDATE " + ConnectionManager.GetObjectQualifier() + "LanraVexGallery_Category SET CategoryName=@CategoryName, CategoryDescription=@CategoryDescription WHERE CategoryID=@CategoryID";
+                string sql = "UPDATE " + ConnectionManager.GetObjectQualifier() + "LanraVex_Gallery_Categories SET CategoryName=@CategoryName, CategoryDescription=@CategoryDescription WHERE CategoryID=@CategoryID";
                 SqlCommand myCommand = new SqlCommand(sql, myConnection);
                 myCommand.Parameters.Add("@CategoryID", SqlDbType.Int).Value = CategoryID;
                 myCommand.Parameters.Add("@CategoryName", SqlDbType.NVarChar, 50).Value = CategoryName;
@@ -267,7 +267,7 @@ namespace LanraVex.Modules.LanraVexGallery
 		{
 			DataSet ds = new DataSet();
 			using(SqlConnection myConnection = ConnectionManager.GetDBConnection()) {
-				string sql = "SELECT * FROM " + ConnectionManager.GetObjectQualifier() + "LanraVexGallery_SharedGallery WHERE GalleryID=@GalleryID";
+				string sql = "SELECT * FROM " + ConnectionManager.GetObjectQualifier() + "LanraVexGalleryGallerySecurity WHERE GalleryID=@GalleryID";
 				SqlCommand myCommand = new SqlCommand(sql, myConnection);
 				myCommand.Parameters.Add("@GalleryID", SqlDbType.Int).Value = GalleryID;
 				SqlDataAdapter myDataAdapter = new SqlDataAdapter(myCommand);

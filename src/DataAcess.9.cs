@@ -49,7 +49,7 @@ namespace LanraVex.Modules.LanraVexGallery
 
             using (SqlConnection con = ConnectionManager.GetDBConnection())
             {
-                SqlCommand cmd = new SqlCommand("UPDATE " + ConnectionManager.GetObjectQualifier() + "LanraVexGalleryGallery SET DateLastModified = @DateLastModified WHERE GalleryID=@GalleryID", con);
+                SqlCommand cmd = new SqlCommand("UPDATE " + ConnectionManager.GetObjectQualifier() + "LanraVexGallery_Gallery SET DateLastModified = @DateLastModified WHERE GalleryID=@GalleryID", con);
                 cmd.Parameters.Add("@GalleryID", SqlDbType.Int).Value = GalleryID;
                 cmd.Parameters.Add("@DateLastModified", SqlDbType.DateTime).Value = DateLastModified;
 
@@ -69,7 +69,7 @@ namespace LanraVex.Modules.LanraVexGallery
         {
             using (SqlConnection con = ConnectionManager.GetDBConnection())
             {
-                SqlCommand cmd = new SqlCommand("UPDATE " + ConnectionManager.GetObjectQualifier() + "LanraVexGalleryGallery SET PublishDate = @PublishDate, ExpireDate = @ExpireDate, Active = @Active, Approved = @Approved WHERE GalleryID=@GalleryID", con);
+                SqlCommand cmd = new SqlCommand("UPDATE " + ConnectionManager.GetObjectQualifier() + "LanraVexGallery_Gallery SET PublishDate = @PublishDate, ExpireDate = @ExpireDate, Active = @Active, Approved = @Approved WHERE GalleryID=@GalleryID", con);
                 cmd.Parameters.Add("@GalleryID", SqlDbType.Int).Value = GalleryID;
                 // MinValue becomes DBNull, because the SQL datetime range starts in 1753 and
                 // cannot hold DateTime.MinValue.
@@ -91,7 +91,7 @@ namespace LanraVex.Modules.LanraVexGallery
 
             using (SqlConnection con = ConnectionManager.GetDBConnection())
             {
-                SqlCommand cmd = new SqlCommand("DELETE FROM " + ConnectionManager.GetObjectQualifier() + "LanraVexGalleryGalleryMembersShared WHERE GalleryID=@GalleryID", con);
+                SqlCommand cmd = new SqlCommand("DELETE FROM " + ConnectionManager.GetObjectQualifier() + "LanraVexGalleryGallerySecurity WHERE GalleryID=@GalleryID", con);
                 cmd.Parameters.Add("@GalleryID", SqlDbType.Int).Value = GalleryID;
 
                 result = cmd.ExecuteNonQuery();
@@ -110,7 +110,7 @@ namespace LanraVex.Modules.LanraVexGallery
 
             using (SqlConnection con = ConnectionManager.GetDBConnection())
             {
-                SqlCommand cmd = new SqlCommand("SELECT MAX(Position) FROM " + ConnectionManager.GetObjectQualifier() + "LanraVexGalleryGallery WHERE CategoryID=@CategoryID", con);
+                SqlCommand cmd = new SqlCommand("SELECT MAX(Position) FROM " + ConnectionManager.GetObjectQualifier() + "LanraVexGallery_Gallery WHERE CategoryID=@CategoryID", con);
                 cmd.Parameters.Add("@CategoryID", SqlDbType.Int).Value = CategoryID;
                 var res = cmd.ExecuteScalar();
 
@@ -155,7 +155,7 @@ namespace LanraVex.Modules.LanraVexGallery
 
             using (SqlConnection con = ConnectionManager.GetDBConnection())
             {
-                SqlCommand cmd = new SqlCommand("SELECT MAX(GalleryID) FROM " + ConnectionManager.GetObjectQualifier() + "LanraVexGalleryGallery WHERE CategoryID=@CategoryID", con);
+                SqlCommand cmd = new SqlCommand("SELECT MAX(GalleryID) FROM " + ConnectionManager.GetObjectQualifier() + "LanraVexGallery_Gallery WHERE CategoryID=@CategoryID", con);
                 cmd.Parameters.Add("@CategoryID", SqlDbType.Int).Value = CategoryID;
                 var res = cmd.ExecuteScalar();
 
@@ -184,7 +184,7 @@ namespace LanraVex.Modules.LanraVexGallery
 
             using (SqlConnection con = ConnectionManager.GetDBConnection())
             {
-                SqlCommand cmd = new SqlCommand("UPDATE " + ConnectionManager.GetObjectQualifier() + "LanraVexGalleryGallery SET GalleryName=@GalleryName, Position=@Position, GalleryDescription=@GalleryDescription WHERE GalleryID=@GalleryID", con);
+                SqlCommand cmd = new SqlCommand("UPDATE " + ConnectionManager.GetObjectQualifier() + "LanraVexGallery_Gallery SET GalleryName=@GalleryName, Position=@Position, GalleryDescription=@GalleryDescription WHERE GalleryID=@GalleryID", con);
                 cmd.Parameters.Add("@GalleryID", SqlDbType.Int).Value = GalleryID;
                 cmd.Parameters.Add("@GalleryName", SqlDbType.NVarChar, 500).Value = GalleryName;
                 cmd.Parameters.Add("@Position", SqlDbType.Int).Value = Position;
@@ -204,7 +204,7 @@ namespace LanraVex.Modules.LanraVexGallery
         {
             using (SqlConnection con = ConnectionManager.GetDBConnection())
             {
-                SqlCommand cmd = new SqlCommand("UPDATE " + ConnectionManager.GetObjectQualifier() + "LanraVexGalleryGallery SET GalleryName=@GalleryName,  GalleryDescription=@GalleryDescription WHERE GalleryID=@GalleryID", con);
+                SqlCommand cmd = new SqlCommand("UPDATE " + ConnectionManager.GetObjectQualifier() + "LanraVexGallery_Gallery SET GalleryName=@GalleryName,  GalleryDescription=@GalleryDescription WHERE GalleryID=@GalleryID", con);
                 cmd.Parameters.Add("@GalleryID", SqlDbType.Int).Value = GalleryID;
                 cmd.Parameters.Add("@GalleryName", SqlDbType.NVarChar, 500).Value = GalleryName;
                 cmd.Parameters.Add("@GalleryDescription", SqlDbType.NVarChar, -1).Value = GalleryDescription;
@@ -223,7 +223,7 @@ namespace LanraVex.Modules.LanraVexGallery
             {
                 // Every picture in the moved gallery gets Position 10, so their previous relative
                 // order is not kept.
-                SqlCommand cmd = new SqlCommand("UPDATE " + objectQualifier + "LanraVexGalleryGallery SET CategoryID=@CategoryID WHERE GalleryID=@GalleryID; " +
+                SqlCommand cmd = new SqlCommand("UPDATE " + objectQualifier + "LanraVexGallery_Gallery SET CategoryID=@CategoryID WHERE GalleryID=@GalleryID; " +
                                                 "UPDATE " + objectQualifier + "LanraVexGalleryPictures SET Position=10 WHERE GalleryID=@GalleryID;", con);
                 cmd.Parameters.Add("@GalleryID", SqlDbType.Int).Value = GalleryID;
                 cmd.Parameters.Add("@CategoryID", SqlDbType.Int).Value = CategoryID;
@@ -394,9 +394,9 @@ namespace LanraVex.Modules.LanraVexGallery
                                 " " + objectQualifier + "LanraVexGalleryPictures.ThumbPath, " + objectQualifier + "LanraVexGalleryPictures.Title, " + objectQualifier + "LanraVexGalleryPictures.Position, " +
                                 " " + objectQualifier + "LanraVexGalleryPictures.Description, " + objectQualifier + "LanraVexGalleryPictures.GalleryID," +
                                 objectQualifier + "LanraVexGalleryPictures.IsAnimatedGif " +
-                               "FROM " + objectQualifier + "LanraVexGalleryPictures INNER JOIN " + objectQualifier + "LanraVexGalleryGallery ON " +
-                               objectQualifier + "LanraVexGalleryPictures.GalleryID = " + objectQualifier + "LanraVexGalleryGallery.GalleryID " +
-                                    "WHERE " + objectQualifier + "LanraVexGalleryGallery.GalleryID IN ( " + GalleryList + ")" + "AND " + objectQualifier + "LanraVexGalleryPictures.ReportedAsAbuse=1";
+                               "FROM " + objectQualifier + "LanraVexGalleryPictures INNER JOIN " + objectQualifier + "LanraVexGallery_Gallery ON " +
+                               objectQualifier + "LanraVexGalleryPictures.GalleryID = " + objectQualifier + "LanraVexGallery_Gallery.GalleryID " +
+                                    "WHERE " + objectQualifier + "LanraVexGallery_Gallery.GalleryID IN ( " + GalleryList + ")" + "AND " + objectQualifier + "LanraVexGalleryPictures.ReportedAsAbuse=1";
 
                 SqlCommand cmd = new SqlCommand(sql, con);
 

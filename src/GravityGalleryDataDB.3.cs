@@ -452,7 +452,7 @@ FROM               " + dbOwner + @"LanraVexGallery_Media AS m
 FROM               " + dbOwner + @"LanraVexGallery_Media AS m 
 				   INNER JOIN " + dbOwner + @"LanraVexGallery_Galleries AS g ON g.ID = m.GalleryID
 				   
-				   INNER JOIN " + dbOwner + @"LanraVexGallery_Modules_Galleries AS mg ON g.ID = mg.GalleryID
+				   INNER JOIN " + dbOwner + @"LanraVexGallery_ModuleGalleries AS mg ON g.ID = mg.GalleryID
 
                    LEFT OUTER JOIN " + dbOwner + @"LanraVexGallery_Media_Thumbnails AS purl ON purl.ID =
                          (SELECT        TOP (1) ID
@@ -566,7 +566,7 @@ FROM               " + dbOwner + @"LanraVexGallery_Media AS m
 											        ORDER BY m.ID DESC
 									        ) AS m ON m.ID = c.MediaID OR m.ID = c.ParentCommentID
 						        WHERE	c.Reported = 0 
-								        AND c.MediaID IN (SELECT med.ID FROM " + dbOwner + @"LanraVexGallery_Media med INNER JOIN " + dbOwner + @"LanraVexGallery_Modules_Galleries AS mg ON med.GalleryID = mg.GalleryID WHERE mg.ModuleID = @ModuleID)
+								        AND c.MediaID IN (SELECT med.ID FROM " + dbOwner + @"LanraVexGallery_Media med INNER JOIN " + dbOwner + @"LanraVexGallery_ModuleGalleries AS mg ON med.GalleryID = mg.GalleryID WHERE mg.ModuleID = @ModuleID)
 						        )
 					 SELECT * FROM NEWS WHERE UserID <> @userDNNID 
 					 ORDER BY CreatedByUserID" : "") + @"

@@ -289,7 +289,7 @@ namespace LanraVex.Modules.LanraVexGallery
             // The key includes PortalID, but the query filters only by CategoryID and locale. Two
             // portals asking for the same ID therefore get separate cache entries holding the same
             // row.
-            string cacheKey = string.Format("LanraVexGallery_Categories_{0}_{1}_{2}", PortalID, CategoryID, localeCode);
+            string cacheKey = string.Format("OTM={0}LanraVexGallery_Categories_{1}_{2}", PortalID, CategoryID, localeCode);
             CategoryInfo c = (LanraVex.Modules.LanraVexGallery.CategoryInfo)DotNetNuke.Common.Utilities.DataCache.GetCache(cacheKey);
             // On a cache hit the stored object itself is returned, so every caller shares that one
             // instance.
@@ -309,7 +309,7 @@ namespace LanraVex.Modules.LanraVexGallery
                                                             "c.GalleriesToDisplay " +
                                                             "FROM " + ObjectQualifier + "cg_Categories as c " +
                                                             "INNER JOIN " + ObjectQualifier + "cg_CategoryDescs as d ON c.CategoryID = d.CategoryID " +
-                                                            "INNER JOIN " + ObjectQualifier + "cg_Locales as l ON l.LocaleID=d.Locale " +
+                                                            "LEFT OUTER JOIN " + ObjectQualifier + "cg_Locales as l ON l.LocaleID=d.Locale " +
                                                         "WHERE c.CategoryID = @CategoryID AND   d.Locale = @localeCode ", myConnection);
                 myCommand.Parameters.Add("@CategoryID", SqlDbType.Int).Value = CategoryID;
                 myCommand.Parameters.Add("@localeCode", SqlDbType.NVarChar, 20).Value = localeCode;

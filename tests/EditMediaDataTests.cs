@@ -44,55 +44,48 @@ namespace LanraVexGallery.Tests
         }
 
         [Fact]
-        public void GetGalleryDataAnswersTitleDescriptionAndSharing()
+        public void GalleryCommandsSeeWhatCreateGalleryWrote()
         {
-            int categoryId = Seed("INSERT INTO LanraVexGallery_Categories (CategoryID, PortalID, Title, Description) VALUES (@id, 0, 'Parent', 'Parent text')");
-            int id = Seed("INSERT INTO LanraVexGallery_Galleries (GalleryID, PortalID, CategoryID, GalleryName, Description, UserID, NumberOfViews, DateCreated) VALUES (@id, 0, @c, 'Shore', 'Sand & sea', 2, 0, GETDATE())", "@c", categoryId);
-            string answer = Command(Site.As("admin"), "GetGalleryData", "galleryId", id.ToString());
-            Assert.Equal("{\"success\":true,\"galleryTitle\":\"Shore\",\"description\":\"Sand & sea\",\"checkbox\":\"OwnerOnly\",\"mediaCount\":\"0\"}", answer);
+            var admin = Site.As("admin");
+            int id = CreateGallery(admin, CreateCategory(admin), "Shore", "Sand & sea", "Everybody");
+            Assert.Equal("{\"success\":true,\"galleryTitle\":\"Shore\",\"description\":\"Sand & sea\",\"checkbox\":\"Everybody\",\"mediaCount\":\"0\"}", Command(admin, "GetGalleryData", "galleryId", id.ToString()));
+            Assert.Contains("The gallery was saved.", Command(admin, "SaveGalleryData", "galleryId", id.ToString(), "title", "New <b>", "description", "New text", "groupBox", "OwnerOnly"));
+            Assert.Contains("\"galleryTitle\":\"New <b>\",\"description\":\"New text\",\"checkbox\":\"OwnerOnly\"", Command(admin, "GetGalleryData", "galleryId", id.ToString()));
+            Assert.Contains("\"success\":true", Command(admin, "DeleteGalleryData", "galleryId", id.ToString()));
+            Assert.Contains("\"galleryTitle\":null", Command(admin, "GetGalleryData", "galleryId", id.ToString()));
         }
 
         [Fact]
-        public void SaveGalleryDataUpdatesGalleryAndSharing()
+        public void CategoryCommandsSeeWhatCreateCategoryWroteAndKeepACategoryWithGalleries()
         {
-            int id = Seed("INSERT INTO LanraVexGalleryGallery (GalleryID, GalleryName, GalleryDescription) VALUES (@id, 'Old', 'Old text')");
-            Assert.Contains("The gallery was saved.", Command(Site.As("admin"), "SaveGalleryData", "galleryId", id.ToString(), "title", "New <b>", "description", "New text", "groupBox", "Everybody"));
-            Assert.Equal(1, Count("LanraVexGalleryGallery WHERE GalleryID = @id AND GalleryName = 'New &lt;b&gt;' AND GalleryDescription = 'New text'", id));
-            Assert.Equal(1, Count("LanraVexGalleryGallerySecurity WHERE GalleryID = @id AND SecurityKey = 'Everybody'", id));
+            var admin = Site.As("admin");
+            int empty = CreateCategory(admin), full = CreateCategory(admin);
+            CreateGallery(admin, full, "Inside", "", "OwnerOnly");
+            Assert.EndsWith("\"categoryDescription\":\"Trips\",\"galleryCount\":\"0\"}", Command(admin, "GetCategoryData", "categoryId", empty.ToString()));
+            Assert.Contains("The category was saved.", Command(admin, "SaveCategoryData", "categoryId", empty.ToString(), "title", "Renamed", "description", "Fresh"));
+            Assert.Equal("{\"success\":true,\"categoryTitle\":\"Renamed\",\"categoryDescription\":\"Fresh\",\"galleryCount\":\"0\"}", Command(admin, "GetCategoryData", "categoryId", empty.ToString()));
+            Assert.Contains("The category was deleted.", Command(admin, "DeleteCategoryData", "categoryId", empty.ToString()));
+            Assert.Contains("The category was deleted.", Command(admin, "DeleteCategoryData", "categoryId", full.ToString()));
+            Assert.Contains("\"categoryTitle\":null", Command(admin, "GetCategoryData", "categoryId", empty.ToString()));
+            Assert.Contains("\"galleryCount\":\"1\"", Command(admin, "GetCategoryData", "categoryId", full.ToString()));
         }
 
         [Fact]
-        public void DeleteGalleryDataRemovesEmptyGallery()
+        public void UserWithUploadRightsEditsTheCategoryAndGalleryHeCreatedOnly()
         {
-            int id = Seed("INSERT INTO LanraVexGallery (GalleryID, Gallery) VALUES (@id, 'Empty')");
-            Assert.Contains("\"success\":true", Command(Site.As("admin"), "DeleteGalleryData", "galleryId", id.ToString()));
-            Assert.Equal(0, Count("LanraVexGallery WHERE GalleryID = @id", id));
-        }
-
-        [Fact]
-        public void GetCategoryDataAnswersCategoryInfo()
-        {
-            // The category text is read from the cg_* tables, which no job of this handler writes: only the
-            // answer's shape and the empty category's gallery count can be checked.
-            string answer = Command(Site.As("admin"), "GetCategoryData", "categoryId", CreateCategory(Site.As("admin")).ToString());
-            Assert.StartsWith("{\"success\":true,\"categoryTitle\":", answer);
-            Assert.EndsWith("\"galleryCount\":\"0\"}", answer);
-        }
-
-        [Fact]
-        public void SaveCategoryDataUpdatesCategory()
-        {
-            int id = Seed("INSERT INTO LanraVexGallery_Category (CategoryID, CategoryName, CategoryDescription) VALUES (@id, 'Old', 'Old text')");
-            Assert.Contains("The category was saved.", Command(Site.As("admin"), "SaveCategoryData", "categoryId", id.ToString(), "title", "Renamed", "description", "Fresh"));
-            Assert.Equal(1, Count("LanraVexGallery_Category WHERE CategoryID = @id AND CategoryName = 'Renamed' AND CategoryDescription = 'Fresh'", id));
-        }
-
-        [Fact]
-        public void DeleteCategoryDataRemovesEmptyCategory()
-        {
-            int id = Seed("INSERT INTO LanraVexGalleryCat (SubjectId, Category, LocaleCode) VALUES (@id, 'Empty', '')");
-            Assert.Contains("The category was deleted.", Command(Site.As("admin"), "DeleteCategoryData", "categoryId", id.ToString()));
-            Assert.Equal(0, Count("LanraVexGalleryCat WHERE SubjectId = @id", id));
+            var user = Site.As("user");
+            Site.Scalar("INSERT INTO DNNGalleryPermissions (UserID, IsUserTable, ModuleID, AllowToUpload) VALUES (3, 1, 10, 1)");
+            try
+            {
+                int category = CreateCategory(user), gallery = CreateGallery(user, category, "His", "", "OwnerOnly");
+                Assert.Contains("The category was saved.", Command(user, "SaveCategoryData", "categoryId", category.ToString(), "title", "His too"));
+                Assert.Contains("\"galleryTitle\":\"His\"", Command(user, "GetGalleryData", "galleryId", gallery.ToString()));
+                Assert.Contains("The gallery was saved.", Command(user, "SaveGalleryData", "galleryId", gallery.ToString(), "title", "His own", "groupBox", "NA"));
+                int others = CreateGallery(Site.As("admin"), category, "Admin's", "", "OwnerOnly");
+                Assert.Contains("do not have permission", Command(user, "GetGalleryData", "galleryId", others.ToString()));
+                Assert.Contains("permission to edit this gallery", Command(user, "DeleteGalleryData", "galleryId", others.ToString()));
+            }
+            finally { Site.Scalar("DELETE FROM DNNGalleryPermissions WHERE UserID = 3 AND ModuleID = 10"); }
         }
 
         [Fact]
@@ -139,17 +132,17 @@ namespace LanraVexGallery.Tests
             var user = Site.As("user");
             var admin = Site.As("admin");
             int media = SeedMedia();
-            int gallery = Seed("INSERT INTO LanraVexGalleryGallery (GalleryID, GalleryName, GalleryDescription) VALUES (@id, 'Admin''s', '')");
+            int gallery = CreateGallery(admin, CreateCategory(admin), "Admin's", "", "OwnerOnly");
 
             Assert.Contains("permission to edit this media item", Command(user, "SaveMediaData", "mediaId", media.ToString(), "title", "Hacked"));
             Assert.Contains("permission to edit this media item", Command(user, "DeleteMediaData", "mediaId", media.ToString()));
             Assert.Contains("permission to edit this gallery", Command(user, "SaveGalleryData", "galleryId", gallery.ToString(), "title", "Hacked", "groupBox", "NA"));
             Assert.Equal(0, Count("LanraVex_Gallery_Pictures WHERE PictureID = @id AND Title = 'Hacked'", media));
-            Assert.Equal(0, Count("LanraVexGalleryGallery WHERE GalleryID = @id AND GalleryName = 'Hacked'", gallery));
+            Assert.Equal(0, Count("LanraVexGallery_Gallery WHERE GalleryID = @id AND GalleryName = 'Hacked'", gallery));
 
             Assert.Contains("The media item was saved.", Command(admin, "SaveMediaData", "mediaId", media.ToString(), "title", "Mine"));
             Assert.Contains("The gallery was saved.", Command(admin, "SaveGalleryData", "galleryId", gallery.ToString(), "title", "Mine", "groupBox", "NA"));
-            Assert.Equal(1, Count("LanraVexGalleryGallery WHERE GalleryID = @id AND GalleryName = 'Mine'", gallery));
+            Assert.Equal(1, Count("LanraVexGallery_Gallery WHERE GalleryID = @id AND GalleryName = 'Mine'", gallery));
         }
 
         static string Command(HttpClient client, string command, params string[] form)
@@ -157,11 +150,17 @@ namespace LanraVexGallery.Tests
             return client.Post(Handler, new[] { "command", command, "moduleId", Site.ModuleId.ToString() }.Concat(form).ToArray());
         }
 
-        static int CreateCategory(HttpClient admin)
+        static int CreateCategory(HttpClient client)
         {
             string title = Unique("Cat");
-            Command(admin, "CreateCategory", "title", title);
+            Assert.Contains("The category was created.", Command(client, "CreateCategory", "title", title, "description", "Trips"));
             return Convert.ToInt32(Site.Scalar("SELECT CategoryID FROM LanraVex_Gallery_Categories WHERE CategoryName = @n", "@n", title));
+        }
+
+        static int CreateGallery(HttpClient client, int category, string title, string description, string sharing)
+        {
+            Assert.Contains("The gallery was created.", Command(client, "CreateGallery", "categoryId", category.ToString(), "title", title, "description", description, "groupBox", sharing));
+            return Convert.ToInt32(Site.Scalar("SELECT MAX(GalleryID) FROM LanraVexGallery_Gallery WHERE CategoryID = @c", "@c", category));
         }
 
         // A picture row of the admin's in the table the media commands update and delete. (The uploader writes

@@ -46,7 +46,12 @@ namespace LanraVexGallery.Tests
         [Fact] // B3
         public void ExportWritesTheModulesSettingsInTheFormImportReads()
         {
+            string name;
+            int category, gallery = NewGallery(Site.As("admin"), "Export", out category, out name);
             XElement data = XDocument.Parse(Jobs("job=export&moduleId=10")).Root.Element("GalleryData");
+            // the module's galleries, then its categories
+            Assert.Contains("<int>0</int>" + gallery + "<int>0</int>", data.Elements("ArrayOfInt").First().ToString(SaveOptions.DisableFormatting));
+            Assert.Contains("<int>0</int>" + category + "<int>0</int>", data.Elements("ArrayOfInt").Last().ToString(SaveOptions.DisableFormatting));
             Assert.Equal("10", (string)data.Element("ModuleSettings").Element("ModuleID"));
             Assert.Equal("Default", (string)data.Element("ModuleSettings").Element("ThemeFolder"));
             Assert.NotNull(data.Element("ModuleSMBSettings").Element("ShowTitle"));
@@ -99,6 +104,12 @@ namespace LanraVexGallery.Tests
             Assert.EndsWith("/" + file, path);
             Assert.True(File.Exists(SitePath(path.TrimStart('/'))));
             Assert.NotNull(Site.Scalar("SELECT LastCheck FROM LanraVexGalleryJournaling_Bridge WHERE PortalID = 0"));
+
+            // a later post of the same user goes into the gallery the first run made for him
+            Site.Scalar("INSERT INTO Journal (JournalTypeId, UserId, PortalId, ProfileId, Title, Summary, ItemData, ImageURL, DateCreated) VALUES (3, 3, 0, 3, 'Dusk', '', @data, @url, '2100-01-01')",
+                "@data", "{\"ImageUrl\":\"/Portals/0/" + file + "\",\"Title\":\"Dusk\"}", "@url", "/Portals/0/" + file);
+            Assert.Contains("): succeeded", Jobs("job=schedule&type=LanraVex.Modules.LanraVexGallery.LanraVexGalleryJournalScheduler"));
+            Assert.Equal(1, Convert.ToInt32(Site.Scalar("SELECT COUNT(DISTINCT GalleryID) FROM LanraVexGallery_Items WHERE UserID = 3 AND Title IN ('Sunset', 'Dusk')")));
         }
 
         [Fact] // S3

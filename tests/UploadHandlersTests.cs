@@ -23,7 +23,7 @@ namespace LanraVexGallery.Tests
 
             int picture = Newest(gallery);
             string file = Item(picture, "FileName"), name = file.Substring(file.LastIndexOf('/') + 1);
-            Assert.Matches("^/Portals/0/Gallery/\\d+/" + gallery + "/photo\\d*\\.jpg$", file);
+            Assert.Matches("^/Portals/0/Gallery/" + Count("SELECT CategoryID FROM LanraVexGallery_Gallery WHERE GalleryID = @p", gallery) + "/" + gallery + "/photo\\d*\\.jpg$", file);
             Assert.Equal(file.Substring(0, file.Length - name.Length) + "thumb_" + name, Item(picture, "ThumbUrl"));
             Assert.Equal("/edGalleryThumbs/", Item(picture, "MediaType"));
             Assert.True(File.Exists(SitePath(file)));

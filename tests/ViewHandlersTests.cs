@@ -64,9 +64,7 @@ namespace LanraVexGallery.Tests
         {
             // No handler writes the module reader's tables (uploads write LanraVexGallery_Items): the rows are made here.
             string name = "Shore " + Guid.NewGuid().ToString("N");
-            Site.Scalar("INSERT INTO LanraVexGallery_Galleries (PortalID, Title, Active, Approved) VALUES (0, @t, 1, 1)", "@t", name);
-            int gallery = Convert.ToInt32(Site.Scalar("SELECT MAX(GalleryID) FROM LanraVexGallery_Galleries WHERE Title = @t", "@t", name));
-            Site.Scalar("INSERT INTO LanraVexGallery_Modules_Galleries (GalleryID, ModuleID) VALUES (@g, 10)", "@g", gallery);
+            int gallery = NewGallery(Site.As("admin"), name);
             int[] media = new int[2];
             for (int i = 0; i < 2; i++)
             {
@@ -74,7 +72,7 @@ namespace LanraVexGallery.Tests
                     + "VALUES (@g, @t, '', 'img', '/Portals/0/none.jpg', @u, 2, @i, GETDATE())", "@g", gallery, "@t", name + "-" + i, "@u", "t" + i + ".jpg", "@i", i);
                 media[i] = Convert.ToInt32(Site.Scalar("SELECT MAX(PictureID) FROM LanraVexGallery_Media WHERE Title = @t", "@t", name + "-" + i));
             }
-            int count = Convert.ToInt32(Site.Scalar("SELECT COUNT(*) FROM LanraVexGallery_Media m JOIN LanraVexGallery_Modules_Galleries mg ON mg.GalleryID = m.GalleryID WHERE mg.ModuleID = 10"));
+            int count = Convert.ToInt32(Site.Scalar("SELECT COUNT(*) FROM LanraVexGallery_Media m JOIN LanraVexGallery_ModuleGalleries mg ON mg.GalleryID = m.GalleryID WHERE mg.ModuleID = 10"));
 
             string reply = Site.As("admin").Get(M + "Services/loadmediahtmldata.ashx?ModuleId=10&TabId=1&MediaFolderId=0");
             Assert.StartsWith("<HtmlData MaxPages= 'Pages' LoadedItems='Items'>", reply);

@@ -350,13 +350,10 @@ namespace LanraVex.Modules.LanraVexGallery.Services
                 {
                     _permissions = PermissionsDB.GetPermissions(_portalSettings.PortalId, _moduleId, _currentUser.UserID, _fullControl);
 
-                    if (_permissions.AllowToUpload)
+                    if (!_permissions.AllowToUpload || !GalleryPermissionsDataDB.GetGalleryEditPermissionbyUserID(_currentUser.UserID, _galleryId))
                     {
-                        if (!GalleryPermissionsDataDB.GetGalleryEditPermissionbyUserID(_currentUser.UserID, _galleryId))
-                        {
-                            response = Cs.error_no_permissions;
-                            return;
-                        }
+                        response = Cs.error_no_permissions;
+                        return;
                     }
                 }
 
@@ -624,6 +621,7 @@ namespace LanraVex.Modules.LanraVexGallery.Services
                 {
                     //Create gallery
                     Int32 _galleryId = DataAcess.InsertGallery(_portalSettings.PortalId, _categoryId, HttpContext.Current.Server.HtmlEncode(_galleryTitle), HttpContext.Current.Server.HtmlEncode(_description), _currentUser.UserID);
+                    GalleryPermissionsDataDB.InsertUpdateGalleryUserPermissions(_currentUser.UserID, _galleryId, true, true);
 
                     //Create gallery directory
                     System.IO.Directory.CreateDirectory(_portalSettings.HomeDirectoryMapPath.ToString() + Cs.upload_root + _categoryId + Cs.db2fs + _galleryId);
@@ -880,6 +878,7 @@ namespace LanraVex.Modules.LanraVexGallery.Services
                 {
                     Int32 _categoryId = DataAcess.InsertCategory(_portalSettings.PortalId, HttpContext.Current.Server.HtmlEncode(_title), HttpContext.Current.Server.HtmlEncode(_description), _currentUser.UserID);
                     _QController.SaveModuleCategory(_moduleId, _categoryId);
+                    CategoryPermissionsDataDB.InsertUpdateCategoryUserPermissions(_currentUser.UserID, _categoryId, true, true);
 
                     //Return success message
                     response = Cs.json_open + Cs.json_success + Cs.category_created_success + Cs.json_close;
