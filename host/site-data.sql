@@ -104,8 +104,8 @@ INSERT INTO {databaseOwner}[{objectQualifier}LanraVexGallery_Settings] ([PortalI
     [CategoryItemsSorting], [ListItemsSortingDirection], [GalleryItemsSortingDirection], [CategoryItemsSortingDirection],
     [LightboxType], [Resizing], [MapsType], [DetailsThumbnailWidth], [DetailsThumbnailHeight], [ItemsListThumbnailWidth],
     [ItemsListThumbnailHeight], [GalleryThumbnailWidth], [GalleryThumbnailHeight], [CategoryThumbnailWidth],
-    [CategoryThumbnailHeight], [NumberOfItemsListItemsPerPage], [NumberOfItemsListPagingLinks], [Gallery_NumberOfItemsPerPage],
-    [Gallery_NumberOfPagingLinks], [Category_NumberOfItemsPerPage], [CategoryNumberOfPagingLinks], [DisplayCategories],
+    [CategoryThumbnailHeight], [NumberOfItemsListItemsPerPage], [NumberOfItemsListPagingLinks], [Numberofgalleryitemsperpage],
+    [Numberofgallerypaginglinks], [Numberofcategoryitemsperpage], [NumberOfCategoryPagingLinks], [DisplayCategories],
     [DisplayItems], [DisplayDetails], [EnableUpload], [ShowImages], [ShowVideos], [ShowAudio], [UseCache], [WebpImageQuality])
     VALUES (0, 10, 'Default', 'Default', 'Category.html', 'Gallery.html', 'Item.html', 'Details.html', 0, 0, 0, 0, 0, 0,
     1, 0, 0, 800, 600, 200, 150, 200, 150, 200, 150, 12, 5, 12, 5, 12, 5, 1, 1, 1, 1, 1, 1, 1, 0, 80)

@@ -8,7 +8,7 @@ namespace LanraVex.Modules.LanraVexGallery
 	{
 		public static string EncodeJsString(string s)
 		{
-			var sb = new StringBuilder();
+			var sb = new StringBuilder("\"");
 			foreach (var c in s)
 			{
 				switch (c)
@@ -47,7 +47,7 @@ namespace LanraVex.Modules.LanraVexGallery
 						break;
 				}
 			}
-			return sb.ToString();
+			return sb.Append('"').ToString();
 		}
 
 		public string embedSWFFile(string fileName,

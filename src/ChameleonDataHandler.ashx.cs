@@ -296,19 +296,19 @@ namespace LanraVex.Modules.LanraVexGallery
                                 {
 									int galleryNumber;
 									// A failed parse leaves galleryNumber at 0, so a non-numeric
-									// entry becomes ID = '0' rather than throwing.
+									// entry becomes 0 rather than throwing.
 									int.TryParse(galid, out galleryNumber);
-									_arr = _arr + " OR ID = '" + galleryNumber.ToString() + "'";
+									_arr = _arr + galleryNumber.ToString() + ", ";
 								}
-								_arr = _arr.Substring(0,_arr.Length - 4);
-								DataSet mygold = DataAcess.GetChameleonImagesFromGallerySorting(ps.PortalId,imeid,_arr, false,oSSS.NestedSorting + " " + oSSS.NestedSortingAscType,oSSS.MediaSorting,oSSS.MediaSortingAscType, _user.UserID, URLParams);
+								_arr = _arr.Substring(0,_arr.Length - 2);
+								DataSet mygold = DataAcess.GetChameleonImagesFromGallerySorting(ps.PortalId,imeid,_arr, false,"%",oSSS.MediaSorting,oSSS.MediaSortingAscType, _user.UserID, URLParams);
 								// A curGalId of 0 means no gallery has been opened yet, so the
 								// first row opens one without closing anything.
 								int curGalId = 0;
 
 								foreach (DataRow dr in mygold.Tables[0].Rows)
                                 {
-									string _curGalTitle = dr["Title"].ToString();
+									string _curGalTitle = dr["GalleryTitle"].ToString();
 
 									//start a new gallery?
 									if((curGalId != Convert.ToInt32(dr["GalleryId"])) && (curGalId != 0))
@@ -316,14 +316,13 @@ namespace LanraVex.Modules.LanraVexGallery
 										// Every item ends with "},", so dropping one character
 										// removes the trailing comma before the array is closed.
 										MyLog.Length -= 1;
-										MyLog.Append(@"],");
+										MyLog.Append(@"]},");
 									}
 									if((curGalId != Convert.ToInt32(dr["GalleryId"])))
                                     {
 										MyLog.Append("{\"id\":\"" + dr["GalleryId"].ToString() + "\", \"Title\":" + EncodeJsString(_curGalTitle) + ",");
-										string _curGalInfo = dr[""].ToString();
-										MyLog.Append("");
-										MyLog.Append(",");
+										string _curGalInfo = dr["GalleryDescription"].ToString();
+										MyLog.Append("\"Description\":");
 										MyLog.Append(EncodeJsString(_curGalInfo));
 										MyLog.Append(",");
 										MyLog.Append("\"ImagesCollection\": [");
@@ -349,10 +348,10 @@ namespace LanraVex.Modules.LanraVexGallery
                                 {
 									bool isGoGscroll = true;
 									MyLog.Append("var FG1 = {\"GalleryArray\": {\"CollectionArray\": [{\"BarePostID\":\"");
-									MyLog.Append(oSSS.GalleryID + "\", \"Title\":" + EncodeJsString(TitleDescDS.Tables[0].Rows[0].ItemArray[1].ToString()));
+									MyLog.Append(oSSS.GalleryID + "\", \"Title\":" + EncodeJsString(TitleDescDS.Tables[0].Rows[0].ItemArray[0].ToString()));
 									MyLog.Append(",");
-									MyLog.Append("");
-									MyLog.Append(EncodeJsString(TitleDescDS.Tables[0].Rows[0].ItemArray[2].ToString()));
+									MyLog.Append("\"Description\":");
+									MyLog.Append(EncodeJsString(TitleDescDS.Tables[0].Rows[0].ItemArray[1].ToString()));
 									MyLog.Append(",");
 									
 									MyLog.Append("\"ImagesCollection\": [");
@@ -362,7 +361,6 @@ namespace LanraVex.Modules.LanraVexGallery
 									}
 									// Removes the comma left by the last item's "},".
 									MyLog.Length -= 1;
-									MyLog.Append("]}]}}");
 									MyLog.Append("]}]}}");
 								}
 								else
@@ -593,7 +591,7 @@ namespace LanraVex.Modules.LanraVexGallery
             // The length test already excludes an empty caption.
             if (caption.Length > 0 && caption != "")
             {
-                MyLog.Append("");
+                MyLog.Append("\"caption\":");
                 MyLog.Append(EncodeJsString("" + caption + ""));
                 MyLog.Append(",");
             }
@@ -679,9 +677,9 @@ namespace LanraVex.Modules.LanraVexGallery
 
             if (title.Length > 0)
             {
-                MyLog.Append("");
+                MyLog.Append("\"alt\":");
                 MyLog.Append(EncodeJsString(title));
-                MyLog.Append("");
+                MyLog.Append(",");
             }
             else
             {
@@ -695,10 +693,6 @@ namespace LanraVex.Modules.LanraVexGallery
             // With no "/" in the path, LastIndexOf returns -1, so the whole string is kept as the
             // file name.
             fileName = fileName.Substring(fileName.LastIndexOf("/") + 1);
-            if (fileName.StartsWith(""))
-            {
-                fileName = fileName.Replace("", "");
-            }
             return fileName;
         }
     }

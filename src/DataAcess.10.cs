@@ -148,7 +148,8 @@ namespace LanraVex.Modules.LanraVexGallery
                     "MI.xFile as xFile, " +
                     "MI.Visits, " +
                     "MI.CloudsySignature, " +
-                    "MI.RecordDate " +
+                    "MI.RecordDate, " +
+                    "MI.GalleryID " +
                     "FROM " + objectQualifier + "LanraVex_Gallery_MediaItems MI" +
                     " LEFT OUTER JOIN " + objectQualifier + "LanraVex_Gallery_MediaItemsLocalized TL" +
                     " ON MI.ID = TL.MediaID and TL.LocaleCode = @localeCode" +
@@ -186,6 +187,7 @@ namespace LanraVex.Modules.LanraVexGallery
                 // The table prefix is needed on ID here only in the select list. The WHERE clause
                 // filters on ModuleID alone.
                 var cmdText = "SELECT " + ConnectionManager.GetObjectQualifier() + "LanraVex_Gallery.ID, " +
+                              "GalleryID, " +
                               "ModuleID, " +
                               "GalleryHeadline FROM " +
                               ConnectionManager.GetObjectQualifier() + "LanraVex_Gallery WHERE  ModuleID = @ModuleID";

@@ -114,7 +114,7 @@ namespace LanraVex.Modules.LanraVexGallery
             System.Data.DataSet RS = LanraVex.Modules.LanraVexGallery.PermissionsDB.GetRolePermissionsSettings(portalSettings.PortalId, gravitySettings.ModuleID);
 
             // The role-permission DataSet is serialized as a whole, including its schema.
-            SB.Append(SerializeToString(RS));
+            SB.Append("<RolesAndPermissionsData><RolesPermissions>" + SerializeToString(RS) + "</RolesPermissions></RolesAndPermissionsData>");
 
             SB.Append("<!-- Include Theme Settings Path -->");
             SB.Append("<!-- Note only Instance Specific Theme settings are currently supported -->");

@@ -427,8 +427,21 @@ namespace LanraVex.Modules.LanraVexGallery
                 // The preset builder replaces the builder, so anything appended earlier would be
                 // lost. Nothing has been appended at this point.
                 sb = GravityPresetController.CreateGravityPresetXML(settings, gSettings);
-                // ImportModule reads <LanraVexGallery><GalleryData>, the settings under ModuleSettings and ModuleSMBSettings.
-                sb.Insert(0, "<LanraVexGallery><GalleryData>").Replace("GravityGallerySettings>", "ModuleSettings>").Replace("SmbSettings>", "ModuleSMBSettings>").Append("</GalleryData></LanraVexGallery>");
+                // ImportModule reads <LanraVexGallery><GalleryData>, the settings under ModuleSettings and ModuleSMBSettings,
+                // the galleries and categories under GalleriesData, and the portal GUID under <LanraVexGallery><RolesAndPermissionsData>.
+                string clicableGalleries = "|";
+                foreach (DataRow rd in DataAcess.GetModuleGalleries(ModuleID).Tables[0].Rows)
+                {
+                    clicableGalleries = clicableGalleries + rd["GalleryID"].ToString() + "|";
+                }
+                string clicableCategories = "|";
+                foreach (DataRow rd in DataAcess.GetModuleCategories(ModuleID).Tables[0].Rows)
+                {
+                    clicableCategories = clicableCategories + rd["CategoryID"].ToString() + "|";
+                }
+                sb.Insert(0, "<LanraVexGallery><GalleryData>").Replace("GravityGallerySettings>", "ModuleSettings>").Replace("SmbSettings>", "ModuleSMBSettings>").Append("<GalleriesData><ClicableGalleries>" + clicableGalleries + "</ClicableGalleries>");
+                sb.Append("<ClicableCategories>" + clicableCategories + "</ClicableCategories></GalleriesData></GalleryData>");
+                sb.Append("<RolesAndPermissionsData><NewPortalGUID>" + settings.GUID + "</NewPortalGUID></RolesAndPermissionsData></LanraVexGallery>");
             }
             else
             {

@@ -208,6 +208,7 @@ namespace LanraVex.Modules.LanraVexGallery
                 using (SqlConnection conn = ConnectionManager.GetDBConnection())
                 {
                     SqlCommand cmd = new SqlCommand("SELECT [" + qualifier + "Roles].RoleName, " +
+                "[" + qualifier + "Roles].RoleID, " +
                 "[" + qualifier + "DNNGalleryPermissions].ShowComments," +
                 "[" + qualifier + "DNNGalleryPermissions].AllowToComment," +
                 "[" + qualifier + "DNNGalleryPermissions].CommentEditing," +

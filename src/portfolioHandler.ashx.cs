@@ -116,14 +116,14 @@ namespace LanraVex.Modules.LanraVexGallery
                     //Get images
                     if (settings.DisplayNestedGalleries == "True")
                     {
-                        dataset = DataAcess.GetRandomImagesFromGallerySortingLocalized(ps.PortalId, int.Parse(settings.GalleryID), false, "MediaSource", settings.MediaSortingAscType, currentCulture);
+                        dataset = DataAcess.GetRandomImagesFromGallerySortingLocalized(ps.PortalId, int.Parse(settings.GalleryID), false, settings.MediaSorting, settings.MediaSortingAscType, currentCulture).Clone();
                         dataset.Tables[0].Clear();
                         xml.WriteStartElement("category");
                         foreach (DataRow drbp in dsCatGalleries.Tables[0].Rows)
                         {
                             DataSet catImageSet = DataAcess.GetRandomImagesFromGallerySortingLocalized(ps.PortalId, int.Parse(drbp.ItemArray[0].ToString()), false, settings.MediaSorting, settings.MediaSortingAscType, currentCulture);
                             DataSet catGalleryTitleDescription = DataAcess.SelectLocalizedGalleryTitleDescription(portalID, int.Parse(drbp.ItemArray[0].ToString()), currentCulture);
-                            xml.WriteRaw("<gallery id='" + drbp.ItemArray[0].ToString() + "' title=\"" + HttpContext.Current.Server.HtmlEncode(catGalleryTitleDescription.Tables[0].Rows[0].ItemArray[1].ToString()) + "\" />");
+                            xml.WriteRaw("<gallery id='" + drbp.ItemArray[0].ToString() + "' title=\"" + HttpContext.Current.Server.HtmlEncode(catGalleryTitleDescription.Tables[0].Rows[0].ItemArray[0].ToString()) + "\" />");
                             dataset.Tables[0].Merge(catImageSet.Tables[0]);
                             catImageSet.Dispose();
                         }
@@ -134,7 +134,7 @@ namespace LanraVex.Modules.LanraVexGallery
                         dataset = DataAcess.GetRandomImagesFromGallerySortingLocalized(ps.PortalId, int.Parse(settings.GalleryID), false, settings.MediaSorting, settings.MediaSortingAscType, currentCulture);
                         DataSet dsGalleryTitleDescription = DataAcess.SelectLocalizedGalleryTitleDescription(portalID, Convert.ToInt32(settings.GalleryID), currentCulture);
                         xml.WriteStartElement("category");
-                        xml.WriteRaw("<gallery id='" + settings.GalleryID  + "' title=\"" + HttpContext.Current.Server.HtmlEncode(dsGalleryTitleDescription.Tables[0].Rows[0].ItemArray[1].ToString()) + "\" />");
+                        xml.WriteRaw("<gallery id='" + settings.GalleryID  + "' title=\"" + HttpContext.Current.Server.HtmlEncode(dsGalleryTitleDescription.Tables[0].Rows[0].ItemArray[0].ToString()) + "\" />");
                         xml.WriteEndElement();
                     }
 
@@ -147,10 +147,10 @@ namespace LanraVex.Modules.LanraVexGallery
                         audioSource = "";
                         xml.WriteStartElement("item");
 
-                        string drImageLocation = dr[13].ToString();
+                        string drImageLocation = dr["xFile"].ToString();
 
                         //Image Logic
-                        if (dr[21].ToString() == "image")
+                        if (dr["MediaType"].ToString() == "image")
                         {
                             drImageLocation = dr["ImageUrl"].ToString();
                             if (drImageLocation.Contains("~"))
@@ -164,28 +164,28 @@ namespace LanraVex.Modules.LanraVexGallery
                                 drImageLocation = WorkingDirectory + "Gallery/" + newDrImg;
                             }
                         }
-                        else if (dr[21].ToString() == "audio")
+                        else if (dr["MediaType"].ToString() == "audio")
                         {
                             string playOnLoad = "false";
                             if (settings.AudioPlayOnLoad == "True")
                             {
                                 playOnLoad = "true";
                             }
-                            if (dr[13].ToString().Contains("http") && dr[13].ToString().Contains("//"))
+                            if (dr["xFile"].ToString().Contains("http") && dr["xFile"].ToString().Contains("//"))
                             {
-                                drImageLocation = WorkingDirectory + "htm5audioplayer.swf?file=" + dr[13].ToString() + "&autoStart=" + playOnLoad + "&repeat=list";
+                                drImageLocation = WorkingDirectory + "htm5audioplayer.swf?file=" + dr["xFile"].ToString() + "&autoStart=" + playOnLoad + "&repeat=list";
                             }
                             else
                             {
-                                drImageLocation = WorkingDirectory + "htm5audioplayer.swf?file=" + HttpContext.Current.Request.ServerVariables["SERVER_NAME"].ToString() + dr[13].ToString() + "&autostart=" + playOnLoad + "&repeat=list";
+                                drImageLocation = WorkingDirectory + "htm5audioplayer.swf?file=" + HttpContext.Current.Request.ServerVariables["SERVER_NAME"].ToString() + dr["xFile"].ToString() + "&autostart=" + playOnLoad + "&repeat=list";
                             }
                             if (showSourcePaths == "True")
                             {
-                                audioSource = dr[13].ToString();
+                                audioSource = dr["xFile"].ToString();
                             }
                         }
                         //Flow Player Logic
-                        else if (dr[21].ToString() == "video")
+                        else if (dr["MediaType"].ToString() == "video")
                         {
                             string playOnLoad = "false";
                             if (settings.PlayOnLoad == "True")
@@ -196,7 +196,7 @@ namespace LanraVex.Modules.LanraVexGallery
                             string showInfo = "false";
                             if (settings.InfoButton == "True")
                             {
-                                infoText = dr[37].ToString();
+                                infoText = dr["Description"].ToString();
                                 showInfo = "true";
                             }
                             string allowFullscreen = "false";
@@ -205,44 +205,44 @@ namespace LanraVex.Modules.LanraVexGallery
                                 allowFullscreen = "true";
                             }
 
-                            string videoPath = dr[13].ToString().Replace("&", "%26").Replace("?", "%3F").Replace("'", "\"");
+                            string videoPath = dr["xFile"].ToString().Replace("&", "%26").Replace("?", "%3F").Replace("'", "\"");
                             string playerOptions = "&skin=" + settings.VGSkin + "&autoPlay=" + playOnLoad + "&infoButton=" + showInfo + "&infoText=" + infoText + "&allowFullscreen=" + allowFullscreen + "}}";
 
                             if (settings.UseFlowPlayer == "True")
                             {
-                                drImageLocation = WorkingDirectory + "flowplayer-3.1.5.swf?config={\"clip\":{\"url\":\"" + HttpContext.Current.Request.ServerVariables["SERVER_NAME"].ToString() + videoPath + playerOptions + RepNames(dr[13].ToString(), true);
+                                drImageLocation = WorkingDirectory + "flowplayer-3.1.5.swf?config={\"clip\":{\"url\":\"" + HttpContext.Current.Request.ServerVariables["SERVER_NAME"].ToString() + videoPath + playerOptions + RepNames(dr["xFile"].ToString(), true);
                             }
                             else
                             {
-                                drImageLocation = WorkingDirectory + "flowplayer-3.1.5.swf?config={\"clip\":{\"url\":\"" + HttpContext.Current.Request.ServerVariables["SERVER_NAME"].ToString() + videoPath + playerOptions + RepNames(dr[13].ToString(), false);
+                                drImageLocation = WorkingDirectory + "flowplayer-3.1.5.swf?config={\"clip\":{\"url\":\"" + HttpContext.Current.Request.ServerVariables["SERVER_NAME"].ToString() + videoPath + playerOptions + RepNames(dr["xFile"].ToString(), false);
                             }
 
-                            if (dr[13].ToString().Contains("youtube"))
+                            if (dr["xFile"].ToString().Contains("youtube"))
                             {
-                                drImageLocation = dr[13].ToString();
+                                drImageLocation = dr["xFile"].ToString();
                             }
 
                             if (dr["MediaSource"].ToString() == "http://player.vimeo.com/video/")
                             {
                                 if (settings.UseFlowPlayer == "True")
                                 {
-                                    drImageLocation = WorkingDirectory + "vimeo_player.swf?clip_id=" + videoPath + playerOptions + RepNames(dr[13].ToString(), true);
+                                    drImageLocation = WorkingDirectory + "vimeo_player.swf?clip_id=" + videoPath + playerOptions + RepNames(dr["xFile"].ToString(), true);
                                 }
                                 else
                                 {
-                                    drImageLocation = WorkingDirectory + "vimeo_player.swf?clip_id=" + videoPath + playerOptions + RepNames(dr[13].ToString(), false);
+                                    drImageLocation = WorkingDirectory + "vimeo_player.swf?clip_id=" + videoPath + playerOptions + RepNames(dr["xFile"].ToString(), false);
                                 }
                             }
                             if (showSourcePaths == "True")
                             {
-                                videoSource = dr[13].ToString();
+                                videoSource = dr["xFile"].ToString();
                             }
                         }
 
                         string linkRealPath = "false";
                         bool thumbFound = false;
 
-                        string nameOfImg = dr[5].ToString();
+                        string nameOfImg = dr["xFile"].ToString();
                         nameOfImg = nameOfImg.Substring(nameOfImg.LastIndexOf('/') + 1);
                         if (nameOfImg.StartsWith("SS_SIZE"))
                         {
@@ -255,7 +255,7 @@ namespace LanraVex.Modules.LanraVexGallery
                         //////////////////////////////
 
                         string thumbBase = imagesRootPath + "/" + moduleID + "/" + requestType;
-                        string galleryFolder = dr[39].ToString();
+                        string galleryFolder = dr["GalleryID"].ToString();
 
                         // CHECK IF DEFAULT THUMB WORKS
                         string pathToThumb = thumbBase + "/Gallery/" + galleryFolder + nameOfImg;
@@ -300,9 +300,9 @@ namespace LanraVex.Modules.LanraVexGallery
                         }
 
                         // LINKS WITHOUT THUMB USE THE LINKED FILE NAME
-                        if (dr[21].ToString() == "link" && !thumbFound)
+                        if (dr["MediaType"].ToString() == "link" && !thumbFound)
                         {
-                            string linkImg = dr[13].ToString();
+                            string linkImg = dr["xFile"].ToString();
                             linkImg = linkImg.Substring(linkImg.LastIndexOf('/') + 1);
 
                             for (int pass = 0; pass < 2; pass++)
@@ -320,19 +320,19 @@ namespace LanraVex.Modules.LanraVexGallery
                             WriteThumbnailIfExists(xml, thumbBase + "/Gallery/" + galleryFolder + "_thumb" + linkImg, cacheVersion);
                         }
 
-                        if (dr[21].ToString() == "link" && openMediaUrl == "True")
+                        if (dr["MediaType"].ToString() == "link" && openMediaUrl == "True")
                         {
                             if (encryptMediaUrl == "True")
                             {
-                                string encodedURL = Convert.ToBase64String(StringHelpers.Encryption(dr[13].ToString(), "ENCRYPTION_KEY_PLACEHOLDER"), Base64FormattingOptions.None);
+                                string encodedURL = Convert.ToBase64String(StringHelpers.Encryption(dr["xFile"].ToString(), "ENCRYPTION_KEY_PLACEHOLDER"), Base64FormattingOptions.None);
                                 encodedURL = HttpContext.Current.Server.UrlEncode(encodedURL);
 
                                 linkRealPath = tabUrl + encodedURL;
                             }
 
-                            if (dr[44].ToString() != null && dr[44].ToString() != "")
+                            if (dr["GiveUrl"].ToString() != null && dr["GiveUrl"].ToString() != "")
                             {
-                                string encodedURL2 = Convert.ToBase64String(StringHelpers.Encryption(dr[44].ToString(), "ENCRYPTION_KEY_PLACEHOLDER"), Base64FormattingOptions.None);
+                                string encodedURL2 = Convert.ToBase64String(StringHelpers.Encryption(dr["GiveUrl"].ToString(), "ENCRYPTION_KEY_PLACEHOLDER"), Base64FormattingOptions.None);
                                 encodedURL2 = HttpContext.Current.Server.UrlEncode(encodedURL2);
                                 linkRealPath = tabUrl + encodedURL2;
                             }
@@ -349,23 +349,23 @@ namespace LanraVex.Modules.LanraVexGallery
                         xml.WriteElementString("category", dr["GalleryID"].ToString());
                         if (settings.ShowMediaDescription == "True" || settings.LightboxDescription == "True")
                         {
-                            xml.WriteElementString("contactDetails", HttpContext.Current.Server.HtmlEncode(dr[37].ToString().Replace("{separator}", "<br />")));
+                            xml.WriteElementString("contactDetails", HttpContext.Current.Server.HtmlEncode(dr["Description"].ToString().Replace("{separator}", "<br />")));
                         }
                         if (settings.ShowMediaTitle == "True" || settings.LightboxTitle == "True")
                         {
-                            xml.WriteElementString("linkURL", dr[36].ToString().Replace("{separator}", "<br />"));
+                            xml.WriteElementString("linkURL", dr["ImageTitle"].ToString().Replace("{separator}", "<br />"));
                         }
-                        xml.WriteElementString("portfolioType", dr[21].ToString());
-                        if (dr[22].ToString().Length > 10)
+                        xml.WriteElementString("portfolioType", dr["MediaType"].ToString());
+                        if (dr["GiveUrl"].ToString().Length > 10)
                         {
-                            xml.WriteElementString("LinkAlt", dr[22].ToString());
+                            xml.WriteElementString("LinkAlt", dr["GiveUrl"].ToString());
                         }
                         else
                         {
                             xml.WriteElementString("LinkAlt", drImageLocation);
                         }
                         xml.WriteElementString("linkReal", linkRealPath);
-                        xml.WriteElementString("video_id", dr[39].ToString());
+                        xml.WriteElementString("video_id", dr["GalleryID"].ToString());
 
                         if (settings.DisplayNestedGalleries == "True")
                         {

@@ -72,7 +72,7 @@ namespace LanraVex.Modules.LanraVexGallery.Services
 
                 string sModId;
 
-                if (!string.IsNullOrEmpty(context.Request["mid"].ToString()))
+                if (!string.IsNullOrEmpty(context.Request["mid"]))
                 {
                     sModId = context.Request["mid"].ToString();
                     // The module id is accepted with or without a "mid" prefix, so "mid412" and
@@ -177,8 +177,10 @@ namespace LanraVex.Modules.LanraVexGallery.Services
                 // "Error : " prefix.
                 rendered = "Error : " + JsonConvert.SerializeObject(ex.Message) + " ";
             }
-
+            finally
+            {
             context.Response.Write(rendered);
+            }
             // Response.End stops the pipeline by raising ThreadAbortException, which is why it
             // sits after the write and outside the try block.
             context.Response.End();

@@ -156,12 +156,14 @@ namespace LanraVex.Modules.LanraVexGallery.Services
                 // error element.
                 _result = "<error>" + JsonConvert.SerializeObject(exc.Message) + "</error>";
             }
-
+            finally
+            {
             // The reply is sent as UTF-8 plain text even though it holds markup, and the client
             // parses the elements itself.
             context.Response.ContentType = Constants.ContentType_TextPlain;
             context.Response.ContentEncoding = Encoding.UTF8;
             context.Response.Write(_result);
+            }
         }
 
         /// <summary>

@@ -97,7 +97,9 @@ namespace SqlServerStandIn
                 if (i < part.Count && part[i].Is("AS"))
                 {
                     var expr = part.GetRange(i + 1, part.Count - i - 1).TakeWhile(x => !x.Is("PERSISTED")).ToList();
-                    var et = new Translator(e, sc).ExprType(expr);
+                    // A computed column that is another column of this table (ID AS (PictureID)) has that column's type.
+                    var same = expr.Count == 3 && expr[1].IsIdent ? o.Cols.FirstOrDefault(x => string.Equals(x.Name, expr[1].S, StringComparison.OrdinalIgnoreCase)) : null;
+                    var et = same != null ? same.Type : new Translator(e, sc).ExprType(expr);
                     c.Type = et ?? SqlType.NVarChar; c.TypeText = c.Type.ToString();
                     sb.Append(" " + c.TypeText + " GENERATED ALWAYS AS (" + Expr(expr, sc, null) + ") VIRTUAL");
                     o.Cols.Add(c); cols.Add(sb.ToString()); continue;
