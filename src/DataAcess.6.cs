@@ -222,6 +222,7 @@ namespace LanraVex.Modules.LanraVexGallery
                     "LanraVexGallery_GetGalleries]";
 
                 SqlCommand myCommand = new SqlCommand(myProcedure, myConnection);
+                myCommand.CommandType = CommandType.StoredProcedure;
 
                 myCommand.Parameters.Add("CategoryID", SqlDbType.Int).Value = CategoryID;
 

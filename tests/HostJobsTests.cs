@@ -52,6 +52,7 @@ namespace LanraVexGallery.Tests
             // the module's galleries, then its categories
             Assert.Contains("<int>0</int>" + gallery + "<int>0</int>", data.Elements("ArrayOfInt").First().ToString(SaveOptions.DisableFormatting));
             Assert.Contains("<int>0</int>" + category + "<int>0</int>", data.Elements("ArrayOfInt").Last().ToString(SaveOptions.DisableFormatting));
+            Assert.Contains("|" + gallery + "|", (string)data.Element("GalleriesData").Element("ClicableGalleries")); // where the import reads them
             Assert.Equal("10", (string)data.Element("ModuleSettings").Element("ModuleID"));
             Assert.Equal("Default", (string)data.Element("ModuleSettings").Element("ThemeFolder"));
             Assert.NotNull(data.Element("ModuleSMBSettings").Element("ShowTitle"));
@@ -59,15 +60,25 @@ namespace LanraVexGallery.Tests
         }
 
         [Fact] // B4
-        public void ImportWritesTheExportedSettingsIntoAnotherModule()
+        public void ImportWritesTheExportedGalleriesAndSettingsIntoAnotherModule()
         {
+            string name;
+            int category, gallery = NewGallery(Site.As("admin"), "Import", out category, out name);
+            // another instance of the gallery, with the settings row its settings page would save
             int module = Convert.ToInt32(Site.Scalar("INSERT INTO Modules (ModuleDefID, DesktopModuleID, TabID, ModuleTitle, FriendlyName, InheritViewPermissions, PortalID) "
                 + "VALUES (1, 1, 1, 'Gallery copy', 'LanraVexGallery', 1, 0); SELECT CAST(SCOPE_IDENTITY() AS INT)"));
+            Site.Scalar("INSERT INTO LanraVexGallery_Settings (PortalID, ModuleID, ThemeName, ThemeFolder) VALUES (0, @m, 'Other', 'Other')", "@m", module);
             string export = Jobs("job=export&moduleId=10").Replace("<ShowTitle>false</ShowTitle>", "<ShowTitle>true</ShowTitle>");
             var content = new StringContent(export, System.Text.Encoding.UTF8, "text/xml");
             string reply = Site.As("host").Post("/Host/Jobs.ashx?job=import&moduleId=" + module, content);
             Assert.Equal("ImportModule(" + module + ") returned.", reply.Trim()); // no error logged
-            Assert.Equal(true, Site.Scalar("SELECT ShowTitle FROM gallery_Social WHERE ModuleID = @m", "@m", module));
+
+            XElement source = XDocument.Parse(export).Root.Element("GalleryData"), copy = XDocument.Parse(Jobs("job=export&moduleId=" + module)).Root.Element("GalleryData");
+            copy.Element("ModuleSettings").Element("ModuleID").Value = "10";
+            Assert.Equal(source.Element("ModuleSettings").ToString(), copy.Element("ModuleSettings").ToString());
+            Assert.Equal("true", (string)copy.Element("ModuleSMBSettings").Element("ShowTitle"));
+            Assert.Contains("|" + gallery + "|", (string)copy.Element("GalleriesData").Element("ClicableGalleries"));
+            Assert.Equal((string)source.Element("GalleriesData").Element("ClicableGalleries"), (string)copy.Element("GalleriesData").Element("ClicableGalleries"));
         }
 
         [Fact] // S1
