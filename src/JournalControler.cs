@@ -74,14 +74,12 @@ namespace LanraVex.Modules.LanraVexGallery
                 journalItem.SocialGroupId = GroupID;
             }
             
-            // The canonLink string is passed as the resource file argument of GetString, so the
-            // lookup depends on the language built into that path.
-            journalItem.Title = Localization.GetString("PhotosPostedOnJournal", canonLink);
+            journalItem.Title = Localization.GetString("PhotosPostedOnJournal", Resources.SharedResources.ResourceFile);
            
             ItemData idata = new ItemData();
-            idata.Title = Localization.GetString("PhotosPostedOnJournal", canonLink);
+            idata.Title = Localization.GetString("PhotosPostedOnJournal", Resources.SharedResources.ResourceFile);
             idata.Url = journalImageLink;
-            idata.Description = Localization.GetString("PhotosPostedOnJournal", canonLink);
+            idata.Description = Localization.GetString("PhotosPostedOnJournal", Resources.SharedResources.ResourceFile);
             journalItem.ItemData = idata;
             journalItem.ItemData.Url = journalImageLink;
             journalItem.ItemData.ImageUrl = journalImageLink;
@@ -166,13 +164,13 @@ namespace LanraVex.Modules.LanraVexGallery
             if (string.IsNullOrEmpty(culture) || culture == portalSettings.DefaultLanguage)
             {
                 // GalleryName is HTML-encoded because it is placed inside the notice markup.
-                journalItem.Summary += " " + String.Format(Localization.GetString("addmediaposted", canonLink), numberOfMedia.ToString(), HttpUtility.HtmlEncode(GalleryName)) + " " +
-                                            DotNetNuke.Common.Globals.NavigateURL(tabIDToCallFor, "", result) + @"""/>" + Localization.GetString("addmediaposted2", canonLink) + "</a>";
+                journalItem.Summary += " " + String.Format(Localization.GetString("addmediaposted", Resources.SharedResources.ResourceFile), numberOfMedia.ToString(), HttpUtility.HtmlEncode(GalleryName)) + " " +
+                                            DotNetNuke.Common.Globals.NavigateURL(tabIDToCallFor, "", result) + @"""/>" + Localization.GetString("addmediaposted2", Resources.SharedResources.ResourceFile) + "</a>";
             }
             else
             {
-                journalItem.Summary += " " + String.Format(Localization.GetString("addmediaposted", canonLink), numberOfMedia.ToString(), HttpUtility.HtmlEncode(GalleryName)) + " " +
-                                            DotNetNuke.Common.Globals.NavigateURL(tabIDToCallFor, false, portalSettings, "", culture, result) + @"""/>" + Localization.GetString("addmediaposted2", canonLink) + "</a>";
+                journalItem.Summary += " " + String.Format(Localization.GetString("addmediaposted", Resources.SharedResources.ResourceFile), numberOfMedia.ToString(), HttpUtility.HtmlEncode(GalleryName)) + " " +
+                                            DotNetNuke.Common.Globals.NavigateURL(tabIDToCallFor, false, portalSettings, "", culture, result) + @"""/>" + Localization.GetString("addmediaposted2", Resources.SharedResources.ResourceFile) + "</a>";
             }
             journalItem.Body += "";
             // Both posting methods use journal type 3.
@@ -342,13 +340,13 @@ namespace LanraVex.Modules.LanraVexGallery
             string securitySet;
             if (string.IsNullOrEmpty(culture) || culture == portalSettings.DefaultLanguage)
             {
-                journalItem.Summary += " " + String.Format(Localization.GetString("addmediaposted1", canonLink), HttpUtility.HtmlEncode(GalleryName)) + " " +
-                                           DotNetNuke.Common.Globals.NavigateURL(tabIDToCallFor, "", result) + @"""/>" + Localization.GetString("addmediaposted2", canonLink) + "</a>";
+                journalItem.Summary += " " + String.Format(Localization.GetString("addmediaposted1", Resources.SharedResources.ResourceFile), HttpUtility.HtmlEncode(GalleryName)) + " " +
+                                           DotNetNuke.Common.Globals.NavigateURL(tabIDToCallFor, "", result) + @"""/>" + Localization.GetString("addmediaposted2", Resources.SharedResources.ResourceFile) + "</a>";
             }
             else
             {
-                journalItem.Summary += " " + String.Format(Localization.GetString("addmediaposted1", canonLink), HttpUtility.HtmlEncode(GalleryName)) + " " +
-                                           DotNetNuke.Common.Globals.NavigateURL(tabIDToCallFor, false, portalSettings, "", culture, result) + @"""/>" + Localization.GetString("addmediaposted2", canonLink) + "</a>";
+                journalItem.Summary += " " + String.Format(Localization.GetString("addmediaposted1", Resources.SharedResources.ResourceFile), HttpUtility.HtmlEncode(GalleryName)) + " " +
+                                           DotNetNuke.Common.Globals.NavigateURL(tabIDToCallFor, false, portalSettings, "", culture, result) + @"""/>" + Localization.GetString("addmediaposted2", Resources.SharedResources.ResourceFile) + "</a>";
             }
             journalItem.Body += "";
             journalItem.JournalTypeId = 3;

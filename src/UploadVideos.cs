@@ -60,7 +60,7 @@ namespace LanraVex.Modules.LanraVexGallery
                                     Directory.CreateDirectory(_portalSettings.HomeDirectoryMapPath + "/LanraVexGallery/");
                                 }
 
-                                string title = filename.Replace(" ", "").Replace(".jpg", "");
+                                string title = filename.Replace(" ", "");
                                 title = System.Text.RegularExpressions.Regex.Replace(title, "[^A-Za-z0-9 .]", "_");
 
                                 Random rndSeed, rnd;

@@ -194,7 +194,7 @@ namespace LanraVex.Modules.LanraVexGallery
                                     StreamReader reader = new StreamReader(stream);
                                     string result = reader.ReadToEnd();
                                     WistiaUploadResult wistiaResult = JsonConvert.DeserializeObject<WistiaUploadResult>(result);
-                                    if (wistiaResult.type != "/videoThumbs/")
+                                    if (wistiaResult.type != "Video")
                                     {
                                         context.Response.Write("ERROR:Can't upload your videos");
                                         return;
@@ -642,8 +642,8 @@ namespace LanraVex.Modules.LanraVexGallery
 
                                             thumbFile = ImageCreation.GenerateMainThumb(portalSettings.HomeDirectoryMapPath + "Gallery", portalSettings.HomeDirectory + "Gallery", fileName, catId, galleryID, 150, 150);
 
-                                            PhotoID = DataAcess.InsertImage(portalSettings.PortalId, moduleID, currentUser.UserID, galleryID, catId, "", "",
-                                                                                path, thumbFile, "/edGalleryThumbs/", "",
+                                            PhotoID = DataAcess.InsertImage(portalSettings.PortalId, moduleID, currentUser.UserID, galleryID, catId, fileNameWithoutExt, "",
+                                                                                path, thumbFile, "Image", "",
                                                                                 "", "", ext, "", (!mSettings.ApproveUploadedImages).ToString(), "", "", null,
                                                                                 infoFileUploaded.Length, exifMetadataPhoto, latPhoto, lngPhoto, "");
                                         }

@@ -39,7 +39,7 @@ namespace LanraVexGallery.Tests
             int picture = Upload(admin, gallery);
             XElement item = XDocument.Parse(Jobs("job=search&moduleId=10")).Root.Elements("item")
                 .Single(i => (string)i.Attribute("searchKey") == picture + ":10");
-            Assert.Equal(name, (string)item.Element("title")); // a media item without a title is found by its gallery's name
+            Assert.Equal("photo", (string)item.Element("title"));
             Assert.Equal("2", (string)item.Attribute("author"));
         }
 

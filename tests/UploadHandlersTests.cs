@@ -25,11 +25,27 @@ namespace LanraVexGallery.Tests
             string file = Item(picture, "FileName"), name = file.Substring(file.LastIndexOf('/') + 1);
             Assert.Matches("^/Portals/0/Gallery/" + Count("SELECT CategoryID FROM LanraVexGallery_Gallery WHERE GalleryID = @p", gallery) + "/" + gallery + "/photo\\d*\\.jpg$", file);
             Assert.Equal(file.Substring(0, file.Length - name.Length) + "thumb_" + name, Item(picture, "ThumbUrl"));
-            Assert.Equal("/edGalleryThumbs/", Item(picture, "MediaType"));
+            Assert.Equal("Image", Item(picture, "MediaType"));
+            Assert.Equal("photo", Item(picture, "Title"));
             Assert.True(File.Exists(SitePath(file)));
             using (var thumb = Image.FromFile(SitePath(Item(picture, "ThumbUrl")))) Assert.Equal(new Size(150, 112), thumb.Size);
-            Assert.Equal(1, Count("SELECT COUNT(*) FROM Journal WHERE ImageURL = @p AND JournalTypeId = 3 AND UserId = 2", file));
-            Assert.Equal(1, Count("SELECT COUNT(*) FROM CoreMessaging_Messages WHERE Context = @p", "ModuleId_10_MediaID_" + picture + "_UserID_2"));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM Journal WHERE ImageURL = @p AND JournalTypeId = 3 AND UserId = 2 "
+                + "AND Title = 'New photos in the gallery' AND Summary LIKE ' added 1 photo(s) to the gallery %'", file));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM CoreMessaging_Messages WHERE Context = @p "
+                + "AND Subject = 'New media waiting for approval' AND Body LIKE 'A new item was added to the gallery%'", "ModuleId_10_MediaID_" + picture + "_UserID_2"));
+        }
+
+        [Fact] // H2: tests/gps.jpg holds the GPS position 48 51 24.06 N, 2 17 40.12 W
+        public void ImageUploadStoresItsExifAsAJsonObjectAndItsPosition()
+        {
+            var admin = Site.As("admin");
+            int gallery = NewGallery(admin, "Exif");
+            Assert.Equal("The file has been uploaded.", Upload(admin, Album(gallery), "file", "gps.jpg", File.ReadAllBytes(TestsPath("gps.jpg"))));
+
+            int picture = Newest(gallery);
+            Assert.Matches("^\\{.*\"GPSLatitudeRef\":\"N\".*\\}$", Item(picture, "ExifData"));
+            Assert.Equal(48.85668, Convert.ToDouble(Site.Scalar("SELECT GPSLatitude FROM LanraVexGallery_Items WHERE PictureID = @p", "@p", picture)), 4);
+            Assert.Equal(-2.29448, Convert.ToDouble(Site.Scalar("SELECT GPSLongitude FROM LanraVexGallery_Items WHERE PictureID = @p", "@p", picture)), 4);
         }
 
         [Fact] // H3
@@ -141,8 +157,8 @@ namespace LanraVexGallery.Tests
         public void UploadVideosSavesTheStillUnderTheModulesFolder()
         {
             string gallery = new Random().Next(100000, 999999).ToString();
-            Assert.Equal("Video successfully uploaded!", Upload(Site.As("admin"), "posStripRight=" + gallery + "&posStripLeft=2", "fileUpload", "still.png", Png(), "UploadVideos.ashx"));
-            Assert.Single(Directory.GetFiles(SitePath("Portals/0/LanraVexGallery"), gallery + "2still?????.png"));
+            Assert.Equal("Video successfully uploaded!", Upload(Site.As("admin"), "posStripRight=" + gallery + "&posStripLeft=2", "fileUpload", "still.jpg", Jpeg(20, 20), "UploadVideos.ashx"));
+            Assert.Single(Directory.GetFiles(SitePath("Portals/0/LanraVexGallery"), gallery + "2still?????.jpg"));
         }
 
         static string Album(int gallery)
@@ -183,21 +199,11 @@ namespace LanraVexGallery.Tests
 
         static byte[] Jpeg(int width, int height)
         {
-            return Picture(width, height, ImageFormat.Jpeg);
-        }
-
-        static byte[] Png()
-        {
-            return Picture(20, 20, ImageFormat.Png);
-        }
-
-        static byte[] Picture(int width, int height, ImageFormat format)
-        {
             using (var bitmap = new Bitmap(width, height))
             using (var stream = new MemoryStream())
             {
                 using (var graphics = Graphics.FromImage(bitmap)) graphics.Clear(Color.SteelBlue);
-                bitmap.Save(stream, format);
+                bitmap.Save(stream, ImageFormat.Jpeg);
                 return stream.ToArray();
             }
         }
@@ -208,6 +214,11 @@ namespace LanraVexGallery.Tests
             string site = Environment.GetEnvironmentVariable("LVG_HOST_SITE")
                 ?? Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(thisFile)), "host", "site");
             return Path.Combine(site, path.TrimStart('/'));
+        }
+
+        static string TestsPath(string name, [CallerFilePath] string thisFile = "")
+        {
+            return Path.Combine(Path.GetDirectoryName(thisFile), name);
         }
     }
 }

@@ -44,11 +44,11 @@ namespace LanraVex.Modules.LanraVexGallery.Exif
                 string[] lng;
                 if (objItem.GPSLatitude != null && objItem.GPSLongitude != null)
                 {
-                    // Degrees, minutes and seconds may be separated by ':' or ';', so both become
-                    // ',' before splitting. Only exactly three parts are converted; otherwise the
+                    // Degrees, minutes and seconds may be separated by ':', ';' or '|' (as
+                    // ReadExifData joins them), so each becomes ',' before splitting. Only exactly three parts are converted; otherwise the
                     // ref coordinates keep their incoming values.
-                    objItem.GPSLatitude = objItem.GPSLatitude.Replace(':', ',').Replace(';', ',');
-                    objItem.GPSLongitude = objItem.GPSLongitude.Replace(':', ',').Replace(';', ',');
+                    objItem.GPSLatitude = objItem.GPSLatitude.Replace(':', ',').Replace(';', ',').Replace('|', ',');
+                    objItem.GPSLongitude = objItem.GPSLongitude.Replace(':', ',').Replace(';', ',').Replace('|', ',');
                     lat = objItem.GPSLatitude.Split(",".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
                     lng = objItem.GPSLongitude.Split(",".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
                     if (lat.Length == 3 && lng.Length == 3)
@@ -81,8 +81,8 @@ namespace LanraVex.Modules.LanraVexGallery.Exif
         /// <returns></returns>
         public static string ReadExifData(string imageFilePath)
         {
-            // If the file cannot be read, the result is just "[]".
-            var output = "[";
+            // If the file cannot be read, the result is just "{}".
+            var output = "{";
             try
             {
                 using (var reader = new ExifReader(imageFilePath))
@@ -135,7 +135,7 @@ namespace LanraVex.Modules.LanraVexGallery.Exif
             }
             if (output.EndsWith(","))
                 output = output.Substring(0, output.Length - 1);
-            output += "]";
+            output += "}";
             return output;
         }
 

@@ -128,10 +128,8 @@ namespace LanraVex.Modules.LanraVexGallery.Notifications
             {
                 ModuleController mc = new ModuleController();
                 ModuleInfo mi = mc.GetModule(ModuleID);
-                // Application root path, passed to Localization.GetString where a resource file
-                // name is expected, so the subject and body templates are looked up against the
-                // site root.
-                string alt = System.Web.VirtualPathUtility.ToAbsolute("~");
+                // The module's shared resources hold the subject and body templates.
+                string alt = Resources.SharedResources.ResourceFile;
 
                 int TabId = mi.TabID;
                 int modId = mi.ModuleID;
@@ -169,7 +167,7 @@ namespace LanraVex.Modules.LanraVexGallery.Notifications
             {
                 ModuleController mc = new ModuleController();
                 ModuleInfo mi = mc.GetModule(ModuleID);
-                string alt = System.Web.VirtualPathUtility.ToAbsolute("~");
+                string alt = Resources.SharedResources.ResourceFile;
 
                 int TabId = mi.TabID;
                 int modId = mi.ModuleID;
@@ -218,7 +216,7 @@ namespace LanraVex.Modules.LanraVexGallery.Notifications
             {
                 ModuleController mc = new ModuleController();
                 ModuleInfo mi = mc.GetModule(ModuleID);
-                string alt = System.Web.VirtualPathUtility.ToAbsolute("~");
+                string alt = Resources.SharedResources.ResourceFile;
 
                 Notification n = new Notification();
                 n.NotificationTypeID = 5;
@@ -286,7 +284,7 @@ namespace LanraVex.Modules.LanraVexGallery.Notifications
             {
                 ModuleController mc = new ModuleController();
                 ModuleInfo mi = mc.GetModule(ModuleID);
-                string alt = System.Web.VirtualPathUtility.ToAbsolute("~");
+                string alt = Resources.SharedResources.ResourceFile;
 
                 Notification n = new Notification();
                 n.NotificationTypeID = 5;
@@ -329,7 +327,7 @@ namespace LanraVex.Modules.LanraVexGallery.Notifications
             {
                 ModuleController mc = new ModuleController();
                 ModuleInfo mi = mc.GetModule(ModuleID);
-                string alt = System.Web.VirtualPathUtility.ToAbsolute("~");
+                string alt = Resources.SharedResources.ResourceFile;
 
                 Notification n = new Notification();
                 n.NotificationTypeID = 5;
