@@ -128,6 +128,36 @@ namespace LanraVex.Modules.LanraVexGallery
                 int userId = Convert.ToInt32(journalRow["UserId"]);
                 int journalId = Convert.ToInt32(journalRow["JournalId"]);
 
+                // The picture must be usable before the poster's gallery is looked up or made.
+                string sourceUrl = itemData.ImageUrl;
+                if (sourceUrl.Contains("?"))
+                {
+                    sourceUrl = sourceUrl.Substring(0, sourceUrl.IndexOf("?"));
+                }
+                string fileName = StringHelpers.CleanFileNameHtmlUploader(Path.GetFileName(sourceUrl));
+                string ext = Path.GetExtension(fileName).ToLower();
+                if (ext != ".jpg" && ext != ".jpeg" && ext != ".gif" && ext != ".png" && ext != ".webp")
+                {
+                    continue;
+                }
+                byte[] picture;
+                if (sourceUrl.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || sourceUrl.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
+                {
+                    using (WebClient client = new WebClient())
+                    {
+                        picture = client.DownloadData(sourceUrl);
+                    }
+                }
+                else
+                {
+                    string sourceMapPath = HostingEnvironment.MapPath(sourceUrl);
+                    if (!File.Exists(sourceMapPath))
+                    {
+                        continue;
+                    }
+                    picture = File.ReadAllBytes(sourceMapPath);
+                }
+
                 int galleryId;
                 if (!userGalleries.TryGetValue(userId, out galleryId))
                 {
@@ -153,37 +183,9 @@ namespace LanraVex.Modules.LanraVexGallery
                 {
                     Directory.CreateDirectory(galleryFolderMapPath);
                 }
-
-                string sourceUrl = itemData.ImageUrl;
-                if (sourceUrl.Contains("?"))
-                {
-                    sourceUrl = sourceUrl.Substring(0, sourceUrl.IndexOf("?"));
-                }
-                string fileName = StringHelpers.CleanFileNameHtmlUploader(Path.GetFileName(sourceUrl));
-                string ext = Path.GetExtension(fileName).ToLower();
-                if (ext != ".jpg" && ext != ".jpeg" && ext != ".gif" && ext != ".png" && ext != ".webp")
-                {
-                    continue;
-                }
                 fileName = Common.FileManagment.GetAvailableFilename(fileName, galleryFolderMapPath);
                 string path = galleryFolder + fileName;
-
-                if (sourceUrl.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || sourceUrl.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
-                {
-                    using (WebClient client = new WebClient())
-                    {
-                        client.DownloadFile(sourceUrl, galleryFolderMapPath + fileName);
-                    }
-                }
-                else
-                {
-                    string sourceMapPath = HostingEnvironment.MapPath(sourceUrl);
-                    if (!File.Exists(sourceMapPath))
-                    {
-                        continue;
-                    }
-                    File.Copy(sourceMapPath, galleryFolderMapPath + fileName);
-                }
+                File.WriteAllBytes(galleryFolderMapPath + fileName, picture);
                 FileInfo copiedFile = new FileInfo(galleryFolderMapPath + fileName);
 
                 string exifMetadata = string.Empty;

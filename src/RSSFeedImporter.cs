@@ -142,79 +142,88 @@ namespace LanraVex.Modules.LanraVexGallery
                     break;
                 }
 
-                string title = settings.UseTitle ? LimitText(StripHtml(entry.Title), 250) : "";
-                string description = settings.UseDescription ? LimitText(StripHtml(entry.Description), settings.SummaryLimit) : "";
-                string mediaLink = settings.ImportOriginalUrl ? entry.Link : "";
-                // SQL Server's datetime starts in 1753; an entry without a date is dated now.
-                DateTime published = entry.PublishedOn.Year > 1753 ? entry.PublishedOn : DateTime.UtcNow;
-
-                int pictureId = 0;
-                string checkType;
-                string checkData;
-                string itemFeedType = feedType;
-
-                string youTubeId = GetYouTubeId(entry.Link);
-                if (string.IsNullOrEmpty(youTubeId))
+                try
                 {
-                    youTubeId = GetYouTubeId(entry.EnclosureUrl);
-                }
+                    string title = settings.UseTitle ? LimitText(StripHtml(entry.Title), 250) : "";
+                    string description = settings.UseDescription ? LimitText(StripHtml(entry.Description), settings.SummaryLimit) : "";
+                    string mediaLink = settings.ImportOriginalUrl ? entry.Link : "";
+                    // SQL Server's datetime starts in 1753; an entry without a date is dated now.
+                    DateTime published = entry.PublishedOn.Year > 1753 ? entry.PublishedOn : DateTime.UtcNow;
 
-                if (!string.IsNullOrEmpty(youTubeId))
-                {
-                    checkType = "link";
-                    checkData = "https://www.youtube.com/watch?v=" + youTubeId;
-                    itemFeedType = "youtube";
-                    if (RSSImportController.CheckIfImportedFeedExists(settings.PortalID, settings.RSSID, checkData))
+                    int pictureId = 0;
+                    string checkType;
+                    string checkData;
+                    string itemFeedType = feedType;
+
+                    string youTubeId = GetYouTubeId(entry.Link);
+                    if (string.IsNullOrEmpty(youTubeId))
                     {
-                        continue;
-                    }
-                    pictureId = ImportYouTubeVideo(settings, categoryId, galleryFolder, galleryFolderMapPath, youTubeId, entry, title, description, published);
-                }
-                else
-                {
-                    string imageUrl = string.Empty;
-                    if (!string.IsNullOrEmpty(entry.EnclosureUrl) && (entry.EnclosureType.StartsWith("image/") || IsImageFile(entry.EnclosureUrl)))
-                    {
-                        imageUrl = entry.EnclosureUrl;
-                        checkType = "encl";
-                    }
-                    else
-                    {
-                        imageUrl = !string.IsNullOrEmpty(entry.MediaImageUrl) ? entry.MediaImageUrl : !string.IsNullOrEmpty(entry.ThumbnailUrl) ? entry.ThumbnailUrl : FirstImageInHtml(entry.Description);
-                        checkType = "thumb";
+                        youTubeId = GetYouTubeId(entry.EnclosureUrl);
                     }
 
-                    if (!string.IsNullOrEmpty(imageUrl))
+                    if (!string.IsNullOrEmpty(youTubeId))
                     {
-                        checkData = imageUrl;
+                        checkType = "link";
+                        checkData = "https://www.youtube.com/watch?v=" + youTubeId;
+                        itemFeedType = "youtube";
                         if (RSSImportController.CheckIfImportedFeedExists(settings.PortalID, settings.RSSID, checkData))
                         {
                             continue;
                         }
-                        pictureId = ImportImage(settings, categoryId, galleryFolder, galleryFolderMapPath, homeDirectory, imageUrl, title, description, mediaLink, published);
-                    }
-                    else if (settings.DownloadEnclosureMedia && !string.IsNullOrEmpty(entry.EnclosureUrl) &&
-                             (entry.EnclosureType.StartsWith("audio/") || entry.EnclosureType.StartsWith("video/")))
-                    {
-                        checkType = "encl";
-                        checkData = entry.EnclosureUrl;
-                        if (RSSImportController.CheckIfImportedFeedExists(settings.PortalID, settings.RSSID, checkData))
-                        {
-                            continue;
-                        }
-                        pictureId = ImportEnclosureFile(settings, categoryId, galleryFolder, galleryFolderMapPath, entry, title, description);
+                        pictureId = ImportYouTubeVideo(settings, categoryId, galleryFolder, galleryFolderMapPath, youTubeId, entry, title, description, published);
                     }
                     else
                     {
-                        // Nothing in the entry can be shown in a gallery.
-                        continue;
+                        string imageUrl = string.Empty;
+                        if (!string.IsNullOrEmpty(entry.EnclosureUrl) && (entry.EnclosureType.StartsWith("image/") || IsImageFile(entry.EnclosureUrl)))
+                        {
+                            imageUrl = entry.EnclosureUrl;
+                            checkType = "encl";
+                        }
+                        else
+                        {
+                            imageUrl = !string.IsNullOrEmpty(entry.MediaImageUrl) ? entry.MediaImageUrl : !string.IsNullOrEmpty(entry.ThumbnailUrl) ? entry.ThumbnailUrl : FirstImageInHtml(entry.Description);
+                            checkType = "thumb";
+                        }
+
+                        if (!string.IsNullOrEmpty(imageUrl))
+                        {
+                            checkData = imageUrl;
+                            if (RSSImportController.CheckIfImportedFeedExists(settings.PortalID, settings.RSSID, checkData))
+                            {
+                                continue;
+                            }
+                            pictureId = ImportImage(settings, categoryId, galleryFolder, galleryFolderMapPath, homeDirectory, imageUrl, title, description, mediaLink, published);
+                        }
+                        else if (settings.DownloadEnclosureMedia && !string.IsNullOrEmpty(entry.EnclosureUrl) &&
+                                 (entry.EnclosureType.StartsWith("audio/") || entry.EnclosureType.StartsWith("video/")))
+                        {
+                            checkType = "encl";
+                            checkData = entry.EnclosureUrl;
+                            if (RSSImportController.CheckIfImportedFeedExists(settings.PortalID, settings.RSSID, checkData))
+                            {
+                                continue;
+                            }
+                            pictureId = ImportEnclosureFile(settings, categoryId, galleryFolder, galleryFolderMapPath, entry, title, description);
+                        }
+                        else
+                        {
+                            // Nothing in the entry can be shown in a gallery.
+                            continue;
+                        }
+                    }
+
+                    if (pictureId > 0)
+                    {
+                        RSSImportController.AddFeedMedia(settings.RSSID, pictureId, settings.PortalID, checkType, checkData, itemFeedType);
+                        imported++;
                     }
                 }
-
-                if (pictureId > 0)
+                catch (Exception entryEx)
                 {
-                    RSSImportController.AddFeedMedia(settings.RSSID, pictureId, settings.PortalID, checkType, checkData, itemFeedType);
-                    imported++;
+                    // An entry that cannot be imported (its picture gone, say) does not stop the
+                    // rest of the feed.
+                    this.ScheduleHistoryItem.AddLogNote("Feed " + settings.RSSID + ", entry " + entry.Link + ": " + entryEx.Message + "<br/>");
                 }
             }
 

@@ -108,6 +108,8 @@ namespace LanraVexGallery.Tests
             int journal = Convert.ToInt32(Site.Scalar("INSERT INTO Journal (JournalTypeId, UserId, PortalId, ProfileId, Title, Summary, ItemData, ImageURL) "
                 + "VALUES (3, 3, 0, 3, 'Sunset', 'From the pier', @data, @url); SELECT CAST(SCOPE_IDENTITY() AS INT)",
                 "@data", "{\"ImageUrl\":\"/Portals/0/" + file + "\",\"Title\":\"Sunset\",\"Description\":\"From the pier\"}", "@url", "/Portals/0/" + file));
+            Site.Scalar("INSERT INTO Journal (JournalTypeId, UserId, PortalId, ProfileId, Title, Summary, ItemData, ImageURL) VALUES (3, 1, 0, 1, 'Gone', '', @data, @url)",
+                "@data", "{\"ImageUrl\":\"/Portals/0/gone-" + file + "\"}", "@url", "/Portals/0/gone-" + file);
 
             Assert.Contains("): succeeded", Jobs("job=schedule&type=LanraVex.Modules.LanraVexGallery.LanraVexGalleryJournalScheduler"));
             string path = (string)Site.Scalar("SELECT I.FileName FROM LanraVexGallery_Items I INNER JOIN LanraVexGallery_Gallery G ON G.GalleryID = I.GalleryID "
@@ -115,6 +117,8 @@ namespace LanraVexGallery.Tests
             Assert.EndsWith("/" + file, path);
             Assert.True(File.Exists(SitePath(path.TrimStart('/'))));
             Assert.NotNull(Site.Scalar("SELECT LastCheck FROM LanraVexGalleryJournaling_Bridge WHERE PortalID = 0"));
+            // the host's post has no picture left: no gallery is made for the host
+            Assert.Equal(0, Convert.ToInt32(Site.Scalar("SELECT COUNT(*) FROM LanraVexGallery_Gallery WHERE GalleryUserID = 1")));
 
             // a later post of the same user goes into the gallery the first run made for him
             Site.Scalar("INSERT INTO Journal (JournalTypeId, UserId, PortalId, ProfileId, Title, Summary, ItemData, ImageURL, DateCreated) VALUES (3, 3, 0, 3, 'Dusk', '', @data, @url, '2100-01-01')",
@@ -124,30 +128,37 @@ namespace LanraVexGallery.Tests
         }
 
         [Fact] // S3
-        public void RssJobImportsEachNewFeedItemOnce()
+        public void RssJobImportsEachNewFeedItemOnceAndGoesPastOneWhosePictureIsGone()
         {
             string name;
             int category, gallery = NewGallery(Site.As("admin"), "Rss", out category, out name);
             string id = Guid.NewGuid().ToString("N");
             WriteSiteFile("Portals/0/rss-" + id + ".jpg", Jpeg);
+            WriteSiteFile("Portals/0/rss2-" + id + ".jpg", Jpeg);
+            Func<string, string, string> item = (title, picture) => "<item><title>" + title + " " + id + "</title><link>" + Site.Url + "/p/" + title + id + "</link>"
+                + "<description>Boats at dawn</description><pubDate>Mon, 07 Dec 2026 10:00:00 GMT</pubDate><enclosure url=\"" + Site.Url + "/Portals/0/" + picture + id + ".jpg\" length=\"1\" type=\"image/jpeg\"/></item>";
             WriteSiteFile("Portals/0/feed-" + id + ".xml", System.Text.Encoding.UTF8.GetBytes(
-                "<?xml version=\"1.0\" encoding=\"utf-8\"?><rss version=\"2.0\"><channel><title>Photos</title><link>" + Site.Url + "/</link><description>d</description>"
-                + "<item><title>Harbour " + id + "</title><link>" + Site.Url + "/p/" + id + "</link><description>Boats at dawn</description>"
-                + "<pubDate>Mon, 07 Dec 2026 10:00:00 GMT</pubDate><enclosure url=\"" + Site.Url + "/Portals/0/rss-" + id + ".jpg\" length=\"" + Jpeg.Length + "\" type=\"image/jpeg\"/></item>"
+                "<?xml version=\"1.0\" encoding=\"utf-8\"?><rss version=\"2.0\" xmlns:media=\"http://search.yahoo.com/mrss/\"><channel><title>Photos</title><link>" + Site.Url + "/</link><description>d</description>"
+                + item("Harbour", "rss-") + item("Gone", "gone-") + item("Pier", "rss2-")
+                + "<item><title>Video " + id + "</title><link>https://www.youtube.com/watch?v=y" + id.Substring(0, 10) + "</link><description>d</description>"
+                + "<media:thumbnail url=\"" + Site.Url + "/Portals/0/rss-" + id + ".jpg\"/><media:starRating average=\"4.5\" count=\"10\"/></item>"
                 + "</channel></rss>"));
             int feed = Convert.ToInt32(Site.Scalar("INSERT INTO LanraVexnews_Rss_Imports (PortalID, UserID, RSSFeedURL, CategoryID, GalleryID, Active, PortalHomeDir, UseTitle, "
                 + "UseDescription, LimitNumberOfImages, RSSType, SummaryLimit, ModuleID, ImportYouTubeStats, DownloadEnclosureMedia, ImportOriginalUrl) "
-                + "VALUES (0, 2, @url, @c, @g, 1, '/Portals/0/', 1, 1, 0, 'rss', 0, 10, 0, 0, 0); SELECT CAST(SCOPE_IDENTITY() AS INT)",
+                + "VALUES (0, 2, @url, @c, @g, 1, '/Portals/0/', 1, 1, 0, 'rss', 0, 10, 1, 0, 0); SELECT CAST(SCOPE_IDENTITY() AS INT)",
                 "@url", Site.Url + "/Portals/0/feed-" + id + ".xml", "@c", category, "@g", gallery));
 
-            for (int run = 0; run < 2; run++) // the second run finds the item imported already
+            for (int run = 0; run < 2; run++) // the second run finds the items imported already
             {
                 Assert.Contains("): succeeded", Jobs("job=schedule&type=LanraVex.Modules.LanraVexGallery.RSSFeedImporter"));
-                Assert.Equal(1, Convert.ToInt32(Site.Scalar("SELECT COUNT(*) FROM LanraVexGallery_Items WHERE GalleryID = @g AND Title = @t AND Description = 'Boats at dawn'",
-                    "@g", gallery, "@t", "Harbour " + id)));
+                foreach (string title in new[] { "Harbour", "Pier" })
+                    Assert.Equal(1, Convert.ToInt32(Site.Scalar("SELECT COUNT(*) FROM LanraVexGallery_Items WHERE GalleryID = @g AND Title = @t AND Description = 'Boats at dawn'",
+                        "@g", gallery, "@t", title + " " + id)));
             }
-            Assert.Equal(Convert.ToInt32(Site.Scalar("SELECT MAX(PictureID) FROM LanraVexGallery_Items WHERE GalleryID = @g", "@g", gallery)),
-                Convert.ToInt32(Site.Scalar("SELECT PictureID FROM LanraVexnews_Rss_ImportedFeeds WHERE RssID = @r", "@r", feed)));
+            // the YouTube entry, with its rating (a decimal parameter)
+            Assert.Equal(1, Convert.ToInt32(Site.Scalar("SELECT COUNT(*) FROM LanraVexGallery_Items WHERE GalleryID = @g AND Title = @t AND Info = 'YouTube' AND RatingValue = 4.5",
+                "@g", gallery, "@t", "Video " + id)));
+            Assert.Equal(3, Convert.ToInt32(Site.Scalar("SELECT COUNT(*) FROM LanraVexnews_Rss_ImportedFeeds WHERE RssID = @r", "@r", feed)));
         }
 
         static string Jobs(string query)

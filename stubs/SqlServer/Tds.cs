@@ -226,7 +226,7 @@ namespace SqlServerStandIn
                         int tl = U8(); int l = U8(); if (l == 0) { p.Type = FixedType(t, tl); return; }
                         byte[] v = Take(l); p.Type = FixedType(t, l); p.Value = Fixed(t, v); return;
                     }
-                case 0x6A:
+                case 0x6A: case 0x6C:
                     {
                         U8(); byte prec = U8(), scale = U8(); p.Type = new SqlType(TK.Decimal, 0, prec, scale);
                         int l = U8(); if (l == 0) return;
@@ -327,6 +327,7 @@ namespace SqlServerStandIn
             }
             catch (IOException) { }
             catch (ObjectDisposedException) { }
+            catch (Exception e) when (!(e is OutOfMemoryException)) { Console.Error.WriteLine(e); }
             finally { s.Dispose(); }
         }
 
