@@ -211,7 +211,7 @@ namespace LanraVex.Modules.LanraVexGallery
                 // The post's own date is kept; the media is approved, as the post is already
                 // public in the journal, and it keeps the journal entry's id.
                 int pictureId = DataAcess.InsertImage(portalId, -1, userId, galleryId, categoryId, title, description,
-                                                      path, thumbFile, "/edGalleryThumbs/", "",
+                                                      path, thumbFile, "Image", "",
                                                       "", "", ext, "", "True", "", "", journalId,
                                                       copiedFile.Length, exifMetadata, lat, lng, "", Convert.ToDateTime(journalRow["DateCreated"]));
 

@@ -393,7 +393,7 @@ namespace LanraVex.Modules.LanraVexGallery
 
             // ImageUrl holds the link to the original post when the feed asks to keep it.
             int pictureId = DataAcess.InsertImage(settings.PortalID, settings.ModuleID, settings.UserID, settings.GalleryID, categoryId, title, description,
-                                                  path, thumbFile, "/edGalleryThumbs/", "",
+                                                  path, thumbFile, "Image", "",
                                                   "", "", Path.GetExtension(fileName).ToLower(), mediaLink, "True", "", "", null,
                                                   downloaded.Length, exifMetadata, lat, lng, "", published);
 

@@ -113,7 +113,7 @@ namespace LanraVexGallery.Tests
 
             Assert.Contains("): succeeded", Jobs("job=schedule&type=LanraVex.Modules.LanraVexGallery.LanraVexGalleryJournalScheduler"));
             string path = (string)Site.Scalar("SELECT I.FileName FROM LanraVexGallery_Items I INNER JOIN LanraVexGallery_Gallery G ON G.GalleryID = I.GalleryID "
-                + "WHERE I.JournalId = @j AND I.UserID = 3 AND G.GalleryUserID = 3 AND I.Title = 'Sunset'", "@j", journal);
+                + "WHERE I.JournalId = @j AND I.UserID = 3 AND G.GalleryUserID = 3 AND I.Title = 'Sunset' AND I.MediaType = 'Image'", "@j", journal);
             Assert.EndsWith("/" + file, path);
             Assert.True(File.Exists(SitePath(path.TrimStart('/'))));
             Assert.NotNull(Site.Scalar("SELECT LastCheck FROM LanraVexGalleryJournaling_Bridge WHERE PortalID = 0"));
@@ -152,7 +152,7 @@ namespace LanraVexGallery.Tests
             {
                 Assert.Contains("): succeeded", Jobs("job=schedule&type=LanraVex.Modules.LanraVexGallery.RSSFeedImporter"));
                 foreach (string title in new[] { "Harbour", "Pier" })
-                    Assert.Equal(1, Convert.ToInt32(Site.Scalar("SELECT COUNT(*) FROM LanraVexGallery_Items WHERE GalleryID = @g AND Title = @t AND Description = 'Boats at dawn'",
+                    Assert.Equal(1, Convert.ToInt32(Site.Scalar("SELECT COUNT(*) FROM LanraVexGallery_Items WHERE GalleryID = @g AND Title = @t AND Description = 'Boats at dawn' AND MediaType = 'Image'",
                         "@g", gallery, "@t", title + " " + id)));
             }
             // the YouTube entry, with its rating (a decimal parameter)
