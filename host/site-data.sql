@@ -127,3 +127,18 @@ GO
 UPDATE {databaseOwner}[{objectQualifier}LanraVexGallery_Settings] SET [SendApproveNotification] = 1 WHERE [ModuleID] = 10
 INSERT INTO {databaseOwner}[{objectQualifier}LanraVexGallery_NotificationRolesSettings] ([ModuleID], [RoleID], [NewImage]) VALUES (10, 0, 0)
 GO
+
+/* A second gallery instance (ModuleID 20) on the Home tab, after the gallery: its settings page would have saved it as a
+   tag cloud (DisplayMode 3) linking to the gallery (module 10 on tab 1), with the template Templates/Themes/Default/TagCloud.html. */
+SET IDENTITY_INSERT {databaseOwner}[{objectQualifier}Modules] ON
+INSERT INTO {databaseOwner}[{objectQualifier}Modules] ([ModuleID], [ModuleDefID], [DesktopModuleID], [TabID], [ModuleTitle], [FriendlyName], [InheritViewPermissions], [PortalID])
+    VALUES (20, 1, 1, 1, 'Tags', 'LanraVexGallery', 1, 0)
+SET IDENTITY_INSERT {databaseOwner}[{objectQualifier}Modules] OFF
+INSERT INTO {databaseOwner}[{objectQualifier}TabModules] ([TabID], [ModuleID], [ModuleDefID], [PaneName], [ModuleOrder], [ModuleTitle], [CultureCode])
+    VALUES (1, 20, 1, 'ContentPane', 2, 'Tags', NULL)
+INSERT INTO {databaseOwner}[{objectQualifier}LanraVexGallery_Settings] ([PortalID], [ModuleID], [ThemeName], [ThemeFolder],
+    [CategoryTemplate], [GalleryTemplate], [ItemTemplate], [DetailsTemplate], [ListItemsSorting], [GalleryItemsSorting],
+    [CategoryItemsSorting], [ListItemsSortingDirection], [GalleryItemsSortingDirection], [CategoryItemsSortingDirection],
+    [LightboxType], [Resizing], [MapsType], [DisplayMode], [WidgetTargetModuleId], [WidgetTargetPageId], [UseCache])
+    VALUES (0, 20, 'Default', 'Default', 'Category.html', 'Gallery.html', 'TagCloud.html', 'Details.html', 0, 0, 0, 0, 0, 0, 1, 0, 0, 3, 10, 1, 0)
+GO

@@ -74,8 +74,9 @@ namespace LanraVex.Modules.LanraVexGallery
             {
                 int.TryParse(Request.QueryString["openMediainLightBox"], out openMediainLightBox);
             }
-            // With one active language, lang is "en-US". With several, lang stays empty unless the
-            // page locale differs from the portal default.
+            // lang stays empty for the default language, under which the items' default texts are
+            // read (as the full-page view and the search read them): with several active languages
+            // it is the page locale when that differs from the portal default.
             if (activeLang > 1)
             {
                 CultureInfo loc = Localization.GetPageLocale(portalSettings);
@@ -86,7 +87,7 @@ namespace LanraVex.Modules.LanraVexGallery
             }
             else
             {
-                lang = "en-US";
+                lang = string.Empty;
             }
             List<GalleryMedia> mediaFiles = new List<GalleryMedia>();
             List<GalleryInfo> categoriesList = new List<GalleryInfo>();
