@@ -118,7 +118,7 @@ namespace LanraVex.Modules.LanraVexGallery
                 SortMethodString = "NEWID()";
             }
             //build cachekey
-            var cachekey = string.Format("{0}-{1}-{2}-{3}-{4}", PortalID, GalleryID, SortMethod, SortType, localeCode);
+            var cachekey = string.Format("OTM={0}-{1}-{2}-{3}-{4}", PortalID, GalleryID, SortMethod, SortType, localeCode);
             //not random: get it from cache, set cache after query
             if (!isRandom)
             {
@@ -291,7 +291,7 @@ namespace LanraVex.Modules.LanraVexGallery
             // The key matches the format used by GetRandomImagesFromGallerySortingLocalized. The
             // same portal, gallery, sort and locale therefore read and write the same entry, even
             // though the two queries return different columns and rows.
-            var cachekey = string.Format("{0}-{1}-{2}-{3}-{4}", PortalID, GalleryID, SortMethod, SortType, localCode);
+            var cachekey = string.Format("OTM={0}-{1}-{2}-{3}-{4}", PortalID, GalleryID, SortMethod, SortType, localCode);
 
             // Only the anonymous (-1), non-random result is cached. A signed-in user's rows carry
             // their own UserRating and membership filter, and these must not be shared.

@@ -42,8 +42,8 @@ namespace LanraVex.Modules.LanraVexGallery
                           "SET @ParameterB = (SELECT MIN(Position) FROM " + q + "LanraVexGalleryPictures WHERE Position>(SELECT Position FROM " + q + "LanraVexGalleryPictures Where PictureID =@PictureID) AND  GalleryID=(SELECT GalleryID FROM " + q + "LanraVexGalleryPictures Where PictureID =@PictureID))" +
                           "SET @ParameterA = (SELECT TOP 1 Position FROM " + q + "LanraVexGalleryPictures Where PictureID = @PictureID)" +
                           "SET @PictureIDB = (SELECT PictureID FROM " + q + "LanraVexGalleryPictures WHERE Position = @ParameterB AND GalleryID=(SELECT GalleryID FROM " + q + "LanraVexGalleryPictures Where PictureID =@PictureID)) " +
-                          "UPDATE " + q + "LanraVexGalleryPictures SET Position = @ParameterB  WHERE PictureID = @PictureID " +
-                          "UPDATE " + q + "LanraVexGalleryPictures SET Position = @ParameterA  WHERE PictureID = @PictureIDB"
+                          "UPDATE " + q + "LanraVexGallery_Items SET Position = @ParameterB  WHERE PictureID = @PictureID " +
+                          "UPDATE " + q + "LanraVexGallery_Items SET Position = @ParameterA  WHERE PictureID = @PictureIDB"
                     , conn);
 
                 // @CommandType is read inside the batch, so it must be added even though it
@@ -116,7 +116,7 @@ namespace LanraVex.Modules.LanraVexGallery
             using (SqlConnection conn = ConnectionManager.GetDBConnection())
             {
                 SqlCommand cmd = new SqlCommand(
-                    "UPDATE " + ConnectionManager.GetObjectQualifier() + "LanraVexGalleryPictures SET Title = @Title, Subtitle = @Subtitle, Description = @Description, ImageUrl = @ImageUrl " +
+                    "UPDATE " + ConnectionManager.GetObjectQualifier() + "LanraVexGallery_Items SET Title = @Title, Subtitle = @Subtitle, Description = @Description, ImageUrl = @ImageUrl " +
                     "WHERE PictureID = @PictureID",
                     conn);
 
@@ -154,7 +154,7 @@ namespace LanraVex.Modules.LanraVexGallery
             using (SqlConnection conn = ConnectionManager.GetDBConnection())
             {
                 SqlCommand cmd = new SqlCommand(
-                    "UPDATE " + ConnectionManager.GetObjectQualifier() + "LanraVexGalleryPictures SET Title = @Title, Subtitle = @Subtitle, FileName = @FileName, ShortEmbedUrl = @ShortEmbedUrl, Description = @Description " +
+                    "UPDATE " + ConnectionManager.GetObjectQualifier() + "LanraVexGallery_Items SET Title = @Title, Subtitle = @Subtitle, FileName = @FileName, ShortEmbedUrl = @ShortEmbedUrl, Description = @Description " +
                     "WHERE PictureID = @PictureID",
                     conn);
 
@@ -185,7 +185,7 @@ namespace LanraVex.Modules.LanraVexGallery
             using (SqlConnection conn = ConnectionManager.GetDBConnection())
             {
                 SqlCommand cmd = new SqlCommand(
-                    "UPDATE " + ConnectionManager.GetObjectQualifier() + "LanraVexGalleryPictures SET Title = @Title, Subtitle = @Subtitle, FileName = @FileName, ShortEmbedUrl = @ShortEmbedUrl, Description = @Description, ViewerThumb = @StartupImage " +
+                    "UPDATE " + ConnectionManager.GetObjectQualifier() + "LanraVexGallery_Items SET Title = @Title, Subtitle = @Subtitle, FileName = @FileName, ShortEmbedUrl = @ShortEmbedUrl, Description = @Description, ViewerThumb = @StartupImage " +
                     "WHERE PictureID = @PictureID",
                     conn);
 
@@ -213,7 +213,7 @@ namespace LanraVex.Modules.LanraVexGallery
             using (SqlConnection conn = ConnectionManager.GetDBConnection())
             {
                 SqlCommand cmd = new SqlCommand(
-                    "UPDATE " + ConnectionManager.GetObjectQualifier() + "LanraVexGalleryPictures SET Title = @Title, Subtitle = @Subtitle, Description = @Description " +
+                    "UPDATE " + ConnectionManager.GetObjectQualifier() + "LanraVexGallery_Items SET Title = @Title, Subtitle = @Subtitle, Description = @Description " +
                     "WHERE PictureID = @PictureID",
                     conn);
 
@@ -242,7 +242,7 @@ namespace LanraVex.Modules.LanraVexGallery
             using (SqlConnection conn = ConnectionManager.GetDBConnection())
             {
                 SqlCommand cmd = new SqlCommand(
-                    "UPDATE " + ConnectionManager.GetObjectQualifier() + "LanraVexGalleryPictures SET ThumbUrl = @ThumbUrl, ViewerThumb = @ViewerThumb " +
+                    "UPDATE " + ConnectionManager.GetObjectQualifier() + "LanraVexGallery_Items SET ThumbUrl = @ThumbUrl, ViewerThumb = @ViewerThumb " +
                     "WHERE PictureID = @PictureID",
                     conn);
 
@@ -264,7 +264,7 @@ namespace LanraVex.Modules.LanraVexGallery
             using (SqlConnection conn = ConnectionManager.GetDBConnection())
             {
                 SqlCommand cmd = new SqlCommand(
-                    "UPDATE " + ConnectionManager.GetObjectQualifier() + "LanraVexGalleryPictures SET ThumbUrl = @ThumbUrl, ViewerThumb = @ViewerThumb, GallerificThumb = @GallerificThumb " +
+                    "UPDATE " + ConnectionManager.GetObjectQualifier() + "LanraVexGallery_Items SET ThumbUrl = @ThumbUrl, ViewerThumb = @ViewerThumb, GallerificThumb = @GallerificThumb " +
                     "WHERE PictureID = @PictureID",
                     conn);
 

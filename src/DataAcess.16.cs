@@ -294,7 +294,7 @@ namespace LanraVex.Modules.LanraVexGallery
                 newSortType = "newid()";
             }
 
-            string cacheKey = string.Format("LanraVexgallery-Pictures:{0}:{1}:{2}", PortalId, ModuleId, localeCode);
+            string cacheKey = string.Format("OTM={0}LanraVexgallery-Pictures:{1}:{2}", PortalId, ModuleId, localeCode);
             if (UserID == -1 && !isRandom)
             { //anonymous user
                 results = (DataSet)DotNetNuke.Common.Utilities.DataCache.GetCache(cacheKey);
@@ -440,7 +440,7 @@ namespace LanraVex.Modules.LanraVexGallery
                 SqlCommand cmd = new SqlCommand("IF NOT EXISTS (" +
                                                         "SELECT UserID FROM " + Qualifier + "LanraVexGalleryVotes WHERE PictureID = @PictureID AND UserID = @UserID" +
                                                         ") BEGIN " +
-                                                            "UPDATE " + Qualifier + "LanraVexGalleryPictures SET Likes = Likes + 1 WHERE PictureID = @PictureID " +
+                                                            "UPDATE " + Qualifier + "LanraVexGallery_Items SET NumberOfLikes = NumberOfLikes + 1 WHERE PictureID = @PictureID " +
 
                                                             "SELECT Likes As MediaLikes," +
                                                             "(CASE WHEN@UserVoteFlag = 1 THEN 1 ELSE -1 END) AS UserVote FROM " + Qualifier + "LanraVexGalleryPictures " +
@@ -477,7 +477,7 @@ namespace LanraVex.Modules.LanraVexGallery
             using (SqlConnection conn = ConnectionManager.GetDBConnection())
             {
                 SqlCommand cmd = new SqlCommand("" +
-                                                        "UPDATE " + ConnectionManager.GetObjectQualifier() + "LanraVexGalleryPictures SET Downloads = Downloads + 1 WHERE PictureID = @PictureID " +
+                                                        "UPDATE " + ConnectionManager.GetObjectQualifier() + "LanraVexGallery_Items SET Downloads = Downloads + 1 WHERE PictureID = @PictureID " +
 
                                                         "INSERT INTO " + ConnectionManager.GetObjectQualifier() + "LanraVexGalleryMediaDownloads (PictureID, UserID, DownloadIP) " +
                                                         " VALUES(@PictureID, @UserID, @DownloadIP) ", conn);

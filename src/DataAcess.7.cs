@@ -59,8 +59,8 @@ namespace LanraVex.Modules.LanraVexGallery
                 // galList must already be a parenthesised list such as "(3,7,12)", since it
                 // follows IN twice. InDateRange counts date rows across the whole list, not just
                 // the current gallery.
-                string sqlcmdstr = "SELECT DISTINCT " + qualifier + "LanraVex_Gallery_Galleries.*, (SELECT COUNT(*) FROM " + qualifier + "LanraVex_Gallery_Pictures WHERE " 
-					+ qualifier + "LanraVex_Gallery_Pictures.GalleryID= " + qualifier + "LanraVex_Gallery_Galleries.GalleryID) as NumberOfImages, "
+                string sqlcmdstr = "SELECT DISTINCT " + qualifier + "LanraVex_Gallery_Galleries.*, (SELECT COUNT(*) FROM " + qualifier + "LanraVexGallery_Items WHERE " 
+					+ qualifier + "LanraVexGallery_Items.GalleryID= " + qualifier + "LanraVex_Gallery_Galleries.GalleryID) as NumberOfImages, "
 					+ "(SELECT count(*) FROM " + qualifier + "LanraVex_Gallery_PermissionsView where ModuleID = @ModuleID and GalleryID = " + qualifier + "LanraVex_Gallery_Galleries.GalleryID and View = 1 and UserID = @UserID) as CanView" 
 					+ ", (SELECT count(*) FROM " + qualifier + "LanraVex_Gallery_PermissionsAdd where ModuleID = @ModuleID and GalleryID = " + qualifier + "LanraVex_Gallery_Galleries.GalleryID and [Add] = 1 and UserID = @UserID) as CanAdd" 
 					+ ", (SELECT count(*) FROM " + qualifier + "LanraVex_Gallery_PermissionsEdit where ModuleID = @ModuleID and GalleryID = " + qualifier + "LanraVex_Gallery_Galleries.GalleryID and Edit = 1 and [UserID] = @UserID) as CanEdit" 
@@ -166,7 +166,7 @@ namespace LanraVex.Modules.LanraVexGallery
             int Result = 0;
             using (SqlConnection TheCon = ConnectionManager.GetDBConnection())
             {
-                SqlCommand TheCmd = new SqlCommand("UPDATE " + ConnectionManager.GetObjectQualifier() + "LanraVex_Gallery_Pictures SET CategoryID = @CategoryID, Title= @Title, "  
+                SqlCommand TheCmd = new SqlCommand("UPDATE " + ConnectionManager.GetObjectQualifier() + "LanraVexGallery_Items SET CategoryID = @CategoryID, Title= @Title, "  
 					+ "Description= @Description, Position= @Position WHERE (PictureID = @PictureID)", TheCon);
                 TheCmd.Parameters.Add("@PictureID", SqlDbType.Int).Value = PictureID;
                 TheCmd.Parameters.Add("@CategoryID", SqlDbType.NVarChar, 50).Value = Category;
@@ -187,7 +187,7 @@ namespace LanraVex.Modules.LanraVexGallery
             int Result = 0;
             using (SqlConnection TheCon = ConnectionManager.GetDBConnection())
             {
-                SqlCommand TheCmd = new SqlCommand("UPDATE " + ConnectionManager.GetObjectQualifier() + "LanraVex_Gallery_Pictures SET ThumbUrl = @ThumbUrl, "  
+                SqlCommand TheCmd = new SqlCommand("UPDATE " + ConnectionManager.GetObjectQualifier() + "LanraVexGallery_Items SET ThumbUrl = @ThumbUrl, "  
 					+ "FileName= @FileName WHERE (PictureID = @PictureID)", TheCon);
                 TheCmd.Parameters.Add("@PictureID", SqlDbType.Int).Value = PictureID;
                 TheCmd.Parameters.Add("@FileName", SqlDbType.NVarChar, 2500).Value = FileName;
@@ -212,7 +212,7 @@ namespace LanraVex.Modules.LanraVexGallery
 			
             using (SqlConnection TheCon = ConnectionManager.GetDBConnection())
             {
-                SqlCommand TheCmd = new SqlCommand("UPDATE " + ConnectionManager.GetObjectQualifier() + "LanraVex_Gallery_Pictures SET Title= @Title, "  
+                SqlCommand TheCmd = new SqlCommand("UPDATE " + ConnectionManager.GetObjectQualifier() + "LanraVexGallery_Items SET Title= @Title, "  
 					+ "Description= @Description, MediaApproved = 'YES' WHERE (PictureID = @PictureID)", TheCon);
                 TheCmd.Parameters.Add("@PictureID", SqlDbType.Int).Value = PictureID;                
                 TheCmd.Parameters.Add("@Title", SqlDbType.NVarChar, 250).Value = Title;
@@ -227,7 +227,7 @@ namespace LanraVex.Modules.LanraVexGallery
             int Result = 0;
             using (SqlConnection TheCon = ConnectionManager.GetDBConnection())
             {
-                SqlCommand TheCmd = new SqlCommand("UPDATE " + ConnectionManager.GetObjectQualifier() + "LanraVex_Gallery_Pictures SET " 
+                SqlCommand TheCmd = new SqlCommand("UPDATE " + ConnectionManager.GetObjectQualifier() + "LanraVexGallery_Items SET " 
 					+ "Position= @Position WHERE (PictureID = @PictureID)", TheCon);
                 TheCmd.Parameters.Add("@PictureID", SqlDbType.Int).Value = PictureID;                
 				TheCmd.Parameters.Add("@Position", SqlDbType.Int).Value = Position;
@@ -246,7 +246,7 @@ namespace LanraVex.Modules.LanraVexGallery
             int Result = 0;
             using (SqlConnection TheCon = ConnectionManager.GetDBConnection())
             {
-                SqlCommand TheCmd = new SqlCommand("UPDATE " + ConnectionManager.GetObjectQualifier() + "LanraVex_Gallery_Pictures SET MediaApproved= @MediaApproved WHERE (PictureID = @PictureID)", TheCon);
+                SqlCommand TheCmd = new SqlCommand("UPDATE " + ConnectionManager.GetObjectQualifier() + "LanraVexGallery_Items SET MediaApproved= @MediaApproved WHERE (PictureID = @PictureID)", TheCon);
                 TheCmd.Parameters.Add("@PictureID", SqlDbType.Int).Value = PictureID;                
 				TheCmd.Parameters.Add("@MediaApproved", SqlDbType.NVarChar, 5).Value = MediaApproved;
 				
@@ -293,7 +293,7 @@ namespace LanraVex.Modules.LanraVexGallery
             int Result = 0;
             using (SqlConnection TheCon = ConnectionManager.GetDBConnection())
             {
-                SqlCommand TheCmd = new SqlCommand("UPDATE " + ConnectionManager.GetObjectQualifier() + "LanraVex_Gallery_Pictures SET ThumbUrl = @ThumbUrl, "  
+                SqlCommand TheCmd = new SqlCommand("UPDATE " + ConnectionManager.GetObjectQualifier() + "LanraVexGallery_Items SET ThumbUrl = @ThumbUrl, "  
 					+ "FileName= @FileName, ViewerThumb = @ViewerThumb, ShortEmbedUrl = @ShortEmbedUrl, HiResVersion = @HiResVersion WHERE (PictureID = @PictureID)", TheCon);
                 TheCmd.Parameters.Add("@PictureID", SqlDbType.Int).Value = PictureID;
 				TheCmd.Parameters.Add("@ThumbUrl", SqlDbType.NVarChar, 250).Value = ThumbUrl;
@@ -315,7 +315,7 @@ namespace LanraVex.Modules.LanraVexGallery
             int Result = 0;
             using (SqlConnection TheCon = ConnectionManager.GetDBConnection())
             {
-                SqlCommand TheCmd = new SqlCommand("UPDATE " + ConnectionManager.GetObjectQualifier() + "LanraVex_Gallery_Pictures SET ThumbUrl = @ThumbUrl, "  
+                SqlCommand TheCmd = new SqlCommand("UPDATE " + ConnectionManager.GetObjectQualifier() + "LanraVexGallery_Items SET ThumbUrl = @ThumbUrl, "  
 					+ "FileName= @FileName, ViewerThumb = @ViewerThumb, ShortEmbedUrl = @ShortEmbedUrl, HiResVersion = @HiResVersion, GallerificThumb = @GallerificThumb WHERE (PictureID = @PictureID)", TheCon);
                 TheCmd.Parameters.Add("@PictureID", SqlDbType.Int).Value = PictureID;
 				TheCmd.Parameters.Add("@ThumbUrl", SqlDbType.NVarChar, 250).Value = ThumbUrl;
@@ -335,7 +335,7 @@ namespace LanraVex.Modules.LanraVexGallery
             int Result = 0;
             using (SqlConnection TheCon = ConnectionManager.GetDBConnection())
             {
-                SqlCommand TheCmd = new SqlCommand("UPDATE " + ConnectionManager.GetObjectQualifier() + "LanraVex_Gallery_Pictures SET" 
+                SqlCommand TheCmd = new SqlCommand("UPDATE " + ConnectionManager.GetObjectQualifier() + "LanraVexGallery_Items SET" 
 					+ " HiResVersion = @HiResVersion, FileSize = @FileSize WHERE (PictureID = @PictureID)", TheCon);
                 TheCmd.Parameters.Add("@PictureID", SqlDbType.Int).Value = PictureID;								
 				// HiResVersion is sized 250 here but 2500 in the Replace methods, so longer values
@@ -357,7 +357,7 @@ namespace LanraVex.Modules.LanraVexGallery
         {           
             using (SqlConnection TheCon = ConnectionManager.GetDBConnection())
             {
-                SqlCommand TheCmd = new SqlCommand("DELETE FROM " + ConnectionManager.GetObjectQualifier() + "LanraVex_Gallery_Pictures WHERE (PictureID = @PictureID)", TheCon);
+                SqlCommand TheCmd = new SqlCommand("DELETE FROM " + ConnectionManager.GetObjectQualifier() + "LanraVexGallery_Items WHERE (PictureID = @PictureID)", TheCon);
                 TheCmd.Parameters.Add("@PictureID", SqlDbType.Int).Value = PictureID;
                 
                 TheCmd.ExecuteNonQuery();                
@@ -372,7 +372,7 @@ namespace LanraVex.Modules.LanraVexGallery
             int TotalImages = 0;
             using (SqlConnection TheCon = ConnectionManager.GetDBConnection())
             {
-                SqlCommand TheCmd = new SqlCommand("SELECT Count(*) FROM " + ConnectionManager.GetObjectQualifier() + "LanraVex_Gallery_Pictures Where GalleryID = @GalleryID", TheCon);
+                SqlCommand TheCmd = new SqlCommand("SELECT Count(*) FROM " + ConnectionManager.GetObjectQualifier() + "LanraVexGallery_Items Where GalleryID = @GalleryID", TheCon);
 				TheCmd.Parameters.Add("@GalleryID", SqlDbType.Int).Value = GalleryID;
                 object result = TheCmd.ExecuteScalar();  
                 
@@ -401,10 +401,10 @@ namespace LanraVex.Modules.LanraVexGallery
 				string qualifier = ConnectionManager.GetObjectQualifier();
                 // Only these four MediaType strings are counted. Any other type stored in the
                 // table does not show up in any count.
-                SqlCommand TheCmd = new SqlCommand("SELECT (SELECT count(*) FROM " + qualifier + "LanraVex_Gallery_Pictures Where GalleryID = @GalleryID and MediaType = 'Image') AS ImageCount, " 
-					+ "(SELECT count(*) FROM " + qualifier + "LanraVex_Gallery_Pictures Where GalleryID = @GalleryID and MediaType = 'Video') AS VideoCount, "
-					+ "(SELECT count(*) FROM " + qualifier + "LanraVex_Gallery_Pictures Where GalleryID = @GalleryID and MediaType = 'Audio') AS AudioCount, "
-					+ "(SELECT count(*) FROM " + qualifier + "LanraVex_Gallery_Pictures Where GalleryID = @GalleryID and MediaType = 'Embeded_Video') AS EmbededVideoCount", TheCon);
+                SqlCommand TheCmd = new SqlCommand("SELECT (SELECT count(*) FROM " + qualifier + "LanraVexGallery_Items Where GalleryID = @GalleryID and MediaType = 'Image') AS ImageCount, " 
+					+ "(SELECT count(*) FROM " + qualifier + "LanraVexGallery_Items Where GalleryID = @GalleryID and MediaType = 'Video') AS VideoCount, "
+					+ "(SELECT count(*) FROM " + qualifier + "LanraVexGallery_Items Where GalleryID = @GalleryID and MediaType = 'Audio') AS AudioCount, "
+					+ "(SELECT count(*) FROM " + qualifier + "LanraVexGallery_Items Where GalleryID = @GalleryID and MediaType = 'Embeded_Video') AS EmbededVideoCount", TheCon);
 				TheCmd.Parameters.Add("@GalleryID", SqlDbType.Int).Value = GalleryID;
                 // The query has no FROM at the outer level, so it always yields exactly one row,
                 // and COUNT(*) returns int, which is why the direct (int) casts hold.
@@ -436,7 +436,7 @@ namespace LanraVex.Modules.LanraVexGallery
             int TotalMedia = 0;
             using (SqlConnection TheCon = ConnectionManager.GetDBConnection())
             {
-                SqlCommand TheCmd = new SqlCommand("SELECT Count(*) FROM " + ConnectionManager.GetObjectQualifier() + "LanraVex_Gallery_Pictures Where GalleryID = @GalleryID and MediaType = @MediaType", TheCon);
+                SqlCommand TheCmd = new SqlCommand("SELECT Count(*) FROM " + ConnectionManager.GetObjectQualifier() + "LanraVexGallery_Items Where GalleryID = @GalleryID and MediaType = @MediaType", TheCon);
 				TheCmd.Parameters.Add("@GalleryID", SqlDbType.Int).Value = GalleryID;
 				TheCmd.Parameters.Add("@MediaType", SqlDbType.NVarChar, 30).Value = MediaType;
                 object result = TheCmd.ExecuteScalar();  
@@ -455,7 +455,7 @@ namespace LanraVex.Modules.LanraVexGallery
             using (SqlConnection TheCon = ConnectionManager.GetDBConnection())
             {
                 // This takes the maximum over every picture in every gallery, not one gallery.
-                SqlCommand TheCmd = new SqlCommand("SELECT MAX(Position) AS Expr1 FROM " + ConnectionManager.GetObjectQualifier() + "LanraVex_Gallery_Pictures", TheCon);
+                SqlCommand TheCmd = new SqlCommand("SELECT MAX(Position) AS Expr1 FROM " + ConnectionManager.GetObjectQualifier() + "LanraVexGallery_Items", TheCon);
                 object result = TheCmd.ExecuteScalar();  
                 
                 // MAX over an empty table gives DBNull, not null, so this check is what makes an

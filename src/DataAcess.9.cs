@@ -224,7 +224,7 @@ namespace LanraVex.Modules.LanraVexGallery
                 // Every picture in the moved gallery gets Position 10, so their previous relative
                 // order is not kept.
                 SqlCommand cmd = new SqlCommand("UPDATE " + objectQualifier + "LanraVexGallery_Gallery SET CategoryID=@CategoryID WHERE GalleryID=@GalleryID; " +
-                                                "UPDATE " + objectQualifier + "LanraVexGalleryPictures SET Position=10 WHERE GalleryID=@GalleryID;", con);
+                                                "UPDATE " + objectQualifier + "LanraVexGallery_Items SET Position=10 WHERE GalleryID=@GalleryID;", con);
                 cmd.Parameters.Add("@GalleryID", SqlDbType.Int).Value = GalleryID;
                 cmd.Parameters.Add("@CategoryID", SqlDbType.Int).Value = CategoryID;
                 cmd.ExecuteNonQuery();
@@ -271,7 +271,7 @@ namespace LanraVex.Modules.LanraVexGallery
             int MaxPositionInGallery = GetMaxPositionInGallery(GalleryID);
             using (SqlConnection con = ConnectionManager.GetDBConnection())
             {
-                SqlCommand cmd = new SqlCommand("UPDATE " + ConnectionManager.GetObjectQualifier() + "LanraVexGalleryPictures SET Position=@Position, GalleryID=@GalleryID WHERE PictureID=@PictureID", con);
+                SqlCommand cmd = new SqlCommand("UPDATE " + ConnectionManager.GetObjectQualifier() + "LanraVexGallery_Items SET Position=@Position, GalleryID=@GalleryID WHERE PictureID=@PictureID", con);
                 cmd.Parameters.Add("@PictureID", SqlDbType.Int).Value = PictureID;
                 cmd.Parameters.Add("@Position", SqlDbType.Int).Value = MaxPositionInGallery+10;
                 cmd.Parameters.Add("@GalleryID", SqlDbType.Int).Value = GalleryID;

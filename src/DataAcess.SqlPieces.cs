@@ -15,7 +15,7 @@ namespace LanraVex.Modules.LanraVexGallery
         public const string approvedStatus = "True";
         public const string adminApprovedStatus = "YES";
 
-        // MediaType values of LanraVex_Gallery_Pictures ("Image", "Video", "Audio", "Embeded_Video").
+        // MediaType values of LanraVexGallery_Items ("Image", "Video", "Audio", "Embeded_Video").
         public const string imageMediaType = "Image";
         public const string audioMediaType = "Audio";
 
@@ -62,26 +62,26 @@ namespace LanraVex.Modules.LanraVexGallery
         // The same with the title and description of the requested language when there is one.
         private const string localizedMediaColumns = "P.PictureID, P.GalleryID, P.CategoryID, ISNULL(L.Title, P.Title) AS Title, ISNULL(L.Description, P.Description) AS Description, P.FileName, P.FileSize, P.ThumbUrl, P.ViewerThumb, P.GallerificThumb, P.HiResVersion, P.ShortEmbedUrl, P.MediaType, P.MediaApproved, P.Position, "
             + "LOWER(P.MediaType) AS MediaTypeName, P.FileName AS MediaPath, P.ThumbUrl AS ThumbnailPath, P.FileExtension AS MediaFileExtention";
-        private const string localizationJoin = "LanraVex_Gallery_Pictures AS P LEFT OUTER JOIN ";
+        private const string localizationJoin = "LanraVexGallery_Items AS P LEFT OUTER JOIN ";
         private const string localizationOn = "LanraVexGallery_PictureLocales AS L ON L.PictureID = P.PictureID AND L.LocaleCode = @LocaleCode ";
 
         // SELECT ... FROM + qualifier + one of the WHERE pieces below.
         public const string selectAllMediaFromGallery = "SELECT " + mediaColumns + " FROM ";
         // Approved, waiting and admin-approved items of a gallery, in the caller's order.
-        public const string selectAllMediaFromGalleryOrderBy = "LanraVex_Gallery_Pictures WHERE GalleryID = @GalleryID AND MediaApproved IN (@Status1, @Status2, @Status3) ORDER BY ";
+        public const string selectAllMediaFromGalleryOrderBy = "LanraVexGallery_Items WHERE GalleryID = @GalleryID AND MediaApproved IN (@Status1, @Status2, @Status3) ORDER BY ";
         // One item, waiting or approved.
-        public const string selectSingleMediaFromGalleryWhere = "LanraVex_Gallery_Pictures WHERE PictureID = @PictureID AND MediaApproved IN (@Status1, @Status2)";
+        public const string selectSingleMediaFromGalleryWhere = "LanraVexGallery_Items WHERE PictureID = @PictureID AND MediaApproved IN (@Status1, @Status2)";
         // One item by id, whatever its state.
-        public const string selectSingleMedia = "LanraVex_Gallery_Pictures WHERE PictureID = @PictureID";
+        public const string selectSingleMedia = "LanraVexGallery_Items WHERE PictureID = @PictureID";
         // Every item of a gallery with the media type bound to the first slot, approved or not.
-        public const string selectAllMediaFromGalleryUnapprovedWhere = "LanraVex_Gallery_Pictures WHERE GalleryID = @GalleryID AND MediaType = @Status1 ORDER BY Position";
-        public const string selectAllAudioFromGalleryWhere = "LanraVex_Gallery_Pictures WHERE GalleryID = @GalleryID AND MediaType = '" + audioMediaType + "' ORDER BY Position";
-        public const string selectSingleAudioFromGalleryWhere = "LanraVex_Gallery_Pictures WHERE PictureID = @PictureID AND MediaType = '" + audioMediaType + "'";
-        public const string selectRandomAudioFromGalleryWhere = "LanraVex_Gallery_Pictures WHERE GalleryID = @GalleryID AND MediaType = '" + audioMediaType + "' ORDER BY ";
+        public const string selectAllMediaFromGalleryUnapprovedWhere = "LanraVexGallery_Items WHERE GalleryID = @GalleryID AND MediaType = @Status1 ORDER BY Position";
+        public const string selectAllAudioFromGalleryWhere = "LanraVexGallery_Items WHERE GalleryID = @GalleryID AND MediaType = '" + audioMediaType + "' ORDER BY Position";
+        public const string selectSingleAudioFromGalleryWhere = "LanraVexGallery_Items WHERE PictureID = @PictureID AND MediaType = '" + audioMediaType + "'";
+        public const string selectRandomAudioFromGalleryWhere = "LanraVexGallery_Items WHERE GalleryID = @GalleryID AND MediaType = '" + audioMediaType + "' ORDER BY ";
 
         // The first image of a gallery in the given state, by position.
         public const string selectFirstSingleMediaFromGallery = "SELECT TOP 1 " + mediaColumns + " FROM ";
-        public const string selectFirstSingleMediaFromGalleryWhere = "LanraVex_Gallery_Pictures WHERE GalleryID = @GalleryID AND MediaApproved = @Status1 AND MediaType = '" + imageMediaType + "' ORDER BY Position";
+        public const string selectFirstSingleMediaFromGalleryWhere = "LanraVexGallery_Items WHERE GalleryID = @GalleryID AND MediaApproved = @Status1 AND MediaType = '" + imageMediaType + "' ORDER BY Position";
 
         // Localized: SELECT ... FROM + qualifier + media table JOIN + qualifier + locale table ON ... WHERE ...
         public const string selectAllMediaFromGalleryWithLocalization = "SELECT " + localizedMediaColumns + " FROM ";

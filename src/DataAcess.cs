@@ -29,7 +29,7 @@ namespace LanraVex.Modules.LanraVexGallery
             int returnResult = 0;
             using (SqlConnection myConnection = ConnectionManager.GetDBConnection())
             {
-                SqlCommand myCommand = new SqlCommand("UPDATE " + ConnectionManager.GetObjectQualifier() + "LanraVexGallery_Pictures SET [AvailableIntegration] = 1 WHERE [PictureID] = @PictureID", myConnection);
+                SqlCommand myCommand = new SqlCommand("UPDATE " + ConnectionManager.GetObjectQualifier() + "LanraVexGallery_Items SET [AvailableIntegration] = 1 WHERE [PictureID] = @PictureID", myConnection);
                 myCommand.Parameters.Add("@PictureID", SqlDbType.Int).Value = PictureID;
                 returnResult = myCommand.ExecuteNonQuery();
             }

@@ -84,6 +84,7 @@ namespace LanraVex.Modules.LanraVexGallery
                                                     objectQualifier + "LanraVexGallery_Media.GPSLatitude" + "," +
                                                     objectQualifier + "LanraVexGallery_Media.GPSLongitude" + "," +
                                                     objectQualifier + "LanraVexGallery_Media.NumberOfDownloads" + "," +
+                                                    objectQualifier + "LanraVexGallery_Media.FileSize" + "," +
 
                                                     objectQualifier + "LanraVexGallery_GalleryModulesInfo.GalleryID" + "," +
                                                     objectQualifier + "LanraVexGallery_GalleryModulesInfo.Name" + ", " +
@@ -100,14 +101,14 @@ namespace LanraVex.Modules.LanraVexGallery
 
                                                     objectQualifier + "LanraVexGallery_Tags.Tags" + "," +
 
-                                                    objectQualifier + "Users.FirstName" + ", " + objectQualifier + "Users.LastName" + ", " + objectQualifier + "Users.UserID" + ", " +
+                                                    objectQualifier + "Users.FirstName" + ", " + objectQualifier + "Users.LastName" + ", " + objectQualifier + "Users.UserID" + ", " + objectQualifier + "Users.DisplayName" + ", " +
 
                                                     objectQualifier + "vw_UsersSecurityRolesInfoList.RoleID" + "," +
                                                     objectQualifier + "LanraVexGallery_Likes.LikedMediaID" + "," +
                                                     objectQualifier + "LanraVexGallery_Ratings.Vote" + "," +
                                                     objectQualifier + "LanraVexGallery_DownloadsIndex.MediaID" + "," +
 
-                                                   (isAdmin ? "" : objectQualifier + "LanraVexGallery_Media.UserDNNID") + "," +
+                                                   (isAdmin ? "" : objectQualifier + "LanraVexGallery_Media.UserDNNID" + ",") +
 
                                                      "(SELECT COUNT(" + objectQualifier + "LanraVexGallery_Likes.LikedMediaID) FROM " +
                                                       objectQualifier + "LanraVexGallery_Likes WHERE " +
@@ -207,64 +208,64 @@ namespace LanraVex.Modules.LanraVexGallery
                         while (reader.Read())
                         {
                             // Get image data 
-                            image.PictureID = (int)reader["LanraVexGallery_Media.PictureID"];
-                            image.UploaderUserID = (int)reader["LanraVexGallery_Media.UploaderUserID"];
-                            image.FileName = (string)reader["LanraVexGallery_Media.FileName"];
-                            if (reader["LanraVexGallery_Media.Title"] != System.DBNull.Value)
+                            image.PictureID = (int)reader["PictureID"];
+                            image.UploaderUserID = (int)reader["UploaderUserID"];
+                            image.FileName = (string)reader["FileName"];
+                            if (reader["Title"] != System.DBNull.Value)
                             {
-                                image.Title = (string)reader["LanraVexGallery_Media.Title"];
+                                image.Title = (string)reader["Title"];
                             }
-                            if (reader["LanraVexGallery_Media.Description"] != System.DBNull.Value)
+                            if (reader["Description"] != System.DBNull.Value)
                             {
-                                image.Description = (string)reader["LanraVexGallery_Media.Description"];
+                                image.Description = (string)reader["Description"];
                             }
-                            if (reader["LanraVexGallery_Media.Subtitle"] != System.DBNull.Value)
+                            if (reader["Subtitle"] != System.DBNull.Value)
                             {
-                                image.Subtitle = (string)reader["LanraVexGallery_Media.Subtitle"];
+                                image.Subtitle = (string)reader["Subtitle"];
                             }
-                            image.ThumbUrl = (string)reader["LanraVexGallery_Media.ThumbUrl"];
-                            image.MediaType = (string)reader["LanraVexGallery_Media.MediaType"];
-                            if (reader["LanraVexGallery_Media.ShortEmbedUrl"] != System.DBNull.Value)
+                            image.ThumbUrl = (string)reader["ThumbUrl"];
+                            image.MediaType = (string)reader["MediaType"];
+                            if (reader["ShortEmbedUrl"] != System.DBNull.Value)
                             {
-                                image.ShortEmbedUrl = (string)reader["LanraVexGallery_Media.ShortEmbedUrl"];
+                                image.ShortEmbedUrl = (string)reader["ShortEmbedUrl"];
                             }
-                            if (reader["LanraVexGallery_Media.ViewerThumb"] != System.DBNull.Value)
+                            if (reader["ViewerThumb"] != System.DBNull.Value)
                             {
-                                image.ViewerThumb = (string)reader["LanraVexGallery_Media.ViewerThumb"];
+                                image.ViewerThumb = (string)reader["ViewerThumb"];
                             }
-                            if (reader["LanraVexGallery_Media.Info"] != System.DBNull.Value)
+                            if (reader["Info"] != System.DBNull.Value)
                             {
-                                image.Info = (string)reader["LanraVexGallery_Media.Info"];
+                                image.Info = (string)reader["Info"];
                             }
-                            if (reader["LanraVexGallery_Media.StartupImage"] != System.DBNull.Value)
+                            if (reader["StartupImage"] != System.DBNull.Value)
                             {
-                                image.StartupImage = (string)reader["LanraVexGallery_Media.StartupImage"];
+                                image.StartupImage = (string)reader["StartupImage"];
                             }
-                            if (reader["LanraVexGallery_Media.HiResVersion"] != System.DBNull.Value)
+                            if (reader["HiResVersion"] != System.DBNull.Value)
                             {
-                                image.HiResVersion = (string)reader["LanraVexGallery_Media.HiResVersion"];
+                                image.HiResVersion = (string)reader["HiResVersion"];
                             }
-                            if (reader["LanraVexGallery_Media.JournalId"] != System.DBNull.Value)
+                            if (reader["JournalId"] != System.DBNull.Value)
                             {
-                                image.JournalId = (int?)reader["LanraVexGallery_Media.JournalId"];
+                                image.JournalId = (int?)reader["JournalId"];
                             }
-                            if (reader["LanraVexGallery_Media.RatingCount"] != System.DBNull.Value)
+                            if (reader["RatingCount"] != System.DBNull.Value)
                             {
-                                image.RatingCount = (int)reader["LanraVexGallery_Media.RatingCount"];
+                                image.RatingCount = (int)reader["RatingCount"];
                             }
-                            if (reader["LanraVexGallery_Media.RatingValue"] != System.DBNull.Value)
+                            if (reader["RatingValue"] != System.DBNull.Value)
                             {
-                                image.RatingValue = (decimal)reader["LanraVexGallery_Media.RatingValue"];
+                                image.RatingValue = (decimal)reader["RatingValue"];
                             }
-                            if (reader["LanraVexGallery_Media.DateUploaded"] != System.DBNull.Value)
+                            if (reader["DateUploaded"] != System.DBNull.Value)
                             {
-                                image.DateUploaded = (DateTime)reader["LanraVexGallery_Media.DateUploaded"];
+                                image.DateUploaded = (DateTime)reader["DateUploaded"];
                             }
-                            if (reader["LanraVexGallery_Media.ImageUrl"] != System.DBNull.Value)
+                            if (reader["ImageUrl"] != System.DBNull.Value)
                             {
-                                image.ImageUrl = (string)reader["LanraVexGallery_Media.ImageUrl"];
+                                image.ImageUrl = (string)reader["ImageUrl"];
                             }
-                            if (reader["LanraVexGallery_Media_Thumbs.ThumbCreated"] != System.DBNull.Value)
+                            if (reader["ThumbCreated"] != System.DBNull.Value)
                             {
                                 // Only whether these thumbnail columns are null matters here;
                                 // their stored values are not read.
@@ -274,7 +275,7 @@ namespace LanraVex.Modules.LanraVexGallery
                             {
                                 image.ThumbCreated = false;
                             }
-                            if (reader["LanraVexGallery_Media_Thumbs.WebpThumbCreated"] != System.DBNull.Value)
+                            if (reader["WebpThumbCreated"] != System.DBNull.Value)
                             {
                                 image.WebpThumbCreated = true;
                             }
@@ -282,21 +283,21 @@ namespace LanraVex.Modules.LanraVexGallery
                             {
                                 image.WebpThumbCreated = false;
                             }
-                            if (reader["LanraVexGallery_Media.NumberOfViews"] != System.DBNull.Value)
+                            if (reader["NumberOfViews"] != System.DBNull.Value)
                             {
-                                image.NumberOfViews = (int)reader["LanraVexGallery_Media.NumberOfViews"];
+                                image.NumberOfViews = (int)reader["NumberOfViews"];
                             }
-                            if (reader["LanraVexGallery_Media.NumberOfLikes"] != System.DBNull.Value)
+                            if (reader["NumberOfLikes"] != System.DBNull.Value)
                             {
-                                image.NumberOfLikes = (int)reader["LanraVexGallery_Media.NumberOfLikes"];
+                                image.NumberOfLikes = (int)reader["NumberOfLikes"];
                             }
-                            if (reader["LanraVexGallery_GalleryModulesInfo.Name"] != System.DBNull.Value)
+                            if (reader["Name"] != System.DBNull.Value)
                             {
-                                image.GalleryName = (string)reader["LanraVexGallery_GalleryModulesInfo.Name"];
+                                image.GalleryName = (string)reader["Name"];
                             }
-                            if (reader["LanraVexGallery_GalleryModulesInfo.Description"] != System.DBNull.Value)
+                            if (reader["Description"] != System.DBNull.Value)
                             {
-                                image.GalleryDescription = (string)reader["LanraVexGallery_GalleryModulesInfo.Description"];
+                                image.GalleryDescription = (string)reader["Description"];
                             }
 
                             if (image.JournalId.HasValue)
@@ -326,14 +327,14 @@ namespace LanraVex.Modules.LanraVexGallery
                                 }
                             }
 
-                            if (reader["LanraVexGallery_Media.NumberOfDownloads"] != System.DBNull.Value)
+                            if (reader["NumberOfDownloads"] != System.DBNull.Value)
                             {
-                                image.NumberOfDownloads = (int)reader["LanraVexGallery_Media.NumberOfDownloads"];
+                                image.NumberOfDownloads = (int)reader["NumberOfDownloads"];
                             }
 
                             // GalleryID is cast without a null check, which relies on the inner
                             // join to the gallery table always supplying it.
-                            image.GalleryID = (int)reader["LanraVexGallery_GalleryModulesInfo.GalleryID"];
+                            image.GalleryID = (int)reader["GalleryID"];
                             if (UserID == -1)
                             {
                                 // Anonymous likes are kept in session under "LikedNoAjax_" plus
@@ -344,56 +345,56 @@ namespace LanraVex.Modules.LanraVexGallery
                             }
                             else
                             {
-                                if ((reader["LanraVexGallery_Likes.LikedMediaID"] != System.DBNull.Value))
+                                if ((reader["LikedMediaID"] != System.DBNull.Value))
                                 {
                                     image.LikedByThisUser = true;
                                 }
                             }
-                            if ((reader["LanraVexGallery_Ratings.Vote"] != System.DBNull.Value))
+                            if ((reader["Vote"] != System.DBNull.Value))
                             {
-                                image.CurrentUserRating = Convert.ToInt32(reader["LanraVexGallery_Ratings.Vote"]);
+                                image.CurrentUserRating = Convert.ToInt32(reader["Vote"]);
                             }
 
                             // TOTALCOMMENTS comes from a COUNT subquery that is always in the
                             // select list. It is never null, so no DBNull check is needed.
                             image.NumberOfComments = (int)reader["TOTALCOMMENTS"];
 
-                            if (reader["LanraVexGallery_Media.FileSize"] != System.DBNull.Value)
+                            if (reader["FileSize"] != System.DBNull.Value)
                             {
-                                image.FileSize = (long)reader["LanraVexGallery_Media.FileSize"];
+                                image.FileSize = (long)reader["FileSize"];
                             }
-                            if (reader["LanraVexGallery_Media.ExifMetaData"] != DBNull.Value)
+                            if (reader["ExifMetaData"] != DBNull.Value)
                             {
-                                image.ExifMetaData = (string)reader["LanraVexGallery_Media.ExifMetaData"];
+                                image.ExifMetaData = (string)reader["ExifMetaData"];
                             }
-                            if (reader["LanraVexGallery_Media.GPSLatitude"] != DBNull.Value)
+                            if (reader["GPSLatitude"] != DBNull.Value)
                             {
-                                image.GPSLatitude = (double)reader["LanraVexGallery_Media.GPSLatitude"];
+                                image.GPSLatitude = (double)reader["GPSLatitude"];
                             }
-                            if (reader["LanraVexGallery_Media.GPSLongitude"] != DBNull.Value)
+                            if (reader["GPSLongitude"] != DBNull.Value)
                             {
-                                image.GPSLongitude = (double)reader["LanraVexGallery_Media.GPSLongitude"];
+                                image.GPSLongitude = (double)reader["GPSLongitude"];
                             }
 
                             // the workflow info
-                            if (reader["LanraVexGallery_MediasWorkflowInfo.NewsArticleID"] != System.DBNull.Value)
+                            if (reader["NewsArticleID"] != System.DBNull.Value)
                             {
-                                image.NewsArticleID = (int?)reader["LanraVexGallery_MediasWorkflowInfo.NewsArticleID"];
+                                image.NewsArticleID = (int?)reader["NewsArticleID"];
                             }
-                            if (reader["LanraVexGallery_MediasWorkflowInfo.NewsArticleTitle"] != System.DBNull.Value)
+                            if (reader["NewsArticleTitle"] != System.DBNull.Value)
                             {
-                                image.NewsArticleTitle = (string)reader["LanraVexGallery_MediasWorkflowInfo.NewsArticleTitle"];
+                                image.NewsArticleTitle = (string)reader["NewsArticleTitle"];
                             }
-                            if (reader["LanraVexGallery_MediasWorkflowInfo.NewsArticleTitleLink"] != System.DBNull.Value)
+                            if (reader["NewsArticleTitleLink"] != System.DBNull.Value)
                             {
-                                image.NewsArticleTitleLink = (string)reader["LanraVexGallery_MediasWorkflowInfo.NewsArticleTitleLink"];
+                                image.NewsArticleTitleLink = (string)reader["NewsArticleTitleLink"];
                             }
 
                             // the author data
                             GalleryAuthorInfo author = new GalleryAuthorInfo();
-                            if (reader["LanraVexGallery_Media.UploaderUserID"] != System.DBNull.Value)
+                            if (reader["UploaderUserID"] != System.DBNull.Value)
                             {
-                                author.UserID = (int)reader["LanraVexGallery_Media.UploaderUserID"];
+                                author.UserID = (int)reader["UploaderUserID"];
                             }
                             else
                             {
@@ -401,9 +402,9 @@ namespace LanraVex.Modules.LanraVexGallery
                                 // for anonymous viewers.
                                 author.UserID = -1;
                             }
-                            if (reader["Users.DisplayName"] != System.DBNull.Value)
+                            if (reader["DisplayName"] != System.DBNull.Value)
                             {
-                                author.DisplayName = (string)reader["Users.DisplayName"];
+                                author.DisplayName = (string)reader["DisplayName"];
                             }
                             else
                             {
@@ -413,7 +414,7 @@ namespace LanraVex.Modules.LanraVexGallery
                             // is UserID equal to userDNNID. In every mode they also need a role
                             // row. That row only joins when the uploader's ContentRetentionLevelID
                             // is a role the viewer holds.
-                            if ((isCommunityMode ? UserID == userDNNID : true) && (reader["vw_UsersSecurityRolesInfoList.RoleID"] != System.DBNull.Value))
+                            if ((isCommunityMode ? UserID == userDNNID : true) && (reader["RoleID"] != System.DBNull.Value))
                             {
                                 image.GalleryEdit = true;
                             }
@@ -421,22 +422,22 @@ namespace LanraVex.Modules.LanraVexGallery
 
                             //the category
                             CategoryInfo imageCategory = new CategoryInfo();
-                            if (reader["LanraVexGallery_Categories.CategoryID"] != System.DBNull.Value)
+                            if (reader["CategoryID"] != System.DBNull.Value)
                             {
-                                imageCategory.CategoryID = (int)reader["LanraVexGallery_Categories.CategoryID"];
+                                imageCategory.CategoryID = (int)reader["CategoryID"];
                             }
-                            if (reader["LanraVexGallery_Categories.Description"] != System.DBNull.Value)
+                            if (reader["Description"] != System.DBNull.Value)
                             {
-                                imageCategory.Description = (string)reader["LanraVexGallery_Categories.Description"];
+                                imageCategory.Description = (string)reader["Description"];
                             }
-                            if (reader["LanraVexGallery_Categories.Title"] != System.DBNull.Value)
+                            if (reader["Title"] != System.DBNull.Value)
                             {
-                                imageCategory.Title = (string)reader["LanraVexGallery_Categories.Title"];
+                                imageCategory.Title = (string)reader["Title"];
                             }
                             image.ParentCategory = imageCategory;
 
                             //the tags
-                            if (reader["LanraVexGallery_Tags.Tags"] != System.DBNull.Value)
+                            if (reader["Tags"] != System.DBNull.Value)
                             {
                                 // The tag list is rebuilt on each row, so with several joined rows
                                 // only the last row's tags remain.
@@ -447,7 +448,7 @@ namespace LanraVex.Modules.LanraVexGallery
                                 // Every child must carry the id, portalId, name and dateAdded
                                 // attributes; a missing one throws, and the outer catch handles
                                 // it.
-                                doc.LoadXml("<objs>" + reader["LanraVexGallery_Tags.Tags"].ToString() + "</objs>");
+                                doc.LoadXml("<objs>" + reader["Tags"].ToString() + "</objs>");
                                 XmlElement root = doc.DocumentElement;
                                 foreach (XmlNode tagNode in root)
                                 {
@@ -516,7 +517,7 @@ namespace LanraVex.Modules.LanraVexGallery
             using (SqlConnection connection = ConnectionManager.GetDBConnection())
             {
                 // Create SQLCommand
-                string cmdText = "UPDATE " + ConnectionManager.GetObjectQualifier() + "LanraVexGallery_Media SET NumberOfViews=NumberOfViews+1 " +
+                string cmdText = "UPDATE " + ConnectionManager.GetObjectQualifier() + "LanraVexGallery_Items SET NumberOfViews=NumberOfViews+1 " +
                                         " WHERE PictureID= @PictureID";
 
                 // Create SqlCommand

@@ -1,7 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
 using System.Linq;
 using System.Net.Http;
+using System.Runtime.CompilerServices;
 using Xunit;
 
 namespace LanraVexGallery.Tests
@@ -17,9 +21,6 @@ namespace LanraVexGallery.Tests
             Assert.Contains("No module id", Site.As("admin").Get(Handler + "?command=GetMediaData&moduleId=x"));
             Assert.Contains("must be logged in", Site.As(null).Get(Handler + "?command=GetMediaData&moduleId=10"));
         }
-
-        // Each command reads or writes its own table (the module names the same idea with many tables), so a
-        // test seeds (Seed) the row its command works on where no command of the handler writes that table.
 
         [Fact]
         public void CreateCategoryStoresCategoryAndModuleLink()
@@ -89,38 +90,45 @@ namespace LanraVexGallery.Tests
         }
 
         [Fact]
-        public void GetMediaDataAnswersMediaFields()
+        public void MediaCommandsSeeTheUploadAndItsEdits()
         {
-            // The media is read from LanraVexGallery_Media with column names no query returns (see report):
-            // only the answer's shape can be checked.
-            string answer = Command(Site.As("admin"), "GetMediaData", "mediaId", SeedMedia().ToString());
-            Assert.StartsWith("{\"success\":true,\"title\":", answer);
-            Assert.Contains("\"tags\":[]", answer);
-            Assert.Contains("\"mediaUrl\":", answer);
+            var admin = Site.As("admin");
+            int id = Upload(admin, CreateGallery(admin, CreateCategory(admin), "Pier", "", "OwnerOnly"), "pier.jpg");
+            string thumb = (string)Site.Scalar("SELECT ThumbUrl FROM LanraVexGallery_Items WHERE PictureID = @p", "@p", id);
+            Assert.EndsWith("/thumb_pier.jpg", thumb);
+            Assert.Equal("{\"success\":true,\"title\":\"pier\",\"message\":\"\",\"tags\":[],\"mediaUrl\":\"" + thumb + "\"}", Command(admin, "GetMediaData", "mediaId", id.ToString()));
+            Assert.Contains("The media item was saved.", Command(admin, "SaveMediaData", "mediaId", id.ToString(), "title", "Sunset", "description", "At the pier", "tags", "sun, sea,sun,"));
+            Assert.Contains("\"title\":\"Sunset\",\"message\":\"At the pier\",\"tags\":[\"sun\",\"sea\"]", Command(admin, "GetMediaData", "mediaId", id.ToString()));
+            Assert.Contains("/_WX/thumb_pier_200_150.jpg\\\" alt=\\\"Sunset\\\"", admin.Get("/DesktopModules/LanraVexGallery/Services/loadmediahtmldata.ashx?ModuleId=10&TabId=1&MediaFolderId=0"));
         }
 
         [Fact]
-        public void SaveMediaDataUpdatesTitleDescriptionAndTags()
+        public void UploadsTakePositionsInTurnAndAGalleryIsDeletedOnlyWhenItsMediaAre()
         {
-            int id = SeedMedia();
-            Assert.Contains("The media item was saved.", Command(Site.As("admin"), "SaveMediaData", "mediaId", id.ToString(), "title", "Sunset", "description", "At the pier", "tags", "sun, sea,sun,"));
-            Assert.Equal(1, Count("LanraVex_Gallery_Pictures WHERE PictureID = @id AND Title = 'Sunset' AND Description = 'At the pier'", id));
-            Assert.Equal(2, Count("LanraVexNewsMediaTags m JOIN Tag t ON t.TagId = m.TagId WHERE m.MediaID = @id AND t.Name IN ('sun', 'sea')", id));
-        }
+            var admin = Site.As("admin");
+            int gallery = CreateGallery(admin, CreateCategory(admin), "Two", "", "OwnerOnly");
+            int first = Upload(admin, gallery, "one.jpg"), second = Upload(admin, gallery, "two.jpg");
+            Assert.Equal(10, Convert.ToInt32(Site.Scalar("SELECT Position FROM LanraVexGallery_Items WHERE PictureID = @p", "@p", first)));
+            Assert.Equal(20, Convert.ToInt32(Site.Scalar("SELECT Position FROM LanraVexGallery_Items WHERE PictureID = @p", "@p", second)));
+            Assert.True(File.Exists(SitePath("Portals/0/10/thumbs/one.jpg"))); // the viewer thumbnail of module 10
+            string file = SitePath((string)Site.Scalar("SELECT FileName FROM LanraVexGallery_Items WHERE PictureID = @p", "@p", first));
 
-        [Fact]
-        public void DeleteMediaDataRemovesMedia()
-        {
-            int id = SeedMedia();
-            Assert.Contains("The media item was deleted.", Command(Site.As("admin"), "DeleteMediaData", "mediaId", id.ToString()));
-            Assert.Equal(0, Count("LanraVex_Gallery_Pictures WHERE PictureID = @id", id));
+            Assert.Contains("\"mediaCount\":\"2\"", Command(admin, "GetGalleryData", "galleryId", gallery.ToString()));
+            Assert.Contains("still holds media", Command(admin, "DeleteGalleryData", "galleryId", gallery.ToString()));
+            Assert.Contains("The media item was deleted.", Command(admin, "DeleteMediaData", "mediaId", first.ToString()));
+            Assert.Equal(0, Count("LanraVexGallery_Items WHERE PictureID = @id", first));
+            Assert.False(File.Exists(file));
+            Assert.Contains("The media item was deleted.", Command(admin, "DeleteMediaData", "mediaId", second.ToString()));
+            Assert.Contains("\"success\":true", Command(admin, "DeleteGalleryData", "galleryId", gallery.ToString()));
+            Assert.Equal(0, Count("LanraVexGallery_Gallery WHERE GalleryID = @id", gallery));
         }
 
         [Fact]
         public void ReportMediaStoresOneReportPerUser()
         {
             var user = Site.As("user");
-            int id = SeedMedia();
+            var admin = Site.As("admin");
+            int id = Upload(admin, CreateGallery(admin, CreateCategory(admin), "Reported", "", "OwnerOnly"), "r.jpg");
             Assert.Contains("\"reportMessage\":\"Thank you. The media item was reported.\"", Command(user, "ReportMedia", "mediaId", id.ToString(), "repOptId", "3"));
             Assert.Contains("\"reportMessage\":\"You have already reported this media item.\"", Command(user, "ReportMedia", "mediaId", id.ToString(), "repOptId", "3"));
             Assert.Equal(1, Count("LanraVexGalleryMediaReports WHERE PictureID = @id AND UserID = 3 AND ReasonID = 3", id));
@@ -131,13 +139,13 @@ namespace LanraVexGallery.Tests
         {
             var user = Site.As("user");
             var admin = Site.As("admin");
-            int media = SeedMedia();
             int gallery = CreateGallery(admin, CreateCategory(admin), "Admin's", "", "OwnerOnly");
+            int media = Upload(admin, gallery, "admins.jpg");
 
             Assert.Contains("permission to edit this media item", Command(user, "SaveMediaData", "mediaId", media.ToString(), "title", "Hacked"));
             Assert.Contains("permission to edit this media item", Command(user, "DeleteMediaData", "mediaId", media.ToString()));
             Assert.Contains("permission to edit this gallery", Command(user, "SaveGalleryData", "galleryId", gallery.ToString(), "title", "Hacked", "groupBox", "NA"));
-            Assert.Equal(0, Count("LanraVex_Gallery_Pictures WHERE PictureID = @id AND Title = 'Hacked'", media));
+            Assert.Equal(0, Count("LanraVexGallery_Items WHERE PictureID = @id AND Title = 'Hacked'", media));
             Assert.Equal(0, Count("LanraVexGallery_Gallery WHERE GalleryID = @id AND GalleryName = 'Hacked'", gallery));
 
             Assert.Contains("The media item was saved.", Command(admin, "SaveMediaData", "mediaId", media.ToString(), "title", "Mine"));
@@ -163,25 +171,24 @@ namespace LanraVexGallery.Tests
             return Convert.ToInt32(Site.Scalar("SELECT MAX(GalleryID) FROM LanraVexGallery_Gallery WHERE CategoryID = @c", "@c", category));
         }
 
-        // A picture row of the admin's in the table the media commands update and delete. (The uploader writes
-        // LanraVexGallery_Items, which no command of this handler reads.)
-        static int SeedMedia()
+        static int Upload(HttpClient admin, int gallery, string name)
         {
-            return Seed("INSERT INTO LanraVex_Gallery_Pictures (PictureID, GalleryID, Title, Description, FileName, MediaType) VALUES (@id, 1, 'Photo', '', 'photo.jpg', 'image')");
+            var form = new MultipartFormDataContent();
+            using (var bitmap = new Bitmap(40, 30))
+            using (var stream = new MemoryStream())
+            {
+                bitmap.Save(stream, ImageFormat.Jpeg);
+                form.Add(new ByteArrayContent(stream.ToArray()), "file", name);
+            }
+            Assert.Equal("The file has been uploaded.", admin.Post("/DesktopModules/LanraVexGallery/htmluploader.ashx?catID=Album&albID=10&CurrentUserId=2&tabid=1&albumID=" + gallery, form));
+            return Convert.ToInt32(Site.Scalar("SELECT MAX(PictureID) FROM LanraVexGallery_Items WHERE GalleryID = @g", "@g", gallery));
         }
 
-        // Inserts a row under a new random id (@id): ids of the module's many tables share the sharing, tag
-        // and report tables, so counted ids must not meet those of rows that other tests make.
-        static int Seed(string insert, params object[] nameValues)
+        // The site folder: LVG_HOST_SITE, else host/site of this repository.
+        static string SitePath(string path, [CallerFilePath] string thisFile = "")
         {
-            int id = 100000 + Rng.Next(900000);
-            string table = insert.Split(' ')[2];
-            Site.Scalar("SET IDENTITY_INSERT " + table + " ON; " + insert + "; SET IDENTITY_INSERT " + table + " OFF",
-                new object[] { "@id", id }.Concat(nameValues).ToArray());
-            return id;
+            return Path.Combine(Environment.GetEnvironmentVariable("LVG_HOST_SITE") ?? Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(thisFile)), "host", "site"), path.TrimStart('/'));
         }
-
-        static readonly Random Rng = new Random();
 
         static int Count(string fromWhere, int id)
         {

@@ -116,6 +116,8 @@ namespace LanraVexGallery.Tests
                 + "WHERE I.JournalId = @j AND I.UserID = 3 AND G.GalleryUserID = 3 AND I.Title = 'Sunset' AND I.MediaType = 'Image'", "@j", journal);
             Assert.EndsWith("/" + file, path);
             Assert.True(File.Exists(SitePath(path.TrimStart('/'))));
+            Assert.Contains("\"title\":\"Sunset\",\"message\":\"From the pier\"", Site.As("admin").Get(M + "Services/EditMediaData.ashx?command=GetMediaData&moduleId=10&mediaId="
+                + Site.Scalar("SELECT PictureID FROM LanraVexGallery_Items WHERE JournalId = @j", "@j", journal)));
             Assert.NotNull(Site.Scalar("SELECT LastCheck FROM LanraVexGalleryJournaling_Bridge WHERE PortalID = 0"));
             // the host's post has no picture left: no gallery is made for the host
             Assert.Equal(0, Convert.ToInt32(Site.Scalar("SELECT COUNT(*) FROM LanraVexGallery_Gallery WHERE GalleryUserID = 1")));

@@ -295,7 +295,7 @@ namespace LanraVex.Modules.LanraVexGallery.CarouselGallery {
                 // The increment runs in one UPDATE, so concurrent views each add one without a
                 // read-modify-write race. An unknown PictureID updates zero rows and raises no
                 // error.
-                SqlCommand objCommand = new SqlCommand("UPDATE [" + strObjectQualifier + "LanraVexGallery_Pictures] SET [NumberOfViews] = [NumberOfViews] + 1 WHERE [PictureID] = @PictureID", objConnection);
+                SqlCommand objCommand = new SqlCommand("UPDATE [" + strObjectQualifier + "LanraVexGallery_Items] SET [NumberOfViews] = [NumberOfViews] + 1 WHERE [PictureID] = @PictureID", objConnection);
                 objCommand.Parameters.Add("@PictureID", System.Data.SqlDbType.Int).Value = PictureID;
                 objCommand.ExecuteNonQuery();
             }
