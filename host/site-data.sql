@@ -142,3 +142,32 @@ INSERT INTO {databaseOwner}[{objectQualifier}LanraVexGallery_Settings] ([PortalI
     [LightboxType], [Resizing], [MapsType], [DisplayMode], [WidgetTargetModuleId], [WidgetTargetPageId], [UseCache])
     VALUES (0, 20, 'Default', 'Default', 'Category.html', 'Gallery.html', 'TagCloud.html', 'Details.html', 0, 0, 0, 0, 0, 0, 1, 0, 0, 3, 10, 1, 0)
 GO
+
+/* The portal's keys for the outside services, as the module's portal settings page would save them: Wistia and Vimeo
+   uploads, Flickr, and the reCAPTCHA of anonymous comments. Here the services are their stand-in (stubs/WebServices). */
+INSERT INTO {databaseOwner}[{objectQualifier}sggal_PortalSettings] ([PortalID], [WistiaAPIKey], [VimeoAPIToken], [FlickrApiKey],
+    [GoogleReCaptchaSiteKey], [GoogleReCaptchaSecretKey]) VALUES (0, 'example-wistia-key', 'example-vimeo-token', 'example-flickr-key',
+    'example-site-key', 'example-secret-key')
+GO
+
+/* Anonymous visitors (RoleID -3, unauthenticated users) may see and add comments, behind the reCAPTCHA. */
+INSERT INTO {databaseOwner}[{objectQualifier}DNNGalleryPermissions] ([RoleID], [IsUserTable], [ModuleID], [ShowComments], [AllowToComment],
+    [CommentEditing], [CommentDeleting], [ShowRating], [AllowToRate], [AllowToDownload], [AllowToLike], [AllowToUpload], [Approve])
+    VALUES (-3, 0, 10, 1, 1, 0, 0, 0, 0, 0, 0, 0, 0)
+UPDATE {databaseOwner}[{objectQualifier}LanraVexGallery_Settings] SET [UseGoogleRecaptchaOnComments] = 1 WHERE [ModuleID] = 10
+GO
+
+/* Two social media streams' settings, as the stream's settings page would save them: module 11 shows the albums of the
+   Facebook page 1020304050, module 12 the photos of the Flickr user harbourphotos, two to a page, with the templates in
+   DesktopModules/LanraVexGallery/Themes/Default/InputTemplates/. */
+INSERT INTO {databaseOwner}[{objectQualifier}LanraVexGallery_SocialMediaStreamSettings] ([ModuleId], [ThemeName], [ThemeFolder],
+    [GalleryTemplate], [ItemTemplate], [DetailsTemplate], [FacebookAccessTokenId], [FacebookAccessToken], [FlickrUsername], [StreamSource],
+    [DisplayAllAlbums], [DisplayAlbums], [DisplayItems], [AlbumDisplayTitle], [AlbumNumberOfItemsPerPage], [AlbumDisplayNumberOfImageItems],
+    [ItemsDisplayTitle], [ItemsNumberOfItemsPerPage], [AlbumLevelThumbnailSize], [ItemLevelThumbnailSize])
+    VALUES (11, 'Default', 'Default', 'Albums.html', 'Items.html', 'Details.html', '1020304050', 'example-page-token', NULL, 0, 1, 1, 1, 1, 2, 1, 1, 2, 3, 3)
+INSERT INTO {databaseOwner}[{objectQualifier}LanraVexGallery_SocialMediaStreamSettings] ([ModuleId], [ThemeName], [ThemeFolder],
+    [GalleryTemplate], [ItemTemplate], [DetailsTemplate], [FacebookAccessTokenId], [FacebookAccessToken], [FlickrUsername], [StreamSource],
+    [DisplayAllAlbums], [DisplayAlbums], [DisplayItems], [AlbumDisplayTitle], [AlbumNumberOfItemsPerPage], [AlbumDisplayNumberOfImageItems],
+    [ItemsDisplayTitle], [ItemsNumberOfItemsPerPage], [AlbumLevelThumbnailSize], [ItemLevelThumbnailSize])
+    VALUES (12, 'Default', 'Default', 'Albums.html', 'Items.html', 'Details.html', NULL, NULL, 'harbourphotos', 1, 1, 0, 1, 1, 2, 1, 1, 2, 3, 3)
+GO

@@ -422,8 +422,8 @@ namespace LanraVex.Modules.LanraVexGallery
             {
                 thumbSources.Add(entry.ThumbnailUrl);
             }
-            thumbSources.Add("https://img.youtube.com/vi/" + youTubeId + "/maxresdefault.jpg");
-            thumbSources.Add("https://img.youtube.com/vi/" + youTubeId + "/0.jpg");
+            thumbSources.Add(ApiIntegration.WebServiceUrl.Of("YouTube", "https://img.youtube.com/vi/" + youTubeId + "/maxresdefault.jpg"));
+            thumbSources.Add(ApiIntegration.WebServiceUrl.Of("YouTube", "https://img.youtube.com/vi/" + youTubeId + "/0.jpg"));
             bool thumbSaved = false;
             foreach (string thumbSource in thumbSources)
             {

@@ -301,13 +301,13 @@ namespace LanraVex.Modules.LanraVexGallery
 
                                 if (templatename1.Contains("<!--GALLERY_TITLE_HEADERTEMPLATE_START-->") && templatename1.Contains("<!--GALLERY_TITLE_HEADERTEMPLATE_END-->"))
                                 {
-                                    headerTemplate = templatename1.Substring(templatename1.IndexOf("<!--GALLERY_TITLE_HEADERTEMPLATE_START-->") + 31);
+                                    headerTemplate = templatename1.Substring(templatename1.IndexOf("<!--GALLERY_TITLE_HEADERTEMPLATE_START-->") + 41);
                                     headerTemplate = headerTemplate.Substring(0, headerTemplate.IndexOf("<!--GALLERY_TITLE_HEADERTEMPLATE_END-->"));
                                 }
 
                                 if (templatename1.Contains("<!--GALLERY_TITLE_FOOTERTEMPLATE_START-->") && templatename1.Contains("<!--GALLERY_TITLE_FOOTERTEMPLATE_END-->"))
                                 {
-                                    footerTemplate = templatename1.Substring(templatename1.IndexOf("<!--GALLERY_TITLE_FOOTERTEMPLATE_START-->") + 26);
+                                    footerTemplate = templatename1.Substring(templatename1.IndexOf("<!--GALLERY_TITLE_FOOTERTEMPLATE_START-->") + 41);
                                     footerTemplate = footerTemplate.Substring(0, footerTemplate.IndexOf("<!--GALLERY_TITLE_FOOTERTEMPLATE_END-->"));
                                 }
                             }
@@ -536,13 +536,13 @@ namespace LanraVex.Modules.LanraVexGallery
 
                                 if (templatename1.Contains("<!--ITEM_TITLE_HEADERTEMPLATE_START-->") && templatename1.Contains("<!--ITEM_TITLE_HEADERTEMPLATE_END-->"))
                                 {
-                                    headerTemplate = templatename1.Substring(templatename1.IndexOf("<!--ITEM_TITLE_HEADERTEMPLATE_START-->") + 24);
+                                    headerTemplate = templatename1.Substring(templatename1.IndexOf("<!--ITEM_TITLE_HEADERTEMPLATE_START-->") + 38);
                                     headerTemplate = headerTemplate.Substring(0, headerTemplate.IndexOf("<!--ITEM_TITLE_HEADERTEMPLATE_END-->"));
                                 }
 
                                 if (templatename1.Contains("<!--ITEM_TITLE_FOOTERTEMPLATE_START-->") && templatename1.Contains("<!--ITEM_TITLE_FOOTERTEMPLATE_END-->"))
                                 {
-                                    footerTemplate = templatename1.Substring(templatename1.IndexOf("<!--ITEM_TITLE_FOOTERTEMPLATE_START-->") + 26);
+                                    footerTemplate = templatename1.Substring(templatename1.IndexOf("<!--ITEM_TITLE_FOOTERTEMPLATE_START-->") + 38);
                                     footerTemplate = footerTemplate.Substring(0, footerTemplate.IndexOf("<!--ITEM_TITLE_FOOTERTEMPLATE_END-->"));
                                 }
 

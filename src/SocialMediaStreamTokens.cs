@@ -24,24 +24,21 @@ namespace LanraVex.Modules.LanraVexGallery
     public class SocialMediaStreamTokens
     {
         /// <summary>
-        /// Collects the text after every "[GalleryItemsList:Begin]", "[GalleryHeader:Begin]" and
-        /// "[GalleryFooter:Begin]" marker, up to the next "]". It recurses until no such marker is
-        /// left in the template.
+        /// Collects the name of every "[Name]" token (such as "Gallery:Title" for "[Gallery:Title]"),
+        /// the text from a "[" up to the next "]". It recurses until no token is left in the template.
         /// </summary>
         public static void ScanTemplateForGalleryTokens(string HtmlTemplate, ref List<string> tokensList)
         {
 
-            // Only one marker kind is handled per call. Items-list markers are taken first, then
-            // header, then footer.
-            if (HtmlTemplate.Contains("[GalleryItemsList:Begin]"))
+            if (HtmlTemplate.Contains("["))
             {
-                var Linerepeat = HtmlTemplate.Substring(HtmlTemplate.IndexOf("[GalleryItemsList:Begin]"));
+                var Linerepeat = HtmlTemplate.Substring(HtmlTemplate.IndexOf("["));
                 Linerepeat = Linerepeat.Substring(0, Linerepeat.IndexOf("]") + 1);
                 // Replace removes every copy of this exact marker text, not just the first. Each
                 // pass therefore shrinks the template, and the recursion is bound to end.
                 HtmlTemplate = HtmlTemplate.Replace(Linerepeat, "");
 
-                Linerepeat = Linerepeat.Replace("[GalleryItemsList:Begin]", "").Replace("]", "");
+                Linerepeat = Linerepeat.Replace("[", "").Replace("]", "");
 
                 // Anything from an embedded video token onward is cut off, so only the text before
                 // it is recorded.
@@ -49,8 +46,6 @@ namespace LanraVex.Modules.LanraVexGallery
                 {
                     Linerepeat = Linerepeat.Substring(0, Linerepeat.IndexOf("[CustomFormatEmbeddedFBVideo("));
                 }
-                // Items-list entries are added bare, but header and footer entries keep their
-                // marker prefix. Callers can tell them apart by that prefix.
                 tokensList.Add(Linerepeat);
             }
             else if (HtmlTemplate.Contains("[GalleryHeader:Begin]"))
@@ -85,7 +80,7 @@ namespace LanraVex.Modules.LanraVexGallery
 
             // The template here is the local copy with the handled marker already removed. The
             // caller's string is not changed, since it is passed by value.
-            if (HtmlTemplate.Contains("[GalleryItemsList:Begin]") || HtmlTemplate.Contains("[GalleryHeader:Begin]") || HtmlTemplate.Contains("[GalleryFooter:Begin]"))
+            if (HtmlTemplate.Contains("[") || HtmlTemplate.Contains("[GalleryHeader:Begin]") || HtmlTemplate.Contains("[GalleryFooter:Begin]"))
             {
                 ScanTemplateForGalleryTokens(HtmlTemplate, ref tokensList);
             }

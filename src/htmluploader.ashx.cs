@@ -178,7 +178,7 @@ namespace LanraVex.Modules.LanraVexGallery
 
                                     //SEND REQUEST TO WISTIA
                                     ServicePointManager.Expect100Continue = false;
-                                    HttpWebRequest httpWebRequest2 = (HttpWebRequest)WebRequest.Create("https://upload.wistia.com");
+                                    HttpWebRequest httpWebRequest2 = (HttpWebRequest)WebRequest.Create(WebServiceUrl.Of("Wistia", "https://upload.wistia.com"));
                                     httpWebRequest2.Method = "POST";
                                     httpWebRequest2.Expect = string.Empty;
                                     httpWebRequest2.Headers.Clear();
@@ -320,9 +320,9 @@ namespace LanraVex.Modules.LanraVexGallery
                                                 File.Copy(System.Web.Hosting.HostingEnvironment.MapPath(virtualThumbsPath + "/video.png"), System.Web.Hosting.HostingEnvironment.MapPath(thumbID));
                                             }
                                             string emberVim = @"<div style='padding: 56.25% 0 0 0; position: relative;'><iframe src='https://player.vimeo.com/video/" + vimeoResult.url.Substring(vimeoResult.url.LastIndexOf(@"/") + 1) + @"' style='position: absolute; top: 0; left: 0; width: 100%; height: 100%;' frameborder='0' webkitallowfullscreen mozallowfullscreen allowfullscreen></iframe></div>";
-                                            emberVim = emberVim.Insert(emberVim.IndexOf("100%; height: 100%") + 8, " max-");
+                                            emberVim = emberVim.Insert(emberVim.IndexOf("100%; height: 100%") + 6, "max-");
                                             string convertURL = emberVim.Substring(emberVim.IndexOf(@"src=") + 5);
-                                            convertURL = convertURL.Substring(0, convertURL.IndexOf(" style"));
+                                            convertURL = convertURL.Substring(0, convertURL.IndexOf("' style"));
                                             convertURL = convertURL.Insert(convertURL.Length, "?autoplay=1&quality=auto");
                                             string photoThumb = "Vimeo";
                                             int PhotoID3 = DataAcess.InsertEmbed(portalSettings.PortalId, moduleID, currentUser.UserID, galleryID, catIdV, "", "",
@@ -485,7 +485,7 @@ namespace LanraVex.Modules.LanraVexGallery
                                                 thumbURL = thumbURL.Replace("www.youtube.com/embed/", "img.youtube.com/vi/");
                                                 thumbURL = thumbURL.Replace("www.youtube-nocookie.com/embed/", "img.youtube.com/vi/");
                                                 thumbURL = thumbURL.Replace("youtube.com/embed/", "img.youtube.com/vi/");
-                                                thumbURL += "/maxresdefault.jpg";
+                                                thumbURL = WebServiceUrl.Of("YouTube", thumbURL + "/maxresdefault.jpg");
                                                 try
                                                 {
                                                     WebClient client = new WebClient();
@@ -539,7 +539,7 @@ namespace LanraVex.Modules.LanraVexGallery
                                             try
                                             {
                                                 ServicePointManager.Expect100Continue = false;
-                                                HttpWebRequest infoRequest = (HttpWebRequest)WebRequest.Create("https://fast.wistia.com/oembed?url=https%3A%2F%2Fhome.wistia.com%2Fmedias%2F" + wistiaMediaId);
+                                                HttpWebRequest infoRequest = (HttpWebRequest)WebRequest.Create(WebServiceUrl.Of("Wistia", "https://fast.wistia.com/oembed?url=https%3A%2F%2Fhome.wistia.com%2Fmedias%2F" + wistiaMediaId));
                                                 infoRequest.Method = "GET";
                                                 infoRequest.Expect = string.Empty;
                                                 infoRequest.Credentials = CredentialCache.DefaultCredentials;

@@ -82,19 +82,25 @@ namespace LanraVexGallery.Tests
         }
 
         [Fact] // S1
-        public void VideoThumbnailJobKeepsWaitingItemsAndDropsThoseOfDeletedMedia()
+        public void VideoThumbnailJobReplacesTheThumbnailsOfUploadedVideosAndDropsThoseOfDeletedMedia()
         {
             var admin = Site.As("admin");
             string name;
             int category, gallery = NewGallery(admin, "Video", out category, out name);
-            int picture = Upload(admin, gallery);
-            int gone = picture + 100000;
-            Site.Scalar("INSERT INTO LanraVexGallery_VideoServiceScheduler (PictureID, VideoID, VideoService, DateUploaded) VALUES (@p, 'w1', 0, GETDATE()); "
-                + "INSERT INTO LanraVexGallery_VideoServiceScheduler (PictureID, VideoID, VideoService, DateUploaded) VALUES (@g, 'v1', 1, GETDATE())", "@p", picture, "@g", gone);
+            int[] videos = { UploadVideo(admin, gallery, "imageCaption"), UploadVideo(admin, gallery, "imageLink") }; // Wistia, Vimeo
+            string[] before = videos.Select(v => (string)Site.Scalar("SELECT ThumbUrl FROM LanraVexGallery_Items WHERE PictureID = @p", "@p", v)).ToArray();
+            int gone = videos[1] + 100000;
+            Site.Scalar("INSERT INTO LanraVexGallery_VideoServiceScheduler (PictureID, VideoID, VideoService, DateUploaded) VALUES (@g, 'v1', 1, GETDATE())", "@g", gone);
 
             Assert.Contains("): succeeded", Jobs("job=schedule&type=LanraVex.Modules.LanraVexGallery.VideoServiceScheduler"));
-            // Wistia has no stand-in: no thumbnail yet, so the item waits for the next run.
-            Assert.Equal(1, Convert.ToInt32(Site.Scalar("SELECT COUNT(*) FROM LanraVexGallery_VideoServiceScheduler WHERE PictureID = @p", "@p", picture)));
+            for (int i = 0; i < videos.Length; i++)
+            {
+                string thumb = (string)Site.Scalar("SELECT ThumbUrl FROM LanraVexGallery_Items WHERE PictureID = @p", "@p", videos[i]);
+                Assert.NotEqual(before[i], thumb); // the service's thumbnail, in a new file; the one stored at the upload is removed
+                Assert.True(File.Exists(SitePath(thumb.TrimStart('/'))));
+                Assert.False(File.Exists(SitePath(before[i].TrimStart('/'))));
+                Assert.Equal(0, Convert.ToInt32(Site.Scalar("SELECT COUNT(*) FROM LanraVexGallery_VideoServiceScheduler WHERE PictureID = @p", "@p", videos[i])));
+            }
             Assert.Equal(0, Convert.ToInt32(Site.Scalar("SELECT COUNT(*) FROM LanraVexGallery_VideoServiceScheduler WHERE PictureID = @g", "@g", gone)));
         }
 
@@ -142,8 +148,8 @@ namespace LanraVexGallery.Tests
             WriteSiteFile("Portals/0/feed-" + id + ".xml", System.Text.Encoding.UTF8.GetBytes(
                 "<?xml version=\"1.0\" encoding=\"utf-8\"?><rss version=\"2.0\" xmlns:media=\"http://search.yahoo.com/mrss/\"><channel><title>Photos</title><link>" + Site.Url + "/</link><description>d</description>"
                 + item("Harbour", "rss-") + item("Gone", "gone-") + item("Pier", "rss2-")
-                + "<item><title>Video " + id + "</title><link>https://www.youtube.com/watch?v=y" + id.Substring(0, 10) + "</link><description>d</description>"
-                + "<media:thumbnail url=\"" + Site.Url + "/Portals/0/rss-" + id + ".jpg\"/><media:starRating average=\"4.5\" count=\"10\"/></item>"
+                + "<item><title>Video " + id + "</title><link>https://www.youtube.com/watch?v=Hb7qWdQn3xE</link><description>d</description>"
+                + "<media:starRating average=\"4.5\" count=\"10\"/></item>"
                 + "</channel></rss>"));
             int feed = Convert.ToInt32(Site.Scalar("INSERT INTO LanraVexnews_Rss_Imports (PortalID, UserID, RSSFeedURL, CategoryID, GalleryID, Active, PortalHomeDir, UseTitle, "
                 + "UseDescription, LimitNumberOfImages, RSSType, SummaryLimit, ModuleID, ImportYouTubeStats, DownloadEnclosureMedia, ImportOriginalUrl) "
@@ -157,9 +163,10 @@ namespace LanraVexGallery.Tests
                     Assert.Equal(1, Convert.ToInt32(Site.Scalar("SELECT COUNT(*) FROM LanraVexGallery_Items WHERE GalleryID = @g AND Title = @t AND Description = 'Boats at dawn' AND MediaType = 'Image'",
                         "@g", gallery, "@t", title + " " + id)));
             }
-            // the YouTube entry, with its rating (a decimal parameter)
-            Assert.Equal(1, Convert.ToInt32(Site.Scalar("SELECT COUNT(*) FROM LanraVexGallery_Items WHERE GalleryID = @g AND Title = @t AND Info = 'YouTube' AND RatingValue = 4.5",
-                "@g", gallery, "@t", "Video " + id)));
+            // the YouTube entry (a video the web services stand-in holds), with its rating (a decimal parameter) and YouTube's thumbnail
+            string thumb = (string)Site.Scalar("SELECT ThumbUrl FROM LanraVexGallery_Items WHERE GalleryID = @g AND Title = @t AND Info = 'YouTube' AND RatingValue = 4.5",
+                "@g", gallery, "@t", "Video " + id);
+            Assert.Equal(File.ReadAllBytes(RepoPath("host/services/youtube/Hb7qWdQn3xE.jpg")), File.ReadAllBytes(SitePath(thumb.TrimStart('/'))));
             Assert.Equal(3, Convert.ToInt32(Site.Scalar("SELECT COUNT(*) FROM LanraVexnews_Rss_ImportedFeeds WHERE RssID = @r", "@r", feed)));
         }
 
@@ -183,6 +190,19 @@ namespace LanraVexGallery.Tests
             form.Add(new ByteArrayContent(Jpeg), "file", "photo.jpg");
             Assert.Contains("The file has been uploaded.", admin.Post(M + "htmluploader.ashx?catID=Album&albID=10&albumID=" + gallery + "&CurrentUserId=2&tabid=1", form));
             return Convert.ToInt32(Site.Scalar("SELECT MAX(PictureID) FROM LanraVexGallery_Items WHERE GalleryID = @g", "@g", gallery));
+        }
+
+        static int UploadVideo(HttpClient admin, int gallery, string service)
+        {
+            var form = new MultipartFormDataContent();
+            form.Add(new ByteArrayContent(new byte[1500]), "file", "clip.mp4");
+            Assert.Contains("{\"IsImage\":true", admin.Post(M + "htmluploader.ashx?catID=Album&albID=10&albumID=" + gallery + "&CurrentUserId=2&tabid=1&" + service + "=vid", form));
+            return Convert.ToInt32(Site.Scalar("SELECT MAX(PictureID) FROM LanraVexGallery_Items WHERE GalleryID = @g", "@g", gallery));
+        }
+
+        static string RepoPath(string path, [CallerFilePath] string thisFile = "")
+        {
+            return Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(thisFile)), path);
         }
 
         // The site folder: LVG_HOST_SITE, else host/site of this repository.

@@ -117,7 +117,6 @@ namespace LanraVexGallery.Tests
             Assert.Equal("From a registered user", Site.Scalar("SELECT RawComment FROM MediaComments WHERE CommentID = @c", "@c", id));
 
             var anonymous = Site.As(null);
-            Assert.Equal("{\"Error\":\"You do not have permission to comment.\"}", anonymous.Post(Box, "hh", "#ac", "p", media.ToString(), "nc", "Hi"));
             Assert.Equal("{\"Error\":\"AccessDenied\"}", anonymous.Post(Box, "hh", "#friend", "u", "2", "button", "#add"));
             Assert.Equal("{\"Error\":\"Please write a comment.\"}", user.Post(Box, "hh", "#ac", "p", media.ToString(), "nc", " "));
             Assert.Equal("{\"Error\":\"The rating must be from 1 to 5.\"}", user.Post(Box, "hh", "#upr", "p", media.ToString(), "ur", "9"));
@@ -125,14 +124,39 @@ namespace LanraVexGallery.Tests
             Assert.Equal("{\"Error\":\"The module ID is missing.\"}", user.Get(Module + "Services/SocialMediaBox.ashx?hh=%23media"));
         }
 
-        [Fact]
-        public void LoadSocialMediaStreamData()
+        [Fact] // #ac with the reCAPTCHA on for anonymous visitors
+        public void AnonymousCommentIsAcceptedWithACaptchaResponseOnly()
         {
-            // Facebook and Flickr have no stand-in: the handler answers up to loading the module's stream settings.
             var anonymous = Site.As(null);
-            string path = Module + "Services/LoadSocialMediaStreamData.ashx?tabid=1&StreamingButtonWidth=1&moduleid=";
-            Assert.Equal("{\"status\":\"0\",\"message\":\"No social media stream settings were found for this module.\"}", anonymous.Get(path + "10"));
-            Assert.Equal("The module id is missing from the request.", anonymous.Get(path + "x"));
+            int media = NewMedia(Site.As("admin"));
+            Assert.Equal("{\"Error\":\"Please confirm that you are not a robot.\"}", anonymous.Post(Box, "hh", "#ac", "p", media.ToString(), "nc", "Hi"));
+            string answer = anonymous.Post(Box, "hh", "#ac", "p", media.ToString(), "nc", "Hello", "hn", "#media", "us", "captcha-response", "txtTitle", "Visitor");
+            Assert.Contains("\"Error\":\"\"", answer);
+            Assert.Equal("Visitor", Site.Scalar("SELECT AuthorName FROM MediaComments WHERE CommentID = @c AND PictureID = @p AND UserID IS NULL", "@c", CommentId(answer), "@p", media));
+        }
+
+        [Fact] // H33
+        public void SocialMediaStreamShowsTheFacebookPagesAlbumsAndTheFlickrUsersPhotosPageByPage()
+        {
+            var anonymous = Site.As(null);
+            string path = Module + "Services/LoadSocialMediaStreamData.ashx?tabid=1&moduleid=";
+            // module 11: the albums of a Facebook page, two to a page, then the photos of its first album
+            string albums = anonymous.Get(path + "11&StreamingButtonWidth=1");
+            Assert.Contains("/facebook/1020304050/Harbour/boats.jpg", albums);
+            Assert.Contains("/facebook/1020304050/Market/fruit.jpg", albums);
+            Assert.Contains("/facebook/1020304050/videos/regatta.jpg", anonymous.Get(path + "11&StreamingButtonWidth=2"));
+            string album = Regex.Match(albums, "album-id/(\\w+)").Groups[1].Value;
+            string photos = anonymous.Get(path + "11&StreamingButtonWidth=1&mediatype=gallery&mediaalbumid=11&mediaid=" + album);
+            Assert.Contains("/facebook/1020304050/Harbour/lighthouse.jpg", photos);
+            Assert.DoesNotContain("fruit.jpg", photos);
+            // module 12: the photos of a Flickr user, two to a page
+            string flickr = anonymous.Get(path + "12&StreamingButtonWidth=1");
+            Assert.Contains("/flickr/harbourphotos/Boats/dinghy.jpg", flickr);
+            Assert.Contains("/flickr/harbourphotos/Boats/ferry.jpg", flickr);
+            Assert.Contains("/flickr/harbourphotos/Sunsets/pier.jpg", anonymous.Get(path + "12&StreamingButtonWidth=2"));
+
+            Assert.Equal("{\"status\":\"0\",\"message\":\"No social media stream settings were found for this module.\"}", anonymous.Get(path + "10&StreamingButtonWidth=1"));
+            Assert.Equal("The module id is missing from the request.", anonymous.Get(path + "x&StreamingButtonWidth=1"));
         }
 
         static int NewComment(HttpClient client, int media, string text)

@@ -5,6 +5,7 @@ using System.IO;
 using System.Net.Http;
 using System.Runtime.CompilerServices;
 using System.Text;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace LanraVexGallery.Tests
@@ -64,41 +65,43 @@ namespace LanraVexGallery.Tests
         }
 
         [Fact] // H4
-        public void VideoLinkIsEmbeddedWithItsThumbnailOrThePlaceholder()
+        public void VideoLinksAreEmbeddedWithTheServicesThumbnails()
         {
             var admin = Site.As("admin");
             int gallery = NewGallery(admin, "Links");
-            string id = "v" + Guid.NewGuid().ToString("N").Substring(0, 10);
-            string link = "https://www.youtube.com/watch?v=" + id;
-            Assert.Equal("The file has been uploaded.", admin.Post(M + "htmluploader.ashx?" + Album(gallery) + "&type=vid&VideoUrl=" + Uri.EscapeDataString(link)));
-
-            int picture = Newest(gallery);
-            Assert.Equal("YouTube", Item(picture, "Info"));
-            Assert.Equal(link, Item(picture, "ShortEmbedUrl"));
-            Assert.Contains("youtube.com/embed/" + id + "?", Item(picture, "FileName"));
-            Assert.Matches("^/Portals/0/Gallery/\\d+/" + gallery + "/" + id + "\\.jpg$", Item(picture, "ThumbUrl"));
-            Assert.True(File.Exists(SitePath(Item(picture, "ThumbUrl"))));
+            // a YouTube video the web services stand-in holds, and a Vimeo and a Wistia video uploaded to it
+            string youTube = "Hb7qWdQn3xE";
+            string vimeo = Regex.Match(Upload(admin, Album(gallery) + "&imageLink=vid", "file", "clip.mp4", new byte[1500]), "/videos/(\\d+)").Groups[1].Value;
+            string wistia = Regex.Match(Upload(admin, Album(gallery) + "&imageCaption=vid", "file", "clip.mp4", new byte[1500]), "\"hashed_id\":\"(\\w+)\"").Groups[1].Value;
+            byte[] blank = File.ReadAllBytes(SitePath(Item(Newest(gallery), "ThumbUrl")));
+            foreach (var link in new[] { new[] { "https://www.youtube.com/watch?v=" + youTube, "YouTube", youTube }, new[] { "https://vimeo.com/" + vimeo, "Vimeo", vimeo },
+                                         new[] { "https://home.wistia.com/medias/" + wistia, "Wistia:" + wistia, wistia } })
+            {
+                Assert.Equal("The file has been uploaded.", admin.Post(M + "htmluploader.ashx?" + Album(gallery) + "&type=vid&VideoUrl=" + Uri.EscapeDataString(link[0])));
+                int picture = Newest(gallery);
+                Assert.Equal(link[1], Item(picture, "Info"));
+                Assert.Matches("^/Portals/0/Gallery/\\d+/" + gallery + "/" + link[2] + "\\d*\\.jpg$", Item(picture, "ThumbUrl"));
+                Assert.Equal(link[1] == "YouTube" ? File.ReadAllBytes(TestsPath("../host/services/youtube/" + youTube + ".jpg")) : blank, File.ReadAllBytes(SitePath(Item(picture, "ThumbUrl"))));
+            }
 
             Assert.Equal("ERROR:Invalied Server URL", admin.Post(M + "htmluploader.ashx?" + Album(gallery) + "&type=vid&VideoUrl=" + Uri.EscapeDataString("https://example.com/v/1")));
         }
 
-        [Fact] // H5, H6: Wistia and Vimeo have no stand-in; the handler goes as far as calling them
-        public void VideoServiceUploadsGoAsFarAsTheService()
+        [Fact] // H5, H6
+        public void VideoUploadsToWistiaAndVimeoAddTheVideoWithTheServicesThumbnail()
         {
             var admin = Site.As("admin");
             int gallery = NewGallery(admin, "Services");
-            // the portal's keys for both services; its own settings row (if any) is set aside meanwhile
-            Site.Scalar("UPDATE sggal_PortalSettings SET PortalID = -1 WHERE PortalID = 0; "
-                + "INSERT INTO sggal_PortalSettings (PortalID, WistiaAPIKey, VimeoAPIToken) VALUES (0, 'key', 'token')");
-            try
+            string wistia = Regex.Match(Upload(admin, Album(gallery) + "&imageCaption=vid", "file", "clip.mp4", new byte[1500]), "\"hashed_id\":\"(\\w+)\"").Groups[1].Value;
+            int picture = Newest(gallery);
+            Assert.Equal("https://home.wistia.com/medias/" + wistia, Item(picture, "ShortEmbedUrl"));
+            string vimeo = Regex.Match(Upload(admin, Album(gallery) + "&imageLink=vid", "file", "clip.mp4", new byte[1500]), "\"url\":\"/videos/(\\d+)\"").Groups[1].Value;
+            Assert.Equal("https://player.vimeo.com/video/" + vimeo + "?autoplay=1&quality=auto", Item(Newest(gallery), "ShortEmbedUrl"));
+            foreach (int video in new[] { picture, Newest(gallery) })
             {
-                Assert.StartsWith("ERROR:", Upload(admin, Album(gallery) + "&imageCaption=vid", "file", "clip.mp4", new byte[1500]));
-                Assert.Equal("The file has been uploaded.", Upload(admin, Album(gallery) + "&imageLink=vid", "file", "clip.mp4", new byte[1500]));
-                Assert.Equal(0, Count("SELECT COUNT(*) FROM LanraVexGallery_Items WHERE GalleryID = @p", gallery));
-            }
-            finally
-            {
-                Site.Scalar("DELETE FROM sggal_PortalSettings WHERE PortalID = 0; UPDATE sggal_PortalSettings SET PortalID = 0 WHERE PortalID = -1");
+                // the service's thumbnail (the stand-in's is a blank bitmap), not the module's placeholder
+                Assert.Equal("BM", Encoding.ASCII.GetString(File.ReadAllBytes(SitePath(Item(video, "ThumbUrl"))), 0, 2));
+                Assert.Equal(1, Count("SELECT COUNT(*) FROM LanraVexGallery_VideoServiceScheduler WHERE PictureID = @p", video));
             }
         }
 

@@ -52,7 +52,7 @@ namespace LanraVex.Modules.LanraVexGallery.ApiIntegration
             }
             if (albumData == null)
             {
-                string feedURl = "https://graph.facebook.com/v12.0/" + id + "/albums?fields=id,album_cover,count,created_time,name,description,updated_time,photos&access_token=" + accessToken;
+                string feedURl = WebServiceUrl.Of("Facebook", "https://graph.facebook.com/v12.0/" + id + "/albums?fields=id,cover_photo,photo_count,created_time,name,description,updated_time,photos&access_token=" + accessToken);
                 try
                 {
                     // Counts extra pages fetched. The first page plus at most 20 more gives at
@@ -152,7 +152,7 @@ namespace LanraVex.Modules.LanraVexGallery.ApiIntegration
                     string getVideosJSONString = string.Empty;
                     // Only the first page of videos is read here, so PhotoCount is the count of
                     // that page only.
-                    string videoLink = "https://graph.facebook.com/v12.0/" + id + "/videos?fields=id,created_time,description,name,permalink_url,picture&access_token=" + accessToken;
+                    string videoLink = WebServiceUrl.Of("Facebook", "https://graph.facebook.com/v12.0/" + id + "/videos?fields=id,created_time,description,name,permalink_url,picture,thumbnails&access_token=" + accessToken);
                     using (System.Net.WebClient webClient = new System.Net.WebClient())
                     {
                         webClient.Proxy = null;
@@ -231,7 +231,7 @@ namespace LanraVex.Modules.LanraVexGallery.ApiIntegration
                 if (albumPhotosDetails == null)
                 {
                     // Only the first page of videos is fetched, with no paging loop.
-                    string videoLink = "https://graph.facebook.com/v12.0/" + pageId + "/videos?fields=id,created_time,description,name,permalink_url,picture&access_token=" + accessToken;
+                    string videoLink = WebServiceUrl.Of("Facebook", "https://graph.facebook.com/v12.0/" + pageId + "/videos?fields=id,created_time,description,name,permalink_url,picture,thumbnails&access_token=" + accessToken);
                     try
                     {
                         string jsonObject = new System.Net.WebClient().DownloadString(videoLink);
@@ -306,7 +306,7 @@ namespace LanraVex.Modules.LanraVexGallery.ApiIntegration
                 albumPhotosDetails = (FacebookAlbumPhotos)DataCache.GetCache(albumListKey);
                 if (albumPhotosDetails == null)
                 {
-                    string albumPhotosLink = "https://graph.facebook.com/v12.0/" + id + "/photos?fields=album,created_time,name,picture,link,images&access_token=" + accessToken;
+                    string albumPhotosLink = WebServiceUrl.Of("Facebook", "https://graph.facebook.com/v12.0/" + id + "/photos?fields=album,created_time,name,picture,link,images&access_token=" + accessToken);
                     try
                     {
                         // As in GetAlbumList, paging stops after 20 extra pages. That is at most

@@ -42,7 +42,7 @@ namespace LanraVex.Modules.LanraVexGallery.ApiIntegration
 
             try
             {
-                string url = "https://api.flickr.com/services/rest/?method=flickr.people.findByUsername&api_key="+ apiKey +"&username=" + username + "&format=json&nojsoncallback=1";
+                string url = WebServiceUrl.Of("Flickr", "https://api.flickr.com/services/rest/?method=flickr.people.findByUsername&api_key="+ apiKey +"&username=" + username + "&format=json&nojsoncallback=1");
                 string json = String.Empty;
                 using (var webClient = new WebClient())
                 {
@@ -133,11 +133,11 @@ namespace LanraVex.Modules.LanraVexGallery.ApiIntegration
 
                         if (String.IsNullOrEmpty(albumId))
                         {
-                            url = "https://api.flickr.com/services/rest/?method=flickr.people.getPhotos&api_key=" + apiKey + "&user_id=" + username + "&extras=date_upload%2C+date_taken%2C+owner_name%2C+icon_server%2C+original_format%2C+last_update%2C+geo%2C+tags%2C+machine_tags%2C+o_dims%2C+views%2C+media%2C+path_alias%2C+url_info%2C+perms&per_page="+ pageSize + "&page="+ pageCount + "&format=json&nojsoncallback=1";
+                            url = WebServiceUrl.Of("Flickr", "https://api.flickr.com/services/rest/?method=flickr.people.getPhotos&api_key=" + apiKey + "&user_id=" + username + "&extras=date_upload%2C+date_taken%2C+owner_name%2C+icon_server%2C+original_format%2C+last_update%2C+geo%2C+tags%2C+machine_tags%2C+o_dims%2C+views%2C+media%2C+path_alias%2C+url_info%2C+perms%2C+url_q%2C+url_l%2C+url_o&per_page="+ pageSize + "&page="+ pageCount + "&format=json&nojsoncallback=1");
                         }
                         else
                         {
-                            url = "https://api.flickr.com/services/rest/?method=flickr.photosets.getPhotos&api_key=" + apiKey +  "&photoset_id=" + albumId + "&user_id=" + username + "&extras=views%2C+media%2C+path_alias%2C+url_sq%2C+url_t%2C+url_s%2C+url_m%2C+url_o&per_page=" + pageSize + "&page=" + pageCount + "&format=json&nojsoncallback=1";
+                            url = WebServiceUrl.Of("Flickr", "https://api.flickr.com/services/rest/?method=flickr.photosets.getPhotos&api_key=" + apiKey +  "&photoset_id=" + albumId + "&user_id=" + username + "&extras=views%2C+media%2C+path_alias%2C+url_sq%2C+url_t%2C+url_s%2C+url_m%2C+url_o%2C+url_q%2C+url_l%2C+url_n&per_page=" + pageSize + "&page=" + pageCount + "&format=json&nojsoncallback=1");
                         }
 
                         WebClient client = new WebClient();
@@ -333,7 +333,7 @@ namespace LanraVex.Modules.LanraVexGallery.ApiIntegration
             {
                 if (photosetList == null || !useCache)
                 {
-                    var url = "https://api.flickr.com/services/rest/?method=flickr.photosets.getList&api_key=" + apiKey + "&user_id=" + username + "&extras=views%2C+media%2C+path_alias%2C+url_sq%2C+url_t%2C+url_s%2C+url_m%2C+url_o&format=json&nojsoncallback=1";
+                    var url = WebServiceUrl.Of("Flickr", "https://api.flickr.com/services/rest/?method=flickr.photosets.getList&api_key=" + apiKey + "&user_id=" + username + "&primary_photo_extras=views%2C+media%2C+path_alias%2C+url_sq%2C+url_t%2C+url_s%2C+url_m%2C+url_o%2C+url_n%2C+url_l&format=json&nojsoncallback=1");
                     string json = String.Empty;
 
                     using (var webClient = new WebClient())

@@ -101,7 +101,7 @@ namespace LanraVex.Modules.LanraVexGallery.ApiIntegration
         {
             // urlParams must not start with "?", because the "?" is added here only when urlParams
             // is non-empty.
-            return String.Format("https://api.vimeo.com{0}{1}", path, string.IsNullOrEmpty(urlParams) ? string.Empty : "?" + urlParams);
+            return WebServiceUrl.Of("Vimeo", String.Format("https://api.vimeo.com{0}{1}", path, string.IsNullOrEmpty(urlParams) ? string.Empty : "?" + urlParams));
         }
 
         public static string GenerateQueryParams(IDictionary<String, String> KeyValues)
@@ -363,7 +363,7 @@ namespace LanraVex.Modules.LanraVexGallery.ApiIntegration
         /// </summary>
         public static string DownloadVideoThumbnail(string folderToSaveThumbnailRelativePath, ref string thumbailFileName, string vimeoVideoId,bool checkForDefault,string defaultPortalAlias) 
         {
-            string videoUlr = "https://api.vimeo.com/videos/" + vimeoVideoId;
+            string videoUlr = WebServiceUrl.Of("Vimeo", "https://api.vimeo.com/videos/" + vimeoVideoId);
 
             try
             {

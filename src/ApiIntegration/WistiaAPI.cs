@@ -30,7 +30,7 @@ namespace LanraVex.Modules.LanraVexGallery.ApiIntegration
         {
             // Turns off the Expect: 100-continue handshake, and the request clears the header too.
             ServicePointManager.Expect100Continue = false;
-            Uri requestUri = new Uri("http://fast.wistia.net/oembed?url=http://home.wistia.com/medias/" + hashedId, UriKind.Absolute);
+            Uri requestUri = new Uri(WebServiceUrl.Of("Wistia", "http://fast.wistia.net/oembed?url=http://home.wistia.com/medias/" + hashedId), UriKind.Absolute);
 
 
             HttpWebRequest hwr = (HttpWebRequest)WebRequest.Create(requestUri);

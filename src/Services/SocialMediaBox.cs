@@ -206,7 +206,7 @@ namespace LanraVex.Modules.LanraVexGallery.Services {
 
                     GalleryPortalSettings portalSet = new GalleryPortalSettings();
                     CacheController.GetGalleryPortalSettingsFromCache(portalSettings.PortalId, ref portalSet);
-                    string sUrl = new WebClient().DownloadString("https://www.google.com/recaptcha/api/siteverify?secret=" + portalSet.GoogleReCaptchaSecretKey + "&response=" + googleResponse);
+                    string sUrl = new WebClient().DownloadString(ApiIntegration.WebServiceUrl.Of("ReCaptcha", "https://www.google.com/recaptcha/api/siteverify?secret=" + portalSet.GoogleReCaptchaSecretKey + "&response=" + googleResponse));
                     ReCaptchtaResponse objResponse = new JavaScriptSerializer().Deserialize<ReCaptchtaResponse>(sUrl);
                     if (!objResponse.Success) {
                         result = "{\"Error\":" + JsonConvert.SerializeObject("The reCAPTCHA validation has failed.") + "}";
