@@ -69,15 +69,14 @@ public static class Program
                 case "wistia": Wistia(c, path, root); break;
                 case "vimeo": Vimeo(c, path, root); break;
                 case "youtube" when path.Length == 4 && path[1] == "vi" && (path[3] == "maxresdefault.jpg" || path[3] == "0.jpg"):
-                    File(c, Path.Combine(pictures, "youtube", path[2] + ".jpg"));
+                    SendFile(c, Path.Combine(pictures, "youtube", path[2] + ".jpg"));
                     break;
                 case "facebook" when path.Length == 4: Facebook(c, path[2], path[3], root); break;
                 case "flickr": Flickr(c, req.QueryString, root); break;
                 case "google" when string.Join("/", path) == "google/recaptcha/api/siteverify":
-                    bool passed = !string.IsNullOrEmpty(req.QueryString["secret"]) && !string.IsNullOrEmpty(req.QueryString["response"]);
-                    Json(c, new { success = passed, challenge_ts = DateTime.UtcNow.ToString("s") + "Z", hostname = req.Url.Host });
+                    Json(c, new { success = !string.IsNullOrEmpty(req.QueryString["secret"]) && !string.IsNullOrEmpty(req.QueryString["response"]) });
                     break;
-                case "pictures": File(c, Path.Combine(pictures, Path.Combine(path.Skip(1).ToArray()))); break;
+                case "pictures": SendFile(c, Path.Combine(pictures, Path.Combine(path.Skip(1).ToArray()))); break;
                 default: Json(c, new { error = "not found" }, 404); break;
             }
         }
@@ -101,21 +100,19 @@ public static class Program
                 return;
             }
             string hashedId = Convert.ToHexString(Guid.NewGuid().ToByteArray()).ToLowerInvariant().Substring(0, 10);
-            System.IO.File.WriteAllBytes(Path.Combine(dir, hashedId), form["file"]);
+            File.WriteAllBytes(Path.Combine(dir, hashedId), form["file"]);
             Json(c, new { id = Random.Shared.Next(1000000, 10000000), name = hashedId, type = "Video", hashed_id = hashedId,
                 thumbnail = new { url = root + "wistia/thumbs/" + hashedId + ".jpg", width = 320, height = 180 } });
             return;
         }
         string id = path.Length == 2 && path[1] == "oembed" ? (c.Request.QueryString["url"] ?? "").Split('/').Last()
                   : path.Length == 3 && path[1] == "thumbs" ? Path.GetFileNameWithoutExtension(path[2]) : "";
-        if (!Regex.IsMatch(id, "^[a-z0-9]+$") || !System.IO.File.Exists(Path.Combine(dir, id)))
+        if (!Regex.IsMatch(id, "^[a-z0-9]+$") || !File.Exists(Path.Combine(dir, id)))
             Json(c, new { error = "media not found" }, 404);
         else if (path[1] == "thumbs")
             Send(c, 200, "image/bmp", blank);
         else
-            Json(c, new { version = "1.0", type = "video", provider_name = "Wistia, Inc.", title = id, width = 640, height = 360,
-                html = "<iframe src=\"" + root + "wistia/embed/" + id + "\" width=\"640\" height=\"360\"></iframe>",
-                thumbnail_url = root + "wistia/thumbs/" + id + ".jpg", thumbnail_width = 320, thumbnail_height = 180, duration = 0.0 });
+            Json(c, new { type = "video", title = id, thumbnail_url = root + "wistia/thumbs/" + id + ".jpg", thumbnail_width = 320, thumbnail_height = 180 });
     }
 
     // Vimeo: a ticket makes an empty video, the PUTs write its bytes at their Content-Range, the DELETE of the
@@ -131,14 +128,14 @@ public static class Program
                 return;
             }
             string newId = Random.Shared.Next(100000000, 1000000000).ToString();
-            System.IO.File.WriteAllBytes(Path.Combine(dir, newId), []);
+            File.WriteAllBytes(Path.Combine(dir, newId), []);
             Json(c, new { uri = "/videos/" + newId, complete_uri = "/uploads/" + newId, ticket_id = newId,
                 upload_link_secure = root + "vimeo/upload/" + newId, user = new { uri = "/users/1", name = "Stand-in" } }, 201);
             return;
         }
         string id = path.Length == 3 ? Regex.Match(path[2], "^[0-9]+").Value : "";
         string file = Path.Combine(dir, id), finished = file + ".done";
-        if (id == "" || !System.IO.File.Exists(file))
+        if (id == "" || !File.Exists(file))
             Json(c, new { error = "The requested video couldn't be found." }, 404);
         else if (method == "PUT" && path[1] == "upload")
         {
@@ -152,20 +149,17 @@ public static class Program
         }
         else if (method == "DELETE" && path[1] == "uploads")
         {
-            System.IO.File.WriteAllText(finished, "");
+            File.WriteAllText(finished, "");
             c.Response.AddHeader("Location", "/videos/" + id);
             Send(c, 201, "text/plain", []);
         }
-        else if (!System.IO.File.Exists(finished))
+        else if (!File.Exists(finished))
             Json(c, new { error = "The video is not uploaded yet." }, 404);
         else if (path[1] == "thumbs")
             Send(c, 200, "image/bmp", blank);
         else
-            Json(c, new { type = "video", version = "1.0", provider_name = "Vimeo", title = "Untitled", width = 640, height = 360,
-                html = "<iframe src=\"" + root + "vimeo/player/" + id + "\" width=\"640\" height=\"360\"></iframe>",
-                thumbnail_url = root + "vimeo/thumbs/" + id + "_960.jpg", thumbnail_width = 320, thumbnail_height = 180,
-                upload_date = System.IO.File.GetLastWriteTimeUtc(finished).ToString("yyyy-MM-dd HH:mm:ss"),
-                video_id = long.Parse(id), uri = "/videos/" + id });
+            Json(c, new { type = "video", uri = "/videos/" + id, video_id = long.Parse(id),
+                thumbnail_url = root + "vimeo/thumbs/" + id + "_960.jpg", thumbnail_width = 320, thumbnail_height = 180 });
     }
 
     // Facebook Graph: a page is facebook/PAGE; its albums are the folders beside videos/, ids PAGE_N; photo ids
@@ -202,7 +196,6 @@ public static class Program
                 var (w, h) = Size(videos[i]);
                 rows.Add(new() { ["id"] = page + "_v" + (i + 1), ["name"] = Path.GetFileNameWithoutExtension(videos[i]), ["description"] = "",
                     ["created_time"] = Time(videos[i]), ["permalink_url"] = Url(root, videos[i]), ["picture"] = Url(root, videos[i]),
-                    ["embed_html"] = "<iframe src=\"" + Url(root, videos[i]) + "\" width=\"" + w + "\" height=\"" + h + "\"></iframe>",
                     ["thumbnails"] = new { data = new[] { new { uri = Url(root, videos[i]), width = w, height = h } } } });
             }
         }
@@ -254,8 +247,7 @@ public static class Program
         {
             string file = photos[index].file;
             var (w, h) = Size(file);
-            var photo = new Dictionary<string, object> { ["id"] = (50001 + index).ToString(), ["owner"] = user, ["secret"] = "0", ["server"] = "0", ["farm"] = 0,
-                ["title"] = Path.GetFileNameWithoutExtension(file), ["ispublic"] = 1, ["isfriend"] = 0, ["isfamily"] = 0, ["isprimary"] = photos.FindIndex(x => x.set == photos[index].set) == index ? "1" : "0" };
+            var photo = new Dictionary<string, object> { ["id"] = (50001 + index).ToString(), ["owner"] = user, ["title"] = Path.GetFileNameWithoutExtension(file) };
             foreach (string size in extras.Where(e => e.StartsWith("url_")).Select(e => e.Substring(4)))
             {
                 photo["url_" + size] = Url(root, file);
@@ -281,17 +273,15 @@ public static class Program
                     return;
                 }
                 var inSet = Enumerable.Range(0, photos.Count).Where(i => photos[i].set == set).ToList();
-                Json(c, new { photoset = new { id = query["photoset_id"], primary = inSet.Count > 0 ? (50001 + inSet[0]).ToString() : null, owner = user, ownername = user,
-                    photo = Page(inSet).Select(Photo), page = page.ToString(), per_page = perPage, perpage = perPage, pages = Pages(inSet.Count),
-                    title = Path.GetFileName(sets[set]), total = inSet.Count }, stat = "ok" });
+                Json(c, new { photoset = new { id = query["photoset_id"], owner = user, photo = Page(inSet).Select(Photo), page = page.ToString(),
+                    perpage = perPage, pages = Pages(inSet.Count), title = Path.GetFileName(sets[set]), total = inSet.Count }, stat = "ok" });
                 break;
             case "flickr.photosets.getList":
                 var list = sets.Select((dir, s) =>
                 {
                     int first = photos.FindIndex(x => x.set == s);
                     var primary = first < 0 ? new Dictionary<string, object>() : Photo(first);
-                    return new { id = "72157" + (s + 1), primary = first < 0 ? null : primary["id"], photos = Pictures(dir).Length,
-                        title = new { _content = Path.GetFileName(dir) }, description = new { _content = "" },
+                    return new { id = "72157" + (s + 1), photos = Pictures(dir).Length, title = new { _content = Path.GetFileName(dir) },
                         primary_photo_extras = query["primary_photo_extras"] == null ? null : primary.Where(p => Regex.IsMatch(p.Key, "^(url|width|height)_")).ToDictionary() };
                 }).ToList();
                 Json(c, new { photosets = new { page = 1, pages = 1, perpage = list.Count, total = list.Count, photoset = list }, stat = "ok" });
@@ -319,7 +309,7 @@ public static class Program
     // Width and height from a PNG's IHDR or a JPEG's start-of-frame segment.
     static (int, int) Size(string file)
     {
-        byte[] d = System.IO.File.ReadAllBytes(file);
+        byte[] d = File.ReadAllBytes(file);
         if (d.Length > 24 && d[0] == 0x89 && d[1] == (byte)'P')
             return (BinaryPrimitives.ReadInt32BigEndian(d.AsSpan(16)), BinaryPrimitives.ReadInt32BigEndian(d.AsSpan(20)));
         for (int i = 2; i + 9 < d.Length && d[i] == 0xFF; i += 2 + (d[i + 2] << 8 | d[i + 3]))
@@ -375,10 +365,10 @@ public static class Program
         return parts;
     }
 
-    static void File(HttpListenerContext c, string file)
+    static void SendFile(HttpListenerContext c, string file)
     {
-        if (System.IO.File.Exists(file))
-            Send(c, 200, file.EndsWith(".png") ? "image/png" : "image/jpeg", System.IO.File.ReadAllBytes(file));
+        if (File.Exists(file))
+            Send(c, 200, file.EndsWith(".png") ? "image/png" : "image/jpeg", File.ReadAllBytes(file));
         else
             Json(c, new { error = "not found" }, 404);
     }
