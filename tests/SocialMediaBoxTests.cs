@@ -1,5 +1,7 @@
 using System;
+using System.Linq;
 using System.Net.Http;
+using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -26,42 +28,30 @@ namespace LanraVexGallery.Tests
         }
 
         [Fact]
-        public void ListComments()
+        public void CommentsAreListedAndCountedAsTheyAreAfterAnEditAndADelete()
         {
             var admin = Site.As("admin");
             int media = NewMedia(admin);
-            int id = NewComment(admin, media, "Nice colours");
+            int kept = NewComment(admin, media, "Draft"), gone = NewComment(admin, media, "Soon gone");
+            Assert.Contains("\"CommentText\":\"Soon gone\"", admin.Post(Box, "hh", "#media", "p", media.ToString()));
+            Assert.Contains("\"Text\":\"<p>Final</p>\"", admin.Post(Box, "hh", "#gc", "cId", kept.ToString(), "nc", "Final"));
+            Assert.Equal("{\"Error\":\"\"}", admin.Post(Box, "hh", "#dc", "cId", gone.ToString()));
             string answer = admin.Post(Box, "hh", "#media", "p", media.ToString());
             Assert.StartsWith("[{\"id\":2,\"Text\":\"Administrator Account\"", answer);
-            Assert.Contains("}],\"Field\":[{\"Id\":" + id + ",\"UserId\":\"2\",", answer);
-            Assert.Contains("\"CommentText\":\"Nice colours\"", answer);
+            Assert.Contains("}],\"Field\":[{\"Id\":" + kept + ",\"UserId\":\"2\",", answer);
+            Assert.EndsWith("\"CommentText\":\"Final\"}]}", answer);
+            Assert.DoesNotContain("Soon gone", answer);
+            Assert.Contains("<span class=\\\"NumberOfComments\\\">1</span>", Counts(admin, media));
         }
 
         [Fact]
-        public void EditComment()
-        {
-            var admin = Site.As("admin");
-            int id = NewComment(admin, NewMedia(admin), "Draft");
-            Assert.Contains("\"Text\":\"<p>Final</p>\"", admin.Post(Box, "hh", "#gc", "cId", id.ToString(), "nc", "Final"));
-            Assert.Equal("Final", Site.Scalar("SELECT RawComment FROM MediaComments WHERE CommentID = @c", "@c", id));
-        }
-
-        [Fact]
-        public void DeleteComment()
-        {
-            var admin = Site.As("admin");
-            int id = NewComment(admin, NewMedia(admin), "Soon gone");
-            Assert.Equal("{\"Error\":\"\"}", admin.Post(Box, "hh", "#dc", "cId", id.ToString()));
-            Assert.Null(Site.Scalar("SELECT CommentID FROM MediaComments WHERE CommentID = @c", "@c", id));
-        }
-
-        [Fact]
-        public void RateMedia()
+        public void TwoRatingsShowTheirAverage()
         {
             var admin = Site.As("admin");
             int media = NewMedia(admin);
             Assert.Equal("{\"Error\":\"\",\"newRating\":4.0}", admin.Post(Box, "hh", "#upr", "p", media.ToString(), "ur", "4"));
-            Assert.Equal(4, Convert.ToInt32(Site.Scalar("SELECT RatingValue FROM LanraVexGalleryRating WHERE PictureID = @p AND UserID = 2", "@p", media)));
+            Assert.Equal("{\"Error\":\"\",\"newRating\":2.5}", Site.As("user").Post(Box, "hh", "#upr", "p", media.ToString(), "ur", "1"));
+            Assert.Contains("<span class=\\\"RatingValue\\\">2.5</span>", Counts(admin, media));
         }
 
         [Fact]
@@ -74,12 +64,13 @@ namespace LanraVexGallery.Tests
         }
 
         [Fact]
-        public void LikeMedia()
+        public void LikesOfTwoUsersAreCounted()
         {
             var admin = Site.As("admin");
             int media = NewMedia(admin);
-            Assert.Contains("\"Error\":\"\",\"MediaId\":" + media + ",", admin.Post(Box, "hh", "#mlike", "m", media.ToString(), "val", "1"));
-            Assert.True(Convert.ToBoolean(Site.Scalar("SELECT IsLike FROM LanraVexGalleryVotes WHERE PictureID = @p AND UserID = 2", "@p", media)));
+            Assert.Equal("{\"Error\":\"\",\"MediaId\":" + media + ",\"MediaLikes\":1,\"UserVote\":1}", admin.Post(Box, "hh", "#mlike", "m", media.ToString(), "val", "1"));
+            Assert.Equal("{\"Error\":\"\",\"MediaId\":" + media + ",\"MediaLikes\":2,\"UserVote\":1}", Site.As("user").Post(Box, "hh", "#mlike", "m", media.ToString(), "val", "1"));
+            Assert.Contains("<span class=\\\"NumberOfLikes\\\">2</span>", Counts(admin, media));
         }
 
         [Fact]
@@ -97,13 +88,22 @@ namespace LanraVexGallery.Tests
         }
 
         [Fact]
-        public void JournalLikeAndEntriesOfABox()
+        public void EntriesOfABoxAreTheJournalPostsNewestFirst()
         {
             // Liking goes through journal methods named by hidden strings; what runs is the lookup and the answer.
             var admin = Site.As("admin");
-            int journal = Convert.ToInt32(Site.Scalar("INSERT INTO Journal (JournalTypeId, UserId, PortalId, ProfileId, Title) VALUES (1, 2, 0, 2, 'Hi'); SELECT CAST(SCOPE_IDENTITY() AS INT)"));
-            Assert.Equal("{\"Error\":\"\",\"RetStr\":\"Nobody liked this yet.\"}", admin.Post(Box, "hh", "#jlike", "j", journal.ToString(), "like", "false"));
-            Assert.Equal("{\"Error\":\"No journal entries were found.\"}", admin.Post(Box, "hh", "#FV", "t", journal.ToString(), "m", "10", "h", "#global"));
+            string link = "/Portals/0/journal-" + Guid.NewGuid().ToString("N") + ".jpg";
+            string item = "{\"PortalId\":0,\"ModuleId\":10,\"TabId\":1,\"UserId\":2,\"JournalImageLink\":\"" + link + "\",\"GalleryID\":1,\"IsGravity\":true}";
+            Assert.Equal("sucsecc", admin.Post(Module + "Services/PostJournalInfo.ashx?userId=2&ModuleId=10", new StringContent("[" + item + "]", Encoding.UTF8, "application/json")));
+            int posted = Convert.ToInt32(Site.Scalar("SELECT JournalId FROM Journal WHERE ImageURL = @l", "@l", link));
+            int media = NewMedia(admin, "&postToJournal=vid");
+            int uploaded = Convert.ToInt32(Site.Scalar("SELECT MAX(JournalId) FROM Journal"));
+
+            string answer = admin.Post(Box, "hh", "#FV", "t", "2", "m", media.ToString(), "h", "#profiles", "p", "2");
+            int[] entries = Regex.Matches(answer, "\"Journal\":\\{\"id\":(\\d+)").Cast<Match>().Select(m => int.Parse(m.Groups[1].Value)).ToArray();
+            Assert.Equal(new[] { uploaded, posted }, entries.Take(2));
+            Assert.Contains("\"User\":{\"id\":2,", answer);
+            Assert.Equal("{\"Error\":\"\",\"RetStr\":\"Nobody liked this yet.\"}", admin.Post(Box, "hh", "#jlike", "j", posted.ToString(), "like", "false"));
         }
 
         [Fact]
@@ -171,8 +171,17 @@ namespace LanraVexGallery.Tests
             return int.Parse(m.Groups[1].Value);
         }
 
+        // The likes, rating and comments that loadmediahtmldata shows for the item.
+        static string Counts(HttpClient client, int media)
+        {
+            string html = client.Get(Module + "Services/loadmediahtmldata.ashx?ModuleId=10&TabId=1&MediaFolderId=0");
+            Match m = Regex.Match(html, "/" + media + "/[^\\\\]*\\\\\" alt=.*?gg_item_counts\\\\\">(.*?)</div>");
+            Assert.True(m.Success, html);
+            return m.Groups[1].Value;
+        }
+
         /// <summary>A new category and gallery with one uploaded image; returns the image's PictureID.</summary>
-        static int NewMedia(HttpClient admin)
+        static int NewMedia(HttpClient admin, string query = "")
         {
             string name = "smb" + Guid.NewGuid().ToString("N");
             string edit = Module + "Services/EditMediaData.ashx?moduleId=10&description=d&title=" + name;
@@ -182,7 +191,7 @@ namespace LanraVexGallery.Tests
             object gallery = Site.Scalar("SELECT GalleryID FROM LanraVexGallery_Gallery WHERE GalleryName = @n", "@n", name);
             var form = new MultipartFormDataContent();
             form.Add(new ByteArrayContent(Convert.FromBase64String(Png)), "file", "red.png");
-            Assert.Contains("uploaded", admin.Post(Module + "htmluploader.ashx?catID=Album&albID=10&CurrentUserId=2&tabid=1&albumID=" + gallery, form));
+            Assert.Contains("uploaded", admin.Post(Module + "htmluploader.ashx?catID=Album&albID=10&CurrentUserId=2&tabid=1&albumID=" + gallery + query, form));
             return Convert.ToInt32(Site.Scalar("SELECT PictureID FROM LanraVexGallery_Items WHERE GalleryID = @g", "@g", gallery));
         }
     }
