@@ -265,7 +265,7 @@ namespace LanraVex.Modules.LanraVexGallery
                 string ObjQualifier = ConnectionManager.GetObjectQualifier();
 
                 string cString = @"SELECT * FROM ( SELECT ROW_NUMBER() OVER ( ORDER BY " + OrderType + @" ) AS RowNumber, " + ObjQualifier + @"PortfolioProModuleMedia.PictureID, " + ObjQualifier + @"PortfolioProModuleMedia.UploaderUserID, FileName, " + ObjQualifier + @"PortfolioProModuleMedia.GalleryID, " + ObjQualifier + @"PortfolioProMediaLocalized.Title, " + ObjQualifier + @"PortfolioProMediaLocalized.Subtitle, Description, ThumbUrl, MediaType, ShortEmbedUrl, ViewerThumb, Info, StartupImage, HiResVersion,
-						JournalId, MediaLink
+						JournalId, MediaLink, DisplayName
 						FROM " + ObjQualifier + @"PortfolioProModuleMedia INNER JOIN
 							" + ObjQualifier + @"PortfolioProMediaLocalized ON " + ObjQualifier + @"PortfolioProModuleMedia.PictureID = " + ObjQualifier + @"PortfolioProMediaLocalized.PictureID
 							WHERE " + ObjQualifier + @"PortfolioProMediaLocalized.Locale = @Locale and GalleryID = @GalleryID ) AS Paging WHERE RowNumber BETWEEN @StartRowNumber AND @EndRowNumber";
@@ -422,7 +422,7 @@ namespace LanraVex.Modules.LanraVexGallery
 							  and CategoryID > @CategoryID AND " + ObjQualifier + @"PortfolioProMediaLocalized.Title LIKE '%_%' ORDER BY " + OrderType + @"
 							  SELECT * FROM ( SELECT ROW_NUMBER() OVER ( ORDER BY " + OrderType + @" ) AS RowNumber, " + ObjQualifier + @"PortfolioProModuleMedia.PictureID, " + ObjQualifier + @"PortfolioProModuleMedia.UploaderUserID, FileName,
 							  " + ObjQualifier + @"PortfolioProModuleMedia.GalleryID, " + ObjQualifier + @"PortfolioProMediaLocalized.Title, Description, ThumbUrl, MediaType, ShortEmbedUrl, ViewerThumb, Info, StartupImage, HiResVersion,
-						      JournalId, MediaLink
+						      JournalId, MediaLink, DisplayName
 							  FROM " + ObjQualifier + @"PortfolioProModuleMedia INNER JOIN
 							  " + ObjQualifier + @"PortfolioProMediaLocalized ON " + ObjQualifier + @"PortfolioProModuleMedia.PictureID = " + ObjQualifier + @"PortfolioProMediaLocalized.PictureID
 							  WHERE " + ObjQualifier + @"PortfolioProMediaLocalized.Locale = @Locale and " + ObjQualifier + @"PortfolioProModuleMedia.CategoryID > @CategoryID ) AS Paging WHERE RowNumber 
@@ -435,7 +435,7 @@ namespace LanraVex.Modules.LanraVexGallery
 							  " + ObjQualifier + @"PortfolioProMediaLocalized ON " + ObjQualifier + @"PortfolioProModuleMedia.PictureID = " + ObjQualifier + @"PortfolioProMediaLocalized.PictureID WHERE ModuleID = @ModuleID 
 							  AND Locale = @Locale AND " + ObjQualifier + @"PortfolioProModulePagesCategory.ParentCategory = @CategoryID AND " + ObjQualifier + @"PortfolioProMediaLocalized.Title LIKE '%_%' ORDER BY " + OrderType + @"
 							  SELECT * FROM ( SELECT ROW_NUMBER() OVER ( ORDER BY " + OrderType + @" ) AS RowNumber, " + ObjQualifier + @"PortfolioProModulePagesCategory.ParentCategory, " + ObjQualifier + @"PortfolioProModuleMedia.PictureID, " + ObjQualifier + @"PortfolioProModuleMedia.UploaderUserID, FileName,
-							  " + ObjQualifier + @"PortfolioProModuleMedia.GalleryID, " + ObjQualifier + @"PortfolioProMediaLocalized.Title, Description, ThumbUrl, MediaType, ShortEmbedUrl, ViewerThumb, Info, StartupImage, HiResVersion, JournalId, MediaLink
+							  " + ObjQualifier + @"PortfolioProModuleMedia.GalleryID, " + ObjQualifier + @"PortfolioProMediaLocalized.Title, Description, ThumbUrl, MediaType, ShortEmbedUrl, ViewerThumb, Info, StartupImage, HiResVersion, JournalId, MediaLink, DisplayName
 							  FROM " + ObjQualifier + @"PortfolioProModulePagesCategory INNER JOIN
 							  " + ObjQualifier + @"PortfolioProModuleMedia ON " + ObjQualifier + @"PortfolioProModulePagesCategory.CategoryID = " + ObjQualifier + @"PortfolioProModuleMedia.CategoryID INNER JOIN
 							  " + ObjQualifier + @"PortfolioProMediaLocalized ON " + ObjQualifier + @"PortfolioProModuleMedia.PictureID = " + ObjQualifier + @"PortfolioProMediaLocalized.PictureID

@@ -1,0 +1,140 @@
+using System;
+using System.IO;
+using System.Net.Http;
+using System.Runtime.CompilerServices;
+using Xunit;
+
+namespace LanraVexGallery.Tests
+{
+    /// <summary>The module's view (V1-V4): DNN's page /Default.aspx?tabid=N, which loads each module of the tab through its view control.</summary>
+    public class ViewPageTests
+    {
+        const string M = "/DesktopModules/LanraVexGallery/";
+
+        [Fact] // V1: module 10 (Gravity settings) and module 20 (a tag cloud of module 10) on the Home tab
+        public void HomePageShowsTheUploadsTheirTagsAndJQuery()
+        {
+            var admin = Site.As("admin");
+            int category, gallery = NewGallery(admin, "View", out category);
+            string title = "Sunset " + Guid.NewGuid().ToString("N"), tag = "t" + Guid.NewGuid().ToString("N");
+            Upload(admin, gallery, title, tag);
+            int tagId = Convert.ToInt32(Site.Scalar("SELECT TagId FROM Tag WHERE Name = @n", "@n", tag));
+
+            string page = admin.Get("/Default.aspx?tabid=1");
+            Assert.Contains("alt=\"" + title + "\" />", page);
+            Assert.Contains("<a class=\"gg_tag \" href=\"/Default.aspx?tabid=1&mid=10&tagid=" + tagId + "\">" + tag + " (1)</a>", page);
+            Assert.Contains("<script id=\"pellelixJQuery\" src=\"/DesktopModules/LanraVexGallery/js/jquery-1.10.1.js\"", page);
+            Assert.Contains("jQuery", admin.Get(M + "js/jquery-1.10.1.js"));
+        }
+
+        // The PortfolioPro and carousel settings have no writer in the module (their settings pages are not in the source;
+        // PortfolioProDataDB.SaveSettings only updates a row): the test writes the row as SaveSettings would, on a module of
+        // its own placed on a tab of its own, as DNN's page admin would. A module of its own for each display: nothing
+        // clears the cached PortfolioPro settings of a module, so one module can't be switched between them.
+        [Fact] // V2
+        public void PortfolioProSettingsShowTheGalleryAsAPortfolioGrid()
+        {
+            var admin = Site.As("admin");
+            int category, gallery = NewGallery(admin, "Portfolio", out category);
+            string title = "Harbour " + Guid.NewGuid().ToString("N");
+            Upload(admin, gallery, title, "");
+            int tab, module = NewModule("Portfolio", out tab);
+            Site.Scalar("INSERT INTO PortfolioProSettings (PortalID, ModuleID, CategoryID, GalleryID, ThumbWidth, ThumbHeight, ShowTitle, ShowDescription, ItemsPerPage, "
+                + "DisplayNestedGalleries, DisplayAllNestedGalleries, NestedAnimationType, CaptionAnimationType, GridAdjustment, ItemsGapVertical, ItemsGapHorizontal, "
+                + "ImagesDisplayType, DisplayTypeSpeed, LightboxType, ShowImageCounter, ShowTitleInLightbox, NestedNavigationType, ShowSubtitle, TemplateName, GridClass, "
+                + "LiClass, InlinePosition, CssTheme, MediaSorting, MediaSortingAscType, ImportedModule, ShowGalleryMediaCounter, PortalSharing, JpegQuality, ShowAllButton, "
+                + "ShowDescriptionInLightbox, MediaUrlTarget, AllButtonPosition, WebpImageQuality, EnableWebpImages) VALUES (0, @m, @c, @g, 200, 150, 1, 1, 12, 0, 0, 0, 0, 0, "
+                + "10, 10, 0, 300, 0, 0, 1, 0, 0, 'Default', 'eppp-portfolio-overlay-grid-div', '', 0, 'Default', 'DateUploaded', 'ASC', 0, 0, NULL, 90, 1, 0, '_self', 0, 80, 0)",
+                "@m", module, "@c", category, "@g", gallery);
+
+            string page = admin.Get("/Default.aspx?tabid=" + tab);
+            Assert.Contains("<div id=\"eppp-portfolio-data-grid-div-" + module + "\" class=\"eppp-portfolio-overlay-grid-div\">", page);
+            Assert.Contains("<div class=\"eppp-portfolio-caption-title\">" + title + "</div>", page);
+        }
+
+        [Fact] // V3
+        public void CarouselSettingsShowTheItemsInTheCarouselTemplate()
+        {
+            var admin = Site.As("admin");
+            int category, gallery = NewGallery(admin, "Carousel", out category);
+            string title = "Pier " + Guid.NewGuid().ToString("N");
+            Upload(admin, gallery, title, "");
+            int tab, module = NewModule("Carousel", out tab);
+            // CarouselGalleryDataDB.SaveSettings' procedure, with the values its settings page would give, and the gallery as SaveModuleGallery adds it.
+            Site.Scalar("INSERT INTO LanraVexGallery_CarouselGalleryModuleGallery (ModuleID, GalleryID) VALUES (@m, @g)", "@m", module, "@g", gallery);
+            Site.Scalar("EXEC LanraVexGallery_CarouselGallerySettingUpdate @PortalID = 0, @ModuleID = @m, @ThemeName = 'Default', @ThemeFolder = 'Default', "
+                + "@ThemeCssFile = '', @ThemeCssStlyeClass = '', @ItemTemplate = 'Carousel.html', @ThumbnailHeight = 150, @ThumbnailWidth = 200, @DisplayAllGalleries = 0, "
+                + "@ItemsSorting = 0, @ItemsSortingDirection = 0, @LightboxType = 0, @IsPaginationEnabled = 0, @PaginationType = 0, @IsNavigationEnabled = 1, @Autoplay = 0, "
+                + "@AutoplayDelay = 3000, @DisplayTitle = 1, @DisplayDescription = 0, @TransitionSpeed = 300, @ResiznigMethod = 0, @UID = 0, @UseCache = 0, @SlidesPerView = 3, "
+                + "@SpaceBetweenSlides = 10, @AutoSlidesPerView = 0, @ItemTitleLimit = 0, @ItemDescriptionLimit = 0, @SlidesPerColumn = 1, @DisplaySubtitle = 0, "
+                + "@ItemSubtitleLimit = 0, @EnableWebpImages = 0, @WebpImageQuality = 80", "@m", module);
+
+            string page = admin.Get("/Default.aspx?tabid=" + tab);
+            Assert.Contains("<div class=\"carousel_item_title\">" + title + "</div>", page);
+        }
+
+        [Fact] // V4
+        public void CopyMediaCopiesAnUploadIntoAnotherGallery()
+        {
+            var admin = Site.As("admin");
+            int category, gallery = NewGallery(admin, "From", out category);
+            int otherCategory, other = NewGallery(admin, "To", out otherCategory);
+            string title = "Lighthouse " + Guid.NewGuid().ToString("N");
+            int picture = Upload(admin, gallery, title, "");
+
+            Assert.Contains("CopyMedia(" + picture + ", " + other + ", " + otherCategory + ") returned.",
+                Site.As("host").Get("/Host/Jobs.ashx?job=copy&moduleId=10&pictureId=" + picture + "&galleryId=" + other + "&categoryId=" + otherCategory));
+            int copy = Convert.ToInt32(Site.Scalar("SELECT MAX(PictureID) FROM LanraVexGallery_Items WHERE GalleryID = @g AND Title = @t", "@g", other, "@t", title));
+            string file = (string)Site.Scalar("SELECT FileName FROM LanraVexGallery_Items WHERE PictureID = @p", "@p", copy);
+            Assert.StartsWith("/Portals/0/Gallery/" + otherCategory + "/" + other + "/", file);
+            Assert.True(File.Exists(SitePath(file.TrimStart('/'))));
+            Assert.Contains("<img src=\"/Portals/0/cached/" + copy + "/_WX/", admin.Get("/Default.aspx?tabid=1"));
+            Assert.Contains("<img src=\\\"/Portals/0/cached/" + copy + "/_WX/", admin.Get(M + "Services/loadmediahtmldata.ashx?ModuleId=10&TabId=1&MediaFolderId=0"));
+        }
+
+        static int NewGallery(HttpClient admin, string title, out int category)
+        {
+            string name = title + " " + Guid.NewGuid().ToString("N");
+            admin.Get(M + "Services/EditMediaData.ashx?command=CreateCategory&moduleId=10&title=" + Uri.EscapeDataString(name) + "&description=d");
+            category = Convert.ToInt32(Site.Scalar("SELECT MAX(CategoryID) FROM LanraVex_Gallery_Categories WHERE CategoryName = @n", "@n", name));
+            admin.Get(M + "Services/EditMediaData.ashx?command=CreateGallery&moduleId=10&categoryId=" + category + "&title=" + Uri.EscapeDataString(name) + "&description=d");
+            return Convert.ToInt32(Site.Scalar("SELECT MAX(GalleryID) FROM LanraVexGallery_Gallery WHERE GalleryName = @n", "@n", name));
+        }
+
+        // An image uploaded through htmluploader, then titled and tagged through SaveMediaData.
+        static int Upload(HttpClient admin, int gallery, string title, string tags)
+        {
+            var form = new MultipartFormDataContent();
+            using (var bitmap = new System.Drawing.Bitmap(40, 30))
+            using (var jpeg = new MemoryStream())
+            {
+                bitmap.Save(jpeg, System.Drawing.Imaging.ImageFormat.Jpeg);
+                form.Add(new ByteArrayContent(jpeg.ToArray()), "file", "photo.jpg");
+            }
+            Assert.Contains("The file has been uploaded.", admin.Post(M + "htmluploader.ashx?catID=Album&albID=10&albumID=" + gallery + "&CurrentUserId=2&tabid=1", form));
+            int picture = Convert.ToInt32(Site.Scalar("SELECT MAX(PictureID) FROM LanraVexGallery_Items WHERE GalleryID = @g", "@g", gallery));
+            Assert.Contains("The media item was saved.", admin.Post(M + "Services/EditMediaData.ashx", "command", "SaveMediaData", "moduleId", "10",
+                "mediaId", picture.ToString(), "title", title, "description", "d", "tags", tags));
+            return picture;
+        }
+
+        // A module of the gallery on a tab of its own.
+        static int NewModule(string title, out int tab)
+        {
+            tab = Convert.ToInt32(Site.Scalar("INSERT INTO Tabs (TabOrder, PortalID, TabName, IsVisible, Level, Title, TabPath) VALUES (2, 0, @t, 1, 0, @t, @p); "
+                + "SELECT CAST(SCOPE_IDENTITY() AS INT)", "@t", title, "@p", "//" + title));
+            int module = Convert.ToInt32(Site.Scalar("INSERT INTO Modules (ModuleDefID, DesktopModuleID, TabID, ModuleTitle, FriendlyName, InheritViewPermissions, PortalID) "
+                + "VALUES (1, 1, @tab, @t, 'LanraVexGallery', 1, 0); SELECT CAST(SCOPE_IDENTITY() AS INT)", "@tab", tab, "@t", title));
+            Site.Scalar("INSERT INTO TabModules (TabID, ModuleID, ModuleDefID, PaneName, ModuleOrder, ModuleTitle) VALUES (@tab, @m, 1, 'ContentPane', 1, @t)",
+                "@tab", tab, "@m", module, "@t", title);
+            return module;
+        }
+
+        static string SitePath(string path, [CallerFilePath] string thisFile = "")
+        {
+            string site = Environment.GetEnvironmentVariable("LVG_HOST_SITE")
+                ?? Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(thisFile)), "host", "site");
+            return Path.Combine(site, path);
+        }
+    }
+}
