@@ -149,6 +149,8 @@ namespace LanraVex.Modules.LanraVexGallery
                     "MI.Visits, " +
                     "MI.CloudsySignature, " +
                     "MI.RecordDate, " +
+                    "MI.ImageUrl, " +
+                    "MI.MediaSource, " +
                     "MI.GalleryID " +
                     "FROM " + objectQualifier + "LanraVex_Gallery_MediaItems MI" +
                     " LEFT OUTER JOIN " + objectQualifier + "LanraVex_Gallery_MediaItemsLocalized TL" +
@@ -325,6 +327,10 @@ namespace LanraVex.Modules.LanraVexGallery
                     objectQualifier + "LanraVex_Gallery_MediaItems.sortindex, "+
                     objectQualifier + "LanraVex_Gallery_MediaItems.xFile as xFile, "+
                     objectQualifier + "LanraVex_Gallery_MediaItems.Visits, "+
+                    objectQualifier + "LanraVex_Gallery_MediaItems.SubDir, "+
+                    objectQualifier + "LanraVex_Gallery_MediaItems.Thumb, "+
+                    objectQualifier + "LanraVex_Gallery_MediaItems.ThumbSm, "+
+                    objectQualifier + "LanraVex_Gallery_MediaItems.Caption, "+
                     
                     objectQualifier + "LanraVex_Gallery_MediaItems.ID, "+
                     objectQualifier + "LanraVex_Gallery_MediaItems.CloudsySignature, "+

@@ -351,6 +351,14 @@ namespace LanraVex.Modules.LanraVexGallery
                                                                     "" + Qualifier + "LanraVexGalleryPictures.UnpublishDate, " +
 
                                                                     "" + Qualifier + "LanraVexGalleryPictures.PictureType, " +
+                                                                    "" + Qualifier + "LanraVexGalleryPictures.ID, " +
+                                                                    "" + Qualifier + "LanraVexGalleryPictures.MediaType, " +
+                                                                    "" + Qualifier + "LanraVexGalleryPictures.SubDir, " +
+                                                                    "" + Qualifier + "LanraVexGalleryPictures.Thumb, " +
+                                                                    "" + Qualifier + "LanraVexGalleryPictures.ThumbSm, " +
+                                                                    "" + Qualifier + "LanraVexGalleryPictures.Caption, " +
+                                                                    "" + Qualifier + "LanraVexGalleryPictures.GalleryTitle, " +
+                                                                    "" + Qualifier + "LanraVexGalleryPictures.GalleryDescription, " +
 
                                                                     " CASE WHEN EXISTS" +
                                                                     "(SELECT TOP 1 " + Qualifier + "LanraVexGalleryThumbnails.ThumbnailImage FROM " + Qualifier + "LanraVexGalleryThumbnails " +

@@ -1,7 +1,12 @@
 using System;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
+using System.Net.Http;
 using System.Runtime.CompilerServices;
 using System.Xml.Linq;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace LanraVexGallery.Tests
@@ -30,55 +35,71 @@ namespace LanraVexGallery.Tests
             + "<TooltipTheme>a</TooltipTheme><ShowToolTips>False</ShowToolTips><UseFlowPlayer>False</UseFlowPlayer>";
 
         [Fact] // H1
-        public void ChameleonDataWritesTheScriptOfTheConfiguredGallery()
+        public void ChameleonDataWritesEachGalleryWithItsItemsAsScript()
         {
             var admin = Site.As("admin");
-            int gallery = NewGallery(admin, "Chameleon");
-            WriteSiteFile("RawGalleries/10/config.config", "<settings><GalleryID>" + gallery + "</GalleryID><DisplayGalleries>False</DisplayGalleries>"
-                + "<rndom>False</rndom><msort>Sortindex</msort><msorttype>ASC</msorttype><VideoPlayPlace>gallery</VideoPlayPlace>"
-                + "<ShowAllNGaleleries>False</ShowAllNGaleleries></settings>");
-            string reply = admin.Get(M + "ChameleonData.ashx?itemid=10&userparams=neutral&hiddenportalid=0&hiddenculture=en-US&hiddentabid=1");
-            Assert.Equal("var FG1 = {\"GalleryArray\": {\"CollectionArray\":[]}}", reply.Trim());
+            string[] names;
+            int[] galleries = Galleries(admin, "Chameleon", out names, 2, 3);
+            // The single gallery's title is its localization row, which no handler of the module writes.
+            Site.Scalar("INSERT INTO LanraVexGalleryLocalization (GalleryID, LocaleCode, GalleryTitle, GalleryDescription) VALUES (@g, 'neutral', 'Single', 'd')", "@g", galleries[0]);
+            JToken single = Chameleon(admin, "<GalleryID>" + galleries[0] + "</GalleryID><DisplayGalleries>False</DisplayGalleries><msort>Sortindex</msort>")["CollectionArray"].Single();
+            Assert.Equal("Single", (string)single["Title"]);
+            AssertItemPaths(galleries[0], single["ImagesCollection"].SelectMany(i => i.Values()));
+
+            JToken nested = Chameleon(admin, "<GalleryID>" + galleries[0] + "</GalleryID><DisplayGalleries>True</DisplayGalleries><msort>GalleryID</msort>"
+                + "<NGGalleriesToShow>|" + galleries[0] + "|" + galleries[1] + "|</NGGalleriesToShow>")["CollectionArray"];
+            for (int g = 0; g < 2; g++)
+            {
+                Assert.Equal(names[g], (string)nested[g]["Title"]);
+                AssertItemPaths(galleries[g], nested[g]["ImagesCollection"].SelectMany(i => i.Values()));
+            }
         }
 
         [Fact] // H8
-        public void PortfolioListsTheConfiguredGalleryAsXml()
+        public void PortfolioListsTheCategorysGalleriesWithTheirItems()
         {
-            int gallery;
-            XDocument reply = Portfolio("trsPortfolio", out gallery);
-            Assert.Equal("trsPortfolio", reply.Root.Name.LocalName);
-            Assert.Equal(gallery.ToString(), (string)reply.Root.Element("category").Element("gallery").Attribute("id"));
-            Assert.NotNull(reply.Root.Element("gallery"));
+            string[] names;
+            int[] galleries;
+            XDocument reply = Portfolio("trsPortfolio", "<DisplayNestedGalleries>True</DisplayNestedGalleries><NGShowAllGalleries>True</NGShowAllGalleries>", out galleries, out names);
+            for (int g = 0; g < 2; g++)
+            {
+                Assert.Equal(names[g], (string)reply.Root.Element("category").Elements("gallery").Single(e => (string)e.Attribute("id") == galleries[g].ToString()).Attribute("title"));
+                AssertItemPaths(galleries[g], reply.Root.Element("gallery").Elements("item").Where(e => (string)e.Element("category") == galleries[g].ToString()).Select(e => (string)e.Element("fullImagePath")));
+            }
         }
 
         [Fact] // H9
-        public void PortfolioFancyListsTheConfiguredGalleryAsXml()
+        public void PortfolioFancyListsTheConfiguredGalleryWithItsItems()
         {
-            int gallery;
-            XDocument reply = Portfolio("portfolioFancy", out gallery);
-            Assert.Equal(gallery.ToString(), (string)reply.Root.Element("category").Element("gallery").Attribute("id"));
+            string[] names;
+            int[] galleries;
+            XDocument reply = Portfolio("portfolioFancy", "<DisplayNestedGalleries>False</DisplayNestedGalleries><NGShowAllGalleries>False</NGShowAllGalleries>", out galleries, out names);
+            Assert.Equal(names[0], (string)reply.Root.Element("category").Element("gallery").Attribute("title"));
+            AssertItemPaths(galleries[0], reply.Root.Element("gallery").Elements("item").Select(e => (string)e.Element("fullImagePath")));
+        }
+
+        [Fact] // H34, H38
+        public void MissingIdsAreAnsweredWithTheHandlersOwnMessage()
+        {
+            var admin = Site.As("admin");
+            Assert.StartsWith("<script>alert('Gallery settings are missing: no module id was given.');", admin.Get(M + "Services/loadmediahtmldata.ashx?TabId=1&MediaFolderId=0"));
+            Assert.Equal("no picture id", admin.Get(M + "Services/PortfolioProLoadFullPageMedia.ashx?mid=10&isajax=1"));
+            Assert.Equal("no module id", admin.Get(M + "Services/PortfolioProLoadFullPageMedia.ashx?PictureID=1&isajax=1"));
         }
 
         [Fact] // H34
         public void LoadMediaHtmlDataRendersTheModulesItems()
         {
-            // No handler writes the module reader's tables (uploads write LanraVexGallery_Items): the rows are made here.
-            string name = "Shore " + Guid.NewGuid().ToString("N");
-            int gallery = NewGallery(Site.As("admin"), name);
-            int[] media = new int[2];
-            for (int i = 0; i < 2; i++)
-            {
-                Site.Scalar("INSERT INTO LanraVexGallery_Media (GalleryID, Title, Description, MediaType, FileName, ThumbUrl, UploaderUserID, Position, DateUploaded) "
-                    + "VALUES (@g, @t, '', 'img', '/Portals/0/none.jpg', @u, 2, @i, GETDATE())", "@g", gallery, "@t", name + "-" + i, "@u", "t" + i + ".jpg", "@i", i);
-                media[i] = Convert.ToInt32(Site.Scalar("SELECT MAX(PictureID) FROM LanraVexGallery_Media WHERE Title = @t", "@t", name + "-" + i));
-            }
-            int count = Convert.ToInt32(Site.Scalar("SELECT COUNT(*) FROM LanraVexGallery_Media m JOIN LanraVexGallery_ModuleGalleries mg ON mg.GalleryID = m.GalleryID WHERE mg.ModuleID = 10"));
+            string[] names;
+            int gallery = Galleries(Site.As("admin"), "Shore", out names, 2)[0];
+            int first = Convert.ToInt32(Site.Scalar("SELECT MIN(PictureID) FROM LanraVexGallery_Items WHERE GalleryID = @g", "@g", gallery));
+            int count = Convert.ToInt32(Site.Scalar("SELECT COUNT(*) FROM LanraVexGallery_Items m JOIN LanraVexGallery_ModuleGalleries mg ON mg.GalleryID = m.GalleryID WHERE mg.ModuleID = 10"));
 
             string reply = Site.As("admin").Get(M + "Services/loadmediahtmldata.ashx?ModuleId=10&TabId=1&MediaFolderId=0");
             Assert.StartsWith("<HtmlData MaxPages= 'Pages' LoadedItems='Items'>", reply);
             for (int i = 0; i < 2; i++)
             {
-                Assert.Contains("<img src=\\\"/Portals/0/cached/" + media[i] + "/_WX/t" + i + ".jpg\\\" alt=\\\"" + name + "-" + i + "\\\" />", reply);
+                Assert.Contains("<img src=\\\"/Portals/0/cached/" + (first + i) + "/_WX/thumb_photo" + i, reply);
             }
             Assert.Contains("<Pages>1<", reply);
             Assert.Contains("<Items>" + count + "<", reply);
@@ -96,25 +117,89 @@ namespace LanraVexGallery.Tests
         [Fact] // H38
         public void PortfolioProFullPageShowsTheRequestedPicture()
         {
-            // No handler of the module writes the portfolio media tables: the row is made here.
-            Site.Scalar("INSERT INTO PortfolioProModuleMedia (UploaderUserID, FileName, ThumbUrl, MediaType, Description) VALUES (2, '/Portals/0/full.jpg', '/Portals/0/t.jpg', 'I', 'A wide view')");
-            int picture = Convert.ToInt32(Site.Scalar("SELECT MAX(PictureID) FROM PortfolioProModuleMedia"));
-            Site.Scalar("UPDATE PortfolioProModuleMedia SET Title = 'Harbour' WHERE PictureID = @p", "@p", picture);
-            Site.Scalar("INSERT INTO PortfolioProMediaLocalized (Locale, PictureID, Title) VALUES ('', @p, 'Harbour')", "@p", picture);
-            string reply = Site.As("admin").Get(M + "Services/PortfolioProLoadFullPageMedia.ashx?PictureID=" + picture + "&mid=10&isajax=1");
-            Assert.Contains("<img style='' src=\"/Portals/0/full.jpg\"", reply);
+            var admin = Site.As("admin");
+            string[] names;
+            int gallery = Galleries(admin, "Harbour", out names, 1)[0];
+            int picture = Convert.ToInt32(Site.Scalar("SELECT PictureID FROM LanraVexGallery_Items WHERE GalleryID = @g", "@g", gallery));
+            admin.Get(M + "Services/EditMediaData.ashx?command=SaveMediaData&moduleId=10&mediaId=" + picture + "&title=Harbour&description=A%20wide%20view");
+            string reply = admin.Get(M + "Services/PortfolioProLoadFullPageMedia.ashx?PictureID=" + picture + "&mid=10&isajax=1");
+            Assert.Contains("<img style='' src=\"/Portals/0/Gallery/", reply);
+            Assert.Contains("/" + gallery + "/photo0.jpg\"", reply);
             Assert.Contains("<h3><a href='#'>Harbour</a></h3><p><a href='#'>A wide view</a></p>", reply);
         }
 
-        // Writes the module settings file {workingDir}{modID}.xml for a new gallery (titled through its localization row,
-        // which no handler of the module writes) and asks the portfolio handler for it.
-        static XDocument Portfolio(string requestType, out int gallery)
+        static XDocument Portfolio(string requestType, string nested, out int[] galleries, out string[] names)
         {
             var admin = Site.As("admin");
-            gallery = NewGallery(admin, requestType);
-            Site.Scalar("INSERT INTO LanraVexGalleryLocalization (GalleryID, LocaleCode, GalleryTitle, GalleryDescription) VALUES (@g, 'en-US', @t, '')", "@g", gallery, "@t", requestType);
-            WriteSiteFile("Portals/0/10.xml", "<settings><GalleryID>" + gallery + "</GalleryID>" + PortfolioSettings + "</settings>");
+            galleries = Galleries(admin, requestType, out names, 2, 3);
+            for (int g = 0; g < 2; g++)
+            {
+                Site.Scalar("INSERT INTO LanraVexGalleryLocalization (GalleryID, LocaleCode, GalleryTitle, GalleryDescription) VALUES (@g, 'en-US', @t, '')", "@g", galleries[g], "@t", names[g]);
+            }
+            WriteSiteFile("Portals/0/10.xml", "<settings><GalleryID>" + galleries[0] + "</GalleryID>" + PortfolioSettings.Replace("<DisplayNestedGalleries>False</DisplayNestedGalleries>", "")
+                .Replace("<NGShowAllGalleries>False</NGShowAllGalleries>", "") + nested + "</settings>");
             return XDocument.Parse(admin.Get(M + "portfolioHandler.ashx?reqType=" + requestType + "&modID=10&portalID=0&workingDir=/Portals/0/&imagesRoot=/Portals/0/Gallery"));
+        }
+
+        // Writes the ChameleonData settings file of module 10 and parses the GalleryArray of the script it answers.
+        static JToken Chameleon(HttpClient admin, string settings)
+        {
+            WriteSiteFile("RawGalleries/10/config.config", "<settings>" + settings + "<rndom>False</rndom><msorttype>ASC</msorttype><VideoPlayPlace>gallery</VideoPlayPlace>"
+                + "<ShowAllNGaleleries>False</ShowAllNGaleleries><LightboxSelection>none</LightboxSelection></settings>");
+            string reply = admin.Get(M + "ChameleonData.ashx?itemid=10&userparams=neutral&hiddenportalid=0&hiddenculture=en-US&hiddentabid=1");
+            Assert.StartsWith("var FG1 = {", reply);
+            return JObject.Parse(reply.Substring("var FG1 = ".Length))["GalleryArray"]; // JSON.NET reads script object literals
+        }
+
+        // The paths of a gallery's uploaded files are those the view lists, one each.
+        static void AssertItemPaths(int gallery, System.Collections.Generic.IEnumerable<JToken> values)
+        {
+            AssertItemPaths(gallery, values.Select(v => v.ToString()));
+        }
+
+        static void AssertItemPaths(int gallery, System.Collections.Generic.IEnumerable<string> listed)
+        {
+            var files = new System.Collections.Generic.List<string>();
+            int count = Convert.ToInt32(Site.Scalar("SELECT COUNT(*) FROM LanraVexGallery_Items WHERE GalleryID = @g", "@g", gallery));
+            for (int i = 0; i < count; i++)
+            {
+                files.Add((string)Site.Scalar("SELECT FileName FROM LanraVexGallery_Items WHERE GalleryID = @g ORDER BY PictureID OFFSET @i ROWS FETCH NEXT 1 ROWS ONLY", "@g", gallery, "@i", i));
+            }
+            Assert.NotEmpty(files);
+            Assert.Equal(files.OrderBy(f => f), listed.Where(files.Contains).Distinct().OrderBy(f => f));
+        }
+
+        // Galleries of one new category of module 10, made by CreateCategory and CreateGallery, with as many images uploaded
+        // through htmluploader as counts says.
+        static int[] Galleries(HttpClient admin, string title, out string[] names, params int[] counts)
+        {
+            string category = title + " " + Guid.NewGuid().ToString("N");
+            admin.Get(M + "Services/EditMediaData.ashx?command=CreateCategory&moduleId=10&title=" + Uri.EscapeDataString(category) + "&description=d");
+            object categoryId = Site.Scalar("SELECT MAX(CategoryID) FROM LanraVex_Gallery_Categories WHERE CategoryName = @n", "@n", category);
+            names = counts.Select((c, g) => category + " " + g).ToArray();
+            int[] galleries = new int[counts.Length];
+            for (int g = 0; g < counts.Length; g++)
+            {
+                admin.Get(M + "Services/EditMediaData.ashx?command=CreateGallery&moduleId=10&categoryId=" + categoryId + "&title=" + Uri.EscapeDataString(names[g]) + "&description=d");
+                galleries[g] = Convert.ToInt32(Site.Scalar("SELECT MAX(GalleryID) FROM LanraVexGallery_Gallery WHERE GalleryName = @n", "@n", names[g]));
+                for (int i = 0; i < counts[g]; i++)
+                {
+                    var form = new MultipartFormDataContent();
+                    form.Add(new ByteArrayContent(Jpeg()), "file", "photo" + i + ".jpg");
+                    Assert.Equal("The file has been uploaded.", admin.Post(M + "htmluploader.ashx?catID=Album&albID=10&albumID=" + galleries[g] + "&CurrentUserId=2&tabid=1", form));
+                }
+            }
+            return galleries;
+        }
+
+        static byte[] Jpeg()
+        {
+            using (var bitmap = new Bitmap(16, 16))
+            using (var stream = new MemoryStream())
+            {
+                bitmap.Save(stream, ImageFormat.Jpeg);
+                return stream.ToArray();
+            }
         }
 
         static int NewGallery(System.Net.Http.HttpClient admin, string title)
