@@ -161,6 +161,7 @@ namespace LanraVex.Modules.LanraVexGallery
                    m.CreatedByDate, 
                    m.UpdatedByUserID, 
                    m.UpdatedByDate,
+                   m.PictureID, m.UploaderUserID, m.FileName, m.ThumbUrl, m.ShortEmbedUrl, m.ViewerThumb, m.Info, m.StartupImage, m.HiResVersion, m.JournalId, m.RatingCount, m.RatingValue, m.NumberOfLikes, m.DateUploaded,
 				   g.Title AS 'GalleryTitle',
 
 				   (SELECT COUNT(*) AS Expr1 FROM " + dbOwner + @"LanraVexGallery_Media_Rates WHERE " + ((!isAdmin) ? "Active = 1 AND" : "") + @" (MediaID = m.ID)) AS NumberOfRates, 
@@ -170,9 +171,9 @@ namespace LanraVex.Modules.LanraVexGallery
                    (SELECT NotificationViewed FROM " + dbOwner + @"LanraVexGallery_News WHERE (UserID = @UserID) AND (MediaID = m.ID)) AS NotificationViewed,
 
 				   (SELECT TOP 1 Rate FROM " + dbOwner + @"LanraVexGallery_Media_Rates WHERE (" + (!isAdmin ? "Active = 1 AND" : "") + @" MediaID = m.ID) AND (UserID = @UserID)) AS RateValue,
-				   (SELECT TOP 1 DATEDIFF(s, '19700101', ISNULL(CreatedByDate,0))*1000 FROM " + dbOwner + @"LanraVexGallery_Media_Comments WHERE " + (!isAdmin ? "Active = 1 AND" : "") + @" (MediaID = m.ID) order by ID desc) AS CommentLastDate,
-				   (SELECT TOP 1 DATEDIFF(s, '19700101', ISNULL(CreatedByDate,0))*1000 FROM " + dbOwner + @"LanraVexGallery_Media_Favorites WHERE (MediaID = m.ID)  AND (UserID = @UserID) order by ID desc) AS FavoriteLastDate,
-				   (SELECT TOP 1 DATEDIFF(s, '19700101', ISNULL(CreatedByDate,0))*1000 FROM " + dbOwner + @"LanraVexGallery_Media_Views WHERE (MediaID = m.ID) AND (UserID = @UserID) order by ID desc) AS ViewLastDate,
+				   (SELECT TOP 1 DATEDIFF_BIG(s, '19700101', ISNULL(CreatedByDate,0))*1000 FROM " + dbOwner + @"LanraVexGallery_Media_Comments WHERE " + (!isAdmin ? "Active = 1 AND" : "") + @" (MediaID = m.ID) order by ID desc) AS CommentLastDate,
+				   (SELECT TOP 1 DATEDIFF_BIG(s, '19700101', ISNULL(CreatedByDate,0))*1000 FROM " + dbOwner + @"LanraVexGallery_Media_Favorites WHERE (MediaID = m.ID)  AND (UserID = @UserID) order by ID desc) AS FavoriteLastDate,
+				   (SELECT TOP 1 DATEDIFF_BIG(s, '19700101', ISNULL(CreatedByDate,0))*1000 FROM " + dbOwner + @"LanraVexGallery_Media_Views WHERE (MediaID = m.ID) AND (UserID = @UserID) order by ID desc) AS ViewLastDate,
 
 				   ISNULL((SELECT TOP 1 Rate FROM " + dbOwner + @"LanraVexGallery_Media_Rates WHERE (" + (!isAdmin ? "Active = 1 AND" : "") + " MediaID = m.ID) AND (UserID = @UserID)),-1) * DATEDIFF(s, '19700101', ISNULL((SELECT TOP 1 CreatedByDate FROM " + dbOwner + @"LanraVexGallery_Media_Rates WHERE (" + (!isAdmin ? "Active = 1 AND" : "") + @" MediaID = m.ID) AND (UserID = @UserID)),0)) AS RateLastDate,
 
@@ -240,6 +241,7 @@ FROM               " + dbOwner + @"LanraVexGallery_Media AS m
                    LEFT OUTER JOIN " + dbOwner + @"LanraVexGallery_Media_Thumbnails AS p ON m.ID = p.MediaID AND p.LocalResourceFile = @localCode
 				   WHERE    m.GalleryID = @GalleryID " + mediaCondition + @"
                    GROUP BY m.ID, m.Title, m.Description, m.MediaType, m.URL, m.Source, m.GalleryID, m.Position, m.Active, m.[Views], m.NewsExpiryDate, m.CreatedByUserID, m.CreatedByDNNUserID, m.CreatedByDate, 
+                   m.PictureID, m.UploaderUserID, m.FileName, m.ThumbUrl, m.ShortEmbedUrl, m.ViewerThumb, m.Info, m.StartupImage, m.HiResVersion, m.JournalId, m.RatingCount, m.RatingValue, m.NumberOfLikes, m.DateUploaded,
                    m.UpdatedByUserID, m.UpdatedByDate, g.Title, thumb.ID, thumb.ListItemThumbnail, purl.ID, purl.ListItemThumbnail, small.ID, small.ListItemThumbnail, medium.ID, medium.ListItemThumbnail, large.ID, large.ListItemThumbnail, original.ID, original.ListItemThumbnail, 
                    thumb.Width, thumb.Height, purl.Width,  purl.Height, small.Width, small.Height, medium.Width, medium.Height, large.Width, large.Height, original.Width, original.Height, 
                    

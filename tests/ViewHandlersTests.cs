@@ -106,6 +106,20 @@ namespace LanraVexGallery.Tests
             Assert.Contains("<noitems>true", Site.As("admin").Get(M + "Services/loadmediahtmldata.ashx?ModuleId=999&TabId=1&MediaFolderId=0"));
         }
 
+        [Fact] // H34 for one gallery, one of whose items has a comment
+        public void LoadMediaHtmlDataForOneGalleryListsItsUploadsOnly()
+        {
+            var admin = Site.As("admin");
+            string[] names;
+            int[] galleries = Galleries(admin, "Pier", out names, 2, 1);
+            int[] firsts = galleries.Select(g => Convert.ToInt32(Site.Scalar("SELECT MIN(PictureID) FROM LanraVexGallery_Items WHERE GalleryID = @g", "@g", g))).ToArray();
+            admin.Post(M + "Services/SocialMediaBox.ashx?tid=10&loc=en-US", "hh", "#ac", "p", firsts[0].ToString(), "nc", "Hi");
+            string reply = admin.Get(M + "Services/loadmediahtmldata.ashx?ModuleId=10&TabId=1&MediaFolderId=0&galleryid=" + galleries[0]);
+            Assert.Contains("<Items>2<", reply);
+            Assert.Contains("/cached/" + firsts[0] + "/_WX/thumb_photo0", reply);
+            Assert.DoesNotContain("/cached/" + firsts[1] + "/_WX/", reply);
+        }
+
         [Fact] // H35, H36: their request keys come from the hidden string table, so each stops at its first key.
         public void SitemapAndTagListStopAtTheirHiddenRequestKeys()
         {
