@@ -44,14 +44,14 @@ namespace LanraVexGallery.Tests
             Site.Scalar("INSERT INTO LanraVexGalleryLocalization (GalleryID, LocaleCode, GalleryTitle, GalleryDescription) VALUES (@g, 'neutral', 'Single', 'd')", "@g", galleries[0]);
             JToken single = Chameleon(admin, "<GalleryID>" + galleries[0] + "</GalleryID><DisplayGalleries>False</DisplayGalleries><msort>Sortindex</msort>")["CollectionArray"].Single();
             Assert.Equal("Single", (string)single["Title"]);
-            AssertItemPaths(galleries[0], single["ImagesCollection"].SelectMany(i => i.Values()));
+            AssertItemPaths(galleries[0], single["ImagesCollection"].Select(i => i["URL"]));
 
             JToken nested = Chameleon(admin, "<GalleryID>" + galleries[0] + "</GalleryID><DisplayGalleries>True</DisplayGalleries><msort>GalleryID</msort>"
                 + "<NGGalleriesToShow>|" + galleries[0] + "|" + galleries[1] + "|</NGGalleriesToShow>")["CollectionArray"];
             for (int g = 0; g < 2; g++)
             {
                 Assert.Equal(names[g], (string)nested[g]["Title"]);
-                AssertItemPaths(galleries[g], nested[g]["ImagesCollection"].SelectMany(i => i.Values()));
+                AssertItemPaths(galleries[g], nested[g]["ImagesCollection"].Select(i => i["URL"]));
             }
         }
 
@@ -159,7 +159,7 @@ namespace LanraVexGallery.Tests
         static JToken Chameleon(HttpClient admin, string settings)
         {
             WriteSiteFile("RawGalleries/10/config.config", "<settings>" + settings + "<rndom>False</rndom><msorttype>ASC</msorttype><VideoPlayPlace>gallery</VideoPlayPlace>"
-                + "<ShowAllNGaleleries>False</ShowAllNGaleleries><LightboxSelection>none</LightboxSelection></settings>");
+                + "<ShowAllNGaleleries>False</ShowAllNGaleleries></settings>");
             string reply = admin.Get(M + "ChameleonData.ashx?itemid=10&userparams=neutral&hiddenportalid=0&hiddenculture=en-US&hiddentabid=1");
             Assert.StartsWith("var FG1 = {", reply);
             return JObject.Parse(reply.Substring("var FG1 = ".Length))["GalleryArray"]; // JSON.NET reads script object literals

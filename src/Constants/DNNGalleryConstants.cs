@@ -16,8 +16,8 @@ namespace LanraVex.Modules.LanraVexGallery
 
         // Culture value meaning "no particular language".
         public const string CultureCodeNeutral = "neutral";
-        // MediaType of an image row (the chameleon rows use i, e, v, a).
-        public const string MediaTypeImage = "i";
+        // MediaType of an image row (the views give the type in lower case).
+        public const string MediaTypeImage = "image";
         // Prefix of embedded players, rewritten to the page's own scheme.
         public const string ExternalTubeHTTPS = "https://";
         public const string ApplicationJs = "application/javascript";
