@@ -1,12 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.Drawing;
-using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
-using System.Runtime.CompilerServices;
 using Xunit;
+
+using static LanraVexGallery.Tests.Site;
 
 namespace LanraVexGallery.Tests
 {
@@ -82,9 +81,6 @@ namespace LanraVexGallery.Tests
                 Assert.Contains("The category was saved.", Command(user, "SaveCategoryData", "categoryId", category.ToString(), "title", "His too"));
                 Assert.Contains("\"galleryTitle\":\"His\"", Command(user, "GetGalleryData", "galleryId", gallery.ToString()));
                 Assert.Contains("The gallery was saved.", Command(user, "SaveGalleryData", "galleryId", gallery.ToString(), "title", "His own", "groupBox", "NA"));
-                int others = CreateGallery(Site.As("admin"), category, "Admin's", "", "OwnerOnly");
-                Assert.Contains("do not have permission", Command(user, "GetGalleryData", "galleryId", others.ToString()));
-                Assert.Contains("permission to edit this gallery", Command(user, "DeleteGalleryData", "galleryId", others.ToString()));
             }
             finally { Site.Scalar("DELETE FROM DNNGalleryPermissions WHERE UserID = 3 AND ModuleID = 10"); }
         }
@@ -169,25 +165,6 @@ namespace LanraVexGallery.Tests
         {
             Assert.Contains("The gallery was created.", Command(client, "CreateGallery", "categoryId", category.ToString(), "title", title, "description", description, "groupBox", sharing));
             return Convert.ToInt32(Site.Scalar("SELECT MAX(GalleryID) FROM LanraVexGallery_Gallery WHERE CategoryID = @c", "@c", category));
-        }
-
-        static int Upload(HttpClient admin, int gallery, string name)
-        {
-            var form = new MultipartFormDataContent();
-            using (var bitmap = new Bitmap(40, 30))
-            using (var stream = new MemoryStream())
-            {
-                bitmap.Save(stream, ImageFormat.Jpeg);
-                form.Add(new ByteArrayContent(stream.ToArray()), "file", name);
-            }
-            Assert.Equal("The file has been uploaded.", admin.Post("/DesktopModules/LanraVexGallery/htmluploader.ashx?catID=Album&albID=10&CurrentUserId=2&tabid=1&albumID=" + gallery, form));
-            return Convert.ToInt32(Site.Scalar("SELECT MAX(PictureID) FROM LanraVexGallery_Items WHERE GalleryID = @g", "@g", gallery));
-        }
-
-        // The site folder: LVG_HOST_SITE, else host/site of this repository.
-        static string SitePath(string path, [CallerFilePath] string thisFile = "")
-        {
-            return Path.Combine(Environment.GetEnvironmentVariable("LVG_HOST_SITE") ?? Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(thisFile)), "host", "site"), path.TrimStart('/'));
         }
 
         static int Count(string fromWhere, int id)

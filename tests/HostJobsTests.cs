@@ -6,16 +6,14 @@ using System.Runtime.CompilerServices;
 using System.Xml.Linq;
 using Xunit;
 
+using static LanraVexGallery.Tests.Site;
+
 namespace LanraVexGallery.Tests
 {
     /// <summary>The jobs that DNN's scheduler and module admin start, run through the host's /Host/Jobs.ashx.</summary>
     public class HostJobsTests
     {
         const string M = "/DesktopModules/LanraVexGallery/";
-
-        // A 16x16 JPEG.
-        static readonly byte[] Jpeg = Convert.FromBase64String(
-            "/9j/4AAQSkZJRgABAQAAAQABAAD/2wBDAAgGBgcGBQgHBwcJCQgKDBQNDAsLDBkSEw8UHRofHh0aHBwgJC4nICIsIxwcKDcpLDAxNDQ0Hyc5PTgyPC4zNDL/2wBDAQkJCQwLDBgNDRgyIRwhMjIyMjIyMjIyMjIyMjIyMjIyMjIyMjIyMjIyMjIyMjIyMjIyMjIyMjIyMjIyMjIyMjL/wAARCAAQABADASIAAhEBAxEB/8QAHwAAAQUBAQEBAQEAAAAAAAAAAAECAwQFBgcICQoL/8QAtRAAAgEDAwIEAwUFBAQAAAF9AQIDAAQRBRIhMUEGE1FhByJxFDKBkaEII0KxwRVS0fAkM2JyggkKFhcYGRolJicoKSo0NTY3ODk6Q0RFRkdISUpTVFVWV1hZWmNkZWZnaGlqc3R1dnd4eXqDhIWGh4iJipKTlJWWl5iZmqKjpKWmp6ipqrKztLW2t7i5usLDxMXGx8jJytLT1NXW19jZ2uHi4+Tl5ufo6erx8vP09fb3+Pn6/8QAHwEAAwEBAQEBAQEBAQAAAAAAAAECAwQFBgcICQoL/8QAtREAAgECBAQDBAcFBAQAAQJ3AAECAxEEBSExBhJBUQdhcRMiMoEIFEKRobHBCSMzUvAVYnLRChYkNOEl8RcYGRomJygpKjU2Nzg5OkNERUZHSElKU1RVVldYWVpjZGVmZ2hpanN0dXZ3eHl6goOEhYaHiImKkpOUlZaXmJmaoqOkpaanqKmqsrO0tba3uLm6wsPExcbHyMnK0tPU1dbX2Nna4uPk5ebn6Onq8vP09fb3+Pn6/9oADAMBAAIRAxEAPwCrRRRXvngn/9k=");
 
         [Fact] // B1
         public void UpgradeStep06RunsOnceWhenItsMarkerRowIsAlone()
@@ -34,8 +32,7 @@ namespace LanraVexGallery.Tests
         public void SearchListsTheModulesMedia()
         {
             var admin = Site.As("admin");
-            string name;
-            int category, gallery = NewGallery(admin, "Search", out category, out name);
+            int category, gallery = NewGallery(admin, "Search", out category);
             int picture = Upload(admin, gallery);
             XElement item = XDocument.Parse(Jobs("job=search&moduleId=10")).Root.Elements("item")
                 .Single(i => (string)i.Attribute("searchKey") == picture + ":10");
@@ -46,8 +43,7 @@ namespace LanraVexGallery.Tests
         [Fact] // B3
         public void ExportWritesTheModulesSettingsInTheFormImportReads()
         {
-            string name;
-            int category, gallery = NewGallery(Site.As("admin"), "Export", out category, out name);
+            int category, gallery = NewGallery(Site.As("admin"), "Export", out category);
             XElement data = XDocument.Parse(Jobs("job=export&moduleId=10")).Root.Element("GalleryData");
             // the module's galleries, then its categories
             Assert.Contains("<int>0</int>" + gallery + "<int>0</int>", data.Elements("ArrayOfInt").First().ToString(SaveOptions.DisableFormatting));
@@ -62,8 +58,7 @@ namespace LanraVexGallery.Tests
         [Fact] // B4
         public void ImportWritesTheExportedGalleriesAndSettingsIntoAnotherModule()
         {
-            string name;
-            int category, gallery = NewGallery(Site.As("admin"), "Import", out category, out name);
+            int category, gallery = NewGallery(Site.As("admin"), "Import", out category);
             // another instance of the gallery, with the settings row its settings page would save
             int module = Convert.ToInt32(Site.Scalar("INSERT INTO Modules (ModuleDefID, DesktopModuleID, TabID, ModuleTitle, FriendlyName, InheritViewPermissions, PortalID) "
                 + "VALUES (1, 1, 1, 'Gallery copy', 'LanraVexGallery', 1, 0); SELECT CAST(SCOPE_IDENTITY() AS INT)"));
@@ -85,8 +80,7 @@ namespace LanraVexGallery.Tests
         public void VideoThumbnailJobReplacesTheThumbnailsOfUploadedVideosAndDropsThoseOfDeletedMedia()
         {
             var admin = Site.As("admin");
-            string name;
-            int category, gallery = NewGallery(admin, "Video", out category, out name);
+            int category, gallery = NewGallery(admin, "Video", out category);
             int[] videos = { UploadVideo(admin, gallery, "imageCaption"), UploadVideo(admin, gallery, "imageLink") }; // Wistia, Vimeo
             string[] before = videos.Select(v => (string)Site.Scalar("SELECT ThumbUrl FROM LanraVexGallery_Items WHERE PictureID = @p", "@p", v)).ToArray();
             int gone = videos[1] + 100000;
@@ -108,7 +102,7 @@ namespace LanraVexGallery.Tests
         public void JournalJobBringsAJournalPhotoIntoThePostersGallery()
         {
             string file = "journal-" + Guid.NewGuid().ToString("N") + ".jpg";
-            WriteSiteFile("Portals/0/" + file, Jpeg);
+            WriteSiteFile("Portals/0/" + file, Jpeg(16, 16));
             Site.Scalar("DELETE FROM LanraVexGalleryJournaling_Bridge WHERE PortalID = 0; "
                 + "INSERT INTO LanraVexGalleryJournaling_Bridge (PortalID, JournalCategoryID, Enabled, LastCheck, UserGalleriesCategoryID) VALUES (0, 0, 1, NULL, 0)");
             int journal = Convert.ToInt32(Site.Scalar("INSERT INTO Journal (JournalTypeId, UserId, PortalId, ProfileId, Title, Summary, ItemData, ImageURL) "
@@ -138,11 +132,10 @@ namespace LanraVexGallery.Tests
         [Fact] // S3
         public void RssJobImportsEachNewFeedItemOnceAndGoesPastOneWhosePictureIsGone()
         {
-            string name;
-            int category, gallery = NewGallery(Site.As("admin"), "Rss", out category, out name);
+            int category, gallery = NewGallery(Site.As("admin"), "Rss", out category);
             string id = Guid.NewGuid().ToString("N");
-            WriteSiteFile("Portals/0/rss-" + id + ".jpg", Jpeg);
-            WriteSiteFile("Portals/0/rss2-" + id + ".jpg", Jpeg);
+            WriteSiteFile("Portals/0/rss-" + id + ".jpg", Jpeg(16, 16));
+            WriteSiteFile("Portals/0/rss2-" + id + ".jpg", Jpeg(16, 16));
             Func<string, string, string> item = (title, picture) => "<item><title>" + title + " " + id + "</title><link>" + Site.Url + "/p/" + title + id + "</link>"
                 + "<description>Boats at dawn</description><pubDate>Mon, 07 Dec 2026 10:00:00 GMT</pubDate><enclosure url=\"" + Site.Url + "/Portals/0/" + picture + id + ".jpg\" length=\"1\" type=\"image/jpeg\"/></item>";
             WriteSiteFile("Portals/0/feed-" + id + ".xml", System.Text.Encoding.UTF8.GetBytes(
@@ -175,23 +168,6 @@ namespace LanraVexGallery.Tests
             return Site.As("host").Get("/Host/Jobs.ashx?" + query);
         }
 
-        static int NewGallery(HttpClient admin, string title, out int category, out string name)
-        {
-            name = title + " " + Guid.NewGuid().ToString("N");
-            admin.Get(M + "Services/EditMediaData.ashx?command=CreateCategory&moduleId=10&title=" + Uri.EscapeDataString(name) + "&description=d");
-            category = Convert.ToInt32(Site.Scalar("SELECT MAX(CategoryID) FROM LanraVex_Gallery_Categories WHERE CategoryName = @n", "@n", name));
-            admin.Get(M + "Services/EditMediaData.ashx?command=CreateGallery&moduleId=10&categoryId=" + category + "&title=" + Uri.EscapeDataString(name) + "&description=d");
-            return Convert.ToInt32(Site.Scalar("SELECT MAX(GalleryID) FROM LanraVexGallery_Gallery WHERE GalleryName = @n", "@n", name));
-        }
-
-        static int Upload(HttpClient admin, int gallery)
-        {
-            var form = new MultipartFormDataContent();
-            form.Add(new ByteArrayContent(Jpeg), "file", "photo.jpg");
-            Assert.Contains("The file has been uploaded.", admin.Post(M + "htmluploader.ashx?catID=Album&albID=10&albumID=" + gallery + "&CurrentUserId=2&tabid=1", form));
-            return Convert.ToInt32(Site.Scalar("SELECT MAX(PictureID) FROM LanraVexGallery_Items WHERE GalleryID = @g", "@g", gallery));
-        }
-
         static int UploadVideo(HttpClient admin, int gallery, string service)
         {
             var form = new MultipartFormDataContent();
@@ -205,13 +181,6 @@ namespace LanraVexGallery.Tests
             return Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(thisFile)), path);
         }
 
-        // The site folder: LVG_HOST_SITE, else host/site of this repository.
-        static string SitePath(string path, [CallerFilePath] string thisFile = "")
-        {
-            string site = Environment.GetEnvironmentVariable("LVG_HOST_SITE")
-                ?? Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(thisFile)), "host", "site");
-            return Path.Combine(site, path);
-        }
 
         static void WriteSiteFile(string path, byte[] content)
         {

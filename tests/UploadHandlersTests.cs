@@ -1,12 +1,13 @@
 using System;
 using System.Drawing;
-using System.Drawing.Imaging;
 using System.IO;
 using System.Net.Http;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
+
+using static LanraVexGallery.Tests.Site;
 
 namespace LanraVexGallery.Tests
 {
@@ -19,7 +20,7 @@ namespace LanraVexGallery.Tests
         public void ImageUploadSavesTheImageAThumbnailARowAJournalPostAndANotification()
         {
             var admin = Site.As("admin");
-            int gallery = NewGallery(admin, "Photos");
+            int gallery = NewGallery(admin, "Photos", out _);
             Assert.Equal("The file has been uploaded.", Upload(admin, Album(gallery) + "&postToJournal=vid", "file", "photo.jpg", Jpeg(400, 300)));
 
             int picture = Newest(gallery);
@@ -40,7 +41,7 @@ namespace LanraVexGallery.Tests
         public void ImageUploadStoresItsExifAsAJsonObjectAndItsPosition()
         {
             var admin = Site.As("admin");
-            int gallery = NewGallery(admin, "Exif");
+            int gallery = NewGallery(admin, "Exif", out _);
             Assert.Equal("The file has been uploaded.", Upload(admin, Album(gallery), "file", "gps.jpg", File.ReadAllBytes(TestsPath("gps.jpg"))));
 
             int picture = Newest(gallery);
@@ -53,7 +54,7 @@ namespace LanraVexGallery.Tests
         public void VideoAndAudioUploadsGetThePlaceholderThumbnails()
         {
             var admin = Site.As("admin");
-            int gallery = NewGallery(admin, "Clips");
+            int gallery = NewGallery(admin, "Clips", out _);
             foreach (var media in new[] { new[] { "clip.mp4", "/videoThumbs/", "video.png" }, new[] { "song.mp3", "/content/thumbs/", "audio.png" } })
             {
                 Assert.Equal("The file has been uploaded.", Upload(admin, Album(gallery), "file", media[0], new byte[1500]));
@@ -68,7 +69,7 @@ namespace LanraVexGallery.Tests
         public void VideoLinksAreEmbeddedWithTheServicesThumbnails()
         {
             var admin = Site.As("admin");
-            int gallery = NewGallery(admin, "Links");
+            int gallery = NewGallery(admin, "Links", out _);
             // a YouTube video the web services stand-in holds, and a Vimeo and a Wistia video uploaded to it
             string youTube = "Hb7qWdQn3xE";
             string vimeo = Regex.Match(Upload(admin, Album(gallery) + "&imageLink=vid", "file", "clip.mp4", new byte[1500]), "/videos/(\\d+)").Groups[1].Value;
@@ -91,7 +92,7 @@ namespace LanraVexGallery.Tests
         public void VideoUploadsToWistiaAndVimeoAddTheVideoWithTheServicesThumbnail()
         {
             var admin = Site.As("admin");
-            int gallery = NewGallery(admin, "Services");
+            int gallery = NewGallery(admin, "Services", out _);
             string wistia = Regex.Match(Upload(admin, Album(gallery) + "&imageCaption=vid", "file", "clip.mp4", new byte[1500]), "\"hashed_id\":\"(\\w+)\"").Groups[1].Value;
             int picture = Newest(gallery);
             Assert.Equal("https://home.wistia.com/medias/" + wistia, Item(picture, "ShortEmbedUrl"));
@@ -117,7 +118,7 @@ namespace LanraVexGallery.Tests
         public void UploaderRefusesOtherUsersUnpermittedUsersBadGalleriesAndOtherFileTypes()
         {
             var admin = Site.As("admin");
-            int gallery = NewGallery(admin, "Refusals");
+            int gallery = NewGallery(admin, "Refusals", out _);
             Assert.Equal("ERROR:Invalid user", Upload(Site.As(null), Album(gallery), "file", "a.jpg", Jpeg(20, 20)));
             Assert.Equal("ERROR:Invalid user", Upload(admin, Album(gallery).Replace("CurrentUserId=2", "CurrentUserId=3"), "file", "a.jpg", Jpeg(20, 20)));
             Assert.Equal("ERROR:Access denied", Upload(Site.As("user"), Album(gallery).Replace("CurrentUserId=2", "CurrentUserId=3"), "file", "a.jpg", Jpeg(20, 20)));
@@ -169,22 +170,6 @@ namespace LanraVexGallery.Tests
             return "catID=Album&albID=10&albumID=" + gallery + "&CurrentUserId=2&tabid=1";
         }
 
-        static string Upload(HttpClient client, string query, string field, string name, byte[] content, string handler = "htmluploader.ashx")
-        {
-            var form = new MultipartFormDataContent();
-            form.Add(new ByteArrayContent(content), field, name);
-            return client.Post(M + handler + "?" + query, form);
-        }
-
-        static int NewGallery(HttpClient admin, string title)
-        {
-            string name = title + " " + Guid.NewGuid().ToString("N");
-            admin.Get(M + "Services/EditMediaData.ashx?command=CreateCategory&moduleId=10&title=" + Uri.EscapeDataString(name) + "&description=d");
-            int category = Count("SELECT MAX(CategoryID) FROM LanraVex_Gallery_Categories WHERE CategoryName = @p", name);
-            admin.Get(M + "Services/EditMediaData.ashx?command=CreateGallery&moduleId=10&categoryId=" + category + "&title=" + Uri.EscapeDataString(name) + "&description=d");
-            return Count("SELECT MAX(GalleryID) FROM LanraVexGallery_Gallery WHERE GalleryName = @p", name);
-        }
-
         static int Newest(int gallery)
         {
             return Count("SELECT MAX(PictureID) FROM LanraVexGallery_Items WHERE GalleryID = @p", gallery);
@@ -198,25 +183,6 @@ namespace LanraVexGallery.Tests
         static int Count(string sql, object value)
         {
             return Convert.ToInt32(Site.Scalar(sql, "@p", value));
-        }
-
-        static byte[] Jpeg(int width, int height)
-        {
-            using (var bitmap = new Bitmap(width, height))
-            using (var stream = new MemoryStream())
-            {
-                using (var graphics = Graphics.FromImage(bitmap)) graphics.Clear(Color.SteelBlue);
-                bitmap.Save(stream, ImageFormat.Jpeg);
-                return stream.ToArray();
-            }
-        }
-
-        // The site folder: LVG_HOST_SITE, else host/site of this repository.
-        static string SitePath(string path, [CallerFilePath] string thisFile = "")
-        {
-            string site = Environment.GetEnvironmentVariable("LVG_HOST_SITE")
-                ?? Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(thisFile)), "host", "site");
-            return Path.Combine(site, path.TrimStart('/'));
         }
 
         static string TestsPath(string name, [CallerFilePath] string thisFile = "")

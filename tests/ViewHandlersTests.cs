@@ -1,13 +1,12 @@
 using System;
-using System.Drawing;
-using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
-using System.Runtime.CompilerServices;
 using System.Xml.Linq;
 using Newtonsoft.Json.Linq;
 using Xunit;
+
+using static LanraVexGallery.Tests.Site;
 
 namespace LanraVexGallery.Tests
 {
@@ -180,7 +179,7 @@ namespace LanraVexGallery.Tests
                 files.Add((string)Site.Scalar("SELECT FileName FROM LanraVexGallery_Items WHERE GalleryID = @g ORDER BY PictureID OFFSET @i ROWS FETCH NEXT 1 ROWS ONLY", "@g", gallery, "@i", i));
             }
             Assert.NotEmpty(files);
-            Assert.Equal(files.OrderBy(f => f), listed.Where(files.Contains).Distinct().OrderBy(f => f));
+            Assert.Equal(files.OrderBy(f => f), listed.OrderBy(f => f));
         }
 
         // Galleries of one new category of module 10, made by CreateCategory and CreateGallery, with as many images uploaded
@@ -196,41 +195,14 @@ namespace LanraVexGallery.Tests
             {
                 admin.Get(M + "Services/EditMediaData.ashx?command=CreateGallery&moduleId=10&categoryId=" + categoryId + "&title=" + Uri.EscapeDataString(names[g]) + "&description=d");
                 galleries[g] = Convert.ToInt32(Site.Scalar("SELECT MAX(GalleryID) FROM LanraVexGallery_Gallery WHERE GalleryName = @n", "@n", names[g]));
-                for (int i = 0; i < counts[g]; i++)
-                {
-                    var form = new MultipartFormDataContent();
-                    form.Add(new ByteArrayContent(Jpeg()), "file", "photo" + i + ".jpg");
-                    Assert.Equal("The file has been uploaded.", admin.Post(M + "htmluploader.ashx?catID=Album&albID=10&albumID=" + galleries[g] + "&CurrentUserId=2&tabid=1", form));
-                }
+                for (int i = 0; i < counts[g]; i++) Upload(admin, galleries[g], "photo" + i + ".jpg");
             }
             return galleries;
         }
 
-        static byte[] Jpeg()
+        static void WriteSiteFile(string path, string text)
         {
-            using (var bitmap = new Bitmap(16, 16))
-            using (var stream = new MemoryStream())
-            {
-                bitmap.Save(stream, ImageFormat.Jpeg);
-                return stream.ToArray();
-            }
-        }
-
-        static int NewGallery(System.Net.Http.HttpClient admin, string title)
-        {
-            string name = title + " " + Guid.NewGuid().ToString("N");
-            admin.Get(M + "Services/EditMediaData.ashx?command=CreateCategory&moduleId=10&title=" + Uri.EscapeDataString(name) + "&description=d");
-            int category = Convert.ToInt32(Site.Scalar("SELECT MAX(CategoryID) FROM LanraVex_Gallery_Categories WHERE CategoryName = @n", "@n", name));
-            admin.Get(M + "Services/EditMediaData.ashx?command=CreateGallery&moduleId=10&categoryId=" + category + "&title=" + Uri.EscapeDataString(name) + "&description=d");
-            return Convert.ToInt32(Site.Scalar("SELECT MAX(GalleryID) FROM LanraVexGallery_Gallery WHERE GalleryName = @n", "@n", name));
-        }
-
-        // The site folder: LVG_HOST_SITE, else host/site of this repository.
-        static void WriteSiteFile(string path, string text, [CallerFilePath] string thisFile = "")
-        {
-            string site = Environment.GetEnvironmentVariable("LVG_HOST_SITE")
-                ?? Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(thisFile)), "host", "site");
-            string file = Path.Combine(site, path);
+            string file = SitePath(path);
             Directory.CreateDirectory(Path.GetDirectoryName(file));
             File.WriteAllText(file, text);
         }

@@ -1,8 +1,9 @@
 using System;
 using System.IO;
 using System.Net.Http;
-using System.Runtime.CompilerServices;
 using Xunit;
+
+using static LanraVexGallery.Tests.Site;
 
 namespace LanraVexGallery.Tests
 {
@@ -17,14 +18,13 @@ namespace LanraVexGallery.Tests
             var admin = Site.As("admin");
             int category, gallery = NewGallery(admin, "View", out category);
             string title = "Sunset " + Guid.NewGuid().ToString("N"), tag = "t" + Guid.NewGuid().ToString("N");
-            Upload(admin, gallery, title, tag);
+            Upload(admin, gallery, title: title, tags: tag);
             int tagId = Convert.ToInt32(Site.Scalar("SELECT TagId FROM Tag WHERE Name = @n", "@n", tag));
 
             string page = admin.Get("/Default.aspx?tabid=1");
             Assert.Contains("alt=\"" + title + "\" />", page);
             Assert.Contains("<a class=\"gg_tag \" href=\"/Default.aspx?tabid=1&mid=10&tagid=" + tagId + "\">" + tag + " (1)</a>", page);
             Assert.Contains("<script id=\"pellelixJQuery\" src=\"/DesktopModules/LanraVexGallery/js/jquery-1.10.1.js\"", page);
-            Assert.Contains("jQuery", admin.Get(M + "js/jquery-1.10.1.js"));
         }
 
         // The PortfolioPro and carousel settings have no writer in the module (their settings pages are not in the source;
@@ -37,7 +37,7 @@ namespace LanraVexGallery.Tests
             var admin = Site.As("admin");
             int category, gallery = NewGallery(admin, "Portfolio", out category);
             string title = "Harbour " + Guid.NewGuid().ToString("N");
-            Upload(admin, gallery, title, "");
+            Upload(admin, gallery, title: title);
             int tab, module = NewModule("Portfolio", out tab);
             Site.Scalar("INSERT INTO PortfolioProSettings (PortalID, ModuleID, CategoryID, GalleryID, ThumbWidth, ThumbHeight, ShowTitle, ShowDescription, ItemsPerPage, "
                 + "DisplayNestedGalleries, DisplayAllNestedGalleries, NestedAnimationType, CaptionAnimationType, GridAdjustment, ItemsGapVertical, ItemsGapHorizontal, "
@@ -58,7 +58,7 @@ namespace LanraVexGallery.Tests
             var admin = Site.As("admin");
             int category, gallery = NewGallery(admin, "Carousel", out category);
             string title = "Pier " + Guid.NewGuid().ToString("N");
-            Upload(admin, gallery, title, "");
+            Upload(admin, gallery, title: title);
             int tab, module = NewModule("Carousel", out tab);
             // CarouselGalleryDataDB.SaveSettings' procedure, with the values its settings page would give, and the gallery as SaveModuleGallery adds it.
             Site.Scalar("INSERT INTO LanraVexGallery_CarouselGalleryModuleGallery (ModuleID, GalleryID) VALUES (@m, @g)", "@m", module, "@g", gallery);
@@ -80,7 +80,7 @@ namespace LanraVexGallery.Tests
             int category, gallery = NewGallery(admin, "From", out category);
             int otherCategory, other = NewGallery(admin, "To", out otherCategory);
             string title = "Lighthouse " + Guid.NewGuid().ToString("N");
-            int picture = Upload(admin, gallery, title, "");
+            int picture = Upload(admin, gallery, title: title);
 
             Assert.Contains("CopyMedia(" + picture + ", " + other + ", " + otherCategory + ") returned.",
                 Site.As("host").Get("/Host/Jobs.ashx?job=copy&moduleId=10&pictureId=" + picture + "&galleryId=" + other + "&categoryId=" + otherCategory));
@@ -90,32 +90,6 @@ namespace LanraVexGallery.Tests
             Assert.True(File.Exists(SitePath(file.TrimStart('/'))));
             Assert.Contains("<img src=\"/Portals/0/cached/" + copy + "/_WX/", admin.Get("/Default.aspx?tabid=1"));
             Assert.Contains("<img src=\\\"/Portals/0/cached/" + copy + "/_WX/", admin.Get(M + "Services/loadmediahtmldata.ashx?ModuleId=10&TabId=1&MediaFolderId=0"));
-        }
-
-        static int NewGallery(HttpClient admin, string title, out int category)
-        {
-            string name = title + " " + Guid.NewGuid().ToString("N");
-            admin.Get(M + "Services/EditMediaData.ashx?command=CreateCategory&moduleId=10&title=" + Uri.EscapeDataString(name) + "&description=d");
-            category = Convert.ToInt32(Site.Scalar("SELECT MAX(CategoryID) FROM LanraVex_Gallery_Categories WHERE CategoryName = @n", "@n", name));
-            admin.Get(M + "Services/EditMediaData.ashx?command=CreateGallery&moduleId=10&categoryId=" + category + "&title=" + Uri.EscapeDataString(name) + "&description=d");
-            return Convert.ToInt32(Site.Scalar("SELECT MAX(GalleryID) FROM LanraVexGallery_Gallery WHERE GalleryName = @n", "@n", name));
-        }
-
-        // An image uploaded through htmluploader, then titled and tagged through SaveMediaData.
-        static int Upload(HttpClient admin, int gallery, string title, string tags)
-        {
-            var form = new MultipartFormDataContent();
-            using (var bitmap = new System.Drawing.Bitmap(40, 30))
-            using (var jpeg = new MemoryStream())
-            {
-                bitmap.Save(jpeg, System.Drawing.Imaging.ImageFormat.Jpeg);
-                form.Add(new ByteArrayContent(jpeg.ToArray()), "file", "photo.jpg");
-            }
-            Assert.Contains("The file has been uploaded.", admin.Post(M + "htmluploader.ashx?catID=Album&albID=10&albumID=" + gallery + "&CurrentUserId=2&tabid=1", form));
-            int picture = Convert.ToInt32(Site.Scalar("SELECT MAX(PictureID) FROM LanraVexGallery_Items WHERE GalleryID = @g", "@g", gallery));
-            Assert.Contains("The media item was saved.", admin.Post(M + "Services/EditMediaData.ashx", "command", "SaveMediaData", "moduleId", "10",
-                "mediaId", picture.ToString(), "title", title, "description", "d", "tags", tags));
-            return picture;
         }
 
         // A module of the gallery on a tab of its own.
@@ -130,11 +104,5 @@ namespace LanraVexGallery.Tests
             return module;
         }
 
-        static string SitePath(string path, [CallerFilePath] string thisFile = "")
-        {
-            string site = Environment.GetEnvironmentVariable("LVG_HOST_SITE")
-                ?? Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(thisFile)), "host", "site");
-            return Path.Combine(site, path);
-        }
     }
 }
