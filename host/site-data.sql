@@ -79,8 +79,8 @@ SET IDENTITY_INSERT {databaseOwner}[{objectQualifier}ModuleDefinitions] ON
 INSERT INTO {databaseOwner}[{objectQualifier}ModuleDefinitions] ([ModuleDefID], [FriendlyName], [DefinitionName], [DesktopModuleID])
     VALUES (1, 'LanraVexGallery', 'LanraVexGallery', 1)
 SET IDENTITY_INSERT {databaseOwner}[{objectQualifier}ModuleDefinitions] OFF
-INSERT INTO {databaseOwner}[{objectQualifier}ModuleControls] ([ModuleDefID], [ControlKey], [ControlTitle], [ControlSrc], [ControlType], [ViewOrder])
-    VALUES (1, NULL, 'View', 'DesktopModules/LanraVexGallery/ViewLanraVexGallery.ascx', 0, 0)
+INSERT INTO {databaseOwner}[{objectQualifier}ModuleControls] ([ModuleDefID], [ControlKey], [ControlSrc])
+    VALUES (1, NULL, 'DesktopModules/LanraVexGallery/ViewLanraVexGallery.ascx')
 GO
 
 SET IDENTITY_INSERT {databaseOwner}[{objectQualifier}Modules] ON

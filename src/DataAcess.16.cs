@@ -359,9 +359,16 @@ namespace LanraVex.Modules.LanraVexGallery
                                                                     "" + Qualifier + "LanraVexGalleryPictures.Caption, " +
                                                                     "" + Qualifier + "LanraVexGalleryPictures.GalleryTitle, " +
                                                                     "" + Qualifier + "LanraVexGalleryPictures.GalleryDescription, " +
-                                                                    "" + Qualifier + "LanraVexGalleryPictures.MediaID, " + Qualifier + "LanraVexGalleryPictures.UserId, " + Qualifier + "LanraVexGalleryPictures.ThumbnailUrl, " +
-                                                                    "" + Qualifier + "LanraVexGalleryPictures.Title, " + Qualifier + "LanraVexGalleryPictures.FileName, " + Qualifier + "LanraVexGalleryPictures.UploadDT, " +
-                                                                    "" + Qualifier + "LanraVexGalleryPictures.HiresUrl, " + Qualifier + "LanraVexGalleryPictures.MediaVendor, " + Qualifier + "LanraVexGalleryPictures.Rating, " + Qualifier + "LanraVexGalleryPictures.JournalId, " +
+                                                                    "" + Qualifier + "LanraVexGalleryPictures.MediaID, " +
+                                                                    "" + Qualifier + "LanraVexGalleryPictures.UserId, " +
+                                                                    "" + Qualifier + "LanraVexGalleryPictures.ThumbnailUrl, " +
+                                                                    "" + Qualifier + "LanraVexGalleryPictures.Title, " +
+                                                                    "" + Qualifier + "LanraVexGalleryPictures.FileName, " +
+                                                                    "" + Qualifier + "LanraVexGalleryPictures.UploadDT, " +
+                                                                    "" + Qualifier + "LanraVexGalleryPictures.HiresUrl, " +
+                                                                    "" + Qualifier + "LanraVexGalleryPictures.MediaVendor, " +
+                                                                    "" + Qualifier + "LanraVexGalleryPictures.Rating, " +
+                                                                    "" + Qualifier + "LanraVexGalleryPictures.JournalId, " +
                                                                     "(SELECT TOP 1 Rating FROM " + Qualifier + "LanraVex_Gallery_MediaItemsUserRating WHERE MediaID = " + Qualifier + "LanraVexGalleryPictures.PictureID AND UserID = @UserID) AS UserRatingID, " +
 
                                                                     " CASE WHEN EXISTS" +

@@ -276,7 +276,7 @@ namespace LanraVex.Modules.LanraVexGallery
         {
             // The key covers all four inputs, so each locale and checkNews variant is cached on
             // its own. For example, portal 0, gallery 12, "en-US" and true give
-            // "Gallery0-12-en-US-True".
+            // "OTM=0Gallery12-en-US-True".
             string cacheKey = String.Format("OTM={0}Gallery{1}-{2}-{3}", PortalID, GalleryID, localeCode, checkNews);
             // A cache hit returns the stored instance itself, so callers share one object and
             // should not change it.

@@ -75,7 +75,7 @@ namespace LanraVex.Modules.LanraVexGallery.Services
                     string StreamLinks = string.Empty;
                     // The HTML builder fills the items per page and stream links through the ref
                     // parameters.
-                    string streamingButtonHtml = SocialMediaStreamHtmlOutput.CreateSocialMediaGalleryHtml(context.Response, context.Request, _portalSettings, mediaSettings, tabId, moduleId, "~/DesktopModules/LanraVexGallery", streamingButtonWidth, true, ref itemperpage,ref StreamLinks);
+                    string streamingButtonHtml = SocialMediaStreamHtmlOutput.CreateSocialMediaGalleryHtml(context.Response, context.Request, _portalSettings, mediaSettings, tabId, moduleId, Constants.PortalRootPath + Constants.GalleryModuleName, streamingButtonWidth, true, ref itemperpage,ref StreamLinks);
                     // Strings are serialized so quotes and markup stay valid JSON; mediacount is
                     // always 0 as itemcount is never changed.
                     result = "{\"status\":\"1\",\"message\":\"\",\"content\":" + JsonConvert.SerializeObject(StreamLinks) + ",\"mediacount\":" + itemcount + ",\"perpage\":" + itemperpage + ",\"streamingButtonHtml\":" + JsonConvert.SerializeObject( streamingButtonHtml) + "}";

@@ -12,7 +12,7 @@
 // video, by its thumbnail), facebook/PAGE/ALBUM/*.jpg (a page's albums; facebook/PAGE/videos/*.jpg are its videos,
 // by their pictures), flickr/USER/SET/*.jpg (a user's photo sets), served under /pictures/. Uploaded videos are
 // not rendered: their thumbnails are blank pictures.
-// Usage: dotnet WebServicesStandIn.dll --port 14332 --pictures DIR --store DIR (the port may come from WEBSERVICES_PORT)
+// Usage: dotnet WebServicesStandIn.dll --port N --pictures DIR --store DIR
 using System.Buffers.Binary;
 using System.Collections.Specialized;
 using System.Net;
@@ -28,7 +28,7 @@ public static class Program
 
     public static int Main(string[] args)
     {
-        int port = int.TryParse(Environment.GetEnvironmentVariable("WEBSERVICES_PORT"), out int p) ? p : 14332;
+        int port = 0;
         for (int i = 0; i < args.Length; i += 2)
         {
             switch (i + 1 < args.Length ? args[i] : "")
@@ -101,8 +101,7 @@ public static class Program
             }
             string hashedId = Convert.ToHexString(Guid.NewGuid().ToByteArray()).ToLowerInvariant().Substring(0, 10);
             File.WriteAllBytes(Path.Combine(dir, hashedId), form["file"]);
-            Json(c, new { id = Random.Shared.Next(1000000, 10000000), name = hashedId, type = "Video", hashed_id = hashedId,
-                thumbnail = new { url = root + "wistia/thumbs/" + hashedId + ".jpg", width = 320, height = 180 } });
+            Json(c, new { id = Random.Shared.Next(1000000, 10000000), type = "Video", hashed_id = hashedId });
             return;
         }
         string id = path.Length == 2 && path[1] == "oembed" ? (c.Request.QueryString["url"] ?? "").Split('/').Last()
@@ -130,7 +129,7 @@ public static class Program
             string newId = Random.Shared.Next(100000000, 1000000000).ToString();
             File.WriteAllBytes(Path.Combine(dir, newId), []);
             Json(c, new { uri = "/videos/" + newId, complete_uri = "/uploads/" + newId, ticket_id = newId,
-                upload_link_secure = root + "vimeo/upload/" + newId, user = new { uri = "/users/1", name = "Stand-in" } }, 201);
+                upload_link_secure = root + "vimeo/upload/" + newId }, 201);
             return;
         }
         string id = path.Length == 3 ? Regex.Match(path[2], "^[0-9]+").Value : "";
@@ -184,7 +183,6 @@ public static class Program
                 var cover = photos.Length > 0 ? photos[0] : null;
                 rows.Add(new() { ["id"] = page + "_" + (i + 1), ["name"] = Path.GetFileName(albums[i]), ["photo_count"] = photos.Length,
                     ["created_time"] = Time(albums[i]), ["updated_time"] = Time(albums[i]), ["description"] = "",
-                    ["link"] = cover == null ? null : Url(root, cover), ["picture"] = new { data = new { url = cover == null ? null : Url(root, cover) } },
                     ["cover_photo"] = cover == null ? null : new { id = page + "_" + (i + 1) + "_1", images = Images(root, cover) } });
             }
         }
