@@ -238,8 +238,8 @@ namespace LanraVex.Modules.LanraVexGallery
                 bool loadHtmlUpload = false;
                 GalleryInfo topGalleryInfo = egallery > 0 ? gravityGalleryController.LoadGalleryInfoByGalleryID(portalSettings.PortalId, egallery, false) : null;
                 List<string> headerTokens = new List<string>();
-                GravityTokens.ScanTemplateGravitiyGalleryTokens(headerTemplate, ref headerTokens);
-                GravityTokens.ScanTemplateGravitiyGalleryTokens(footerTemplate, ref headerTokens);
+                SocialMediaStreamTokens.ScanTemplateForGalleryTokens(headerTemplate, ref headerTokens);
+                SocialMediaStreamTokens.ScanTemplateForGalleryTokens(footerTemplate, ref headerTokens);
                 if (headerTokens.Count > 0)
                 {
                     headerTemplate = GravityTokens.ReplaceItemHeaderFooterTokens(headerTemplate, headerTokens, topGalleryInfo != null, topGalleryInfo, Host.UseFriendlyUrls, ModuleId, TabId, portalSettings.PortalId,

@@ -47,7 +47,7 @@ namespace LanraVex.Modules.LanraVexGallery
             // list then goes with the block when it is removed.
             foreach (string token in tokensList)
             {
-                switch (token)
+                switch ("[" + token + "]")
                 {
                     case "[SELECT_GALLERY]":
 

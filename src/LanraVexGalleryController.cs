@@ -120,7 +120,7 @@ namespace LanraVex.Modules.LanraVexGallery
 
 
                     // url
-                    string sLink = "/Default.aspx?tabid=" + moduleid.ToString() + "&LBImageID=" + media.PictureID.ToString();
+                    string sLink = "/Default.aspx?tabid=" + ModInfo.TabID.ToString() + "&LBImageID=" + media.PictureID.ToString();
 
 
                     //adaugam titlu
@@ -180,7 +180,7 @@ namespace LanraVex.Modules.LanraVexGallery
 
 
                                 // url
-                                string sLink = "/Default.aspx?tabid=" + moduleid.ToString() + "&LBImageID=" + media.PictureID.ToString();
+                                string sLink = "/Default.aspx?tabid=" + ModInfo.TabID.ToString() + "&LBImageID=" + media.PictureID.ToString();
 
 
                                 //adaugam titlu

@@ -38,6 +38,7 @@ namespace LanraVexGallery.Tests
                 .Single(i => (string)i.Attribute("searchKey") == picture + ":10");
             Assert.Equal("photo", (string)item.Element("title"));
             Assert.Equal("2", (string)item.Attribute("author"));
+            Assert.Equal("/Default.aspx?tabid=1&LBImageID=" + picture, (string)item.Element("guid")); // the module's tab
         }
 
         [Fact] // B3

@@ -81,7 +81,7 @@ namespace LanraVexGallery.Tests
         public void MissingIdsAreAnsweredWithTheHandlersOwnMessage()
         {
             var admin = Site.As("admin");
-            Assert.StartsWith("<script>alert('Gallery settings are missing: no module id was given.');", admin.Get(M + "Services/loadmediahtmldata.ashx?TabId=1&MediaFolderId=0"));
+            Assert.Equal("<script>alert('Gallery settings are missing: no module id was given.');</script>", admin.Get(M + "Services/loadmediahtmldata.ashx?TabId=1&MediaFolderId=0"));
             Assert.Equal("no picture id", admin.Get(M + "Services/PortfolioProLoadFullPageMedia.ashx?mid=10&isajax=1"));
             Assert.Equal("no module id", admin.Get(M + "Services/PortfolioProLoadFullPageMedia.ashx?PictureID=1&isajax=1"));
         }

@@ -19,11 +19,13 @@ namespace LanraVexGallery.Tests
             int category, gallery = NewGallery(admin, "View", out category);
             string title = "Sunset " + Guid.NewGuid().ToString("N"), tag = "t" + Guid.NewGuid().ToString("N");
             Upload(admin, gallery, title: title, tags: tag);
+            Upload(admin, gallery, title: title, tags: tag);
             int tagId = Convert.ToInt32(Site.Scalar("SELECT TagId FROM Tag WHERE Name = @n", "@n", tag));
 
             string page = admin.Get("/Default.aspx?tabid=1");
             Assert.Contains("alt=\"" + title + "\" />", page);
-            Assert.Contains("<a class=\"gg_tag \" href=\"/Default.aspx?tabid=1&mid=10&tagid=" + tagId + "\">" + tag + " (1)</a>", page);
+            Assert.Contains("<a class=\"gg_tag \" href=\"/Default.aspx?tabid=1&mid=10&tagid=" + tagId + "\">" + tag + " (2)</a>", page); // one tag on two items
+            Assert.DoesNotMatch(@"\[[A-Z_:]+\]", page); // no unreplaced template token
             Assert.Contains("<script id=\"pellelixJQuery\" src=\"/DesktopModules/LanraVexGallery/js/jquery-1.10.1.js\"", page);
         }
 
@@ -69,8 +71,8 @@ namespace LanraVexGallery.Tests
                 + "@SpaceBetweenSlides = 10, @AutoSlidesPerView = 0, @ItemTitleLimit = 0, @ItemDescriptionLimit = 0, @SlidesPerColumn = 1, @DisplaySubtitle = 0, "
                 + "@ItemSubtitleLimit = 0, @EnableWebpImages = 0, @WebpImageQuality = 80", "@m", module);
 
-            string page = admin.Get("/Default.aspx?tabid=" + tab);
-            Assert.Contains("<div class=\"carousel_item_title\">" + title + "</div>", page);
+            foreach (var client in new[] { admin, Site.As(null), Site.As("user") }) // ModerationStatus is checked for all but admins
+                Assert.Contains("<div class=\"carousel_item_title\">" + title + "</div>", client.Get("/Default.aspx?tabid=" + tab));
         }
 
         [Fact] // V4
@@ -80,9 +82,9 @@ namespace LanraVexGallery.Tests
             int category, gallery = NewGallery(admin, "From", out category);
             int otherCategory, other = NewGallery(admin, "To", out otherCategory);
             string title = "Lighthouse " + Guid.NewGuid().ToString("N");
-            int picture = Upload(admin, gallery, title: title);
+            int picture = Upload(admin, gallery, title: title, tags: "pier");
 
-            Assert.Contains("CopyMedia(" + picture + ", " + other + ", " + otherCategory + ") returned.",
+            Assert.Equal("CopyMedia(" + picture + ", " + other + ", " + otherCategory + ") returned.\n", // no event log entries after it
                 Site.As("host").Get("/Host/Jobs.ashx?job=copy&moduleId=10&pictureId=" + picture + "&galleryId=" + other + "&categoryId=" + otherCategory));
             int copy = Convert.ToInt32(Site.Scalar("SELECT MAX(PictureID) FROM LanraVexGallery_Items WHERE GalleryID = @g AND Title = @t", "@g", other, "@t", title));
             string file = (string)Site.Scalar("SELECT FileName FROM LanraVexGallery_Items WHERE PictureID = @p", "@p", copy);

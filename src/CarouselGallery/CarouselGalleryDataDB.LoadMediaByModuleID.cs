@@ -27,7 +27,7 @@ namespace LanraVex.Modules.LanraVexGallery.CarouselGallery
             {
                 //init Command object
                 SqlCommand cmd = new SqlCommand("SELECT GalleryMedia.*, " +
-                                                            $"(SELECT COUNT(Id) FROM {Qualifier}LanraVexGallery_GalleryMedia WHERE Id = GalleryMedia.ParentMediaID {(isAdmin ? "" : "AND (ModerationStatus = true OR (ModerationStatus = false AND OwnerID = @UserDNNID))")}) As ChildrenCount, " +
+                                                            $"(SELECT COUNT(Id) FROM {Qualifier}LanraVexGallery_GalleryMedia WHERE Id = GalleryMedia.ParentMediaID {(isAdmin ? "" : "AND (ModerationStatus = 1 OR (ModerationStatus = 0 AND OwnerID = @UserDNNID))")}) As ChildrenCount, " +
                                                             $"ArtistName, ArtistUrl, ArtistIsBandLeader, ArtistBandName, ArtistEmail, GalleryName " +
 
                                                 $"FROM {Qualifier}LanraVexGallery_GalleryMedia AS GalleryMedia " +
@@ -38,7 +38,7 @@ namespace LanraVex.Modules.LanraVexGallery.CarouselGallery
                                                             //artist fields
                                                             $"LEFT OUTER JOIN {Qualifier}LanraVexGallery_Artist Artist ON Artist.id = GalleryMedia.ArtistID " +
                                                             (allGalleries ? "WHERE Gallery.GalleryPortalID=@PortalID " : $"WHERE {Qualifier}LanraVexGallery_CarouselGalleryModuleGallery.ModuleID=@ModuleID ") +
-                                                            $"{(isAdmin ? "" : "AND (GalleryMedia.ModerationStatus = true OR (GalleryMedia.ModerationStatus = false AND GalleryMedia.OwnerID = @UserDNNID))")} {(checkNews ? $" AND GalleryMedia.EventEndDate <= @PublishDate " : "")} " +
+                                                            $"{(isAdmin ? "" : "AND (GalleryMedia.ModerationStatus = 1 OR (GalleryMedia.ModerationStatus = 0 AND GalleryMedia.OwnerID = @UserDNNID))")} {(checkNews ? $" AND GalleryMedia.EventEndDate <= @PublishDate " : "")} " +
                                                             $"ORDER BY GalleryMedia.HomePageFeatured DESC, {(carouselGallerySettings.ItemsSorting == ListItemsSortingTypes.PositionGroupByGallery ? System.Enum.GetName(typeof(ListItemsSortingTypes), ListItemsSortingTypes.Position) : System.Enum.GetName(typeof(ListItemsSortingTypes), carouselGallerySettings.ItemsSorting))} {System.Enum.GetName(typeof(SortingDirectionTypes), carouselGallerySettings.ItemsSortingDirection)}, GalleryMedia.DateAdded DESC ", conn);
 
                 //specify params

@@ -183,7 +183,7 @@ namespace LanraVex.Modules.LanraVexGallery.Services
                                 PortalId = _portalSettings.PortalId
                             };
 
-                            Int32 _retTagId = TagController.InsertTag(tag);
+                            Int32 _retTagId = TagController.SearchTags(_portalSettings.PortalId, _tag).Find(t => t.Name == _tag)?.TagId ?? TagController.InsertTag(tag);
 
                             if (_retTagId != 0)
                             {

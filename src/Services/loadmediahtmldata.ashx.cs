@@ -73,19 +73,19 @@ namespace LanraVex.Modules.LanraVexGallery.Services
                 // does not survive a missing value.
                 if (!Int32.TryParse(context.Request[Constants.GalleryConstants_ModuleId], out _moduleID))
                 {
-                    _result = "<script>alert('" + Constants.GalleryStrings_GallerySettingsMissing + "');</" + Constants.Script_EndName;
+                    _result = "<script>alert('" + Constants.GalleryStrings_GallerySettingsMissing + "');" + Constants.Script_EndName + "script>";
                     return;
                 }
 
                 if (!Int32.TryParse(context.Request[Constants.GalleryConstants_TabId], out _mediaItemID1))
                 {
-                    _result = "<script>alert('" + Constants.GalleryStrings_GallerySettingsMissing_2 + "');</" + Constants.Script_EndName;
+                    _result = "<script>alert('" + Constants.GalleryStrings_GallerySettingsMissing_2 + "');" + Constants.Script_EndName + "script>";
                     return;
                 }
 
                 if (!Int32.TryParse(context.Request[Constants.GalleryConstants_MediaFolderId], out _mediaFolderID1))
                 {
-                    _result = "<script>alert('" + Constants.GalleryStrings_GallerySettingsMissing_3 + "');</" + Constants.Script_EndName;
+                    _result = "<script>alert('" + Constants.GalleryStrings_GallerySettingsMissing_3 + "');" + Constants.Script_EndName + "script>";
                     return;
                 }
 
@@ -95,14 +95,14 @@ namespace LanraVex.Modules.LanraVexGallery.Services
                 portalSettings = (PortalSettings)context.Items[Constants.PortalSettings];
                 if (portalSettings == null)
                 {
-                    _result = "<script>alert('" + Constants.GalleryStrings_NotAbleToGetPortalSettingsFromParentPage + "');</" + Constants.Script_EndName;
+                    _result = "<script>alert('" + Constants.GalleryStrings_NotAbleToGetPortalSettingsFromParentPage + "');" + Constants.Script_EndName + "script>";
                     return;
                 }
 
                 currentUser = (UserInfo)context.Items[Constants.CurrentUser];
                 if (currentUser == null)
                 {
-                    _result = "<script>alert('" + Constants.GalleryStrings_NotAbleToGetCurrentUserFromParentPage + "');</" + Constants.Script_EndName;
+                    _result = "<script>alert('" + Constants.GalleryStrings_NotAbleToGetCurrentUserFromParentPage + "');" + Constants.Script_EndName + "script>";
                     return;
                 }
 

@@ -445,6 +445,7 @@ namespace SqlServerStandIn
                 if (x.IsGroup)
                 {
                     int m = MainKeyword(x.G);
+                    if (m >= 0 && x.G[m].Is("SELECT") && x.G.Any(y => y.Is("XML"))) return SqlType.NVarMax; // FOR XML gives nvarchar(max)
                     if (m >= 0 && x.G[m].Is("SELECT")) { var it = SelectItems(x.G, m); return it.Count > 0 ? it[0].Type : null; }
                     return InferType(x.G);
                 }

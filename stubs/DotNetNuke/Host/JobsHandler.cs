@@ -165,6 +165,7 @@ namespace DotNetNuke.Services.Install
                         writer.WriteElementString("title", item.Title ?? string.Empty);
                         writer.WriteElementString("description", item.Description ?? string.Empty);
                         writer.WriteElementString("content", item.Content ?? string.Empty);
+                        writer.WriteElementString("guid", item.GUID ?? string.Empty);
                         writer.WriteEndElement();
                     }
                 }

@@ -8,7 +8,7 @@ namespace DotNetNuke.Services.Search
     [Serializable]
     public class SearchItemInfo
     {
-        /// <summary>guid and image are not kept: nothing reads them here.</summary>
+        /// <summary>image is not kept: nothing reads it here.</summary>
         public SearchItemInfo(string title, string description, int author, DateTime pubDate, int moduleID, string searchKey, string content, string guid, int image)
         {
             Title = title;
@@ -18,6 +18,7 @@ namespace DotNetNuke.Services.Search
             ModuleId = moduleID;
             SearchKey = searchKey;
             Content = content;
+            GUID = guid;
         }
 
         public string Title { get; set; }
@@ -27,6 +28,7 @@ namespace DotNetNuke.Services.Search
         public int ModuleId { get; set; }
         public string SearchKey { get; set; }
         public string Content { get; set; }
+        public string GUID { get; set; }
     }
 
     [Serializable]
