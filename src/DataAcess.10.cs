@@ -290,10 +290,9 @@ namespace LanraVex.Modules.LanraVexGallery
                 SortMethodString = "NEWID()";
             }
             
-            // The key matches the format used by GetRandomImagesFromGallerySortingLocalized. The
-            // same portal, gallery, sort and locale therefore read and write the same entry, even
-            // though the two queries return different columns and rows.
-            var cachekey = string.Format("OTM={0}-{1}-{2}-{3}-{4}", PortalID, GalleryID, SortMethod, SortType, localCode);
+            // The key has a word of its own after the portal's prefix, so it is not the entry of
+            // GetRandomImagesFromGallerySortingLocalized, whose query returns other columns and rows.
+            var cachekey = string.Format("OTM={0}-Permissions-{1}-{2}-{3}-{4}", PortalID, GalleryID, SortMethod, SortType, localCode);
 
             // Only the anonymous (-1), non-random result is cached. A signed-in user's rows carry
             // their own UserRating and membership filter, and these must not be shared.

@@ -235,21 +235,19 @@ namespace LanraVex.Modules.LanraVexGallery
         }
 
         /// <summary>
-        /// The sort column and direction are appended to the command text, so they pass through the
-        /// sanitizers first. Only letters, digits and underscores survive in the column, and the
-        /// direction is ASC, DESC or empty.
+        /// Returns the galleries of a category in the procedure's order, as GetCatGalleries does;
+        /// sortBY and AscDesc are not used (the caller's item query orders what it shows).
         /// </summary>
         public static DataSet GetCatGalleriesWithSorting(int CategoryID, string sortBY, string AscDesc)
         {
-            sortBY = SanitizeSortColumn(sortBY);
-            AscDesc = SanitizeSortOrder(AscDesc);
             DataSet results = new DataSet();
             using (SqlConnection myConnection = ConnectionManager.GetDBConnection())
             {
                 string myProcedure = "[" + ConnectionManager.GetObjectQualifier() +
-                    "LanraVexGallery_GetGalleriesWithSort" + sortBY + " " + AscDesc;
+                    "LanraVexGallery_GetGalleries]";
 
                 SqlCommand myCommand = new SqlCommand(myProcedure, myConnection);
+                myCommand.CommandType = CommandType.StoredProcedure;
 
                 myCommand.Parameters.Add("CategoryID", SqlDbType.Int).Value = CategoryID;
 

@@ -21,7 +21,7 @@ namespace LanraVex.Modules.LanraVexGallery
             DataSet TempDataSet = new DataSet();
             using (SqlConnection TheCon = ConnectionManager.GetDBConnection())
             {
-                string sqlcmdstr = "SELECT * FROM " + ConnectionManager.GetObjectQualifier() + "LanraVex_Gallery_Galleries WHERE (GalleryID = @GalleryID)";
+                string sqlcmdstr = "SELECT * FROM " + ConnectionManager.GetObjectQualifier() + "LanraVexGallery_Gallery WHERE (GalleryID = @GalleryID)";
                 SqlCommand theQueryCmd = new SqlCommand(sqlcmdstr, TheCon);
 				theQueryCmd.Parameters.Add("@GalleryID", SqlDbType.Int).Value = GalleryID;				
 				SqlDataAdapter theAdapter = new SqlDataAdapter(theQueryCmd);
@@ -59,15 +59,15 @@ namespace LanraVex.Modules.LanraVexGallery
                 // galList must already be a parenthesised list such as "(3,7,12)", since it
                 // follows IN twice. InDateRange counts date rows across the whole list, not just
                 // the current gallery.
-                string sqlcmdstr = "SELECT DISTINCT " + qualifier + "LanraVex_Gallery_Galleries.*, (SELECT COUNT(*) FROM " + qualifier + "LanraVexGallery_Items WHERE " 
-					+ qualifier + "LanraVexGallery_Items.GalleryID= " + qualifier + "LanraVex_Gallery_Galleries.GalleryID) as NumberOfImages, "
-					+ "(SELECT count(*) FROM " + qualifier + "LanraVex_Gallery_PermissionsView where ModuleID = @ModuleID and GalleryID = " + qualifier + "LanraVex_Gallery_Galleries.GalleryID and View = 1 and UserID = @UserID) as CanView" 
-					+ ", (SELECT count(*) FROM " + qualifier + "LanraVex_Gallery_PermissionsAdd where ModuleID = @ModuleID and GalleryID = " + qualifier + "LanraVex_Gallery_Galleries.GalleryID and [Add] = 1 and UserID = @UserID) as CanAdd" 
-					+ ", (SELECT count(*) FROM " + qualifier + "LanraVex_Gallery_PermissionsEdit where ModuleID = @ModuleID and GalleryID = " + qualifier + "LanraVex_Gallery_Galleries.GalleryID and Edit = 1 and [UserID] = @UserID) as CanEdit" 
+                string sqlcmdstr = "SELECT DISTINCT " + qualifier + "LanraVexGallery_Gallery.*, (SELECT COUNT(*) FROM " + qualifier + "LanraVexGallery_Items WHERE " 
+					+ qualifier + "LanraVexGallery_Items.GalleryID= " + qualifier + "LanraVexGallery_Gallery.GalleryID) as NumberOfImages, "
+					+ "(SELECT count(*) FROM " + qualifier + "LanraVex_Gallery_PermissionsView where ModuleID = @ModuleID and GalleryID = " + qualifier + "LanraVexGallery_Gallery.GalleryID and View = 1 and UserID = @UserID) as CanView" 
+					+ ", (SELECT count(*) FROM " + qualifier + "LanraVex_Gallery_PermissionsAdd where ModuleID = @ModuleID and GalleryID = " + qualifier + "LanraVexGallery_Gallery.GalleryID and [Add] = 1 and UserID = @UserID) as CanAdd" 
+					+ ", (SELECT count(*) FROM " + qualifier + "LanraVex_Gallery_PermissionsEdit where ModuleID = @ModuleID and GalleryID = " + qualifier + "LanraVexGallery_Gallery.GalleryID and Edit = 1 and [UserID] = @UserID) as CanEdit" 
 					+ ", (SELECT count(*) FROM " + qualifier +"LanraVex_Gallery_GalleriesDates where GalleryID in " + galList + " and EffectiveDate <= @currentDate and ((ExpirationDate >= @currentDate) or ( ExpirationDate IS NULL))) as InDateRange"
-					+ " FROM " + ConnectionManager.GetObjectQualifier() + "LanraVex_Gallery_Galleries INNER JOIN " 
-					+ qualifier + "LanraVex_Gallery_Settings ON " + qualifier + "LanraVex_Gallery_Galleries.ModuleID = " + qualifier + "LanraVex_Gallery_Settings.SettingID" 
-					+ " WHERE (" + qualifier + "LanraVex_Gallery_Galleries.GalleryID IN " + galList + ") AND (Approved = 1) AND LocaleCode = @localeCode ORDER BY " + sortBY + " " + AscDesc;
+					+ " FROM " + ConnectionManager.GetObjectQualifier() + "LanraVexGallery_Gallery INNER JOIN " 
+					+ qualifier + "LanraVex_Gallery_Settings ON " + qualifier + "LanraVexGallery_Gallery.ModuleID = " + qualifier + "LanraVex_Gallery_Settings.SettingID" 
+					+ " WHERE (" + qualifier + "LanraVexGallery_Gallery.GalleryID IN " + galList + ") AND (Approved = 1) AND LocaleCode = @localeCode ORDER BY " + sortBY + " " + AscDesc;
 				
                 SqlCommand theQueryCmd = new SqlCommand(sqlcmdstr, TheCon);
 				theQueryCmd.Parameters.Add("@UserID", SqlDbType.Int).Value = UserID;
@@ -260,7 +260,7 @@ namespace LanraVex.Modules.LanraVexGallery
             int Result = 0;
             using (SqlConnection TheCon = ConnectionManager.GetDBConnection())
             {
-                SqlCommand TheCmd = new SqlCommand("UPDATE " + ConnectionManager.GetObjectQualifier() + "LanraVex_Gallery_Galleries SET " 
+                SqlCommand TheCmd = new SqlCommand("UPDATE " + ConnectionManager.GetObjectQualifier() + "LanraVexGallery_Gallery SET " 
 					+ "Position= @Position WHERE (GalleryID = @GalleryID)", TheCon);
                 TheCmd.Parameters.Add("@GalleryID", SqlDbType.Int).Value = GalleryID;                
 				TheCmd.Parameters.Add("@Position", SqlDbType.Int).Value = Position;

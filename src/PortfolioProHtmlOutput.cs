@@ -163,13 +163,13 @@ namespace LanraVex.Modules.LanraVexGallery
             //Default Messages:
             if (left > portfolioProSettings.ItemsPerPage)
             {
-                loadMoreButtonMessage = Localization.GetString("LoadingMorePrefix", culture);
+                loadMoreButtonMessage = Localization.GetString("LoadingMorePrefix", Resources.SharedResources.ResourceFile);
                 if (loadMoreButtonMessage == null)
                     loadMoreButtonMessage = "Load More";
             }
             else
             {
-                loadMoreButtonMessage = Localization.GetString("LoadingMoreSufix", culture);
+                loadMoreButtonMessage = Localization.GetString("LoadingMoreSufix", Resources.SharedResources.ResourceFile);
                 if (loadMoreButtonMessage == null)
                     loadMoreButtonMessage = "Load More";
             }

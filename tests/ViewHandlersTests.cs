@@ -39,31 +39,35 @@ namespace LanraVexGallery.Tests
             var admin = Site.As("admin");
             string[] names;
             int[] galleries = Galleries(admin, "Chameleon", out names, 2, 3);
-            // The single gallery's title is its localization row, which no handler of the module writes.
-            Site.Scalar("INSERT INTO LanraVexGalleryLocalization (GalleryID, LocaleCode, GalleryTitle, GalleryDescription) VALUES (@g, 'neutral', 'Single', 'd')", "@g", galleries[0]);
             JToken single = Chameleon(admin, "<GalleryID>" + galleries[0] + "</GalleryID><DisplayGalleries>False</DisplayGalleries><msort>Sortindex</msort>")["CollectionArray"].Single();
-            Assert.Equal("Single", (string)single["Title"]);
+            Assert.Equal(names[0], (string)single["Title"]);
             AssertItemPaths(galleries[0], single["ImagesCollection"].Select(i => i["URL"]));
 
-            JToken nested = Chameleon(admin, "<GalleryID>" + galleries[0] + "</GalleryID><DisplayGalleries>True</DisplayGalleries><msort>GalleryID</msort>"
-                + "<NGGalleriesToShow>|" + galleries[0] + "|" + galleries[1] + "|</NGGalleriesToShow>")["CollectionArray"];
-            for (int g = 0; g < 2; g++)
+            foreach (bool all in new[] { false, true }) // the galleries listed, then all of the category's (ShowAllNGaleleries)
             {
-                Assert.Equal(names[g], (string)nested[g]["Title"]);
-                AssertItemPaths(galleries[g], nested[g]["ImagesCollection"].Select(i => i["URL"]));
+                JToken nested = Chameleon(admin, "<GalleryID>" + galleries[0] + "</GalleryID><DisplayGalleries>True</DisplayGalleries><msort>GalleryID</msort>"
+                    + "<NGGalleriesToShow>|" + galleries[0] + "|" + (all ? "" : galleries[1] + "|") + "</NGGalleriesToShow>", all)["CollectionArray"];
+                for (int g = 0; g < 2; g++)
+                {
+                    Assert.Equal(names[g], (string)nested[g]["Title"]);
+                    AssertItemPaths(galleries[g], nested[g]["ImagesCollection"].Select(i => i["URL"]));
+                }
             }
         }
 
-        [Fact] // H8
+        [Fact] // H8: all of the category's galleries, then the listed ones (sldPortfolio)
         public void PortfolioListsTheCategorysGalleriesWithTheirItems()
         {
-            string[] names;
-            int[] galleries;
-            XDocument reply = Portfolio("trsPortfolio", "<DisplayNestedGalleries>True</DisplayNestedGalleries><NGShowAllGalleries>True</NGShowAllGalleries>", out galleries, out names);
-            for (int g = 0; g < 2; g++)
+            foreach (bool all in new[] { true, false })
             {
-                Assert.Equal(names[g], (string)reply.Root.Element("category").Elements("gallery").Single(e => (string)e.Attribute("id") == galleries[g].ToString()).Attribute("title"));
-                AssertItemPaths(galleries[g], reply.Root.Element("gallery").Elements("item").Where(e => (string)e.Element("category") == galleries[g].ToString()).Select(e => (string)e.Element("fullImagePath")));
+                string[] names;
+                int[] galleries;
+                XDocument reply = Portfolio(all ? "trsPortfolio" : "sldPortfolio", "<DisplayNestedGalleries>True</DisplayNestedGalleries><NGShowAllGalleries>" + all + "</NGShowAllGalleries>", out galleries, out names);
+                for (int g = 0; g < 2; g++)
+                {
+                    Assert.Equal(names[g], (string)reply.Root.Element("category").Elements("gallery").Single(e => (string)e.Attribute("id") == galleries[g].ToString()).Attribute("title"));
+                    AssertItemPaths(galleries[g], reply.Root.Element("gallery").Elements("item").Where(e => (string)e.Element("category") == galleries[g].ToString()).Select(e => (string)e.Element("fullImagePath")));
+                }
             }
         }
 
@@ -75,6 +79,11 @@ namespace LanraVexGallery.Tests
             XDocument reply = Portfolio("portfolioFancy", "<DisplayNestedGalleries>False</DisplayNestedGalleries><NGShowAllGalleries>False</NGShowAllGalleries>", out galleries, out names);
             Assert.Equal(names[0], (string)reply.Root.Element("category").Element("gallery").Attribute("title"));
             AssertItemPaths(galleries[0], reply.Root.Element("gallery").Elements("item").Select(e => (string)e.Element("fullImagePath")));
+
+            // H1 for a visitor after the portfolio read the same gallery, sort and locale.
+            JToken single = Chameleon(Site.As(null), "<GalleryID>" + galleries[0] + "</GalleryID><DisplayGalleries>False</DisplayGalleries><msort>Sortindex</msort>", locale: "en-US")["CollectionArray"].Single();
+            Assert.Equal(names[0], (string)single["Title"]);
+            AssertItemPaths(galleries[0], single["ImagesCollection"].Select(i => i["URL"]));
         }
 
         [Fact] // H34, H38
@@ -145,21 +154,19 @@ namespace LanraVexGallery.Tests
         {
             var admin = Site.As("admin");
             galleries = Galleries(admin, requestType, out names, 2, 3);
-            for (int g = 0; g < 2; g++)
-            {
-                Site.Scalar("INSERT INTO LanraVexGalleryLocalization (GalleryID, LocaleCode, GalleryTitle, GalleryDescription) VALUES (@g, 'en-US', @t, '')", "@g", galleries[g], "@t", names[g]);
-            }
+            // The first gallery shared with everybody (SaveGalleryData), so a visitor sees it too.
+            admin.Get(M + "Services/EditMediaData.ashx?command=SaveGalleryData&moduleId=10&galleryId=" + galleries[0] + "&title=" + Uri.EscapeDataString(names[0]) + "&description=d&groupBox=Everybody");
             WriteSiteFile("Portals/0/10.xml", "<settings><GalleryID>" + galleries[0] + "</GalleryID>" + PortfolioSettings.Replace("<DisplayNestedGalleries>False</DisplayNestedGalleries>", "")
-                .Replace("<NGShowAllGalleries>False</NGShowAllGalleries>", "") + nested + "</settings>");
+                .Replace("<NGShowAllGalleries>False</NGShowAllGalleries>", "").Replace("<NGGalleriesToShow>-<", "<NGGalleriesToShow>" + galleries[0] + ";" + galleries[1] + ";<") + nested + "</settings>");
             return XDocument.Parse(admin.Get(M + "portfolioHandler.ashx?reqType=" + requestType + "&modID=10&portalID=0&workingDir=/Portals/0/&imagesRoot=/Portals/0/Gallery"));
         }
 
         // Writes the ChameleonData settings file of module 10 and parses the GalleryArray of the script it answers.
-        static JToken Chameleon(HttpClient admin, string settings)
+        static JToken Chameleon(HttpClient client, string settings, bool all = false, string locale = "neutral")
         {
             WriteSiteFile("RawGalleries/10/config.config", "<settings>" + settings + "<rndom>False</rndom><msorttype>ASC</msorttype><VideoPlayPlace>gallery</VideoPlayPlace>"
-                + "<ShowAllNGaleleries>False</ShowAllNGaleleries></settings>");
-            string reply = admin.Get(M + "ChameleonData.ashx?itemid=10&userparams=neutral&hiddenportalid=0&hiddenculture=en-US&hiddentabid=1");
+                + "<ShowAllNGaleleries>" + all + "</ShowAllNGaleleries></settings>");
+            string reply = client.Get(M + "ChameleonData.ashx?itemid=10&userparams=" + locale + "&hiddenportalid=0&hiddenculture=en-US&hiddentabid=1");
             Assert.StartsWith("var FG1 = {", reply);
             return JObject.Parse(reply.Substring("var FG1 = ".Length))["GalleryArray"]; // JSON.NET reads script object literals
         }

@@ -40,18 +40,20 @@ namespace LanraVexGallery.Tests
             int category, gallery = NewGallery(admin, "Portfolio", out category);
             string title = "Harbour " + Guid.NewGuid().ToString("N");
             Upload(admin, gallery, title: title);
+            Upload(admin, gallery, title: title);
             int tab, module = NewModule("Portfolio", out tab);
             Site.Scalar("INSERT INTO PortfolioProSettings (PortalID, ModuleID, CategoryID, GalleryID, ThumbWidth, ThumbHeight, ShowTitle, ShowDescription, ItemsPerPage, "
                 + "DisplayNestedGalleries, DisplayAllNestedGalleries, NestedAnimationType, CaptionAnimationType, GridAdjustment, ItemsGapVertical, ItemsGapHorizontal, "
                 + "ImagesDisplayType, DisplayTypeSpeed, LightboxType, ShowImageCounter, ShowTitleInLightbox, NestedNavigationType, ShowSubtitle, TemplateName, GridClass, "
                 + "LiClass, InlinePosition, CssTheme, MediaSorting, MediaSortingAscType, ImportedModule, ShowGalleryMediaCounter, PortalSharing, JpegQuality, ShowAllButton, "
-                + "ShowDescriptionInLightbox, MediaUrlTarget, AllButtonPosition, WebpImageQuality, EnableWebpImages) VALUES (0, @m, @c, @g, 200, 150, 1, 1, 12, 0, 0, 0, 0, 0, "
+                + "ShowDescriptionInLightbox, MediaUrlTarget, AllButtonPosition, WebpImageQuality, EnableWebpImages) VALUES (0, @m, @c, @g, 200, 150, 1, 1, 1, 0, 0, 0, 0, 0, "
                 + "10, 10, 0, 300, 0, 0, 1, 0, 0, 'Default', 'eppp-portfolio-overlay-grid-div', '', 0, 'Default', 'DateUploaded', 'ASC', 0, 0, NULL, 90, 1, 0, '_self', 0, 80, 0)",
                 "@m", module, "@c", category, "@g", gallery);
 
             string page = admin.Get("/Default.aspx?tabid=" + tab);
             Assert.Contains("<div id=\"eppp-portfolio-data-grid-div-" + module + "\" class=\"eppp-portfolio-overlay-grid-div\">", page);
             Assert.Contains("<div class=\"eppp-portfolio-caption-title\">" + title + "</div>", page);
+            Assert.Contains("id=\"eppp-portfolio-load-more-animation-" + module + "\">Load More</span>", page); // one item per page: one more to load
         }
 
         [Fact] // V3
