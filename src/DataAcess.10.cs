@@ -336,9 +336,16 @@ namespace LanraVex.Modules.LanraVexGallery
                     objectQualifier + "LanraVex_Gallery_MediaItems.RecordDate, "+
                     objectQualifier + "LanraVex_Gallery_MediaItems.TargetModuleID, "+
                     objectQualifier + "LanraVex_Gallery_MediaItems.MediaType, " +
-                    objectQualifier + "LanraVex_Gallery_MediaItems.MediaID, " + objectQualifier + "LanraVex_Gallery_MediaItems.UserId, " + objectQualifier + "LanraVex_Gallery_MediaItems.ThumbnailUrl, " +
-                    objectQualifier + "LanraVex_Gallery_MediaItems.Title, " + objectQualifier + "LanraVex_Gallery_MediaItems.FileName, " + objectQualifier + "LanraVex_Gallery_MediaItems.UploadDT, " +
-                    objectQualifier + "LanraVex_Gallery_MediaItems.HiresUrl, " + objectQualifier + "LanraVex_Gallery_MediaItems.MediaVendor, " + objectQualifier + "LanraVex_Gallery_MediaItems.Rating, " + objectQualifier + "LanraVex_Gallery_MediaItems.JournalId, " +
+                    objectQualifier + "LanraVex_Gallery_MediaItems.MediaID, " +
+                    objectQualifier + "LanraVex_Gallery_MediaItems.UserId, " +
+                    objectQualifier + "LanraVex_Gallery_MediaItems.ThumbnailUrl, " +
+                    objectQualifier + "LanraVex_Gallery_MediaItems.Title, " +
+                    objectQualifier + "LanraVex_Gallery_MediaItems.FileName, " +
+                    objectQualifier + "LanraVex_Gallery_MediaItems.UploadDT, " +
+                    objectQualifier + "LanraVex_Gallery_MediaItems.HiresUrl, " +
+                    objectQualifier + "LanraVex_Gallery_MediaItems.MediaVendor, " +
+                    objectQualifier + "LanraVex_Gallery_MediaItems.Rating, " +
+                    objectQualifier + "LanraVex_Gallery_MediaItems.JournalId, " +
                     objectQualifier + "LanraVex_Gallery_MediaItemsUserRating.Rating as UserRatingID " +
                     
                     "FROM "+

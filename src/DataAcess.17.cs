@@ -158,7 +158,7 @@ namespace LanraVex.Modules.LanraVexGallery
                                     " + _ownerName + @"LanraVexGallery_Libraries.GPSLatitude,
                                     " + _ownerName + @"LanraVexGallery_Libraries.GPSLongitude,
                                     " + _ownerName + @"Users.DisplayName,
-                                    (SELECT T.TagId AS Id, T.PortalID AS PortalId, T.Name, T.DateAdded AS Added FROM " + _ownerName + @"Tag AS T INNER JOIN " + _ownerName + @"LanraVexNewsMediaTags AS MT ON MT.TagId = T.TagId WHERE MT.MediaId = " + _ownerName + @"LanraVexGallery_Libraries.PictureID FOR XML RAW('tag')) AS Tags
+                                    " + _ownerName + @"LanraVexGallery_Libraries.Tags
                                     FROM " + _ownerName + @"LanraVexGallery_Libraries
                                     LEFT OUTER JOIN " + _ownerName + @"Users ON " + _ownerName + @"LanraVexGallery_Libraries.UploaderUserID = " + _ownerName + @"Users.UserID
                                     WHERE " + _ownerName + @"LanraVexGallery_Libraries.PictureID = @PictureID AND " + _ownerName + @"LanraVexGallery_Libraries.LocaleCode = @localCode";
