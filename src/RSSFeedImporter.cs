@@ -449,13 +449,13 @@ namespace LanraVex.Modules.LanraVexGallery
             if (settings.ImportYouTubeStats)
             {
                 pictureId = DataAcess.InsertEmbedWithStats(settings.PortalID, settings.ModuleID, settings.UserID, settings.GalleryID, categoryId, title, description,
-                                                           embedCode, thumbFile, "wistia", videoUrl, thumbName, "YouTube", "True", published,
+                                                           embedCode, thumbFile, "Embeded_Video", videoUrl, thumbName, "YouTube", "True", published,
                                                            entry.Duration, entry.Views, entry.Likes, entry.RatingValue, entry.RatingCount);
             }
             else
             {
                 pictureId = DataAcess.InsertEmbed(settings.PortalID, settings.ModuleID, settings.UserID, settings.GalleryID, categoryId, title, description,
-                                                  embedCode, thumbFile, "wistia", videoUrl, thumbName, "YouTube", "True", "");
+                                                  embedCode, thumbFile, "Embeded_Video", videoUrl, thumbName, "YouTube", "True", "");
             }
 
             string gallerificThumb;
@@ -512,14 +512,14 @@ namespace LanraVex.Modules.LanraVexGallery
             if (isAudio)
             {
                 pictureId = DataAcess.InsertVideoAudioMediaDataIntoGallery(settings.PortalID, settings.ModuleID, settings.UserID, settings.GalleryID, categoryId, title, description,
-                                                                           path, thumbFile, "/content/thumbs/", path, thumbName,
+                                                                           path, thumbFile, "Audio", path, thumbName,
                                                                            "/content/thumbs/", ext, "True", "", downloaded.Length, "");
             }
             else
             {
                 string videoType = (ext == ".mp4" || ext == ".3gp") ? "Video" : "/videoThumbs/";
                 pictureId = DataAcess.InsertVideoAudioMediaDataIntoGallery(settings.PortalID, settings.ModuleID, settings.UserID, settings.GalleryID, categoryId, title, description,
-                                                                           path + "|", thumbFile, "/videoThumbs/", "|", thumbName,
+                                                                           path + "|", thumbFile, "Video", "|", thumbName,
                                                                            videoType, ext, "True", "", downloaded.Length, "");
             }
 

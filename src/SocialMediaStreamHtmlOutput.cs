@@ -205,11 +205,11 @@ namespace LanraVex.Modules.LanraVexGallery
 
                 // Resource files are tried in order: the requested language, then the portal
                 // default language.
-                if (File.Exists(DotNetNuke.Common.Globals.ApplicationMapPath + "/DesktopModules/LanraVex-Gallery/App_LocalResources/SharedResources." + languageCode + ".resx"))
+                if (File.Exists(DotNetNuke.Common.Globals.ApplicationMapPath + "/DesktopModules/LanraVexGallery/App_LocalResources/SharedResources." + languageCode + ".resx"))
                 {
                     moduleClientRootLanguageFolder = moduleClientRoot + "/App_LocalResources/SharedResources." + languageCode + ".resx";
                 }
-                else if (File.Exists(DotNetNuke.Common.Globals.ApplicationMapPath + "/DesktopModules/LanraVex-Gallery/App_LocalResources/SharedResources." + portalSettings.DefaultLanguage + ".resx"))
+                else if (File.Exists(DotNetNuke.Common.Globals.ApplicationMapPath + "/DesktopModules/LanraVexGallery/App_LocalResources/SharedResources." + portalSettings.DefaultLanguage + ".resx"))
                 {
                     moduleClientRootLanguageFolder = moduleClientRoot + "/App_LocalResources/SharedResources." + portalSettings.DefaultLanguage + ".resx";
                 }
@@ -222,7 +222,7 @@ namespace LanraVex.Modules.LanraVexGallery
                 // and numbers format the same on every request.
                 Thread.CurrentThread.CurrentCulture = new CultureInfo(portalSettings.DefaultLanguage);
 
-                if (File.Exists(DotNetNuke.Common.Globals.ApplicationMapPath + "/DesktopModules/LanraVex-Gallery/App_LocalResources/SharedResources." + portalSettings.DefaultLanguage + ".resx"))
+                if (File.Exists(DotNetNuke.Common.Globals.ApplicationMapPath + "/DesktopModules/LanraVexGallery/App_LocalResources/SharedResources." + portalSettings.DefaultLanguage + ".resx"))
                 {
                     moduleClientRootLanguageFolder = moduleClientRoot + "/App_LocalResources/SharedResources." + portalSettings.DefaultLanguage + ".resx";
                 }

@@ -241,7 +241,7 @@ namespace LanraVex.Modules.LanraVexGallery
                                                 string exemplePhotoEmbed = @"http://fast.wistia.com/embed/imgs/photo-" + wistiaResult.id;
 
                                                 int PhotoID2 = DataAcess.InsertEmbed(portalSettings.PortalId, moduleID, currentUser.UserID, galleryID, catId, "", "",
-                                                                                    convertIdEmbed, videoThumbFile, "wistia", "https://home.wistia.com/medias/" + wistiaResult.hashed_id, WistiaPhotoName,
+                                                                                    convertIdEmbed, videoThumbFile, "Embeded_Video", "https://home.wistia.com/medias/" + wistiaResult.hashed_id, WistiaPhotoName,
                                                                                     exemplePhotoEmbed, (!mSettings.ApproveUploadedImages).ToString(), "");
 
 
@@ -326,7 +326,7 @@ namespace LanraVex.Modules.LanraVexGallery
                                             convertURL = convertURL.Insert(convertURL.Length, "?autoplay=1&quality=auto");
                                             string photoThumb = "Vimeo";
                                             int PhotoID3 = DataAcess.InsertEmbed(portalSettings.PortalId, moduleID, currentUser.UserID, galleryID, catIdV, "", "",
-                                                emberVim, thumbID, "wistia", convertURL, vimeoPhotoName, photoThumb, (!mSettings.ApproveUploadedImages).ToString(), "");
+                                                emberVim, thumbID, "Embeded_Video", convertURL, vimeoPhotoName, photoThumb, (!mSettings.ApproveUploadedImages).ToString(), "");
 
                                             var vsSchedulerItem = new VideoServiceSchedulerItem()
                                             {
@@ -569,7 +569,7 @@ namespace LanraVex.Modules.LanraVexGallery
                                             tempPhotoName = tempPhotoName.Substring(tempPhotoName.LastIndexOf("/") + 1);
 
                                         PhotoID = DataAcess.InsertEmbed(portalSettings.PortalId, moduleID, currentUser.UserID, galleryID, catId, "", "",
-                                                                            convertIDEmbedFinal, thumbFile, "wistia", video_id, tempPhotoName,
+                                                                            convertIDEmbedFinal, thumbFile, "Embeded_Video", video_id, tempPhotoName,
                                                                             newFilename, (!mSettings.ApproveUploadedImages).ToString(), "");
                                     }
                                     else
@@ -642,7 +642,7 @@ namespace LanraVex.Modules.LanraVexGallery
 
                                             thumbFile = ImageCreation.GenerateMainThumb(portalSettings.HomeDirectoryMapPath + "Gallery", portalSettings.HomeDirectory + "Gallery", fileName, catId, galleryID, 150, 150);
 
-                                            PhotoID = DataAcess.InsertImage(portalSettings.PortalId, moduleID, currentUser.UserID, galleryID, catId, fileNameWithoutExt, "",
+                                            PhotoID = DataAcess.InsertImage(portalSettings.PortalId, moduleID, currentUser.UserID, galleryID, catId, "", "",
                                                                                 path, thumbFile, "Image", "",
                                                                                 "", "", ext, "", (!mSettings.ApproveUploadedImages).ToString(), "", "", null,
                                                                                 infoFileUploaded.Length, exifMetadataPhoto, latPhoto, lngPhoto, "");
@@ -674,7 +674,7 @@ namespace LanraVex.Modules.LanraVexGallery
                                                 editPicFilename = editPicFilename.Substring(editPicFilename.LastIndexOf("/") + 1);
 
                                             PhotoID = DataAcess.InsertVideoAudioMediaDataIntoGallery(portalSettings.PortalId, moduleID, currentUser.UserID, galleryID, catId, "", "",
-                                                                                path + "|", thumbFile, thumbsPath, "|", editPicFilename,
+                                                                                path + "|", thumbFile, "Video", "|", editPicFilename,
                                                                                 videoType, ext, (!mSettings.ApproveUploadedImages).ToString(), "", infoFileUploaded.Length, "");
                                         }
                                         else if (thumbsPath == "/content/thumbs/")
@@ -698,7 +698,7 @@ namespace LanraVex.Modules.LanraVexGallery
                                                 editPicFilename = editPicFilename.Substring(editPicFilename.LastIndexOf("/") + 1);
 
                                             PhotoID = DataAcess.InsertVideoAudioMediaDataIntoGallery(portalSettings.PortalId, moduleID, currentUser.UserID, galleryID, catId, "", "",
-                                                                                path, thumbFile, thumbsPath, path, editPicFilename,
+                                                                                path, thumbFile, "Audio", path, editPicFilename,
                                                                                 "/content/thumbs/", ".mp3", (!mSettings.ApproveUploadedImages).ToString(), "", infoFileUploaded.Length, "");
                                         }
                                     }

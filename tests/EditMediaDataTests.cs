@@ -92,7 +92,7 @@ namespace LanraVexGallery.Tests
             int id = Upload(admin, CreateGallery(admin, CreateCategory(admin), "Pier", "", "OwnerOnly"), "pier.jpg");
             string thumb = (string)Site.Scalar("SELECT ThumbUrl FROM LanraVexGallery_Items WHERE PictureID = @p", "@p", id);
             Assert.EndsWith("/thumb_pier.jpg", thumb);
-            Assert.Equal("{\"success\":true,\"title\":\"pier\",\"message\":\"\",\"tags\":[],\"mediaUrl\":\"" + thumb + "\"}", Command(admin, "GetMediaData", "mediaId", id.ToString()));
+            Assert.Equal("{\"success\":true,\"title\":\"\",\"message\":\"\",\"tags\":[],\"mediaUrl\":\"" + thumb + "\"}", Command(admin, "GetMediaData", "mediaId", id.ToString()));
             Assert.Contains("The media item was saved.", Command(admin, "SaveMediaData", "mediaId", id.ToString(), "title", "Sunset", "description", "At the pier", "tags", "sun, sea,sun,"));
             Assert.Contains("\"title\":\"Sunset\",\"message\":\"At the pier\",\"tags\":[\"sun\",\"sea\"]", Command(admin, "GetMediaData", "mediaId", id.ToString()));
             Assert.Contains("/_WX/thumb_pier_200_150.jpg\\\" alt=\\\"Sunset\\\"", admin.Get("/DesktopModules/LanraVexGallery/Services/loadmediahtmldata.ashx?ModuleId=10&TabId=1&MediaFolderId=0"));

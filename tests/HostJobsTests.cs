@@ -33,7 +33,7 @@ namespace LanraVexGallery.Tests
         {
             var admin = Site.As("admin");
             int category, gallery = NewGallery(admin, "Search", out category);
-            int picture = Upload(admin, gallery);
+            int picture = Upload(admin, gallery, title: "photo");
             XElement item = XDocument.Parse(Jobs("job=search&moduleId=10")).Root.Elements("item")
                 .Single(i => (string)i.Attribute("searchKey") == picture + ":10");
             Assert.Equal("photo", (string)item.Element("title"));
@@ -137,17 +137,20 @@ namespace LanraVexGallery.Tests
             string id = Guid.NewGuid().ToString("N");
             WriteSiteFile("Portals/0/rss-" + id + ".jpg", Jpeg(16, 16));
             WriteSiteFile("Portals/0/rss2-" + id + ".jpg", Jpeg(16, 16));
+            WriteSiteFile("Portals/0/rss-" + id + ".mp3", new byte[1500]);
+            WriteSiteFile("Portals/0/rss-" + id + ".mp4", new byte[1500]);
             Func<string, string, string> item = (title, picture) => "<item><title>" + title + " " + id + "</title><link>" + Site.Url + "/p/" + title + id + "</link>"
                 + "<description>Boats at dawn</description><pubDate>Mon, 07 Dec 2026 10:00:00 GMT</pubDate><enclosure url=\"" + Site.Url + "/Portals/0/" + picture + id + ".jpg\" length=\"1\" type=\"image/jpeg\"/></item>";
             WriteSiteFile("Portals/0/feed-" + id + ".xml", System.Text.Encoding.UTF8.GetBytes(
                 "<?xml version=\"1.0\" encoding=\"utf-8\"?><rss version=\"2.0\" xmlns:media=\"http://search.yahoo.com/mrss/\"><channel><title>Photos</title><link>" + Site.Url + "/</link><description>d</description>"
                 + item("Harbour", "rss-") + item("Gone", "gone-") + item("Pier", "rss2-")
+                + item("Song", "rss-").Replace(".jpg", ".mp3").Replace("image/jpeg", "audio/mpeg") + item("Clip", "rss-").Replace(".jpg", ".mp4").Replace("image/jpeg", "video/mp4")
                 + "<item><title>Video " + id + "</title><link>https://www.youtube.com/watch?v=Hb7qWdQn3xE</link><description>d</description>"
                 + "<media:starRating average=\"4.5\" count=\"10\"/></item>"
                 + "</channel></rss>"));
             int feed = Convert.ToInt32(Site.Scalar("INSERT INTO LanraVexnews_Rss_Imports (PortalID, UserID, RSSFeedURL, CategoryID, GalleryID, Active, PortalHomeDir, UseTitle, "
                 + "UseDescription, LimitNumberOfImages, RSSType, SummaryLimit, ModuleID, ImportYouTubeStats, DownloadEnclosureMedia, ImportOriginalUrl) "
-                + "VALUES (0, 2, @url, @c, @g, 1, '/Portals/0/', 1, 1, 0, 'rss', 0, 10, 1, 0, 0); SELECT CAST(SCOPE_IDENTITY() AS INT)",
+                + "VALUES (0, 2, @url, @c, @g, 1, '/Portals/0/', 1, 1, 0, 'rss', 0, 10, 1, 1, 0); SELECT CAST(SCOPE_IDENTITY() AS INT)",
                 "@url", Site.Url + "/Portals/0/feed-" + id + ".xml", "@c", category, "@g", gallery));
 
             for (int run = 0; run < 2; run++) // the second run finds the items imported already
@@ -161,7 +164,11 @@ namespace LanraVexGallery.Tests
             string thumb = (string)Site.Scalar("SELECT ThumbUrl FROM LanraVexGallery_Items WHERE GalleryID = @g AND Title = @t AND Info = 'YouTube' AND RatingValue = 4.5",
                 "@g", gallery, "@t", "Video " + id);
             Assert.Equal(File.ReadAllBytes(RepoPath("host/services/youtube/Hb7qWdQn3xE.jpg")), File.ReadAllBytes(SitePath(thumb.TrimStart('/'))));
-            Assert.Equal(3, Convert.ToInt32(Site.Scalar("SELECT COUNT(*) FROM LanraVexnews_Rss_ImportedFeeds WHERE RssID = @r", "@r", feed)));
+            Assert.Equal(5, Convert.ToInt32(Site.Scalar("SELECT COUNT(*) FROM LanraVexnews_Rss_ImportedFeeds WHERE RssID = @r", "@r", feed)));
+            // the audio and video enclosures (downloaded) and the YouTube entry, with the media types the views read
+            foreach (var media in new[] { new[] { "Song", "Audio", "audio" }, new[] { "Clip", "Video", "video" }, new[] { "Video", "Embeded_Video", "embeddedvideo" } })
+                UploadHandlersTests.OnPage(Site.As("admin"), Convert.ToInt32(Site.Scalar("SELECT PictureID FROM LanraVexGallery_Items WHERE GalleryID = @g AND Title = @t AND MediaType = @m",
+                    "@g", gallery, "@t", media[0] + " " + id, "@m", media[1])), media[2]);
         }
 
         static string Jobs(string query)

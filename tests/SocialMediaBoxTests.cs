@@ -133,6 +133,10 @@ namespace LanraVexGallery.Tests
             string answer = anonymous.Post(Box, "hh", "#ac", "p", media.ToString(), "nc", "Hello", "hn", "#media", "us", "captcha-response", "txtTitle", "Visitor");
             Assert.Contains("\"Error\":\"\"", answer);
             Assert.Equal("Visitor", Site.Scalar("SELECT AuthorName FROM MediaComments WHERE CommentID = @c AND PictureID = @p AND UserID IS NULL", "@c", CommentId(answer), "@p", media));
+            // #media gives the visitor the author id that #ac answered (not the comment's id, which a user's id may equal)
+            string author = Regex.Match(answer, "\"Result\":\\{\"id\":(\\d+),").Groups[1].Value, list = anonymous.Post(Box, "hh", "#media", "p", media.ToString());
+            Assert.Contains("{\"id\":" + author + ",\"Text\":\"Visitor\"", list);
+            Assert.Contains(",\"UserId\":\"" + author + "\",", list);
         }
 
         [Fact] // H33
@@ -144,6 +148,7 @@ namespace LanraVexGallery.Tests
             string albums = anonymous.Get(path + "11&StreamingButtonWidth=1");
             Assert.Contains("/facebook/1020304050/Harbour/boats.jpg", albums);
             Assert.Contains("/facebook/1020304050/Market/fruit.jpg", albums);
+            Assert.Contains("\"content\":\"See the last 1 albums\"", albums); // the load-more text: one album left
             Assert.Contains("/facebook/1020304050/videos/regatta.jpg", anonymous.Get(path + "11&StreamingButtonWidth=2"));
             string album = Regex.Match(albums, "album-id/(\\w+)").Groups[1].Value;
             string photos = anonymous.Get(path + "11&StreamingButtonWidth=1&mediatype=gallery&mediaalbumid=11&mediaid=" + album);

@@ -28,7 +28,7 @@ namespace LanraVexGallery.Tests
             Assert.Matches("^/Portals/0/Gallery/" + Count("SELECT CategoryID FROM LanraVexGallery_Gallery WHERE GalleryID = @p", gallery) + "/" + gallery + "/photo\\d*\\.jpg$", file);
             Assert.Equal(file.Substring(0, file.Length - name.Length) + "thumb_" + name, Item(picture, "ThumbUrl"));
             Assert.Equal("Image", Item(picture, "MediaType"));
-            Assert.Equal("photo", Item(picture, "Title"));
+            Assert.Equal("", Item(picture, "Title")); // SaveMediaData gives the title
             Assert.True(File.Exists(SitePath(file)));
             using (var thumb = Image.FromFile(SitePath(Item(picture, "ThumbUrl")))) Assert.Equal(new Size(150, 112), thumb.Size);
             Assert.Equal(1, Count("SELECT COUNT(*) FROM Journal WHERE ImageURL = @p AND JournalTypeId = 3 AND UserId = 2 "
@@ -51,18 +51,23 @@ namespace LanraVexGallery.Tests
         }
 
         [Fact] // H3
-        public void VideoAndAudioUploadsGetThePlaceholderThumbnails()
+        public void VideoAndAudioUploadsGetThePlaceholderThumbnailsAndTheirMediaType()
         {
             var admin = Site.As("admin");
             int gallery = NewGallery(admin, "Clips", out _);
-            foreach (var media in new[] { new[] { "clip.mp4", "/videoThumbs/", "video.png" }, new[] { "song.mp3", "/content/thumbs/", "audio.png" } })
+            foreach (var media in new[] { new[] { "clip.mp4", "Video", "video.png" }, new[] { "song.mp3", "Audio", "audio.png" } })
             {
                 Assert.Equal("The file has been uploaded.", Upload(admin, Album(gallery), "file", media[0], new byte[1500]));
                 int picture = Newest(gallery);
                 Assert.Matches("^/Portals/0/Gallery/\\d+/" + gallery + "/" + media[0].Replace(".", "\\d*\\."), Item(picture, "FileName"));
                 Assert.Equal(media[1], Item(picture, "MediaType"));
+                OnPage(admin, picture, media[1].ToLower());
                 Assert.Equal(File.ReadAllBytes(SitePath("edGalleryThumbs/" + media[2])), File.ReadAllBytes(SitePath(Item(picture, "ThumbUrl"))));
             }
+            // DeleteMediaData removes the mp3 and its thumbnail
+            string[] files = { SitePath(Item(Newest(gallery), "FileName")), SitePath(Item(Newest(gallery), "ThumbUrl")) };
+            Assert.Contains("The media item was deleted.", admin.Post(M + "Services/EditMediaData.ashx", "command", "DeleteMediaData", "moduleId", "10", "mediaId", Newest(gallery).ToString()));
+            Assert.False(File.Exists(files[0]) || File.Exists(files[1]));
         }
 
         [Fact] // H4
@@ -81,6 +86,8 @@ namespace LanraVexGallery.Tests
                 Assert.Equal("The file has been uploaded.", admin.Post(M + "htmluploader.ashx?" + Album(gallery) + "&type=vid&VideoUrl=" + Uri.EscapeDataString(link[0])));
                 int picture = Newest(gallery);
                 Assert.Equal(link[1], Item(picture, "Info"));
+                Assert.Equal("Embeded_Video", Item(picture, "MediaType"));
+                OnPage(admin, picture, "embeddedvideo");
                 Assert.Matches("^/Portals/0/Gallery/\\d+/" + gallery + "/" + link[2] + "\\d*\\.jpg$", Item(picture, "ThumbUrl"));
                 Assert.Equal(link[1] == "YouTube" ? File.ReadAllBytes(TestsPath("../host/services/youtube/" + youTube + ".jpg")) : blank, File.ReadAllBytes(SitePath(Item(picture, "ThumbUrl"))));
             }
@@ -100,6 +107,8 @@ namespace LanraVexGallery.Tests
             Assert.Equal("https://player.vimeo.com/video/" + vimeo + "?autoplay=1&quality=auto", Item(Newest(gallery), "ShortEmbedUrl"));
             foreach (int video in new[] { picture, Newest(gallery) })
             {
+                Assert.Equal("Embeded_Video", Item(video, "MediaType"));
+                OnPage(admin, video, "embeddedvideo");
                 // the service's thumbnail (the stand-in's is a blank bitmap), not the module's placeholder
                 Assert.Equal("BM", Encoding.ASCII.GetString(File.ReadAllBytes(SitePath(Item(video, "ThumbUrl"))), 0, 2));
                 Assert.Equal(1, Count("SELECT COUNT(*) FROM LanraVexGallery_VideoServiceScheduler WHERE PictureID = @p", video));
@@ -163,6 +172,12 @@ namespace LanraVexGallery.Tests
             string gallery = new Random().Next(100000, 999999).ToString();
             Assert.Equal("Video successfully uploaded!", Upload(Site.As("admin"), "posStripRight=" + gallery + "&posStripLeft=2", "fileUpload", "still.jpg", Jpeg(20, 20), "UploadVideos.ashx"));
             Assert.Single(Directory.GetFiles(SitePath("Portals/0/LanraVexGallery"), gallery + "2still?????.jpg"));
+        }
+
+        /// <summary>The module's page shows the item with the view's class of its media type.</summary>
+        internal static void OnPage(HttpClient client, int picture, string type)
+        {
+            Assert.Matches("<div class=\"gg_item gg_" + type + "\">\\s*<a href=\"\"><img src=\"/Portals/0/cached/" + picture + "/", client.Get("/Default.aspx?tabid=1"));
         }
 
         static string Album(int gallery)

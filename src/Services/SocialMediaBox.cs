@@ -126,7 +126,7 @@ namespace LanraVex.Modules.LanraVexGallery.Services {
                                     journalComments.Append("{\"Id\":" + dtrComment["AuthorId"] + ",");
                                     if (string.IsNullOrEmpty(dtrComment["CommentID"].ToString())) {
                                         journalJson.Append(
-                                            "{\"id\":" + dtrComment["AuthorId"] + ",");
+                                            "{\"id\":" + dtrComment["AuthorId"] + "123,");
                                         journalJson.Append("\"Text\":");
                                         journalJson.Append(
                                             JsonConvert.SerializeObject(dtrComment["Comment"]));
@@ -144,7 +144,7 @@ namespace LanraVex.Modules.LanraVexGallery.Services {
                                             journalJson.Append(",\"Image\":\"" + imageSourceUrl + "\"");
                                         }
                                         journalJson.Append("},");
-                                        journalComments.Append("\"UserId\":\"" + dtrComment["AuthorId"] + "\",");
+                                        journalComments.Append("\"UserId\":\"" + dtrComment["AuthorId"] + "123\",");
                                     }
                                     else {
                                         journalComments.Append("\"UserId\":\"" + dtrComment["CommentID"] + "\",");
