@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
-using System.Runtime.CompilerServices;
 using System.Xml.Linq;
 using Xunit;
 
@@ -167,7 +166,7 @@ namespace LanraVexGallery.Tests
             Assert.Equal(5, Convert.ToInt32(Site.Scalar("SELECT COUNT(*) FROM LanraVexnews_Rss_ImportedFeeds WHERE RssID = @r", "@r", feed)));
             // the audio and video enclosures (downloaded) and the YouTube entry, with the media types the views read
             foreach (var media in new[] { new[] { "Song", "Audio", "audio" }, new[] { "Clip", "Video", "video" }, new[] { "Video", "Embeded_Video", "embeddedvideo" } })
-                UploadHandlersTests.OnPage(Site.As("admin"), Convert.ToInt32(Site.Scalar("SELECT PictureID FROM LanraVexGallery_Items WHERE GalleryID = @g AND Title = @t AND MediaType = @m",
+                OnPage(Site.As("admin"), Convert.ToInt32(Site.Scalar("SELECT PictureID FROM LanraVexGallery_Items WHERE GalleryID = @g AND Title = @t AND MediaType = @m",
                     "@g", gallery, "@t", media[0] + " " + id, "@m", media[1])), media[2]);
         }
 
@@ -178,23 +177,8 @@ namespace LanraVexGallery.Tests
 
         static int UploadVideo(HttpClient admin, int gallery, string service)
         {
-            var form = new MultipartFormDataContent();
-            form.Add(new ByteArrayContent(new byte[1500]), "file", "clip.mp4");
-            Assert.Contains("{\"IsImage\":true", admin.Post(M + "htmluploader.ashx?catID=Album&albID=10&albumID=" + gallery + "&CurrentUserId=2&tabid=1&" + service + "=vid", form));
-            return Convert.ToInt32(Site.Scalar("SELECT MAX(PictureID) FROM LanraVexGallery_Items WHERE GalleryID = @g", "@g", gallery));
-        }
-
-        static string RepoPath(string path, [CallerFilePath] string thisFile = "")
-        {
-            return Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(thisFile)), path);
-        }
-
-
-        static void WriteSiteFile(string path, byte[] content)
-        {
-            string file = SitePath(path);
-            Directory.CreateDirectory(Path.GetDirectoryName(file));
-            File.WriteAllBytes(file, content);
+            Assert.Contains("{\"IsImage\":true", Upload(admin, Album(gallery) + "&" + service + "=vid", "file", "clip.mp4", new byte[1500]));
+            return Newest(gallery);
         }
     }
 }

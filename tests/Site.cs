@@ -58,12 +58,23 @@ namespace LanraVexGallery.Tests
             }
         }
 
-        /// <summary>A file of the site folder: LVG_HOST_SITE, else host/site of this repository.</summary>
-        public static string SitePath(string path, [CallerFilePath] string thisFile = "")
+        /// <summary>A file of this repository.</summary>
+        public static string RepoPath(string path, [CallerFilePath] string thisFile = "")
         {
-            string site = Environment.GetEnvironmentVariable("LVG_HOST_SITE")
-                ?? Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(thisFile)), "host", "site");
-            return Path.Combine(site, path.TrimStart('/'));
+            return Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(thisFile)), path);
+        }
+
+        /// <summary>A file of the site folder: LVG_HOST_SITE, else host/site of this repository.</summary>
+        public static string SitePath(string path)
+        {
+            return Path.Combine(Environment.GetEnvironmentVariable("LVG_HOST_SITE") ?? RepoPath(Path.Combine("host", "site")), path.TrimStart('/'));
+        }
+
+        public static void WriteSiteFile(string path, byte[] content)
+        {
+            string file = SitePath(path);
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllBytes(file, content);
         }
 
         public static byte[] Jpeg(int width, int height)
@@ -81,10 +92,22 @@ namespace LanraVexGallery.Tests
         public static int NewGallery(HttpClient admin, string title, out int category)
         {
             string name = title + " " + Guid.NewGuid().ToString("N");
-            admin.Get(M + "Services/EditMediaData.ashx?command=CreateCategory&moduleId=10&title=" + Uri.EscapeDataString(name) + "&description=d");
+            Assert.Contains("\"success\":true", admin.Get(M + "Services/EditMediaData.ashx?command=CreateCategory&moduleId=10&title=" + Uri.EscapeDataString(name) + "&description=d"));
             category = Convert.ToInt32(Scalar("SELECT MAX(CategoryID) FROM LanraVex_Gallery_Categories WHERE CategoryName = @n", "@n", name));
-            admin.Get(M + "Services/EditMediaData.ashx?command=CreateGallery&moduleId=10&categoryId=" + category + "&title=" + Uri.EscapeDataString(name) + "&description=d");
+            Assert.Contains("\"success\":true", admin.Get(M + "Services/EditMediaData.ashx?command=CreateGallery&moduleId=10&categoryId=" + category + "&title=" + Uri.EscapeDataString(name) + "&description=d"));
             return Convert.ToInt32(Scalar("SELECT MAX(GalleryID) FROM LanraVexGallery_Gallery WHERE GalleryName = @n", "@n", name));
+        }
+
+        /// <summary>htmluploader's query for an upload by the admin (user 2) into a gallery of module 10.</summary>
+        public static string Album(int gallery)
+        {
+            return "catID=Album&albID=10&albumID=" + gallery + "&CurrentUserId=2&tabid=1";
+        }
+
+        /// <summary>The module's page shows the item with the view's class of its media type.</summary>
+        public static void OnPage(HttpClient client, int picture, string type)
+        {
+            Assert.Matches("<div class=\"gg_item gg_" + type + "\">\\s*<a href=\"\"><img src=\"/Portals/0/cached/" + picture + "/", client.Get("/Default.aspx?tabid=1"));
         }
 
         /// <summary>A file posted to one of the module's upload handlers; its reply.</summary>
@@ -95,11 +118,17 @@ namespace LanraVexGallery.Tests
             return client.Post(M + handler + "?" + query, form);
         }
 
+        /// <summary>The gallery's newest item.</summary>
+        public static int Newest(int gallery)
+        {
+            return Convert.ToInt32(Scalar("SELECT MAX(PictureID) FROM LanraVexGallery_Items WHERE GalleryID = @g", "@g", gallery));
+        }
+
         /// <summary>An image uploaded into a gallery through htmluploader.ashx, then, given a title, titled and tagged through SaveMediaData; its id.</summary>
         public static int Upload(HttpClient admin, int gallery, string name = "photo.jpg", string title = null, string tags = "")
         {
-            Assert.Equal("The file has been uploaded.", Upload(admin, "catID=Album&albID=10&albumID=" + gallery + "&CurrentUserId=2&tabid=1", "file", name, Jpeg(40, 30)));
-            int picture = Convert.ToInt32(Scalar("SELECT MAX(PictureID) FROM LanraVexGallery_Items WHERE GalleryID = @g", "@g", gallery));
+            Assert.Equal("The file has been uploaded.", Upload(admin, Album(gallery), "file", name, Jpeg(40, 30)));
+            int picture = Newest(gallery);
             if (title != null)
                 Assert.Contains("The media item was saved.", admin.Post(M + "Services/EditMediaData.ashx", "command", "SaveMediaData", "moduleId", "10",
                     "mediaId", picture.ToString(), "title", title, "description", "d", "tags", tags));

@@ -5,6 +5,8 @@ using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
 
+using static LanraVexGallery.Tests.Site;
+
 namespace LanraVexGallery.Tests
 {
     public class SocialMediaBoxTests
@@ -188,16 +190,9 @@ namespace LanraVexGallery.Tests
         /// <summary>A new category and gallery with one uploaded image; returns the image's PictureID.</summary>
         static int NewMedia(HttpClient admin, string query = "")
         {
-            string name = "smb" + Guid.NewGuid().ToString("N");
-            string edit = Module + "Services/EditMediaData.ashx?moduleId=10&description=d&title=" + name;
-            Assert.Contains("\"success\":true", admin.Get(edit + "&command=CreateCategory"));
-            object category = Site.Scalar("SELECT CategoryID FROM LanraVex_Gallery_Categories WHERE CategoryName = @n", "@n", name);
-            Assert.Contains("\"success\":true", admin.Get(edit + "&command=CreateGallery&categoryId=" + category));
-            object gallery = Site.Scalar("SELECT GalleryID FROM LanraVexGallery_Gallery WHERE GalleryName = @n", "@n", name);
-            var form = new MultipartFormDataContent();
-            form.Add(new ByteArrayContent(Convert.FromBase64String(Png)), "file", "red.png");
-            Assert.Contains("uploaded", admin.Post(Module + "htmluploader.ashx?catID=Album&albID=10&CurrentUserId=2&tabid=1&albumID=" + gallery + query, form));
-            return Convert.ToInt32(Site.Scalar("SELECT PictureID FROM LanraVexGallery_Items WHERE GalleryID = @g", "@g", gallery));
+            int gallery = NewGallery(admin, "smb", out _);
+            Assert.Contains("uploaded", Upload(admin, Album(gallery) + query, "file", "red.png", Convert.FromBase64String(Png)));
+            return Newest(gallery);
         }
     }
 }

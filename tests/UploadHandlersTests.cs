@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Net.Http;
-using System.Runtime.CompilerServices;
 using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -42,7 +41,7 @@ namespace LanraVexGallery.Tests
         {
             var admin = Site.As("admin");
             int gallery = NewGallery(admin, "Exif", out _);
-            Assert.Equal("The file has been uploaded.", Upload(admin, Album(gallery), "file", "gps.jpg", File.ReadAllBytes(TestsPath("gps.jpg"))));
+            Assert.Equal("The file has been uploaded.", Upload(admin, Album(gallery), "file", "gps.jpg", File.ReadAllBytes(RepoPath("tests/gps.jpg"))));
 
             int picture = Newest(gallery);
             Assert.Matches("^\\{.*\"GPSLatitudeRef\":\"N\".*\\}$", Item(picture, "ExifData"));
@@ -89,7 +88,7 @@ namespace LanraVexGallery.Tests
                 Assert.Equal("Embeded_Video", Item(picture, "MediaType"));
                 OnPage(admin, picture, "embeddedvideo");
                 Assert.Matches("^/Portals/0/Gallery/\\d+/" + gallery + "/" + link[2] + "\\d*\\.jpg$", Item(picture, "ThumbUrl"));
-                Assert.Equal(link[1] == "YouTube" ? File.ReadAllBytes(TestsPath("../host/services/youtube/" + youTube + ".jpg")) : blank, File.ReadAllBytes(SitePath(Item(picture, "ThumbUrl"))));
+                Assert.Equal(link[1] == "YouTube" ? File.ReadAllBytes(RepoPath("host/services/youtube/" + youTube + ".jpg")) : blank, File.ReadAllBytes(SitePath(Item(picture, "ThumbUrl"))));
             }
 
             Assert.Equal("ERROR:Invalied Server URL", admin.Post(M + "htmluploader.ashx?" + Album(gallery) + "&type=vid&VideoUrl=" + Uri.EscapeDataString("https://example.com/v/1")));
@@ -174,22 +173,6 @@ namespace LanraVexGallery.Tests
             Assert.Single(Directory.GetFiles(SitePath("Portals/0/LanraVexGallery"), gallery + "2still?????.jpg"));
         }
 
-        /// <summary>The module's page shows the item with the view's class of its media type.</summary>
-        internal static void OnPage(HttpClient client, int picture, string type)
-        {
-            Assert.Matches("<div class=\"gg_item gg_" + type + "\">\\s*<a href=\"\"><img src=\"/Portals/0/cached/" + picture + "/", client.Get("/Default.aspx?tabid=1"));
-        }
-
-        static string Album(int gallery)
-        {
-            return "catID=Album&albID=10&albumID=" + gallery + "&CurrentUserId=2&tabid=1";
-        }
-
-        static int Newest(int gallery)
-        {
-            return Count("SELECT MAX(PictureID) FROM LanraVexGallery_Items WHERE GalleryID = @p", gallery);
-        }
-
         static string Item(int picture, string column)
         {
             return Convert.ToString(Site.Scalar("SELECT " + column + " FROM LanraVexGallery_Items WHERE PictureID = @p", "@p", picture));
@@ -200,9 +183,5 @@ namespace LanraVexGallery.Tests
             return Convert.ToInt32(Site.Scalar(sql, "@p", value));
         }
 
-        static string TestsPath(string name, [CallerFilePath] string thisFile = "")
-        {
-            return Path.Combine(Path.GetDirectoryName(thisFile), name);
-        }
     }
 }

@@ -1,7 +1,7 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Net.Http;
+using System.Text;
 using System.Xml.Linq;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -156,16 +156,16 @@ namespace LanraVexGallery.Tests
             galleries = Galleries(admin, requestType, out names, 2, 3);
             // The first gallery shared with everybody (SaveGalleryData), so a visitor sees it too.
             admin.Get(M + "Services/EditMediaData.ashx?command=SaveGalleryData&moduleId=10&galleryId=" + galleries[0] + "&title=" + Uri.EscapeDataString(names[0]) + "&description=d&groupBox=Everybody");
-            WriteSiteFile("Portals/0/10.xml", "<settings><GalleryID>" + galleries[0] + "</GalleryID>" + PortfolioSettings.Replace("<DisplayNestedGalleries>False</DisplayNestedGalleries>", "")
-                .Replace("<NGShowAllGalleries>False</NGShowAllGalleries>", "").Replace("<NGGalleriesToShow>-<", "<NGGalleriesToShow>" + galleries[0] + ";" + galleries[1] + ";<") + nested + "</settings>");
+            WriteSiteFile("Portals/0/10.xml", Encoding.UTF8.GetBytes("<settings><GalleryID>" + galleries[0] + "</GalleryID>" + PortfolioSettings.Replace("<DisplayNestedGalleries>False</DisplayNestedGalleries>", "")
+                .Replace("<NGShowAllGalleries>False</NGShowAllGalleries>", "").Replace("<NGGalleriesToShow>-<", "<NGGalleriesToShow>" + galleries[0] + ";" + galleries[1] + ";<") + nested + "</settings>"));
             return XDocument.Parse(admin.Get(M + "portfolioHandler.ashx?reqType=" + requestType + "&modID=10&portalID=0&workingDir=/Portals/0/&imagesRoot=/Portals/0/Gallery"));
         }
 
         // Writes the ChameleonData settings file of module 10 and parses the GalleryArray of the script it answers.
         static JToken Chameleon(HttpClient client, string settings, bool all = false, string locale = "neutral")
         {
-            WriteSiteFile("RawGalleries/10/config.config", "<settings>" + settings + "<rndom>False</rndom><msorttype>ASC</msorttype><VideoPlayPlace>gallery</VideoPlayPlace>"
-                + "<ShowAllNGaleleries>" + all + "</ShowAllNGaleleries></settings>");
+            WriteSiteFile("RawGalleries/10/config.config", Encoding.UTF8.GetBytes("<settings>" + settings + "<rndom>False</rndom><msorttype>ASC</msorttype><VideoPlayPlace>gallery</VideoPlayPlace>"
+                + "<ShowAllNGaleleries>" + all + "</ShowAllNGaleleries></settings>"));
             string reply = client.Get(M + "ChameleonData.ashx?itemid=10&userparams=" + locale + "&hiddenportalid=0&hiddenculture=en-US&hiddentabid=1");
             Assert.StartsWith("var FG1 = {", reply);
             return JObject.Parse(reply.Substring("var FG1 = ".Length))["GalleryArray"]; // JSON.NET reads script object literals
@@ -205,13 +205,6 @@ namespace LanraVexGallery.Tests
                 for (int i = 0; i < counts[g]; i++) Upload(admin, galleries[g], "photo" + i + ".jpg");
             }
             return galleries;
-        }
-
-        static void WriteSiteFile(string path, string text)
-        {
-            string file = SitePath(path);
-            Directory.CreateDirectory(Path.GetDirectoryName(file));
-            File.WriteAllText(file, text);
         }
     }
 }
