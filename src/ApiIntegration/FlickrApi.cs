@@ -368,7 +368,7 @@ namespace LanraVex.Modules.LanraVexGallery.ApiIntegration
 
 
 
-            return photosetList;
+            return photosetList ?? new List<Photoset>();
          
         }
     }
