@@ -136,7 +136,7 @@ namespace LanraVex.Modules.LanraVexGallery.ApiIntegration
                                   };
             request.Method = "POST";
             request.Accept = "application/vnd.vimeo.*+json; version=3.0";
-            request.ContentType = "application/json";
+            request.ContentType = "application/x-www-form-urlencoded";
             request.KeepAlive = false;
 
 
@@ -144,8 +144,7 @@ namespace LanraVex.Modules.LanraVexGallery.ApiIntegration
             try
             {
 
-                // The body is form-encoded ("type=streaming") even though ContentType says
-                // application/json.
+                // The body is form-encoded ("type=streaming"), matching ContentType.
                 var parameters = new Dictionary<string, string> { { "type", "streaming" } };
                 string urlParams = GenerateQueryParams(parameters);
                 byte[] byteArray = Encoding.UTF8.GetBytes(urlParams);
@@ -189,7 +188,7 @@ namespace LanraVex.Modules.LanraVexGallery.ApiIntegration
             request.Accept = "application/vnd.vimeo.*+json; version=3.0";
             request.Headers = new WebHeaderCollection
                                   {
-                                      { "Content-Range", "bytes=*/*"}
+                                      { "Content-Range", "bytes */*"}
                                   };
 
             request.ContentLength = 0;
@@ -305,13 +304,18 @@ namespace LanraVex.Modules.LanraVexGallery.ApiIntegration
                 request.ContentType = "application/octet-stream";
                 request.Headers = new WebHeaderCollection
                                       {
-                                          { "Content-Range", String.Format("bytes {0}-{1}/{2}", bytesSent, bytesToSend, fileSize)}
+                                          { "Content-Range", String.Format("bytes {0}-{1}/{2}", bytesSent, bytesToSend - 1, fileSize)}
                                       };
                 request.KeepAlive = false;
                 try
                 {
                     // The cast to int holds because bytesToRead never exceeds chunkSize (1 MB).
                     long bytesInBuffer = inputStream.Read(buffer, 0, (int)bytesToRead);
+                    int bytesRead;
+                    while (bytesInBuffer < bytesToRead && (bytesRead = inputStream.Read(buffer, (int)bytesInBuffer, (int)(bytesToRead - bytesInBuffer))) > 0)
+                    {
+                        bytesInBuffer += bytesRead;
+                    }
 
                     request.ContentLength = bytesInBuffer;
                     Stream dataStream = request.GetRequestStream();
@@ -333,8 +337,8 @@ namespace LanraVex.Modules.LanraVexGallery.ApiIntegration
                     stream.Close();
                     response.Close();
 
-                    // Advances by the requested byte count, not by the count Read returned. A
-                    // short read would leave the offsets out of step with what was actually sent.
+                    // Advances by the requested byte count. The reads above fill the buffer, so
+                    // this matches what was sent unless the stream ends early.
                     bytesSent += bytesToRead;
                     // This exit is the only way out of the loop apart from a return. With fileSize
                     // 0 it leaves after one empty PUT.
