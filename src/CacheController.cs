@@ -98,9 +98,9 @@ namespace LanraVex.Modules.LanraVexGallery
             {
                if (page <= 20)
                {
-                  // The key does not include the user, group or upload flag. Every anonymous or
-                  // widget caller on the same page shares one entry.
-                  string cacheKey = "OTM="  +PortalId + "RksxX0NBVEVHT1JJRVM="  +ModuleId + "QUxMMV9DQVRFR09SSUVTX1BBR0U=" + page;
+                  // The key includes the user, group and upload flag, so callers share one entry
+                  // only when these and the page all match.
+                  string cacheKey = "OTM="  +PortalId + "RksxX0NBVEVHT1JJRVM="  +ModuleId + "QUxMMV9DQVRFR09SSUVTX1BBR0U=" + page + "_" + userInfo.UserID + "_" + userDNNID + "_" + groupDNNID + "_" + allowToUpload;
                   CategoriesToDisplay = (CategoryInfoPaggingResults)DotNetNuke.Common.Utilities.DataCache.GetCache(cacheKey);
                   if (CategoriesToDisplay == null)
                   {
@@ -150,9 +150,9 @@ namespace LanraVex.Modules.LanraVexGallery
             {
                 if (page <= 10)
                 {
-                    // The key has no page size. A widget that passes its own pagesize shares the
-                    // entry with callers that use the default size for the same page.
-                    string cacheKey = "OTM=" +  PortalId + "RksxX0NBVEVHT1JJRVM=" + ModuleId + "QUxMQ0FURQ==" + page;               
+                    // The key includes the page size, the user, group and admin flag, so a widget
+                    // that passes its own pagesize keeps a separate entry.
+                    string cacheKey = "OTM=" +  PortalId + "RksxX0NBVEVHT1JJRVM=" + ModuleId + "QUxMQ0FURQ==" + page + "_" + pagesize + "_" + userInfo.UserID + "_" + userDNNID + "_" + groupDNNID + "_" + isAdmin;
                     GalleriesToDisplay = (GalleryInfoPaggingResults)DotNetNuke.Common.Utilities.DataCache.GetCache(cacheKey);
                     if (GalleriesToDisplay == null)
                     {
@@ -253,9 +253,8 @@ namespace LanraVex.Modules.LanraVexGallery
 
             if (!gravitySettings.EnableCommunityMode && gravitySettings.UseCache && userInfo.UserID == -1)
             {
-                // This key has no page or gallery part. The segments cleared in
-                // ClearGravityDataCacheByModule do not match its start, so only the portal or
-                // global clear removes it.
+                // This key has no page or gallery part. ClearGravityDataCacheByModule clears its
+                // segment, as do the portal and global clears.
                 string cacheKey = "OTM=" +  PortalId + "RksxX0NBVEVHT1JJRVM=" + ModuleId + "REVUQUlMU19CWV9BTExfR0FMTEVSSUVT"; 
                 displayMediaList = (List<GalleryMedia>)DotNetNuke.Common.Utilities.DataCache.GetCache(cacheKey);
                 if (displayMediaList == null)
@@ -345,13 +344,14 @@ namespace LanraVex.Modules.LanraVexGallery
             DotNetNuke.Common.Utilities.DataCache.ClearCache(cacheKey + "SVRFTVNfMV9HQUxMRVJZX1BBR0U=");
             DotNetNuke.Common.Utilities.DataCache.ClearCache(cacheKey + "REVUQUlMU19CWV9HQUxMRVJZX1BBR0U=");
             // The all-categories galleries listing and the details-for-all-galleries entry use
-            // different segments. They are not matched here and stay cached until they expire or a
-            // portal or global clear runs.
+            // different segments, so they are cleared separately here.
             DotNetNuke.Common.Utilities.DataCache.ClearCache(cacheKey + "SVRFTVNfMV9BTExfR0FMTEVSSUVT");
+            DotNetNuke.Common.Utilities.DataCache.ClearCache(cacheKey + "QUxMQ0FURQ==");
+            DotNetNuke.Common.Utilities.DataCache.ClearCache(cacheKey + "REVUQUlMU19CWV9BTExfR0FMTEVSSUVT");
         }
         /// <summary>
         /// This clears the same segments as ClearGravityDataCacheByModule, except the all-galleries
-        /// item lists.
+        /// item lists, galleries listing and details.
         /// </summary>
         public static void ClearCommentsCahceByModule(int PortalId, int ModuleId)
         {
