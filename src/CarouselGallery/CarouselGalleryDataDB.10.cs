@@ -78,7 +78,7 @@ namespace LanraVex.Modules.LanraVexGallery.CarouselGallery
                     " AND (t3.UserID = @UserID " + (userDNNID > 0 ? "OR t3.UserDNNID = @UserDNNID" : "") + ") " +
                     " AND t3.IsApproved = 1 " +
                     " AND t3.PublishDate <= @StartDate" +
-                    " AND (t3.Type = 0 OR (t3.ThumbnailWidth = @Width OR t3.ThumbnailHeight = @Height OR t3.ThumbnailResizeMethodID = @ResizeMethodID))" +
+                    " AND (t3.Type = 0 OR (t3.ThumbnailWidth = @Width AND t3.ThumbnailHeight = @Height AND t3.ThumbnailResizeMethodID = @ResizeMethodID))" +
                     " AND t3.Type <> 3" +
                     " GROUP BY t1.TagID ,t1.PortalID , t1.Name,t1.DateCreated, t2.DisplayOrder " +
                     "ORDER BY " + ((int)ggs.TagsSortOrder == (int)LanraVex.Modules.LanraVexGallery.TagsSortOrder.NumberOfTags ? "t2.DisplayOrder" : "t1.Name ") + ((int)ggs.TagsSortOrderType == (int)LanraVex.Modules.LanraVexGallery.SortingDirectionTypes.ASC ? " ASC" : " DESC"), new_SqlConnection);
@@ -94,8 +94,8 @@ namespace LanraVex.Modules.LanraVexGallery.CarouselGallery
                 new_SqlCommand.Parameters.Add("@ModuleID", SqlDbType.Int).Value = ModuleID;
                 new_SqlCommand.Parameters.Add("@Width", SqlDbType.Int).Value = ggs.ItemsListThumbnailWidth;
                 new_SqlCommand.Parameters.Add("@Height", SqlDbType.Int).Value = ggs.ItemsListThumbnailHeight;
-                // Items of type 0 always pass the thumbnail test; other items pass when any one of
-                // width, height or resize method equals these settings.
+                // Items of type 0 always pass the thumbnail test; other items pass when width,
+                // height and resize method all equal these settings.
                 new_SqlCommand.Parameters.Add("@ResizeMethodID", SqlDbType.Int).Value = ggs.Resizing;
                 // Bound but not referenced in the query text, so AllGalleries has no effect on the
                 // rows returned.
