@@ -305,7 +305,7 @@ namespace LanraVex.Modules.LanraVexGallery
                                 // The journal item is fetched with the viewer's UserID, not the
                                 // uploader's, and only when the media row has a JournalId.
                                 JournalItem item = JournalController.Instance.GetJournalItem(PortalID, UserID, image.JournalId.Value);
-                                if (item.JournalXML != null)
+                                if (item != null && item.JournalXML != null)
                                 {
                                     // Each "comment" child of the journal XML counts as one
                                     // journal like. The viewer is flagged when any node's userid

@@ -154,7 +154,7 @@ namespace LanraVex.Modules.LanraVexGallery.CarouselGallery {
                                 JournalItem ji = ServiceLocator<IJournalController, JournalController>.Instance.GetJournalItem(PortalID, UserID, tmpMedia.JournalId.Value);
                                 // Items without journal XML leave NumberOfJournalLikes at its
                                 // default.
-                                if (ji.JournalXML != null) {
+                                if (ji != null && ji.JournalXML != null) {
                                     XmlNodeList xml = ji.JournalXML.DocumentElement.SelectNodes("//sociallikes/like");
                                     if (xml != null) {
                                         tmpMedia.NumberOfJournalLikes = xml.Count;

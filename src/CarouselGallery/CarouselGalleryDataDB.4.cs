@@ -314,7 +314,7 @@ namespace LanraVex.Modules.LanraVexGallery.CarouselGallery
 
                                 var journalItem = DotNetNuke.Framework.ServiceLocator<DotNetNuke.Services.Journal.IJournalController, DotNetNuke.Services.Journal.JournalController>.Instance.GetJournalItem(PortalID, UserId, galleryI.JournalId.Value);
 
-                                if (journalItem.JournalXML != null)
+                                if (journalItem != null && journalItem.JournalXML != null)
                                 {
                                     // The XPath starts with //, so it counts every like element
                                     // under any likes node in the journal XML, not just direct
