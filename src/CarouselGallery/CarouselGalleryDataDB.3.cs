@@ -463,16 +463,15 @@ namespace LanraVex.Modules.LanraVexGallery.CarouselGallery
         /// </summary>
         public static List<int> LoadUserEditGalleriesByModuleByCategoryID(int CategoryID, int ModuleID, Boolean AllGalleries, int UserId)
         {
-            // The qualifier is fetched but not used; the table names in this query carry no
-            // qualifier, unlike the other queries in this class.
-            ConnectionManager.GetObjectQualifier();
+            // The qualifier is prefixed to the table names, as in the other queries in this class.
+            string ObjectQualifier = ConnectionManager.GetObjectQualifier();
 
             List<int> GalleryList = new List<int>();
             // create and open our connection
             using (SqlConnection myConnection = ConnectionManager.GetDBConnection())
             {
                 SqlCommand myCommand = new SqlCommand("SELECT GLR.GalleryID "
-                    + "FROM [LanraVexGallery_Gallery] GLR INNER JOIN [LanraVexGallery_CategoryGalleryLink] CATGLLNK "
+                    + "FROM [" + ObjectQualifier + "LanraVexGallery_Gallery] GLR INNER JOIN [" + ObjectQualifier + "LanraVexGallery_CategoryGalleryLink] CATGLLNK "
                     + "ON GLR.GalleryID=CATGLLNK.GalleryID where (CATGLLNK.CategoryID=@CategoryID)"
                     + "AND (GLR.ModuleID=@ModuleID) AND (GLR.UserID=@UserID) AND (IsModuleRoot=@IsModuleRoot)", myConnection);
 
