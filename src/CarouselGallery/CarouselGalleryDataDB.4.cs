@@ -101,11 +101,11 @@ namespace LanraVex.Modules.LanraVexGallery.CarouselGallery
                             (isAdmin ? "" : " AND  C.[Enabled] = 1 ") +
                             " AND ((M.EnableOnAllModules = 1 OR M.ModuleId = @ModuleId) OR (UserID = @UserID))  " +
 
-                        " , PagedGalleries AS  (SELECT *, ROW_NUMBER() OVER ( Order By " + Enum.GetName(typeof(GalleryItemsSortingTypes), ggs.GalleryItemsSorting) + " " + Enum.GetName(typeof(SortingDirectionTypes), ggs.GalleryItemsSortingDirection) + "  ) AS NumberedGalleries " +
+                        " ) , PagedGalleries AS  (SELECT *, ROW_NUMBER() OVER ( Order By " + Enum.GetName(typeof(GalleryItemsSortingTypes), ggs.GalleryItemsSorting) + " " + Enum.GetName(typeof(SortingDirectionTypes), ggs.GalleryItemsSortingDirection) + "  ) AS NumberedGalleries, COUNT(*) OVER () AS FilteredGalleriesCount " +
 
                         (checkNews ? " FROM FilteredGalleries INNER JOIN dbo.LanraVexGallery_GalleryBlogRelations ON FilteredGalleries.GalleryID = [dbo].LanraVexGallery_GalleryBlogRelations.GalleryID INNER JOIN      [dbo].Blog_Blogs On [dbo].[LanraVexGallery_GalleryBlogRelations].BlogID = [dbo].Blog_Blogs.BlogID       INNER JOIN       [dbo].Blog_Entries ON [dbo].Blog_Blogs.BlogID = [dbo].[Blog_Entries].BlogID       INNER JOIN       [dbo].LanraVexGallery_GalleryItems ON FilteredGalleries.GalleryID = [dbo].LanraVexGallery_GalleryItems.GalleryID " : " FROM FilteredGalleries") +
 
-                        (groupDNNID > 0 ? (@"INNER JOIN  [dbo].UserRoles 
+                        (groupDNNID > 0 ? (@" INNER JOIN  [dbo].UserRoles 
 	                            on [dbo].UserRoles.RoleID = @GroupDnnID
 	                            INNER JOIN  [dbo].Users 
 	                            on [dbo].Users.UserID = [dbo].UserRoles.UserID
@@ -114,7 +114,7 @@ namespace LanraVex.Modules.LanraVexGallery.CarouselGallery
 	                            ON [dbo].LanraVexGallery_GalleryItems.UploaderUserID = [dbo].Users.UserID
                         "): "" ) +
 
-                        " WHERE FilteredGalleries.GalleryID   IN (SELECT GalleryId FROM " + objectQualifier + "LanraVexGallery_GalleryItems F  " +
+                        " WHERE (FilteredGalleries.GalleryID   IN (SELECT GalleryId FROM " + objectQualifier + "LanraVexGallery_GalleryItems F  " +
                          " WHERE ((F.PortalId = @" + "PortalID) AND (F.CategoryId = @" + "CategoryId))" +
 
                       " AND  F.[Enabled] = 1 " +
@@ -123,11 +123,11 @@ namespace LanraVex.Modules.LanraVexGallery.CarouselGallery
 
                         mediaWhereCondition +
                             ")  " +
-                          (checkNews ? " AND Blog_Entries.PublishedOnDate < @publishdate OR [LanraVexGallery_GalleryItems].UploadedDate < @publishdate " : "") +
+                          (checkNews ? " AND (Blog_Entries.PublishedOnDate < @publishdate OR [LanraVexGallery_GalleryItems].UploadedDate < @publishdate) " : "") +
 
                         "  ) " +
 
-                         (userDNNID > 0 ? " AND Blog_Entries.AuthorUserID = @UserDnnID" : " ") +
+                         (userDNNID > 0 ? ((checkNews || groupDNNID > 0) ? " AND Blog_Entries.AuthorUserID = @UserDnnID" : " AND FilteredGalleries.GalleryID IN (SELECT R.GalleryID FROM dbo.LanraVexGallery_GalleryBlogRelations R INNER JOIN [dbo].Blog_Entries E ON R.BlogID = E.BlogID WHERE E.AuthorUserID = @UserDnnID)") : " ") +
                         ") SELECT * FROM (SELECT *,( SELECT COUNT(A.GalleryId) " +
                          " FROM " + objectQualifier + "LanraVexGallery_GalleryItems A  " +
 
@@ -380,9 +380,9 @@ namespace LanraVex.Modules.LanraVexGallery.CarouselGallery
                             n.Email = (string)r["Email"];
                         }
 
-                        // The total is overwritten on every row, so the value from the last row
-                        // read is the one returned.
-                        totalNumberOfGalleries = (int)r["TotalGalleriesCount"];
+                        // The total is overwritten on every row; each row carries the same
+                        // count of filtered galleries.
+                        totalNumberOfGalleries = (int)r["FilteredGalleriesCount"];
                         data.GalleryOwner = n;
                         results.Add(data);
                     }
