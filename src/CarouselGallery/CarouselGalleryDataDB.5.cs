@@ -116,7 +116,7 @@ namespace LanraVex.Modules.LanraVexGallery.CarouselGallery
                     "AND " + ss + "LanraVexGallerySettings.HomeModuleID = @HomeModuleID " +
                     "AND (" + ss + "GalleryCategories.LocaleCode = @LocaleCode or (isnull(" +
                     ss + "GalleryCategories.LocaleCode,'1') = '1' or " + ss +"GalleryCategories.LocaleCode = '' or " + ss + "GalleryCategories.LocaleCode is null)) " +
-                    (checkNews ? "AND (" + ss + "LanraVexGalleryCategoryMapping.CategoryID=(SELECT TOP 1 GC.CategoryID FROM " +
+                    (checkNews ? "AND (GCM.CategoryID=(SELECT TOP 1 GC.CategoryID FROM " +
                     ss + "LanraVexGalleryCategories GC WHERE GC.NewsModuleId=" + ss + "LanraVexGalleryCategories.NewsModuleID " +
                     "AND GC.SecureGalleryInCategory=0  " +
                     ")) " : "") +
@@ -137,9 +137,9 @@ namespace LanraVex.Modules.LanraVexGallery.CarouselGallery
                     "THEN (-1) ELSE ISNULL(" +
                     ss + "UserRoles.RoleID,-1) END)) " +
                     "OR (" +
-                    ss + "LanraVexGalleryRolePermissions.DNNRoleID IS NOT NULL AND " +
+                    "RP.DNNRoleID IS NOT NULL AND " +
                     ss + "UserRoles.RoleId = " +
-                    ss + "LanraVexGalleryRolePermissions.DNNRoleId))  " +
+                    "RP.DNNRoleId))  " +
                     (userDNNID > 0 ? "AND ( " + ss + "LanraVexGalleryUsers.DNNUserId=-1 OR " +
                     ss + "LanraVexGalleryUsers.DNNUserId=@UserDNNId)" : "") +
                     (groupDNNID > 0 ? "AND ( " + ss + "LanraVexGalleryUsers.DNNUserId=-1 OR " +
@@ -147,7 +147,7 @@ namespace LanraVex.Modules.LanraVexGallery.CarouselGallery
                     " OR " + ss + "LanraVexGalleryUsers.DNNUserId IN " +
                     "(SELECT * FROM " + ss + "FN_LanraVexGalleryGetAllGroupSubUsers(@GroupDNNId) " +
                     ")) " : "") +
-                    "AND (" + (!AllGalleries ? "(" + ss+ "LanraVexGalleryImages.JournalId IS NOT NULL) AND" : "") + ss + "LanraVexGallery.DateAdded <= @UTCDATE) " +
+                    "AND (" + (!AllGalleries ? "(GI.JournalId IS NOT NULL) AND " : "") + ss + "LanraVexGallery.DateAdded <= @UTCDATE) " +
                     mediaFilterType +
                     " ORDER BY " +ss + "LanraVexGallery."+ System.Enum.GetName(typeof(GalleryItemsSortingTypes), ggs.GalleryItemsSorting)+" " + System.Enum.GetName(typeof(SortingDirectionTypes), ggs.GalleryItemsSortingDirection) + ", " + ss + "LanraVexGallery.DateAdded DESC  " +
                     "OFFSET (@RowNumber-1) ROW FETCH NEXT (@PageNumber-@RowNumber+1) ROW ONLY", conn);
