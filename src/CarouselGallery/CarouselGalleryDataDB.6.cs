@@ -39,20 +39,20 @@ namespace LanraVex.Modules.LanraVexGallery.CarouselGallery
                      "FROM [" + databaseOwner + "vw_Gallery_UserGalleryinGroups] t INNER JOIN " +
                         "[" + databaseOwner + "vw_Gallery_Categories] c ON c.CategoryID=t.CategoryID LEFT OUTER JOIN " +
                         "[" + databaseOwner + "vw_Gallery_Authorization] a ON t.GalleryID=a.GalleryID LEFT OUTER JOIN " +
-                        "[" + databaseOwner + "Users] u ON a.UserID=u.UserID LEFT OUTER JOIN " +
-                    (isAdmin ? "" : "( SELECT DISTINCT GallerysA.GalleryID, GallerysA." +
+                        "[" + databaseOwner + "Users] u ON a.UserID=u.UserID " +
+                    (isAdmin ? "" : "LEFT OUTER JOIN ( SELECT DISTINCT GallerysA.GalleryID " +
                         "  FROM [" + databaseOwner + "vw_Gallery_UserGalleryinGroups] GallerysA INNER JOIN " +
                         "[" + databaseOwner + "Gallery_GalleryGallery_Groups_Mapping] GGGP1 ON GallerysA.GalleryID = GGGP1.GalleryID INNER JOIN " +
                         "(SELECT t.GalleryID, isnull(uu.GroupID, - 1) as GroupID " +
                         " FROM [" + databaseOwner + "vw_Gallery_UserGalleryinGroups] t LEFT OUTER JOIN " +
                             "[" + databaseOwner + "Gallery_GalleryGallery_Groups_Mapping] GGG2 ON GGG2.GalleryID=t.GalleryID LEFT OUTER JOIN " +
-                            "[" + databaseOwner + "vw_Gallery_UserGroup] uu on uu.GroupID=GGG2.GroupID and uu.UserDNNID=@userDNNID LEFT OUTER JOIN ")  // If the gallery doesn't have any groups then give that gallery a groupID of -1
-                    + databaseOwner + "vw_Gallery_Authorization] a ON t.GalleryID=a.GalleryID LEFT OUTER JOIN " +
+                            "[" + databaseOwner + "vw_Gallery_UserGroup] uu on uu.GroupID=GGG2.GroupID and uu.UserDNNID=@userDNNID LEFT OUTER JOIN " +  // If the gallery doesn't have any groups then give that gallery a groupID of -1
+                    "[" + databaseOwner + "vw_Gallery_Authorization] a ON t.GalleryID=a.GalleryID LEFT OUTER JOIN " +
                        "[" + databaseOwner + "Users] u ON a.UserID=u.UserID ) " +
                        "AS tempUGIG on tempUGIG.GalleryID = GallerysA.GalleryID and tempUGIG.GroupID = GGGP1.GroupID ) " +
-                      " AS t1 on t1.GalleryID = t.GalleryID " +
+                      " AS t1 on t1.GalleryID = t.GalleryID ") +
 
-                            "WHERE t.ModuleID=@ModuleID and t1.GalleryID = t.GalleryID " + (groupDNNID > 0 ? "and (t.GroupID is Null OR t.GroupID = @groupDNNID or u.UserID=@UserID or @AllGalleries = 1 )" : "") + " and t.PortalID=@PortalID " +
+                            "WHERE t.ModuleID=@ModuleID " + (isAdmin ? "" : "and t1.GalleryID = t.GalleryID ") + (groupDNNID > 0 ? "and (t.GroupID is Null OR t.GroupID = @groupDNNID or u.UserID=@UserID or @AllGalleries = 1 )" : "") + " and t.PortalID=@PortalID " +
                             "ORDER BY t.DateCreated DESC, t.Title",
                     dbconnection);
 
@@ -89,7 +89,7 @@ namespace LanraVex.Modules.LanraVexGallery.CarouselGallery
 
                         // The query wraps a.UserID in isnull(..., -1), so this column arrives as
                         // -1 rather than DBNull when the gallery has no authorization row.
-                        if (reader["UserID"] != DBNull.Value)
+                        if (reader["UserID"] != DBNull.Value && (int)reader["UserID"] != -1)
                         {
                             GI.CanUserEdit = true;
                         }
@@ -165,7 +165,7 @@ namespace LanraVex.Modules.LanraVexGallery.CarouselGallery
                 // authorization drops galleries that have no authorization row.
                 SqlCommand command = new SqlCommand(
                     "SELECT RowNum, t.GalleryID, t.Title, t.Description, t.DateCreated, t.DateLastModified,t.NumberOfViews, a.UserID, u.DisplayName, u.Email, " +
-                    "total_NumberOfGalleries= max(rowNum) OVER () FROM [" + databaseOwner + "vw_Gallery_GalleryRowNumber] t INNER JOIN " +
+                    "total_NumberOfGalleries= (SELECT max(RowNum) FROM [" + databaseOwner + "vw_Gallery_GalleryRowNumber] WHERE ModuleID=@ModuleID) FROM [" + databaseOwner + "vw_Gallery_GalleryRowNumber] t INNER JOIN " +
                     "[" + databaseOwner + "vw_Gallery_Authorization] a ON t.GalleryID=a.GalleryID LEFT OUTER JOIN "+
                     "[" + databaseOwner + "Users] u ON a.UserID=u.UserID "+
                     "WHERE ModuleID=@ModuleID AND RowNum Between @RowStartNumber AND @RowEndNumber",
@@ -259,7 +259,7 @@ namespace LanraVex.Modules.LanraVexGallery.CarouselGallery
                 // joins to each gallery. The LEFT JOINs keep galleries that have no pictures, with
                 // NULL picture columns. CROSS APPLY produces one row per list entry, so a category
                 // id repeated in the list repeats its galleries.
-                SqlCommand command = new SqlCommand("SELECT m.Val AS rowNum, Gallerys.*, Pictures.PictureID, Pictures.TenantID, Pictures.FileName, Pictures.Title, Pictures.Description, Pictures.ThumbUrl, Pictures.MediaType, Pictures.ShortEmbedUrl, " +
+                SqlCommand command = new SqlCommand("SELECT m.Val AS rowNum, Gallerys.*, Pictures.PictureID, Pictures.TenantID, Pictures.FileName, Pictures.Title AS PictureTitle, Pictures.Description AS PictureDescription, Pictures.ThumbUrl, Pictures.MediaType, Pictures.ShortEmbedUrl, " +
                     "Pictures.ViewerThumb, Pictures.Info, Pictures.StartupImage, Pictures.HiResVersion, Pictures.JournalId, Pictures.RatingCount, Pictures.RatingValue, Pictures.DateUploaded FROM " + databaseOwner + "vw_Gallery_Galleries " +
                     "as Gallerys LEFT JOIN ( " +
                     "SELECT MIN(PictureID) as PictureID, GalleryID FROM " + databaseOwner + "vw_Gallery_PicturesWithID as temp GROUP BY GalleryID) As T " +
@@ -321,14 +321,14 @@ namespace LanraVex.Modules.LanraVexGallery.CarouselGallery
                             // always carry a file name.
                             GM.FileName = (String)reader["FileName"];
 
-                            if (reader["Title"] != DBNull.Value)
+                            if (reader["PictureTitle"] != DBNull.Value)
                             {
-                                GM.Title = (String)reader["Title"];
+                                GM.Title = (String)reader["PictureTitle"];
                             }
 
-                            if (reader["Description"] != DBNull.Value)
+                            if (reader["PictureDescription"] != DBNull.Value)
                             {
-                                GM.Description = (String)reader["Description"];
+                                GM.Description = (String)reader["PictureDescription"];
                             }
 
                             if (reader["ThumbUrl"] != DBNull.Value)
