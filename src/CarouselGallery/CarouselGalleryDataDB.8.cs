@@ -64,7 +64,7 @@ namespace LanraVex.Modules.LanraVexGallery.CarouselGallery
 
                 // The conditions are wrapped in parentheses so the OR terms bind together before
                 // being joined with AND to the rest of the WHERE clause.
-                mediatype = "and (" + mediatype + ")";
+                mediatype = string.IsNullOrEmpty(mediatype) ? "and 1 = 0" : "and (" + mediatype + ")";
             }
 
             using (var cn = ConnectionManager.GetDBConnection())
@@ -105,10 +105,10 @@ ggg2.GalleriesToDisplay,
     on cg.GalleryId = gal.GalleryID
 	join " + inner + @"gg_GalleryMedia gm
      on gal.GalleryID = gm.GalleryId
+   " + (groupDNNID > 0 ? " JOIN " + inner + @"gg_GalleryGroup gg ON s.GalleryId = gg.GalleryId " : "") + @"   
      where s.ModuleId = @ModuleID
    AND (s.PublishDate is null OR s.PublishDate<= @EffectiveDate)
    AND (s.ExpireDate is null OR s.ExpireDate > @EffectiveDate)
-   " + (groupDNNID > 0 ? " JOIN " + inner + @"gg_GalleryGroup gg ON s.GalleryId = gg.GalleryId " : "") + @"   
    AND (s.GalleryType = 'Public'  " + (groupDNNID > 0 ? " or gg.GroupId = @GroupDNNID" : "") + @") 
     " + mediatype + @"
 " + (groupDNNID > 0 ? " and gg.GroupId = @GroupDNNID" : "") + (userDNNID > 0 ? " and gm.UploaderUserId = @UserDNNID" : "") + @" 
@@ -116,7 +116,7 @@ ggg2.GalleriesToDisplay,
 
    + @"
   order by
-  CASE WHEN @Resizing = 0 THEN GalleryMediaID ELSE NEWID() END
+  CASE WHEN @Resizing = 0 THEN GalleryMediaID END, CASE WHEN @Resizing <> 0 THEN NEWID() END
 
   --added NewID() order to be able to randomize when Size or Crop
   ) as ThumbInfo
@@ -132,7 +132,7 @@ LEFT OUTER JOIN (SELECT CategoryID, COUNT(g.GalleryID) as GalleriesToDisplay, " 
 
 WHERE RowNum between @RowFrom and @RowTo " + (groupDNNID > 0 ? " and gg2.GroupId = @GroupDNNID" : "") + @";
 
-with cte as (select distinct CategoryID from " + inner + @"gg_Category where ModuleId = @ModuleID AND CategoryID IN(SELECT distinct CategoryID FROM " + inner + @"gg_CategoryGalleries) " + (groupDNNID > 0 ? " and CategoryID IN (SELECT distinct CategoryId FROM " + inner + @"gg_CategoryGroup WHERE GroupId = @GroupDNNID)" : "") + @"
+with cte as (select distinct CategoryID from " + inner + @"gg_Category where ModuleId = @ModuleID and Locale = @localeCode " + (allowToUpload ? "" : "AND CategoryID IN(SELECT distinct CategoryID FROM " + inner + @"gg_CategoryGalleries) ") + (groupDNNID > 0 ? " and CategoryID IN (SELECT distinct CategoryId FROM " + inner + @"gg_CategoryGroup WHERE GroupId = @GroupDNNID)" : "") + @"
 ),
 
 cfirst as (select g.ThumbUrl as FirstVideoThumb from
@@ -323,14 +323,17 @@ select count(cte.CategoryID) as TotalNumberOfCategoriesToDisplay from cte;
                                 gps.FileName = "no-image.jpg";
                                 gps.MediaType = "image";
                             }
-
-                            // The total is read from each row and the last row's value is kept. If
-                            // no rows are returned, it stays 0.
-                            totalCount = (int)dr["TotalNumberOfCategoriesToDisplay"];
                             
                             ci.CatetoryImage = gps;
                             r.Add(ci);
                         } //end while           
+                    }
+
+                    // The total is read from the second result set. If it returns no row, it
+                    // stays 0.
+                    if (dr.NextResult() && dr.Read())
+                    {
+                        totalCount = (int)dr["TotalNumberOfCategoriesToDisplay"];
                     }
 
                 } // end cmd
@@ -402,7 +405,7 @@ ORDER BY CategoryID ASC", cn))
 
             using (SqlConnection cn = ConnectionManager.GetDBConnection())
             {
-                using (SqlCommand cmd = new SqlCommand(@"select m.ModuleID as CategoryID, m.ModuleTitle as Title, m.ModuleTitle as Description from " + inner + @"Modules m join " + inner + @"gg_Category c ON m.ModuleID=c.ModuleID WHERE PortalID = @PortalID and InheritViewPermissions=0 AND ModuleTitle<>'' AND Locale = @localeCode
+                using (SqlCommand cmd = new SqlCommand(@"select m.ModuleID as CategoryID, m.ModuleTitle as Title, m.ModuleTitle as Description from " + inner + @"Modules m join " + inner + @"gg_Category c ON m.ModuleID=c.ModuleID WHERE m.PortalID = @PortalID and InheritViewPermissions=0 AND ModuleTitle<>'' AND Locale = @localeCode
 ORDER BY m.ModuleID ASC", cn))
                 {
                     cmd.Parameters.Add("@PortalID", SqlDbType.Int).Value = PortalID;
