@@ -21,7 +21,7 @@ namespace LanraVex.Modules.LanraVexGallery.CarouselGallery
             // ROW_NUMBER starts at 1, so startRowIndex is 1-based and both BETWEEN bounds are
             // inclusive. Rows are numbered newest CategoryID first, and only active categories of
             // the portal are counted.
-            const string sqlQuery = "select * from (select * ,ROW_NUMBER() OVER (ORDER BY CategoryID DESC) AS Row from {0}{1} left outer join {0}[{0}CarouselGalleryCategoryLocalization] on {0}[{0}CarouselGalleryCategoryLocalization].BaseCategoryID = {0}[{0}CarouselGalleryCategory].CategoryID AND CultureCode=@LocaleCode left outer join [{0}CarouselGallery] on [{0}CarouselGalleryCategory].CategoryImageID = [{0}CarouselGallery].PictureID WHERE PortalID = @PortalID AND [{0}CarouselGalleryCategory].IsActive=1) AS tbl WHERE ROW BETWEEN @PageStart AND @PageTill;";
+            const string sqlQuery = "select * from (select * ,ROW_NUMBER() OVER (ORDER BY CategoryID DESC) AS Row from {0}{1} WHERE PortalID = @PortalID AND IsActive=1) AS tbl left outer join {0}[{0}CarouselGalleryCategoryLocalization] on {0}[{0}CarouselGalleryCategoryLocalization].BaseCategoryID = tbl.CategoryID AND CultureCode=@LocaleCode left outer join [{0}CarouselGallery] on tbl.CategoryImageID = [{0}CarouselGallery].PictureID WHERE tbl.Row BETWEEN @PageStart AND @PageTill;";
 
             // {0} is the object qualifier and is repeated inside the bracketed names. {1} is the
             // category table; the third argument does not appear in the query text.
@@ -149,6 +149,10 @@ namespace LanraVex.Modules.LanraVexGallery.CarouselGallery
             }
             // Only values that parse as int reach the SQL text. Anything else in the list is
             // dropped, so nothing from the caller is concatenated into the query as raw text.
+            if (categoryIDs.Count == 0)
+            {
+                return Categories;
+            }
             string safeIDList = string.Join(",", categoryIDs);
 
             // The ID list is inlined because an IN list cannot be one parameter. Results come
