@@ -55,7 +55,8 @@ namespace LanraVex.Modules.LanraVexGallery.CarouselGallery
             else if (htmlTemplate.Contains("[MEDIA_START_HIDE_IF_NO_SUBTITLE]"))
             {
                 string tokenValue = htmlTemplate.Substring(htmlTemplate.IndexOf("[MEDIA_START_HIDE_IF_NO_SUBTITLE]"));
-                tokenValue = tokenValue.Substring(0, tokenValue.IndexOf("[/MEDIA_END_HIDE_IF_NO_TITLE]") +1);
+                int endIndex = tokenValue.IndexOf("[/MEDIA_END_HIDE_IF_NO_SUBTITLE]");
+                tokenValue = tokenValue.Substring(0, endIndex >= 0 ? endIndex + 1 : "[MEDIA_START_HIDE_IF_NO_SUBTITLE]".Length);
                 htmlTemplate = StringHelpers.ReplaceFirstOccurrence(htmlTemplate, tokenValue, "");
                 tokenValue = tokenValue.Replace("[MEDIA_START_HIDE_IF_NO_SUBTITLE]", "").Replace("[/MEDIA_END_HIDE_IF_NO_TITLE]", "");
                 if (tokenValue.Contains("[MEDIA_END_HIDE_IF_NO_TITLE]]")) //this operation remove some undesired characters in html template
@@ -68,7 +69,8 @@ namespace LanraVex.Modules.LanraVexGallery.CarouselGallery
             else if (htmlTemplate.Contains("[MEDIA_START_HIDE_IF_NO_DESCRIPTION]"))
             {
                 string tokenValue = htmlTemplate.Substring(htmlTemplate.IndexOf("[MEDIA_START_HIDE_IF_NO_DESCRIPTION]"));
-                tokenValue = tokenValue.Substring(0, tokenValue.IndexOf("[/MEDIA_END_HIDE_IF_NO_TITLE]") + 1);
+                int endIndex = tokenValue.IndexOf("[/MEDIA_END_HIDE_IF_NO_DESCRIPTION]");
+                tokenValue = tokenValue.Substring(0, endIndex >= 0 ? endIndex + 1 : "[MEDIA_START_HIDE_IF_NO_DESCRIPTION]".Length);
                 htmlTemplate = StringHelpers.ReplaceFirstOccurrence(htmlTemplate, tokenValue, "");
                 tokenValue = tokenValue.Replace("[MEDIA_START_HIDE_IF_NO_DESCRIPTION]", "").Replace("[/MEDIA_END_HIDE_IF_NO_TITLE]", "");
                 if (tokenValue.Contains("[MEDIA_END_HIDE_IF_NO_TITLE]]")) //this operation remove some undesired characters in html template
@@ -103,7 +105,7 @@ namespace LanraVex.Modules.LanraVexGallery.CarouselGallery
                         // replaces every occurrence of that exact "[GET_TEXT:key]" token.
                         while (mediaHtml.Contains("[GET_TEXT:"))
                         {
-                            string resKEY = mediaHtml.Substring(mediaHtml.IndexOf("[GET_TEXT:") + 19);
+                            string resKEY = mediaHtml.Substring(mediaHtml.IndexOf("[GET_TEXT:") + "[GET_TEXT:".Length);
                             resKEY = resKEY.Substring(0, resKEY.IndexOf("]"));
                             string resValue = Localization.GetString(resKEY, carouselResourceFile);
                             mediaHtml = mediaHtml.Replace("[GET_TEXT:" + resKEY + "]", resValue);
