@@ -19,12 +19,12 @@ namespace LanraVex.Modules.LanraVexGallery
             using (SqlConnection conn = ConnectionManager.GetDBConnection())
             {
                 // The last row's id column carries the category ID, while role rows get a running
-                // number from IDENTITY.
+                // number from DENSE_RANK.
                 SqlCommand cmd = new SqlCommand(
                     "SELECT DISTINCT "
                     + "R.RoleID, "
                     + "R.RoleName, "
-                    + "IDENTITY(INT, 1,1) as id "
+                    + "DENSE_RANK() OVER (ORDER BY R.RoleID) as id "
                     + "FROM " + q + "Roles as R "
                     + "INNER JOIN " + q + "UserRoles AS UR ON R.RoleID = UR.RoleID "
                     + "WHERE R.PortalID = @PortalID "
@@ -51,12 +51,12 @@ namespace LanraVex.Modules.LanraVexGallery
             string q = ConnectionManager.GetObjectQualifier();
             using (SqlConnection conn = ConnectionManager.GetDBConnection())
             {
-                // The existence check matches NULL role rows as 0 and skips user rows, so each
-                // (category, role) pair keeps one row.
+                // The existence check matches NULL role rows as -1 (RoleID 0 is a real role,
+                // Administrators) and skips user rows, so each (category, role) pair keeps one row.
                 SqlCommand cmd = new SqlCommand("BEGIN "
                                                     + "IF NOT EXISTS(SELECT RoleID "
                                                         + "FROM " + q + "LanraVexGallery_Category_Permissions "
-                                                        + "WHERE CategoryID = @CategoryID AND ISNULL(RoleID, 0) = @RoleId AND UserID IS NULL) "
+                                                        + "WHERE CategoryID = @CategoryID AND ISNULL(RoleID, -1) = ISNULL(@RoleId, -1) AND UserID IS NULL) "
                                                         + "	INSERT " + q + "LanraVexGallery_Category_Permissions( "
                                                             + "	RoleId, "
                                                             + "	Unauthenticated, "
@@ -74,7 +74,7 @@ namespace LanraVex.Modules.LanraVexGallery
                                                             + "	SET ViewCategory = @View, "
                                                             + "	    EditCategory = @Edit, "
                                                             + "     Upload = 0 "
-                                                            + "	WHERE CategoryID = @CategoryID AND ISNULL(RoleID, 0) = @RoleID AND UserID IS NULL "
+                                                            + "	WHERE CategoryID = @CategoryID AND ISNULL(RoleID, -1) = ISNULL(@RoleID, -1) AND UserID IS NULL "
                                                 + " END", conn);
                 // RoleID -1 is saved as a NULL RoleID with Unauthenticated set to 1; any other
                 // RoleID is stored as given with Unauthenticated 0.
@@ -185,8 +185,8 @@ namespace LanraVex.Modules.LanraVexGallery
         }
 
         /// <summary>
-        /// Returns true when the category has a row for this user, for any role of the user, or for
-        /// anonymous visitors.
+        /// Returns true when the category has a row with edit set for this user, for any role of
+        /// the user, or for anonymous visitors.
         /// </summary>
         public static bool GetCategoryEditPermissionbyUserID(int UserID, int CategoryID)
         {
@@ -194,18 +194,17 @@ namespace LanraVex.Modules.LanraVexGallery
             string q = ConnectionManager.GetObjectQualifier();
             using (SqlConnection conn = ConnectionManager.GetDBConnection())
             {
-                // The query never reads EditCategory or ViewCategory, so a row with both flags off
-                // still counts.
+                // Only rows with EditCategory set count.
                 SqlCommand cmd = new SqlCommand("SELECT CP.CategoryID "
                                                     + "FROM " + q + "LanraVexGallery_Category_Permissions as CP "
-                                                    + "WHERE CP.CategoryID = @CategoryID AND CP.UserID = @UserID UNION "
+                                                    + "WHERE CP.CategoryID = @CategoryID AND CP.EditCategory = 1 AND CP.UserID = @UserID UNION "
                                                     + "SELECT CP.CategoryID "
                                                     + "FROM " + q + "LanraVexGallery_Category_Permissions as CP "
                                                     + "INNER JOIN " + q + "UserRoles AS UR  ON CP.RoleID = UR.RoleID "
-                                                    + "WHERE CP.CategoryID = @CategoryID AND UR.UserID = @UserID UNION "
+                                                    + "WHERE CP.CategoryID = @CategoryID AND CP.EditCategory = 1 AND UR.UserID = @UserID UNION "
                                                     + "SELECT CP.CategoryID "
                                                     + "FROM " + q + "LanraVexGallery_Category_Permissions as CP "
-                                                    + "WHERE CP.CategoryID = @CategoryID AND CP.Unauthenticated = '1' ", conn);
+                                                    + "WHERE CP.CategoryID = @CategoryID AND CP.EditCategory = 1 AND CP.Unauthenticated = '1' ", conn);
 
                 cmd.Parameters.Add("@UserId", System.Data.SqlDbType.Int).Value = UserID;
                 cmd.Parameters.Add("@CategoryID", System.Data.SqlDbType.Int).Value = CategoryID;
