@@ -259,7 +259,8 @@ namespace LanraVex.Modules.LanraVexGallery
                 smbiio.journaID = Convert.ToInt32(MediaInfo["JournalId"]);
             }
 
-            smbiio.mediaBackURL = GetCurrentPageURL(mediaURL + "/mediaid/" + MediaInfo["MediaID"].ToString() + ",", portalID, tabID, UseFriendLyURLs) + "chmoduleid=" + instanceID.ToString() + "&authorid=" + MediaInfo["UserId"].ToString() + "&authorid=" + MediaInfo["MediaID"].ToString();
+            string backURL = GetCurrentPageURL(mediaURL + ",", portalID, tabID, UseFriendLyURLs);
+            smbiio.mediaBackURL = backURL + (backURL.Contains("?") ? "&" : "?") + "authorid=" + MediaInfo["UserId"].ToString() + "&mediaid=" + MediaInfo["MediaID"].ToString();
             // A null UserRatingID is reported as "0".
             smbiio.isRatedByCurrentUser = (MediaInfo["UserRatingID"] == DBNull.Value) ? "0" : ((Decimal)MediaInfo["UserRatingID"]).ToString(System.Globalization.CultureInfo.InvariantCulture);
             return mySMBController.GenerateItemScript(smbiio, true);
