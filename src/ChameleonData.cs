@@ -110,11 +110,13 @@ namespace LanraVex.Modules.LanraVexGallery
 				settingsHeight = (vidHeight)+"";
 			}
 			var embedVideoCode = new StringBuilder();
-			embedVideoCode.AppendLine("<iframe style=\"max-width:100%; zoom:1; vertical-align:middle;\" src=\"" + settingsHeight + "\"></iframe>");
+			embedVideoCode.AppendLine("<noscript><iframe style=\"max-width:100%; zoom:1; vertical-align:middle;\" height=\"" + settingsHeight + "\" src=\"" + HttpUtility.HtmlAttributeEncode(videoUrl) + "\"></iframe></noscript>");
+			embedVideoCode.AppendLine("<script type=\"text/javascript\">");
 			embedVideoCode.AppendLine(" var vidid = '" + moduleID + mediaID + "';");
-			embedVideoCode.AppendLine(" var vidsrc = '" + HttpUtility.JavaScriptStringEncode(HttpUtility.HtmlAttributeEncode(HttpContext.Current.Request.ServerVariables["HTTP_REFERER"] + videoUrl)) + "'; var topnav = '" + ((navigationMode == "Standard-Sizes" ? "" : "style=\"display:none\"")) + "';");
+			embedVideoCode.AppendLine(" var vidsrc = '" + HttpUtility.JavaScriptStringEncode(HttpUtility.HtmlAttributeEncode(videoUrl)) + "'; var topnav = '" + ((navigationMode == "Standard-Sizes" ? "" : "style=\"display:none\"")) + "';");
 			embedVideoCode.AppendLine("");
-			embedVideoCode.AppendLine(" document.WriteLoc('<iframe style=\"padding-top: 0px;\" allowfullscreen=\"\" class=\"main-responsive-image main-image wp-image\" id=\"" + moduleID + mediaID + "\" frameborder=\"0\" src=\"' + vidsrc + '\" marginheight=\"0\" marginwidth=\"0\" scrolling=\"auto\" ' + topnav + '></iframe>');");
+			embedVideoCode.AppendLine(" document.write('<iframe style=\"padding-top: 0px;\" allowfullscreen=\"\" class=\"main-responsive-image main-image wp-image\" id=\"" + moduleID + mediaID + "\" frameborder=\"0\" src=\"' + vidsrc + '\" marginheight=\"0\" marginwidth=\"0\" scrolling=\"auto\" ' + topnav + '></iframe>');");
+			embedVideoCode.AppendLine("</script>");
 			return embedVideoCode.ToString();
 		}
 
@@ -363,20 +365,20 @@ namespace LanraVex.Modules.LanraVexGallery
 			{
 				var tempurl = objUrl.ToString().Replace("watch?v=", "v/");
 
-				videourl = "http://www." + tempurl;
+				videourl = tempurl;
 			}
 			else if (videourl.ToLower().Contains("embed/watch?v="))
 			{
-				var Webaddr = HttpContext.Current.Server.UrlEncode(videourl);
+				var Webaddr = objUrl.ToString();
 				if (videourl.Contains("?"))
 				{
-					Webaddr = Webaddr + "&amp;" + videosettings;
+					Webaddr = Webaddr + videosettings;
 				}
 				else
 				{
 					Webaddr = (Webaddr) + "?" + videosettings;
 				}
-				videourl = "http://www." + Webaddr;
+				videourl = Webaddr;
 			}
 			return (videourl);
 		}
