@@ -21,7 +21,7 @@ namespace LanraVex.Modules.LanraVexGallery.Common
         public const string SMBSettings = "pellelix_edg_{0}_smbsettings_{1}";
         public const string LocalizedGalleryDataSet = "pellelix_edg_{0}_localizedgallerydataset_{1}_{2}";
         public const string LocalizedMediaWithPermissionsDataSet = "pellelix_edg_{0}_localizedmediawithpermissionsdataset_{1}_{2}_{3}_{4}";
-        public const string LocalizedRandomMediaWithDataSet = "pellelix_edg_{0}_localizedmediawithpermissionsdataset_{1}_{2}_{3}_{4}";
+        public const string LocalizedRandomMediaWithDataSet = "pellelix_edg_{0}_localizedrandommediawithdataset_{1}_{2}_{3}_{4}";
         public const string LocalizedImagesRandomMediaWithDataSet = "pellelix_edg_{0}_localizedimagesrandommediawithdataset_{1}_{2}_{3}_{4}";
         public const string LocalizedAudioRandomMediaWithDataSet = "pellelix_edg_{0}_localizedaudiorandommediawithdataset_{1}_{2}_{3}_{4}";
         public const string LocalizedVideosnadImagesRandomMediaWithDataSet = "pellelix_edg_{0}_localizedvideosandimagesrandommediawithdataset_{1}_{2}_{3}_{4}";
