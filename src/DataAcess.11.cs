@@ -81,7 +81,7 @@ namespace LanraVex.Modules.LanraVexGallery
                 // Add Parameters to SPROC
                 cmd.Parameters.Add("@GalleryID", SqlDbType.Int).Value = GalleryID;
                 cmd.Parameters.Add("@imgsType", SqlDbType.NVarChar, 30).Value = imgsType;
-                cmd.Parameters.Add("@PostedDate", SqlDbType.NVarChar, 5).Value = PostedDate;
+                cmd.Parameters.Add("@PostedDate", SqlDbType.DateTime).Value = DateTime.Now;
 
                 SqlDataAdapter da = new SqlDataAdapter(cmd);
                 da.Fill(ds, "RandomImages");
@@ -98,7 +98,8 @@ namespace LanraVex.Modules.LanraVexGallery
             // The sort text passes through SafeSortExpression and SafeSortDirection, which drop
             // anything that is not a column name or ASC/DESC, before it is concatenated into the
             // SQL.
-            string Order = SafeSortExpression(SortMethod) + " " + SafeSortDirection(SortType);//default pagination
+            string sortExpression = SafeSortExpression(SortMethod);
+            string Order = String.IsNullOrEmpty(sortExpression) ? "" : "ORDER BY " + sortExpression + " " + SafeSortDirection(SortType);//default pagination
 
             if (isRandom)
             {
@@ -120,7 +121,7 @@ namespace LanraVex.Modules.LanraVexGallery
                 // Add Parameters to SPROC
                 cmd.Parameters.Add("@GalleryID", SqlDbType.Int).Value = GalleryID;
                 cmd.Parameters.Add("@imgsType", SqlDbType.NVarChar, 30).Value = imgsType;
-                cmd.Parameters.Add("@PostedDate", SqlDbType.NVarChar, 5).Value = PostedDate;
+                cmd.Parameters.Add("@PostedDate", SqlDbType.DateTime).Value = DateTime.Now;
                 SqlDataAdapter da = new SqlDataAdapter(cmd);
                 da.Fill(ds, "RandomImages");
 
@@ -145,7 +146,7 @@ namespace LanraVex.Modules.LanraVexGallery
             }
             else if (String.IsNullOrEmpty(SortMethod))
             {
-                Order = "ORDER BY DatePosted desc";
+                Order = "ORDER BY ae.DatePosted desc";
             }
             else
             {
@@ -228,7 +229,8 @@ namespace LanraVex.Modules.LanraVexGallery
         {
             string imgsType = "IMG";//getnewimagetype
 
-            string Order = SafeSortExpression(SortMethod) + " " + SafeSortDirection(SortType);//default pagination
+            string sortExpression = SafeSortExpression(SortMethod);
+            string Order = String.IsNullOrEmpty(sortExpression) ? "" : "ORDER BY " + sortExpression + " " + SafeSortDirection(SortType);//default pagination
 
             if (isRandom)
             {
@@ -251,7 +253,7 @@ namespace LanraVex.Modules.LanraVexGallery
                 // Add Parameters to SPROC
                 cmd.Parameters.Add("@GalleryID", SqlDbType.Int).Value = GalleryID;
                 cmd.Parameters.Add("@imgsType", SqlDbType.NVarChar, 30).Value = imgsType;
-                cmd.Parameters.Add("@PostedDate", SqlDbType.NVarChar, 5).Value = PostedDate;
+                cmd.Parameters.Add("@PostedDate", SqlDbType.DateTime).Value = DateTime.Now;
 
                 SqlDataAdapter da = new SqlDataAdapter(cmd);
                 da.Fill(ds, "RandomImages");
@@ -481,7 +483,7 @@ namespace LanraVex.Modules.LanraVexGallery
                 cmd.Parameters.Add("@GalleryID", SqlDbType.Int).Value = GalleryID;
                 cmd.Parameters.Add("@imgsType", SqlDbType.NVarChar, 30).Value = imgsType;
                 cmd.Parameters.Add("@videoType", SqlDbType.NVarChar, 30).Value = videoType;
-                cmd.Parameters.Add("@PostedDate", SqlDbType.NVarChar, 5).Value = PostedDate;
+                cmd.Parameters.Add("@PostedDate", SqlDbType.DateTime).Value = DateTime.Now;
                 SqlDataAdapter da = new SqlDataAdapter(cmd);
                 da.Fill(ds, "FLV");
 
@@ -537,7 +539,7 @@ namespace LanraVex.Modules.LanraVexGallery
 
                 string sqlCmd = select + " from " + ConnectionManager.GetObjectQualifier() + "pvin_articlegallery" + " ag "
                     + " inner join  " + "Files af  on ag.t5 = af.FileID"
-                    + " where ag.GalleryID=@GalleryID AND ag.t3=@imgsType AND ag.t4=@videoType  OR ag.GalleryID=@GalleryID AND ag.t3=@imageType AND ag.IsApproved = 1 " + Order;
+                    + " where (ag.GalleryID=@GalleryID AND ag.t3=@imgsType AND ag.t4=@videoType  OR ag.GalleryID=@GalleryID AND ag.t3=@imageType) AND ag.IsApproved = 1 " + Order;
 
                 SqlCommand cmd = new SqlCommand(sqlCmd, conn);
 
@@ -569,7 +571,8 @@ namespace LanraVex.Modules.LanraVexGallery
             {
                 string imgsType = "VID";//getnewimagetype
                 string videoType = "FLV";//, getflvvideotype
-                string Order = SafeSortExpression(SortMethod) + " " + SafeSortDirection(SortType);//default pagination
+                string sortExpression = SafeSortExpression(SortMethod);
+                string Order = String.IsNullOrEmpty(sortExpression) ? "ORDER BY ae.DatePosted desc" : "ORDER BY " + sortExpression + " " + SafeSortDirection(SortType);//default pagination
                 // The object qualifier is read once and placed before the entries and culture
                 // tables in the main query.
                 string tablePrefix = ConnectionManager.GetObjectQualifier();
@@ -625,7 +628,7 @@ namespace LanraVex.Modules.LanraVexGallery
 
 
 
-                + " where ae.GalleryID=@GalleryID AND ae.imageType=@imgsType AND ae.videoType=@videoType AND ae.IsApproved = 1 AND ae.DatePosted <= @PostedDate" + " ORDER BY " + Order;
+                + " where ae.GalleryID=@GalleryID AND ae.imageType=@imgsType AND ae.videoType=@videoType AND ae.IsApproved = 1 AND ae.DatePosted <= @PostedDate " + Order;
 
                 SqlCommand cmd = new SqlCommand(sqlCmd, conn);
 
@@ -633,7 +636,7 @@ namespace LanraVex.Modules.LanraVexGallery
                 cmd.Parameters.Add("@GalleryID", SqlDbType.Int).Value = GalleryID;
                 cmd.Parameters.Add("@imgsType", SqlDbType.NVarChar, 30).Value = imgsType;
                 cmd.Parameters.Add("@videoType", SqlDbType.NVarChar, 30).Value = videoType;
-                cmd.Parameters.Add("@PostedDate", SqlDbType.NVarChar, 5).Value = PostedDate;
+                cmd.Parameters.Add("@PostedDate", SqlDbType.DateTime).Value = DateTime.Now;
                 cmd.Parameters.Add("@localCode", SqlDbType.NVarChar, 20).Value = localCode;
 
 
