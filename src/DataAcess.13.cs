@@ -31,13 +31,13 @@ namespace LanraVex.Modules.LanraVexGallery
             {
                 // Swaps the position of this picture with its nearest neighbour in the same
                 // gallery. @CommandType 1 looks at lower positions and any other value looks at
-                // higher ones. With positions 1, 2, 3 and the picture at 3, TOP (3-1) yields rows
-                // 1 and 2, so @ParameterB is 2. The down branch takes the smallest position above
-                // the current one, so gaps between positions are skipped.
+                // higher ones. The up branch takes the largest position below the current one and
+                // the down branch takes the smallest position above it, so gaps between positions
+                // are skipped.
                 SqlCommand cmd = new SqlCommand(
                     "DECLARE @ParameterA int, @ParameterB int, @PictureIDB int " +
                     "IF  @CommandType=1 " +
-                         "SET @ParameterB = (SELECT MAX(Position) AS ParameterB FROM (SELECT TOP ((SELECT Position FROM " + q + "LanraVexGalleryPictures Where PictureID = @PictureID)-1) * FROM " + q + "LanraVexGalleryPictures WHERE  GalleryID = (SELECT GalleryID FROM " + q + "LanraVexGalleryPictures Where PictureID = @PictureID) ORDER BY  Position ASC) AS AlternateTable)" +
+                         "SET @ParameterB = (SELECT MAX(Position) FROM " + q + "LanraVexGalleryPictures WHERE Position<(SELECT Position FROM " + q + "LanraVexGalleryPictures Where PictureID =@PictureID) AND  GalleryID=(SELECT GalleryID FROM " + q + "LanraVexGalleryPictures Where PictureID =@PictureID))" +
                           "ELSE " +
                           "SET @ParameterB = (SELECT MIN(Position) FROM " + q + "LanraVexGalleryPictures WHERE Position>(SELECT Position FROM " + q + "LanraVexGalleryPictures Where PictureID =@PictureID) AND  GalleryID=(SELECT GalleryID FROM " + q + "LanraVexGalleryPictures Where PictureID =@PictureID))" +
                           "SET @ParameterA = (SELECT TOP 1 Position FROM " + q + "LanraVexGalleryPictures Where PictureID = @PictureID)" +
@@ -67,7 +67,7 @@ namespace LanraVex.Modules.LanraVexGallery
                 SqlCommand cmd = new SqlCommand(
                     "DECLARE @ParameterA int, @ParameterB int, @GalleryIDB int " +
                     "IF  @CommandType=1 " +
-                         "SET @ParameterB = (SELECT MAX(Position) AS ParameterB FROM (SELECT TOP ((SELECT Position FROM " + q + "LanraVexGalleryIndex Where GalleryID = @GalleryID) - 1) * FROM " + q + "LanraVexGalleryIndex WHERE  CategoryID = (SELECT CategoryID FROM " + q + "LanraVexGalleryIndex Where GalleryID = @GalleryID) ORDER BY  Position ASC) AS AlternateTable)" +
+                         "SET @ParameterB = (SELECT MAX(Position) FROM " + q + "LanraVexGalleryIndex WHERE Position<(SELECT Position FROM " + q + "LanraVexGalleryIndex Where GalleryID = @GalleryID) AND  CategoryID = (SELECT CategoryID FROM " + q + "LanraVexGalleryIndex Where GalleryID = @GalleryID))" +
                           "ELSE " +
                           "SET @ParameterB = (SELECT MIN(Position) FROM " + q + "LanraVexGalleryIndex WHERE Position>(SELECT Position FROM " + q + "LanraVexGalleryIndex Where GalleryID = @GalleryID) AND  CategoryID = (SELECT CategoryID FROM " + q + "LanraVexGalleryIndex Where GalleryID = @GalleryID))" +
                           "SET @ParameterA = (SELECT TOP 1 Position FROM " + q + "LanraVexGalleryIndex Where GalleryID = @GalleryID)" +
@@ -95,7 +95,7 @@ namespace LanraVex.Modules.LanraVexGallery
                 SqlCommand cmd = new SqlCommand(
                     "DECLARE @ParameterA int, @ParameterB int, @CategoryIDB int " +
                     "IF  @CommandType=1 " +
-                         "SET @ParameterB = (SELECT MAX(CategoryPosition) AS ParameterB FROM (SELECT TOP ((SELECT CategoryPosition FROM " + q + "LanraVexGalleryCategory Where CategoryID = @CategoryID) - 1) * FROM " + q + "LanraVexGalleryCategory WHERE  PortalID = (SELECT PortalID FROM " + q + "LanraVexGalleryCategory Where CategoryID = @CategoryID) ORDER BY  CategoryPosition ASC) AS AlternateTable)" +
+                         "SET @ParameterB = (SELECT MAX(CategoryPosition) FROM " + q + "LanraVexGalleryCategory WHERE CategoryPosition<(SELECT CategoryPosition FROM " + q + "LanraVexGalleryCategory Where CategoryID = @CategoryID) AND  PortalID = (SELECT PortalID FROM " + q + "LanraVexGalleryCategory Where CategoryID = @CategoryID))" +
                           "ELSE " +
                           "SET @ParameterB = (SELECT MIN(CategoryPosition) FROM " + q + "LanraVexGalleryCategory WHERE CategoryPosition>(SELECT CategoryPosition FROM " + q + "LanraVexGalleryCategory Where CategoryID = @CategoryID) AND  PortalID = (SELECT PortalID FROM " + q + "LanraVexGalleryCategory Where CategoryID = @CategoryID))" +
                           "SET @ParameterA = (SELECT TOP 1 CategoryPosition FROM " + q + "LanraVexGalleryCategory Where CategoryID = @CategoryID)" +
