@@ -252,7 +252,7 @@ namespace LanraVex.Modules.LanraVexGallery
         }
 
         /// <summary>
-        /// The module definition id is looked up first, so only TabModules rows of that definition
+        /// The module definition id is looked up first, so only Modules rows of that definition
         /// can match. If no row matches, 0 is returned.
         /// </summary>
         public static Int32 SelectPortalIDForModule(Int32 ModuleID)
@@ -263,7 +263,7 @@ namespace LanraVex.Modules.LanraVexGallery
             Int32 modDefID = SelectModDefIDForModule();
             using (SqlConnection dbConnection = ConnectionManager.GetDBConnection())
             {
-                SqlCommand dbCommand = new SqlCommand("SELECT top 1 ModuleID FROM " + ConnectionManager.GetObjectQualifier() + "TabModules WHERE ModuleID=@ModuleID AND ModuleDefID=@ModuleDefID", dbConnection);
+                SqlCommand dbCommand = new SqlCommand("SELECT top 1 PortalID FROM " + ConnectionManager.GetObjectQualifier() + "Modules WHERE ModuleID=@ModuleID AND ModuleDefID=@ModuleDefID", dbConnection);
                 dbCommand.Parameters.Add("@ModuleID", SqlDbType.Int).Value = ModuleID;
                 dbCommand.Parameters.Add("@ModuleDefID", SqlDbType.Int).Value = modDefID;
                 object obj = dbCommand.ExecuteScalar();
