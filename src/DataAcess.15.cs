@@ -410,7 +410,7 @@ WHERE     (" + sOwner + "LanraVexGallery_PortalSharing.PortalIDFrom = @PortalIDF
                     int iScheduleID = 0;
                     while (objRd.Read())
                     {
-                        if (int.TryParse((string)objRd["ValueData"], out iScheduleID))
+                        if (int.TryParse(objRd["ValueData"] as string, out iScheduleID))
                         {
                             iOut = iScheduleID;
                         }
