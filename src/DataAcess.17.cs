@@ -102,11 +102,14 @@ namespace LanraVex.Modules.LanraVexGallery
                         oGallery.Active = (bool)dr["Active"];
                         oGallery.Approved = (bool)dr["Approved"];
                         oGallery.NumberOfViews = (int)dr["NumberOfViews"];
-                        // This cast throws if the left join found no category, because CategoryID
-                        // is then NULL.
-                        oCategory.CategoryID = (int)dr["CategoryID"];
-                        oCategory.Title = (string)dr["Title"];
-                        oCategory.Description = (string)dr["Description"];                        
+                        // The category fields are set only when the left join found a category,
+                        // because CategoryID is NULL otherwise.
+                        if (dr["CategoryID"] != DBNull.Value)
+                        {
+                            oCategory.CategoryID = (int)dr["CategoryID"];
+                            oCategory.Title = (string)dr["CategoryTitle"];
+                            oCategory.Description = (string)dr["CategoryDecription"];
+                        }
                     }
                     // The parent category is attached only when a row was found.
                     oGallery.ParentCategory = oCategory;
@@ -501,13 +504,13 @@ namespace LanraVex.Modules.LanraVexGallery
                         [Description],
                         [GPSLatitude],
                         [GPSLongitude],
-                         acos(least(1.0,sin(RADIAN(@Latitude))*sin(RADIAN(GPSLatitude))+cos(RADIAN(@Latitude))*cos(RADIAN(GPSLatitude))*cos(RADIAN(GPSLongitude)-RADIAN(@Longitude))))*3963.191 As Distance
-                        FROM LanraVexGallery_Libraries
+                         acos(least(1.0,sin(RADIANS(@Latitude))*sin(RADIANS(GPSLatitude))+cos(RADIANS(@Latitude))*cos(RADIANS(GPSLatitude))*cos(RADIANS(GPSLongitude)-RADIANS(@Longitude))))*3963.191 As Distance
+                        FROM " + _ownerName + @"LanraVexGallery_Libraries
                         WHERE (GPSLatitude IS NOT NULL AND GPSLongitude IS NOT NULL) AND
                             (GPSLatitude != 0.0 AND GPSLongitude != 0.0) AND
                             (GPSLatitude between @Latitude - (@MilesRadius / abs(cos(radians(@Latitude))*69)) and @Latitude + (@MilesRadius / abs(cos(radians(@Latitude))*69))) AND 
-                            (GPSLongitude between @Longitude - (@MilesRadius / 69) and @Longitude + (@MilesRadius / 69)) AND
-                             acos(least(1.0,sin(RADIAN(@Latitude))*sin(RADIAN(GPSLatitude))+cos(RADIAN(@Latitude))*cos(RADIAN(GPSLatitude))*cos(RADIAN(GPSLongitude)-RADIAN(@Longitude))))*3963.191 <= @MilesRadius";
+                            (GPSLongitude between @Longitude - (@MilesRadius / 69.0) and @Longitude + (@MilesRadius / 69.0)) AND
+                             acos(least(1.0,sin(RADIANS(@Latitude))*sin(RADIANS(GPSLatitude))+cos(RADIANS(@Latitude))*cos(RADIANS(GPSLatitude))*cos(RADIANS(GPSLongitude)-RADIANS(@Longitude))))*3963.191 <= @MilesRadius";
             
             DataSet ds = new DataSet();
 
