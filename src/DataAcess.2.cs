@@ -55,10 +55,12 @@ namespace LanraVex.Modules.LanraVexGallery
                 // The table is named "MediaLocalizedContent", the same name the picture queries
                 // use, so callers can read either result by one table name.
                 da.Fill(dataSet, "MediaLocalizedContent");
-                // The set is cached even when the query found no rows. An empty result is still a
-                // non-null DataSet, so later calls return it from the cache without querying
-                // again.
-                CacheController.SetCache(CacheKey, dataSet);
+                // The set is cached only when the query found rows. An empty result is not cached,
+                // so later calls query again and see rows added since.
+                if (dataSet.Tables.Contains("MediaLocalizedContent") && dataSet.Tables["MediaLocalizedContent"].Rows.Count > 0)
+                {
+                    CacheController.SetCache(CacheKey, dataSet);
+                }
             }
             return dataSet;
         }
