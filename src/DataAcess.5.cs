@@ -198,10 +198,10 @@ namespace LanraVex.Modules.LanraVexGallery
             int ReturnValue = 0;
             string URLType = "File";
             // ViewerThumb must not be null. The text before the first "/Portals/" occurrence is
-            // dropped, along with the first part of that segment.
+            // dropped.
             if (ViewerThumb.Contains("/Portals/"))
             {
-                ViewerThumb = ViewerThumb.Substring(ViewerThumb.IndexOf("/Portals/") + 6);
+                ViewerThumb = ViewerThumb.Substring(ViewerThumb.IndexOf("/Portals/"));
             }
             using (SqlConnection connection = ConnectionManager.GetDBConnection()) 
             {
