@@ -57,20 +57,20 @@ namespace LanraVex.Modules.LanraVexGallery
 				string qualifier = ConnectionManager.GetObjectQualifier();
 				
                 // galList must already be a parenthesised list such as "(3,7,12)", since it
-                // follows IN twice. InDateRange counts date rows across the whole list, not just
-                // the current gallery.
+                // follows IN. InDateRange counts date rows for the current gallery only.
                 string sqlcmdstr = "SELECT DISTINCT " + qualifier + "LanraVexGallery_Gallery.*, (SELECT COUNT(*) FROM " + qualifier + "LanraVexGallery_Items WHERE " 
 					+ qualifier + "LanraVexGallery_Items.GalleryID= " + qualifier + "LanraVexGallery_Gallery.GalleryID) as NumberOfImages, "
 					+ "(SELECT count(*) FROM " + qualifier + "LanraVex_Gallery_PermissionsView where ModuleID = @ModuleID and GalleryID = " + qualifier + "LanraVexGallery_Gallery.GalleryID and View = 1 and UserID = @UserID) as CanView" 
 					+ ", (SELECT count(*) FROM " + qualifier + "LanraVex_Gallery_PermissionsAdd where ModuleID = @ModuleID and GalleryID = " + qualifier + "LanraVexGallery_Gallery.GalleryID and [Add] = 1 and UserID = @UserID) as CanAdd" 
 					+ ", (SELECT count(*) FROM " + qualifier + "LanraVex_Gallery_PermissionsEdit where ModuleID = @ModuleID and GalleryID = " + qualifier + "LanraVexGallery_Gallery.GalleryID and Edit = 1 and [UserID] = @UserID) as CanEdit" 
-					+ ", (SELECT count(*) FROM " + qualifier +"LanraVex_Gallery_GalleriesDates where GalleryID in " + galList + " and EffectiveDate <= @currentDate and ((ExpirationDate >= @currentDate) or ( ExpirationDate IS NULL))) as InDateRange"
+					+ ", (SELECT count(*) FROM " + qualifier +"LanraVex_Gallery_GalleriesDates where GalleryID = " + qualifier + "LanraVexGallery_Gallery.GalleryID and EffectiveDate <= @currentDate and ((ExpirationDate >= @currentDate) or ( ExpirationDate IS NULL))) as InDateRange"
 					+ " FROM " + ConnectionManager.GetObjectQualifier() + "LanraVexGallery_Gallery INNER JOIN " 
 					+ qualifier + "LanraVex_Gallery_Settings ON " + qualifier + "LanraVexGallery_Gallery.ModuleID = " + qualifier + "LanraVex_Gallery_Settings.SettingID" 
 					+ " WHERE (" + qualifier + "LanraVexGallery_Gallery.GalleryID IN " + galList + ") AND (Approved = 1) AND LocaleCode = @localeCode ORDER BY " + sortBY + " " + AscDesc;
 				
                 SqlCommand theQueryCmd = new SqlCommand(sqlcmdstr, TheCon);
 				theQueryCmd.Parameters.Add("@UserID", SqlDbType.Int).Value = UserID;
+				theQueryCmd.Parameters.Add("@ModuleID", SqlDbType.Int).Value = ModuleID;
 				// The date is UTC, so the stored Effective and Expiration dates are compared as
 				// UTC values.
 				theQueryCmd.Parameters.Add("@currentDate", SqlDbType.DateTime).Value = System.DateTime.UtcNow;
@@ -79,9 +79,12 @@ namespace LanraVex.Modules.LanraVexGallery
 				SqlDataAdapter theAdapter = new SqlDataAdapter(theQueryCmd);
                 theAdapter.Fill(TempDataSet, "TEMP");
                 
-                // Every result is written to the same key, whatever the UserID, so the last query
-                // decides what the next anonymous caller gets until the entry expires.
-                CacheController.SetCache(key, TempDataSet);    
+                // Only anonymous results (UserID -1) are written to the key, so cached permission
+                // columns always belong to an anonymous caller.
+                if (UserID == -1)
+                {
+                    CacheController.SetCache(key, TempDataSet);
+                }
             }    
             return TempDataSet;
         }
