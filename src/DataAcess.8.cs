@@ -25,12 +25,12 @@ namespace LanraVex.Modules.LanraVexGallery
 				// When isAdmin is false, only categories with CategoryApprove = 1 are returned
 				// from the first two branches. The ORDER BY at the end sorts the whole union, not
 				// just the last SELECT.
-				string sql = @"SELECT  " + oq + "LanraVexGallery_Category.CategoryID, " + oq + "LanraVexGallery_Category.CategoryName FROM " + oq + "LanraVexGallery_Category" +
+				string sql = @"SELECT  " + oq + "LanraVexGallery_Category.CategoryID, " + oq + "LanraVexGallery_Category.CategoryName, " + oq + "LanraVexGallery_Category.CategoryPosition FROM " + oq + "LanraVexGallery_Category" +
 						  @" WHERE " + oq + "LanraVexGallery_Category.CategoryPortalID = @PortalID" + (isAdmin ? "" : @" AND " + oq + "LanraVexGallery_Category.CategoryApprove = 1") +
 						  (byUser ? @" AND " + oq + "LanraVexGallery_Category.CategoryUserID = @UserID" : "") +
-						  @" UNION SELECT " + oq + "LanraVexGallery_Category.CategoryID, " + oq + "LanraVexGallery_Category.CategoryName FROM " + oq + "LanraVexGallery_SharedCategory, " + oq + "LanraVexGallery_Category" +
+						  @" UNION SELECT " + oq + "LanraVexGallery_Category.CategoryID, " + oq + "LanraVexGallery_Category.CategoryName, " + oq + "LanraVexGallery_Category.CategoryPosition FROM " + oq + "LanraVexGallery_SharedCategory, " + oq + "LanraVexGallery_Category" +
 						  @" WHERE " + oq + "LanraVexGallery_Category.CategoryPortalID = @PortalID AND " + oq + "LanraVexGallery_SharedCategory.CategoryID = " + oq + "LanraVexGallery_Category.CategoryID AND " + oq + "LanraVexGallery_SharedCategory.SharingUserID=@UserID" + (isAdmin ? "" : @" AND " + oq + "LanraVexGallery_Category.CategoryApprove = 1") + (byUser ? @" AND " + oq + "LanraVexGallery_Category.CategoryUserID=@UserID" : "") +
-						  @" UNION  SELECT " + oq + "LanraVexGallery_Category.CategoryID, " + oq + "LanraVexGallery_Category.CategoryName FROM " + oq + "LanraVexGallery_SharedCategory, " + oq + "LanraVexGallery_Category" +
+						  @" UNION  SELECT " + oq + "LanraVexGallery_Category.CategoryID, " + oq + "LanraVexGallery_Category.CategoryName, " + oq + "LanraVexGallery_Category.CategoryPosition FROM " + oq + "LanraVexGallery_SharedCategory, " + oq + "LanraVexGallery_Category" +
 						  @" WHERE " + oq + "LanraVexGallery_Category.CategoryPortalID = @PortalID AND " + oq + "LanraVexGallery_SharedCategory.CategoryID = " + oq + "LanraVexGallery_Category.CategoryID AND " + oq + "LanraVexGallery_SharedCategory.SharingRoleID IN (select roleid from[dbo].[UserRoles] where [UserID]=@UserID)" +
 							 @" ORDER BY CategoryPosition";
 				SqlCommand myCommand = new SqlCommand(sql, myConnection);
@@ -55,14 +55,14 @@ namespace LanraVex.Modules.LanraVexGallery
 			DataSet ds = new DataSet();
 			string oq = ConnectionManager.GetObjectQualifier();
 			using (SqlConnection myConnection = ConnectionManager.GetDBConnection()) {
-				string sql = @"SELECT  " + oq + "LanraVexGallery_Category.CategoryID, " + oq + "LanraVexGallery_Category.CategoryName FROM " + oq + "LanraVexGallery_Category" +
+				string sql = @"SELECT  " + oq + "LanraVexGallery_Category.CategoryID, " + oq + "LanraVexGallery_Category.CategoryName, " + oq + "LanraVexGallery_Category.CategoryPosition FROM " + oq + "LanraVexGallery_Category" +
 						  @" WHERE " + oq + "LanraVexGallery_Category.CategoryPortalID = @PortalID" + (isAdmin ? "" : @" AND " + oq + "LanraVexGallery_Category.CategoryApprove = 1") +
 						  (byUser ? @" AND " + oq + "LanraVexGallery_Category.CategoryUserID = @UserID" : "") +
-						  @" UNION SELECT " + oq + "LanraVexGallery_Category.CategoryID, " + oq + "LanraVexGallery_Category.CategoryName FROM " + oq + "LanraVexGallery_SharedCategory, " + oq + "LanraVexGallery_Category" +
+						  @" UNION SELECT " + oq + "LanraVexGallery_Category.CategoryID, " + oq + "LanraVexGallery_Category.CategoryName, " + oq + "LanraVexGallery_Category.CategoryPosition FROM " + oq + "LanraVexGallery_SharedCategory, " + oq + "LanraVexGallery_Category" +
 						  @" WHERE " + oq + "LanraVexGallery_Category.CategoryPortalID = @PortalID AND " + oq + "LanraVexGallery_SharedCategory.CategoryID = " + oq + "LanraVexGallery_Category.CategoryID AND " + oq + "LanraVexGallery_SharedCategory.SharingUserID=@UserID" + (isAdmin ? "" : @" AND " + oq + "LanraVexGallery_Category.CategoryApprove = 1") + (byUser ? @" AND " + oq + "LanraVexGallery_Category.CategoryUserID=@UserID" : "") +
-						  @" UNION  SELECT " + oq + "LanraVexGallery_Category.CategoryID, " + oq + "LanraVexGallery_Category.CategoryName FROM " + oq + "LanraVexGallery_SharedCategory, " + oq + "LanraVexGallery_Category" +
+						  @" UNION  SELECT " + oq + "LanraVexGallery_Category.CategoryID, " + oq + "LanraVexGallery_Category.CategoryName, " + oq + "LanraVexGallery_Category.CategoryPosition FROM " + oq + "LanraVexGallery_SharedCategory, " + oq + "LanraVexGallery_Category" +
 						  @" WHERE " + oq + "LanraVexGallery_Category.CategoryPortalID = @PortalID AND " + oq + "LanraVexGallery_SharedCategory.CategoryID = " + oq + "LanraVexGallery_Category.CategoryID AND " + oq + "LanraVexGallery_SharedCategory.SharingRoleID IN (select roleid from[dbo].[UserRoles] where [UserID]=@UserID)" +
-						  @" UNION  SELECT " + oq + "LanraVexGallery_Category.CategoryID, " + oq + "LanraVexGallery_Category.CategoryName FROM " + oq + "LanraVexGallery_Gallery, " + oq + "LanraVexGallery_Category" +
+						  @" UNION  SELECT " + oq + "LanraVexGallery_Category.CategoryID, " + oq + "LanraVexGallery_Category.CategoryName, " + oq + "LanraVexGallery_Category.CategoryPosition FROM " + oq + "LanraVexGallery_Gallery, " + oq + "LanraVexGallery_Category" +
 						  @" WHERE " + oq + "LanraVexGallery_Category.CategoryPortalID = @PortalID AND " + oq + "LanraVexGallery_Gallery.CategoryID = " + oq + "LanraVexGallery_Category.CategoryID AND " + oq + "LanraVexGallery_Gallery.GalleryApprove>0 AND " + oq + "LanraVexGallery_Gallery.GalleryUserID=@UserID" +
 							 @" ORDER BY CategoryPosition";
 
@@ -151,7 +151,7 @@ namespace LanraVex.Modules.LanraVexGallery
 
 				string sql = @"SELECT " + oq + "LanraVexGallery_Category.CategoryID, " + oq + "LanraVexGallery_Gallery.GalleryID, " + oq + "LanraVexGallery_Gallery.GalleryName, " + oq + "LanraVexGallery_Gallery.GalleryUserID, " + oq + "LanraVexGallery_Gallery.CoverImages " +
 						   @" FROM " + oq + "LanraVexGallery_Gallery" + @" INNER JOIN " + oq + "LanraVexGallery_Category" + @" ON " + oq + "LanraVexGallery_Gallery.CategoryID = " + oq + "LanraVexGallery_Category.CategoryID" +
-						   @" WHERE " + oq + "LanraVexGallery_Category.CategoryID=@CategoryID " + (CategoryID == -1 ? "" : "or " + oq + "LanraVexGallery_Gallery.CategoryID=@CategoryID") +
+						   @" WHERE (" + oq + "LanraVexGallery_Category.CategoryID=@CategoryID " + (CategoryID == -1 ? "" : "or " + oq + "LanraVexGallery_Gallery.CategoryID=@CategoryID") + ")" +
 						   (isAdmin ? "" : @" AND " + oq + "LanraVexGallery_Gallery.GalleryApprove > 0") + (byUser ? @" AND " + oq + "LanraVexGallery_Gallery.GalleryUserID=@UserID" : "") +
 						   @" GROUP BY " + oq + "LanraVexGallery_Category.CategoryID, " + oq + "LanraVexGallery_Gallery.GalleryID, " + oq + "LanraVexGallery_Gallery.GalleryName, " + oq + "LanraVexGallery_Gallery.GalleryUserID, " + oq + "LanraVexGallery_Gallery.CoverImages " +
 						   @" UNION " + @"SELECT " + oq + "LanraVexGallery_Category.CategoryID, " + oq + "LanraVexGallery_SharedGallery.GalleryID, " + oq + "LanraVexGallery_Gallery.GalleryName, " + oq + "LanraVexGallery_Gallery.GalleryUserID, " + oq + "LanraVexGallery_Gallery.CoverImages " +
