@@ -385,6 +385,10 @@ namespace LanraVex.Modules.LanraVexGallery
             // Gallery ids are joined into the SQL text rather than bound as parameters, so they
             // must first be reduced to plain integers.
             GalleryList = ToSafeIdList(GalleryList);
+            if (string.IsNullOrEmpty(GalleryList))
+            {
+                GalleryList = "NULL";
+            }
 
             using (SqlConnection con = ConnectionManager.GetDBConnection())
             {
@@ -414,6 +418,10 @@ namespace LanraVex.Modules.LanraVexGallery
             // Gallery ids are joined into the SQL text, so they must first be reduced to plain
             // integers.
             GalleryList = ToSafeIdList(GalleryList);
+            if (string.IsNullOrEmpty(GalleryList))
+            {
+                GalleryList = "NULL";
+            }
 
             using (SqlConnection con = ConnectionManager.GetDBConnection())
             {
@@ -446,6 +454,10 @@ namespace LanraVex.Modules.LanraVexGallery
             // Runs only after the null or empty check above. An empty list returns false with no
             // query.
             GalleryList = ToSafeIdList(GalleryList);
+            if (string.IsNullOrEmpty(GalleryList))
+            {
+                GalleryList = "NULL";
+            }
 
             int UnapprovedItemsCount = 0;
             int ReportedItemsCount = 0;
@@ -568,6 +580,7 @@ namespace LanraVex.Modules.LanraVexGallery
             {
                 string sql = "SELECT TOP(1) * " +
                                 "FROM " + ConnectionManager.GetObjectQualifier() + "LanraVexGalleryPictures " +
+                                "WHERE " + ConnectionManager.GetObjectQualifier() + "LanraVexGalleryPictures.GalleryID=@GalleryID AND Approved=1 " +
                                 "" + orderby + "";
 
                 SqlCommand cmd = new SqlCommand(sql, con);
