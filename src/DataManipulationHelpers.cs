@@ -75,9 +75,9 @@ namespace LanraVex.Modules.LanraVexGallery
             {
                 dt.WriteXml(sw);
                 var xd = System.Xml.Linq.XDocument.Parse(sw.ToString());
-                // The lookup finds the NewDataSet element because DataTable.WriteXml uses that
-                // default DataSet name for a table that belongs to no DataSet.
-                XmlNode node = DotNetNuke.Common.Globals.GetContent(sw.ToString(), "NewDataSet");
+                // The lookup finds the DocumentElement element because DataTable.WriteXml uses that
+                // root name for a table that belongs to no DataSet.
+                XmlNode node = DotNetNuke.Common.Globals.GetContent(sw.ToString(), "DocumentElement");
                 // The element name must match the source table's TableName, here "table"; any
                 // other name gives null and the next line throws.
                 node = node.SelectSingleNode("table");
@@ -101,7 +101,7 @@ namespace LanraVex.Modules.LanraVexGallery
             {
                 dt.WriteXml(sw);
                 var xd = System.Xml.Linq.XDocument.Parse(sw.ToString());
-                XmlNode node = DotNetNuke.Common.Globals.GetContent(sw.ToString(), "NewDataSet");
+                XmlNode node = DotNetNuke.Common.Globals.GetContent(sw.ToString(), "DocumentElement");
                 node = node.SelectSingleNode("Album");
                 result = node.InnerXml;
             }
@@ -122,7 +122,7 @@ namespace LanraVex.Modules.LanraVexGallery
             {
                 dt.WriteXml(sw);
                 var xd = System.Xml.Linq.XDocument.Parse(sw.ToString());
-                XmlNode node = DotNetNuke.Common.Globals.GetContent(sw.ToString(), "NewDataSet");
+                XmlNode node = DotNetNuke.Common.Globals.GetContent(sw.ToString(), "DocumentElement");
                 node = node.SelectSingleNode("Gallery");
                 result = node.InnerXml;
             }
@@ -143,7 +143,7 @@ namespace LanraVex.Modules.LanraVexGallery
             {
                 dt.WriteXml(sw);
                 var xd = System.Xml.Linq.XDocument.Parse(sw.ToString());
-                XmlNode node = DotNetNuke.Common.Globals.GetContent(sw.ToString(), "NewDataSet");
+                XmlNode node = DotNetNuke.Common.Globals.GetContent(sw.ToString(), "DocumentElement");
                 node = node.SelectSingleNode("Image");
                 result = node.InnerXml;
             }
