@@ -188,12 +188,12 @@ namespace LanraVex.Modules.LanraVexGallery
         }
 
         /// <summary>
-        /// Convenience overload. It uses "White" as the padding colour, old-style file names and a
+        /// Convenience overload. It uses "FFFFFF" (white) as the padding colour, old-style file names and a
         /// PictureId of 0.
         /// </summary>
         public static string GenerateViewerThumbSSTN(string portalHomeMap, string portalHomeDir, string URLfilename, int ModId, string DisplayType, int ThumbWidth, int ThumbHeight, bool AddWhiteSpace, int jpegquality, bool createWebp = false, int webpImageQuality = 95)
         {
-            return GenerateViewerThumbSSTN(portalHomeMap, portalHomeDir, URLfilename, ModId, DisplayType, ThumbWidth, ThumbHeight, AddWhiteSpace, jpegquality, "White", false, 0, createWebp, webpImageQuality);
+            return GenerateViewerThumbSSTN(portalHomeMap, portalHomeDir, URLfilename, ModId, DisplayType, ThumbWidth, ThumbHeight, AddWhiteSpace, jpegquality, "FFFFFF", false, 0, createWebp, webpImageQuality);
         }
 
         /// <summary>
@@ -249,8 +249,8 @@ namespace LanraVex.Modules.LanraVexGallery
                 {
                     to = new System.Drawing.Rectangle(0, 0, ThumbWidth, ThumbHeight);
                     // spaceColor is expected as hex digits without the leading '#', which is added
-                    // here. A name such as "White" arrives as "#White" when the short overload is
-                    // used.
+                    // here. A colour name such as "White" would arrive as "#White" and could not
+                    // be parsed.
                     Color c = (Color)(new ColorConverter().ConvertFromString("#" + spaceColor));
                     Brush brs = new SolidBrush(c);
                     // The background is filled before the photo is drawn, so only the margins keep
@@ -607,8 +607,8 @@ namespace LanraVex.Modules.LanraVexGallery
                     // EncoderParameter object in the array.
                     myEncoderParameters = new System.Drawing.Imaging.EncoderParameters(1);
 
-                    // Save the bitmap as a JPEG file with quality level quality.                           
-                    myEncoderParameter = new System.Drawing.Imaging.EncoderParameter(myEncoder, quality);
+                    // Save the bitmap as a JPEG file with quality level jpegQuality.                           
+                    myEncoderParameter = new System.Drawing.Imaging.EncoderParameter(myEncoder, jpegQuality);
                     myEncoderParameters.Param[0] = myEncoderParameter;
                     bmPhotoNew.Save(savePath + "/" + newImgSrc, myImageCodecInfo, myEncoderParameters);
                 }

@@ -401,8 +401,7 @@ namespace LanraVex.Modules.LanraVexGallery
 
         /// <summary>
         /// Fits the whole picture inside the canvas without cropping, so one side may end up
-        /// smaller than the target. The jpegQuality parameter is not used for saving; JPEG output
-        /// uses the static quality field.
+        /// smaller than the target. JPEG output is saved at jpegQuality.
         /// </summary>
         public static string GenerateCarouselViewerThumb(string portalHomeMap, string portalHomeDir, string URLfilename, int ModId, string DisplayType, int ThumbWidth,
             int ThumbHeight, string filenameprefix, int jpegQuality, bool createWebp = false, int webpImageQuality = 95)
@@ -484,7 +483,7 @@ namespace LanraVex.Modules.LanraVexGallery
 
                         var encParams = new System.Drawing.Imaging.EncoderParameters(1);
                         encParams.Param[0] = new System.Drawing.Imaging.EncoderParameter(System.Drawing.Imaging.Encoder.Quality,
-                            quality); //can lower quality
+                            jpegQuality); //can lower quality
 
                         tb.Save(Destination + "\\" + Filename, info, encParams);
                     }

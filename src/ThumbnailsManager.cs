@@ -237,7 +237,7 @@ namespace LanraVex.Modules.LanraVexGallery
                 bool webp = ssSettings.EnableWebpImages == "True";
                 int webpQuality = ToInt(ssSettings.WebpImageQuality, 95);
                 bool whiteSpace = ssSettings.SSTNProportionally == "True";
-                string spaceColor = string.IsNullOrEmpty(ssSettings.AddedSpaceColor) ? "White" : ssSettings.AddedSpaceColor;
+                string spaceColor = string.IsNullOrEmpty(ssSettings.AddedSpaceColor) ? "FFFFFF" : ssSettings.AddedSpaceColor;
                 bool newThumbnails = ssSettings.NewThumbnails == "True";
                 ImageCreation.quality = jpegQuality;
 
