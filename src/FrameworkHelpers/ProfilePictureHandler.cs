@@ -25,9 +25,9 @@ namespace LanraVex.Modules.LanraVexGallery.FrameworkHelpers
             {
 
                 // Editions named "evoq" need major 8 and minor 3 or above; other editions need
-                // only major 8. Because minor is tested by itself, a version such as 9.1 fails the
+                // only major 8. Minor is tested only when major is 8, so a version such as 9.1 passes the
                 // evoq test.
-                if ((DotNetNukeContext.Current.Application.Description.ToLowerInvariant().Contains("evoq") && (major >= 8 && minor >= 3)) || (!DotNetNukeContext.Current.Application.Description.ToLowerInvariant().Contains("evoq") && (major>=8)))
+                if ((DotNetNukeContext.Current.Application.Description.ToLowerInvariant().Contains("evoq") && (major > 8 || (major == 8 && minor >= 3))) || (!DotNetNukeContext.Current.Application.Description.ToLowerInvariant().Contains("evoq") && (major>=8)))
                 {
                     _sHandler = "DesktopModules/LanraVexNews/newsArticleImageHandler.ashx";    
                 }
