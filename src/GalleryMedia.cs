@@ -255,7 +255,7 @@ namespace LanraVex.Modules.LanraVexGallery
                 JournalItem oJournalItem =
                     ServiceLocator<IJournalController, JournalController>.Instance.GetJournalItem(portalId, 
                     currentUserId, oMedia.JournalId.Value);
-                if (oJournalItem.JournalXML != null)
+                if (oJournalItem != null && oJournalItem.JournalXML != null)
                 {
                     XmlNodeList likesList = oJournalItem.JournalXML.DocumentElement.SelectNodes("Likes/Like");
 
