@@ -45,11 +45,11 @@ namespace LanraVex.Modules.LanraVexGallery
             using (var conn = ConnectionManager.GetDBConnection())
             {
                 var cmd = new SqlCommand("IF EXISTS (SELECT * FROM [" + objectQualifier + "lanravexgalleries_RolesPermissions]"
-                                + " WHERE   [RoleID] = @RoleID AND [GalleryID] = @GalleryID AND UserID=@UserID)"
+                                + " WHERE   ([RoleID] = @RoleID OR ([RoleID] IS NULL AND @RoleID IS NULL)) AND [GalleryID] = @GalleryID AND UserID=@UserID)"
                                 + "	 UPDATE  [" + objectQualifier + "lanravexgalleries_RolesPermissions] "
                                 + "	     SET     [ViewPermission] = @View, "
                                 + "	             [EditPermission] = @Edit "
-                                + "	     WHERE   [RoleID] = @RoleID AND [GalleryID] = @GalleryID AND UserID=@UserID "
+                                + "	     WHERE   ([RoleID] = @RoleID OR ([RoleID] IS NULL AND @RoleID IS NULL)) AND [GalleryID] = @GalleryID AND UserID=@UserID "
                                 + " ELSE"
                                 + " INSERT INTO " + objectQualifier + "lanravexgalleries_RolesPermissions (RoleID, GalleryID, ViewPermission, EditPermission, UserID)"
                                 + "	        VALUES (@RoleID, @GalleryID, @View, @Edit, @UserID)", conn);
@@ -58,8 +58,8 @@ namespace LanraVex.Modules.LanraVexGallery
                 // with UserID 0.
                 if (RoleID == -1)
                 {
-                    // If @RoleID is NULL, "[RoleID] = @RoleID" never matches in SQL, so each call
-                    // with -1 goes to the INSERT branch.
+                    // "[RoleID] = @RoleID" never matches NULL in SQL, so a NULL @RoleID is
+                    // matched with IS NULL instead.
                     cmd.Parameters.Add("@RoleID", SqlDbType.Int).Value = DBNull.Value;
                     cmd.Parameters.Add("@UserID", SqlDbType.Int).Value = 1;
                 }
@@ -103,14 +103,14 @@ namespace LanraVex.Modules.LanraVexGallery
         }
 
         /// <summary>
-        /// Deletes the gallery's per-user rows (RoleID 1) but keeps any row with UserID 1.
+        /// Deletes the gallery's per-user rows (RoleID 1) but keeps any row with UserID 1 or 0.
         /// </summary>
         public static void RemoveAllUserPermisisonsByGalleryID(int GalleryID)
         {
             using (var conn = ConnectionManager.GetDBConnection())
             {
                 var cmd = new SqlCommand("DELETE FROM " + ConnectionManager.GetObjectQualifier() + "lanravexgalleries_RolesPermissions" 
-                       + " WHERE RoleID = 1 AND GalleryID =  @GalleryID AND UserID!=1", conn);
+                       + " WHERE RoleID = 1 AND GalleryID =  @GalleryID AND UserID!=1 AND UserID!=0", conn);
 
                 cmd.Parameters.Add("@GalleryID", SqlDbType.Int).Value = GalleryID;
                 cmd.ExecuteNonQuery();
@@ -118,7 +118,7 @@ namespace LanraVex.Modules.LanraVexGallery
         }
 
         /// <summary>
-        /// Per-user rows match on user and gallery only, and new ones are written with RoleID 1.
+        /// Per-user rows match on user, gallery and RoleID 1, and new ones are written with RoleID 1.
         /// That is the same RoleID that the user read and delete methods filter on.
         /// </summary>
         public static void InsertUpdateGalleryUserPermissions(int UserID, int GalleryID, bool View, bool Edit)
@@ -128,11 +128,11 @@ namespace LanraVex.Modules.LanraVexGallery
             using (var conn = ConnectionManager.GetDBConnection())
             {
                 var cmd = new SqlCommand("IF EXISTS (SELECT * FROM [" + objectQualifier + @"lanravexgalleries_RolesPermissions]
-                                        WHERE   [UserID] = @UserID AND [GalleryID] = @GalleryID)
+                                        WHERE   [UserID] = @UserID AND [GalleryID] = @GalleryID AND [RoleID] = 1)
                                         	-- Then update it
                                         	UPDATE  [" + objectQualifier + @"lanravexgalleries_RolesPermissions] 
                                         	SET     [ViewPermission] = @View,[EditPermission] = @Edit
-                                        	WHERE   [UserID] = @UserID AND [GalleryID] = @GalleryID
+                                        	WHERE   [UserID] = @UserID AND [GalleryID] = @GalleryID AND [RoleID] = 1
                                         ELSE 
                                         INSERT INTO " + objectQualifier + @"lanravexgalleries_RolesPermissions ([RoleID], [GalleryID], [ViewPermission],[EditPermission], [UserID]) 
                                         VALUES (1,@GalleryID,@View,@Edit, @UserID)", conn);
