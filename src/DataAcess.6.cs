@@ -173,6 +173,7 @@ namespace LanraVex.Modules.LanraVexGallery
                     "LanraVexGallery_GetMedia]";
   
                 SqlCommand myCommand = new SqlCommand(myProcedure, myConnection);
+                myCommand.CommandType = CommandType.StoredProcedure;
                 
                 myCommand.Parameters.Add("ModuleID", SqlDbType.Int).Value = ModuleID;
                 myCommand.Parameters.Add("Category", SqlDbType.NVarChar, 50).Value = Category;
@@ -197,6 +198,7 @@ namespace LanraVex.Modules.LanraVexGallery
                     "LanraVexGallery_GetCatMedia]";
 
                 SqlCommand myCommand = new SqlCommand(myProcedure, myConnection);
+                myCommand.CommandType = CommandType.StoredProcedure;
 
                 myCommand.Parameters.Add("CategoryID", SqlDbType.Int).Value = CategoryID;
 

@@ -55,7 +55,7 @@ namespace LanraVex.Modules.LanraVexGallery
 
                 SqlCommand dbCmd = new SqlCommand(sCmd, dbConnection);
 
-                dbCmd.Parameters.Add("@LocalCode", SqlDbType.NVarChar, 20).Value = localCode;
+                dbCmd.Parameters.Add("@LocalCode", SqlDbType.NVarChar, 20).Value = (object)localCode ?? DBNull.Value;
                 dbCmd.Parameters.Add("@ModuleID", SqlDbType.Int).Value = ModuleID;
                 dbCmd.Parameters.Add("@width", SqlDbType.Int).Value = Width;
                 dbCmd.Parameters.Add("@height", SqlDbType.Int).Value = Height;
@@ -495,6 +495,7 @@ namespace LanraVex.Modules.LanraVexGallery
                 // The command text is the procedure name and the values are bound as named
                 // parameters.
                 SqlCommand dbCmd = new SqlCommand("LanraVexGallery_SelectAllCategoriesByModuleID", dbConnection);
+                dbCmd.CommandType = CommandType.StoredProcedure;
                 dbCmd.Parameters.Add("@CategoryID", SqlDbType.Int).Value = CategoryID;
                 dbCmd.Parameters.Add("@ModuleID", SqlDbType.Int).Value = ModuleID;
                 dbCmd.Parameters.Add("@EditUserId", SqlDbType.Int).Value = UserId;
