@@ -219,13 +219,13 @@ namespace LanraVex.Modules.LanraVexGallery
                                 // -1 marks a cover media without a recorded uploader.
                                 media.UploaderUserID = -1;
                             }
-                            media.FileName = (string)reader["FileName"];
+                            media.FileName = reader["FileName"] as string;
                             if (reader["MediaTitle"] != DBNull.Value)
                                 media.Title = (string)reader["MediaTitle"];
                             if (reader["MediaDescription"] != DBNull.Value)
                                 media.Description = (string)reader["MediaDescription"];
-                            media.ThumbUrl = (string)reader["ThumbURL"];
-                            media.MediaType = (string)reader["MediaType"];
+                            media.ThumbUrl = reader["ThumbURL"] as string;
+                            media.MediaType = reader["MediaType"] as string;
                             if (reader["ShortEmbedUrl"] != DBNull.Value)
                                 media.ShortEmbedUrl = (string)reader["ShortEmbedUrl"];
                             if (reader["ViewerThumb"] != DBNull.Value)
