@@ -25,7 +25,7 @@ string objectQualifier = ConnectionManager.GetObjectQualifier();
             // types are shown, no clause is added and any media type qualifies.
             if ((!ggs.ShowImages) || (!ggs.ShowVideos) || (!ggs.ShowAudio)) {
                 if (ggs.ShowImages) {
-                    filters += "(GalleryMedia.MediaType = 'image/pjpeg')";
+                    filters += "(GalleryMedia.MediaType LIKE '%image%')";
                 }
                 if (ggs.ShowVideos) {
                     if ((!string.IsNullOrEmpty(filters))) {
@@ -42,7 +42,7 @@ string objectQualifier = ConnectionManager.GetObjectQualifier();
                 // This text is appended inside the EXISTS subquery below, not to the outer WHERE.
                 // A gallery with no media at all is therefore still listed, whatever the filter
                 // says.
-                filters = " AND (" + filters + ")";
+                filters = string.IsNullOrEmpty(filters) ? " AND (1 = 0)" : " AND (" + filters + ")";
             }
 
             var myArrayList = new System.Collections.Generic.List<GalleryInfo>();
@@ -134,7 +134,7 @@ string objectQualifier = ConnectionManager.GetObjectQualifier();
                 "(SELECT MAX(VRowNum) FROM @tmpGalleryInfoPaging) AS Total " +
                 "FROM @tmpGalleryInfoPaging " +
                 "AS GalleryInfo " +
-                "OUTER APPLY (SELECT TOP 1 PictureID, MediaType, UploaderUserID, FileName, Title, Description, ThumbUrl, ShortEmbedUrl,ViewerThumb,Info,StartupImage,HiResVersion,JournalId,RatingCount,RatingValue,DateUploaded,ThumbCreated,WebpThumbCreated FROM " + objectQualifier + "LanraVexGallery_Picture WHERE PictureID IN (SELECT PictureId FROM " + objectQualifier + "LanraVexGallery_GalleryMedia WHERE GalleryId = GalleryInfo.GalleryId AND Position=1) ) " + "AS MediaInfo " +
+                "OUTER APPLY (SELECT TOP 1 PictureID, MediaType, UploaderUserID, FileName, Title AS MediaTitle, Description AS MediaDescription, ThumbUrl, ShortEmbedUrl,ViewerThumb,Info,StartupImage,HiResVersion,JournalId,RatingCount,RatingValue,DateUploaded,ThumbCreated,WebpThumbCreated FROM " + objectQualifier + "LanraVexGallery_Picture WHERE PictureID IN (SELECT PictureId FROM " + objectQualifier + "LanraVexGallery_GalleryMedia WHERE GalleryId = GalleryInfo.GalleryId AND Position=1) ) " + "AS MediaInfo " +
                 (userDNNID > 0 ? "LEFT JOIN dbo.Users AS GalleryAuthor ON MediaInfo.UploaderUserID = GalleryAuthor.UserID " : "") +
                 "JOIN dbo." + objectQualifier + "LanraVexGallery_GalleryOwner_GetGalleryOwner(@PortalID, @ModuleID, CASE WHEN @UserDNNID > 0 THEN 1 ELSE 0 END) AS GalleryOwner ON GalleryInfo.GalleryID=GalleryOwner.GalleryID " +
                 (userDNNID > 0 ? "LEFT JOIN Users ON GalleryOwner.OwnerUserID = Users.UserID " : "") +
@@ -216,11 +216,11 @@ string objectQualifier = ConnectionManager.GetObjectQualifier();
                                 galMedia.UploaderUserID = -1;
                             }
                             galMedia.FileName = (string)myReader[("FileName")];
-                            if ((myReader["Title"] != DBNull.Value)) {
-                                galMedia.Title = (string)myReader[("Title")];
+                            if ((myReader["MediaTitle"] != DBNull.Value)) {
+                                galMedia.Title = (string)myReader[("MediaTitle")];
                             }
-                            if ((myReader["Description"] != DBNull.Value)) {
-                                galMedia.Description = (string)myReader[("Description")];
+                            if ((myReader["MediaDescription"] != DBNull.Value)) {
+                                galMedia.Description = (string)myReader[("MediaDescription")];
                             }
                             if ((myReader["ThumbUrl"] != DBNull.Value)) {
                                 galMedia.ThumbUrl = (string)myReader[("ThumbUrl")];
