@@ -48,7 +48,7 @@ namespace LanraVex.Modules.LanraVexGallery
                     + databaseOwner + ConnectionManager.TableCategories + @".CategoryID,"
                     + databaseOwner + ConnectionManager.TableCategories + @".Title AS CategoryTitle,"
                     + databaseOwner + ConnectionManager.TableCategories + @".Description AS CategoryDescription"
-                    + (isAdmin ? "" : ",[EDITUSERS].[UserID] AS EditUserID" ) + @"
+                    + (isAdmin ? "" : ",(SELECT TOP 1 [EDITUSERS].[UserID] FROM " + databaseOwner + ConnectionManager.TableEditUsers + @" AS [EDITUSERS] INNER JOIN " + databaseOwner + @"vw_ModulePermissions AS [DNNPERMISSIONS] ON [EDITUSERS].[ModulePermissionID] = [DNNPERMISSIONS].[ModulePermissionID] WHERE [DNNPERMISSIONS].[PermissionKey] = 'EDIT' AND [EDITUSERS].[UserID] = @UserID AND [EDITUSERS].[ModuleID] = @ModuleID) AS EditUserID" ) + @"
                 FROM "
                     + databaseOwner + ConnectionManager.TableGallery + @"
                     LEFT JOIN " + databaseOwner + ConnectionManager.TableUsers + @" ON "
@@ -61,7 +61,7 @@ namespace LanraVex.Modules.LanraVexGallery
 
 WHERE
                     " + databaseOwner + ConnectionManager.TableGallery + @".PortalID=@PortalID AND 
-                    " + databaseOwner + ConnectionManager.TableGallery + @".ModuleID=@ModuleID  AND  isEnabled = 1 AND 
+                    " + databaseOwner + ConnectionManager.TableGallery + @".ModuleID=@ModuleID  AND  " + databaseOwner + ConnectionManager.TableGallery + @".isEnabled = 1 AND 
                (@AllGalleries = 1 OR 
                 (
                 ((@AllGalleries = 0) 
@@ -96,7 +96,6 @@ WHERE
         OR (@DNNGroupID > 0 AND ((isnull(" + databaseOwner + ConnectionManager.TableCategories + @".GroupPermissionView,0) = 1 OR isnull(" + databaseOwner + ConnectionManager.TableCategories + @".GroupPermissionUpload,0) = 1) AND (" + databaseOwner + ConnectionManager.TableCategories + @".GroupID = @DNNGroupID OR " + databaseOwner + ConnectionManager.TableCategories + @".GroupID is null)))
                              ))))
 								
-								)
 
 
                 ORDER BY " +
@@ -116,7 +115,7 @@ WHERE
                             databaseOwner + ConnectionManager.TableEditUsers + @" AS [EDITUSERS] INNER JOIN
                    " +
                             databaseOwner + @"vw_ModulePermissions AS [DNNPERMISSIONS] ON ( [EDITUSERS].[ModulePermissionID] = [DNNPERMISSIONS].[ModulePermissionID] ) 
-			WHERE " + databaseOwner + @"[DNNPERMISSIONS].[PermissionKey] = 'EDIT' AND
+			WHERE [DNNPERMISSIONS].[PermissionKey] = 'EDIT' AND
 			      [EDITUSERS].[UserID] = @UserID AND
 				  ModuleID=@ModuleID
 
@@ -157,8 +156,8 @@ WHERE
                         }
 
                         galleryInfo.NumberOfViews = (int)dr[@"NumberOfViews"];
-                        // Any non-null EditUserID marks the gallery as editable by this user.
-                        if (dr[@"EditUserID"] != DBNull.Value)
+                        // Admins, and any non-null EditUserID, mark the gallery as editable by this user.
+                        if (isAdmin || dr[@"EditUserID"] != DBNull.Value)
                         {
                             galleryInfo.CanUserEdit = true;
                         }
@@ -189,13 +188,22 @@ WHERE
                         }
                         galleryInfo.GalleryOwner = author;
 
-                        // CategoryID, CategoryTitle and CategoryDescription are cast without a
-                        // DBNull check, so a gallery whose category row is missing from the LEFT
-                        // JOIN raises an InvalidCastException here.
+                        // CategoryID, CategoryTitle and CategoryDescription are read only when not
+                        // null, so a gallery whose category row is missing from the LEFT JOIN keeps
+                        // an empty CategoryInfo.
                         CategoryInfo ci = new CategoryInfo();
-                        ci.CategoryID = (int)dr[@"CategoryID"];
-                        ci.Title = (string)dr[@"CategoryTitle"];
-                        ci.Description = (string)dr[@"CategoryDescription"];
+                        if (dr[@"CategoryID"] != DBNull.Value)
+                        {
+                            ci.CategoryID = (int)dr[@"CategoryID"];
+                        }
+                        if (dr[@"CategoryTitle"] != DBNull.Value)
+                        {
+                            ci.Title = (string)dr[@"CategoryTitle"];
+                        }
+                        if (dr[@"CategoryDescription"] != DBNull.Value)
+                        {
+                            ci.Description = (string)dr[@"CategoryDescription"];
+                        }
                         galleryInfo.ParentCategory = ci;
 
                         galleryInfoList.Add(galleryInfo);
@@ -232,7 +240,7 @@ WHERE
 FROM         " + databaseOwner + ConnectionManager.TableGallery + @" LEFT OUTER JOIN
  " + databaseOwner + ConnectionManager.TableCategories + @" ON " + databaseOwner + ConnectionManager.TableGallery + @".CategoryID = " + databaseOwner + ConnectionManager.TableCategories + @".CategoryID LEFT OUTER JOIN
 " + databaseOwner + ConnectionManager.TableUsers + @" ON " + databaseOwner + ConnectionManager.TableGallery + @".UserID = " + databaseOwner + ConnectionManager.TableUsers + @".UserID" + @"
-WHERE ( ( ((dbo.LanraVexGallery_Gallery.ModuleID = @ModuleID) AND (" + databaseOwner + ConnectionManager.TableCategories + @".isEnabled = 1) AND (" + databaseOwner + ConnectionManager.TableGallery + @".isArchived IS NULL) AND (" + databaseOwner + ConnectionManager.TableGallery + @".GroupID IS NULL))
+WHERE ( ( ((" + databaseOwner + ConnectionManager.TableGallery + @".ModuleID = @ModuleID) AND (" + databaseOwner + ConnectionManager.TableCategories + @".isEnabled = 1) AND (" + databaseOwner + ConnectionManager.TableGallery + @".isArchived IS NULL) AND (" + databaseOwner + ConnectionManager.TableGallery + @".GroupID IS NULL))
   ) and " + databaseOwner + ConnectionManager.TableGallery + @".isEnabled = 1))
 Select  GalleryID, NumberOfViews ,TotalRows,ModuleID,CategoryID,isEnabled,Title,Description,DateCreated,DateLastModified,UserID,DisplayName,Email,CategoryTitle,CategoryDescription, GroupID FROM OrderedGalleries where RowNumber Between @Page and @PageSize; 
              ",
@@ -324,10 +332,10 @@ Select  GalleryID, NumberOfViews ,TotalRows,ModuleID,CategoryID,isEnabled,Title,
                 // media row; those galleries get null media columns and a null sort key in the
                 // ROW_NUMBER ordering.
                 SqlCommand command = new SqlCommand(
-                    @"With OrderedGalleries (RowNumber, GalleryID, NumberOfViews,ModuleID,CategoryID,isEnabled,Title,Description,DateCreated,DateLastModified,UserID,DisplayName,Email,CategoryTitle,CategoryDescription, GroupID) as 
+                    @"With OrderedGalleries (RowNumber, PictureID, UploaderUserID, FileName, MediaTitle, MediaDescription, MediaType, ThumbUrl, ShortEmbedUrl, ViewerThumb, Info, StartupImage, HiResVersion, LocaleCode, JournalId, RatingCount, RatingValue, DateUploaded, ByteSize, CreatedByUserID, CreatedOnDate, LastModifiedByUserID, LastModifiedOnDate, GalleryID, NumberOfViews,ModuleID,CategoryID,isEnabled,Title,Description,DateCreated,DateLastModified,UserID,DisplayName,Email,CategoryTitle,CategoryDescription, GroupID) as 
             ( Select  ROW_NUMBER() OVER(Order By " + databaseOwner + ConnectionManager.TableGallery + @".CreatedOnDate DESC) as RowNumber, galleryitems.PictureID As PictureID ,galleryitems.UploaderUserID As UploaderUserID,galleryitems.FileName As FileName,galleryitems.Title As MediaTitle,galleryitems.Description As MediaDescription,galleryitems.MediaType As MediaType,galleryitems.ThumbUrl As ThumbUrl,galleryitems.ShortEmbedUrl As ShortEmbedUrl,galleryitems.ViewerThumb As ViewerThumb,galleryitems.Info As Info,galleryitems.StartupImage As StartupImage,galleryitems.HiResVersion As HiResVersion,galleryitems.LocaleCode As LocaleCode,galleryitems.JournalId As JournalId,galleryitems.RatingCount As RatingCount,galleryitems.RatingValue As RatingValue,galleryitems.DateUploaded As DateUploaded,galleryitems.ByteSize As ByteSize,
 galleryitems.CreatedByUserID As CreatedByUserID, galleryitems.CreatedOnDate As CreatedOnDate, galleryitems.LastModifiedByUserID As LastModifiedByUserID, galleryitems.LastModifiedOnDate As LastModifiedOnDate,
-GalleryID,
+" + databaseOwner + ConnectionManager.TableGallery + @".GalleryID,
 " + databaseOwner + ConnectionManager.TableGallery + @".NumberOfViews," + databaseOwner + ConnectionManager.TableGallery + @".ModuleID," + databaseOwner + ConnectionManager.TableGallery + @".CategoryID," + databaseOwner + ConnectionManager.TableCategories + @".isEnabled," + databaseOwner + ConnectionManager.TableGallery + @".Title," + databaseOwner + ConnectionManager.TableGallery + @".Description," + databaseOwner + ConnectionManager.TableGallery + @".DateCreated," + databaseOwner + ConnectionManager.TableGallery + @".DateLastModified," + databaseOwner + ConnectionManager.TableGallery + @".UserID," + databaseOwner + ConnectionManager.TableUsers + @".DisplayName," + databaseOwner + ConnectionManager.TableUsers + @".Email," + databaseOwner + ConnectionManager.TableCategories + @".Title As CategoryTitle," + databaseOwner + ConnectionManager.TableCategories + @".Description As CategoryDescription," + databaseOwner + ConnectionManager.TableGallery + @".GroupID
 
 FROM            " + databaseOwner + ConnectionManager.TableMedia + @" As galleryitems RIGHT OUTER JOIN
@@ -364,8 +372,14 @@ Select  GalleryID, NumberOfViews ,ModuleID,CategoryID,isEnabled,Title,Descriptio
 
                         CategoryInfo ci = new CategoryInfo();
                         ci.CategoryID = (int)dr[@"CategoryID"];
-                        ci.Title = (string)dr[@"CategoryTitle"];
-                        ci.Description = (string)dr[@"CategoryDescription"];
+                        if (dr[@"CategoryTitle"] != DBNull.Value)
+                        {
+                            ci.Title = (string)dr[@"CategoryTitle"];
+                        }
+                        if (dr[@"CategoryDescription"] != DBNull.Value)
+                        {
+                            ci.Description = (string)dr[@"CategoryDescription"];
+                        }
                         galleryInfo.ParentCategory = ci;
 
                         // The gallery is added before its cover image is set; the object is the
