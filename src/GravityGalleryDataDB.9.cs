@@ -27,8 +27,8 @@ namespace LanraVex.Modules.LanraVexGallery
                 // The WHERE test on locale drops any gallery with no localized row for that
                 // locale, even though the join is a LEFT JOIN.
                 SqlCommand cmd = new SqlCommand("SELECT " + objectQual + "GravityGalleries.GalleryID, " +
-                    "Title, " +
-                    "Description, " +
+                    "GravityGalleriesLocalized.Title, " +
+                    "GravityGalleriesLocalized.Description, " +
                     "DateCreated, " +
                     "DateLastModified, " +
                     "NumberOfViews " +
