@@ -70,12 +70,12 @@ namespace LanraVex.Modules.LanraVexGallery
 
             // iterate over
             DataSet GPDS = DataAcess.GetModuleGalleries(gravitySettings.ModuleID);
-            // Each GalleryID is appended after the previous <int>0</int> marker, followed by a new
-            // marker, inside one ArrayOfInt element.
+            // Each GalleryID is appended after the dummy <int>0</int> element as its own <int>
+            // element, inside one ArrayOfInt element.
             foreach (DataRow R in GPDS.Tables[0].Rows)
             {
                 // add each gallery  to the export
-                galleryData += R["GalleryID"].ToString() + "<int>0</int>";
+                galleryData += "<int>" + R["GalleryID"].ToString() + "</int>";
             }
             SB.Append("<ArrayOfInt>" + galleryData + "</ArrayOfInt>");
 
@@ -92,7 +92,7 @@ namespace LanraVex.Modules.LanraVexGallery
             foreach (DataRow R in GPDS2.Tables[0].Rows)
             {
                 // add each category to the export
-                categoryData += R["CategoryID"].ToString() + "<int>0</int>";
+                categoryData += "<int>" + R["CategoryID"].ToString() + "</int>";
             }
             SB.Append("<ArrayOfInt>" + categoryData + "</ArrayOfInt>");
 

@@ -46,8 +46,8 @@ namespace LanraVexGallery.Tests
             int category, gallery = NewGallery(Site.As("admin"), "Export", out category);
             XElement data = XDocument.Parse(Jobs("job=export&moduleId=10")).Root.Element("GalleryData");
             // the module's galleries, then its categories
-            Assert.Contains("<int>0</int>" + gallery + "<int>0</int>", data.Elements("ArrayOfInt").First().ToString(SaveOptions.DisableFormatting));
-            Assert.Contains("<int>0</int>" + category + "<int>0</int>", data.Elements("ArrayOfInt").Last().ToString(SaveOptions.DisableFormatting));
+            Assert.Contains("<int>" + gallery + "</int>", data.Elements("ArrayOfInt").First().ToString(SaveOptions.DisableFormatting));
+            Assert.Contains("<int>" + category + "</int>", data.Elements("ArrayOfInt").Last().ToString(SaveOptions.DisableFormatting));
             Assert.Contains("|" + gallery + "|", (string)data.Element("GalleriesData").Element("ClicableGalleries")); // where the import reads them
             Assert.Equal("10", (string)data.Element("ModuleSettings").Element("ModuleID"));
             Assert.Equal("Default", (string)data.Element("ModuleSettings").Element("ThemeFolder"));
