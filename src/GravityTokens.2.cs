@@ -45,11 +45,11 @@ namespace LanraVex.Modules.LanraVexGallery
                         // Localization 
                         while (mediaHtml.Contains("##RESXLocalize"))
                         {
-                            // The key is read starting 19 characters after the start of the
+                            // The key is read starting right after the end of the
                             // marker, up to the next "##". The Replace then rebuilds marker + key
                             // + "##" so that only that exact text is swapped. The loop ends only
                             // once no "##RESXLocalize" remains in mediaHtml.
-                            var locKey = mediaHtml.Substring(mediaHtml.IndexOf("##RESXLocalize") + 19);
+                            var locKey = mediaHtml.Substring(mediaHtml.IndexOf("##RESXLocalize") + 14);
                             locKey = locKey.Substring(0, locKey.IndexOf("##"));
                             // A key with no entry in the resource file gives whatever GetString
                             // returns for a missing key, and that value goes into the page.
@@ -305,7 +305,7 @@ namespace LanraVex.Modules.LanraVexGallery
                                                                                                     RemoveEmptyEntries)));
                                         // The anchor is emitted exactly as concatenated here.
                                         // Templates rely on this exact text.
-                                        mediaHtml = mediaHtml.Replace("##NEWCAT##", "<a href='" + newCatUrl + "\" " + btnNewCat + "\"");
+                                        mediaHtml = mediaHtml.Replace("##NEWCAT##", "<a href='" + newCatUrl + "'>" + btnNewCat + "</a>");
                                     }
                                     else
                                     {
@@ -347,12 +347,12 @@ namespace LanraVex.Modules.LanraVexGallery
                                         else
                                         {
                                             var sRepNewCatTwo = string.Empty;
-                                            // The cut starts at the end marker and runs to the
-                                            // start marker plus 24 characters. The same cut is
+                                            // The cut starts at the start marker and runs to the
+                                            // end marker plus 24 characters. The same cut is
                                             // used for every denial path below.
-                                            sRepNewCatTwo = mediaHtml.Substring(mediaHtml.IndexOf("##NEWCAT_IMG_END##"));
+                                            sRepNewCatTwo = mediaHtml.Substring(mediaHtml.IndexOf("##NEWCAT_IMG##"));
                                             sRepNewCatTwo = sRepNewCatTwo.Substring(0,
-                                                                                    sRepNewCatTwo.IndexOf("##NEWCAT_IMG##") +
+                                                                                    sRepNewCatTwo.IndexOf("##NEWCAT_IMG_END##") +
                                                                                     24);
                                             mediaHtml = mediaHtml.Replace(sRepNewCatTwo, "");
                                         }
@@ -360,9 +360,9 @@ namespace LanraVex.Modules.LanraVexGallery
                                     else
                                     {
                                         var sRepNewCatTwo = string.Empty;
-                                        sRepNewCatTwo = mediaHtml.Substring(mediaHtml.IndexOf("##NEWCAT_IMG_END##"));
+                                        sRepNewCatTwo = mediaHtml.Substring(mediaHtml.IndexOf("##NEWCAT_IMG##"));
                                         sRepNewCatTwo = sRepNewCatTwo.Substring(0,
-                                                                                sRepNewCatTwo.IndexOf("##NEWCAT_IMG##") +
+                                                                                sRepNewCatTwo.IndexOf("##NEWCAT_IMG_END##") +
                                                                                 24);
                                         mediaHtml = mediaHtml.Replace(sRepNewCatTwo, "");
                                     }
@@ -370,9 +370,9 @@ namespace LanraVex.Modules.LanraVexGallery
                                 else
                                 {
                                     var sRepNewCatTwo = string.Empty;
-                                    sRepNewCatTwo = mediaHtml.Substring(mediaHtml.IndexOf("##NEWCAT_IMG_END##"));
+                                    sRepNewCatTwo = mediaHtml.Substring(mediaHtml.IndexOf("##NEWCAT_IMG##"));
                                     sRepNewCatTwo = sRepNewCatTwo.Substring(0,
-                                                                            sRepNewCatTwo.IndexOf("##NEWCAT_IMG##") +
+                                                                            sRepNewCatTwo.IndexOf("##NEWCAT_IMG_END##") +
                                                                             24);
                                     mediaHtml = mediaHtml.Replace(sRepNewCatTwo, "");
                                 }
@@ -380,9 +380,9 @@ namespace LanraVex.Modules.LanraVexGallery
                             else
                             {
                                 var sRepNewCatTwo = string.Empty;
-                                sRepNewCatTwo = mediaHtml.Substring(mediaHtml.IndexOf("##NEWCAT_IMG_END##"));
+                                sRepNewCatTwo = mediaHtml.Substring(mediaHtml.IndexOf("##NEWCAT_IMG##"));
                                 sRepNewCatTwo = sRepNewCatTwo.Substring(0,
-                                                                        sRepNewCatTwo.IndexOf("##NEWCAT_IMG##") +
+                                                                        sRepNewCatTwo.IndexOf("##NEWCAT_IMG_END##") +
                                                                         24);
                                 mediaHtml = mediaHtml.Replace(sRepNewCatTwo, "");
                             }
@@ -454,7 +454,7 @@ namespace LanraVex.Modules.LanraVexGallery
                                                                                             @",".ToCharArray(),
                                                                                             StringSplitOptions.
                                                                                                 RemoveEmptyEntries)));
-                                    mediaHtml = mediaHtml.Replace("##NEWMED##", "<a href='" + newCatUrl + "\" " + btnNewFiles + "\"");
+                                    mediaHtml = mediaHtml.Replace("##NEWMED##", "<a href='" + newCatUrl + "'>" + btnNewFiles + "</a>");
                                 }
                                 else
                                 {
