@@ -90,10 +90,10 @@ namespace LanraVex.Modules.LanraVexGallery
                             {
                                 var sRepMain = string.Empty;
                                 sRepMain = mediaHtml.Substring(mediaHtml.IndexOf("##MAINHEAD##"));
-                                // The cut runs from the start marker to the end marker plus 37
-                                // characters. Replace then removes every copy of that exact text,
+                                // The cut runs from the start marker through the end marker. Replace
+                                // then removes every copy of that exact text,
                                 // not just the first one.
-                                sRepMain = sRepMain.Substring(0, sRepMain.IndexOf("##MAINHEAD_END##") + 37);
+                                sRepMain = sRepMain.Substring(0, sRepMain.IndexOf("##MAINHEAD_END##") + 16);
                                 mediaHtml = mediaHtml.Replace(sRepMain, "");
 
                             }
@@ -114,9 +114,8 @@ namespace LanraVex.Modules.LanraVexGallery
                             {
                                 var sRep = string.Empty;
                                 sRep = mediaHtml.Substring(mediaHtml.IndexOf("##LINKEXCAT_DES##"));
-                                // The cut runs from the start marker to the end marker plus 40
-                                // characters.
-                                sRep = sRep.Substring(0, sRep.IndexOf("##ENDLINKEXCAT_DES##") + 40);
+                                // The cut runs from the start marker through the end marker.
+                                sRep = sRep.Substring(0, sRep.IndexOf("##ENDLINKEXCAT_DES##") + 20);
                                 mediaHtml = mediaHtml.Replace(sRep, "");
 
                             }
@@ -144,13 +143,13 @@ namespace LanraVex.Modules.LanraVexGallery
                     case "##CATEGORYDES##":
                         if (mediaHtml.Contains("##CATEGORYDES##") && mediaHtml.Contains("##CATEGORYDES_END##"))
                         {
-                            // An empty or null description removes the block. The cut reaches 43
-                            // characters past the end marker.
+                            // An empty or null description removes the block. The cut ends with
+                            // the end marker.
                             if (String.IsNullOrEmpty(topCategoryInfo.Description))
                             {
                                 var sRepDes = string.Empty;
                                 sRepDes = mediaHtml.Substring(mediaHtml.IndexOf("##CATEGORYDES##"));
-                                sRepDes = sRepDes.Substring(0, sRepDes.IndexOf("##CATEGORYDES_END##") + 43);
+                                sRepDes = sRepDes.Substring(0, sRepDes.IndexOf("##CATEGORYDES_END##") + 19);
                                 mediaHtml = mediaHtml.Replace(sRepDes, "");
 
                             }
@@ -166,13 +165,13 @@ namespace LanraVex.Modules.LanraVexGallery
                         if (mediaHtml.Contains("##CATEGORY_DES_END##") && mediaHtml.Contains("##ENDCATEGORY_DES_END##"))
                         {
                             // This is the counterpart to CATEGORYDES: the block stays only when
-                            // there is no description. The cut reaches 46 characters past the end
+                            // there is no description. The cut ends with the end
                             // marker.
                             if (!String.IsNullOrEmpty(topCategoryInfo.Description))
                             {
                                 var sRepDes = string.Empty;
                                 sRepDes = mediaHtml.Substring(mediaHtml.IndexOf("##CATEGORY_DES_END##"));
-                                sRepDes = sRepDes.Substring(0, sRepDes.IndexOf("##ENDCATEGORY_DES_END##") + 46);
+                                sRepDes = sRepDes.Substring(0, sRepDes.IndexOf("##ENDCATEGORY_DES_END##") + 23);
                                 mediaHtml = mediaHtml.Replace(sRepDes, "");
 
                             }
@@ -222,14 +221,14 @@ namespace LanraVex.Modules.LanraVexGallery
                     case "##MAINBREADCRUMB##":
                         if (mediaHtml.Contains("##MAINBREADCRUMB##") && mediaHtml.Contains("##MAINBREADCRUMB_END##"))
                         {
-                            // With breadcrumbs off, the wrapper and its content are cut up to 25
-                            // characters past the end marker. With breadcrumbs on, only the
+                            // With breadcrumbs off, the wrapper and its content are cut through the
+                            // end marker. With breadcrumbs on, only the
                             // markers are removed.
                             if (!gravitySettings.GalleryDisplayBreadCrumbs)
                             {
                                 var sRepBread = string.Empty;
                                 sRepBread = mediaHtml.Substring(mediaHtml.IndexOf("##MAINBREADCRUMB##"));
-                                sRepBread = sRepBread.Substring(0, sRepBread.IndexOf("##MAINBREADCRUMB_END##") + 25);
+                                sRepBread = sRepBread.Substring(0, sRepBread.IndexOf("##MAINBREADCRUMB_END##") + 22);
                                 mediaHtml = mediaHtml.Replace(sRepBread, "");
                             }
                             else
@@ -348,12 +347,12 @@ namespace LanraVex.Modules.LanraVexGallery
                                         {
                                             var sRepNewCatTwo = string.Empty;
                                             // The cut starts at the start marker and runs to the
-                                            // end marker plus 24 characters. The same cut is
+                                            // end marker. The same cut is
                                             // used for every denial path below.
                                             sRepNewCatTwo = mediaHtml.Substring(mediaHtml.IndexOf("##NEWCAT_IMG##"));
                                             sRepNewCatTwo = sRepNewCatTwo.Substring(0,
                                                                                     sRepNewCatTwo.IndexOf("##NEWCAT_IMG_END##") +
-                                                                                    24);
+                                                                                    18);
                                             mediaHtml = mediaHtml.Replace(sRepNewCatTwo, "");
                                         }
                                     }
@@ -363,7 +362,7 @@ namespace LanraVex.Modules.LanraVexGallery
                                         sRepNewCatTwo = mediaHtml.Substring(mediaHtml.IndexOf("##NEWCAT_IMG##"));
                                         sRepNewCatTwo = sRepNewCatTwo.Substring(0,
                                                                                 sRepNewCatTwo.IndexOf("##NEWCAT_IMG_END##") +
-                                                                                24);
+                                                                                18);
                                         mediaHtml = mediaHtml.Replace(sRepNewCatTwo, "");
                                     }
                                 }
@@ -373,7 +372,7 @@ namespace LanraVex.Modules.LanraVexGallery
                                     sRepNewCatTwo = mediaHtml.Substring(mediaHtml.IndexOf("##NEWCAT_IMG##"));
                                     sRepNewCatTwo = sRepNewCatTwo.Substring(0,
                                                                             sRepNewCatTwo.IndexOf("##NEWCAT_IMG_END##") +
-                                                                            24);
+                                                                            18);
                                     mediaHtml = mediaHtml.Replace(sRepNewCatTwo, "");
                                 }
                             }
@@ -383,7 +382,7 @@ namespace LanraVex.Modules.LanraVexGallery
                                 sRepNewCatTwo = mediaHtml.Substring(mediaHtml.IndexOf("##NEWCAT_IMG##"));
                                 sRepNewCatTwo = sRepNewCatTwo.Substring(0,
                                                                         sRepNewCatTwo.IndexOf("##NEWCAT_IMG_END##") +
-                                                                        24);
+                                                                        18);
                                 mediaHtml = mediaHtml.Replace(sRepNewCatTwo, "");
                             }
                         }
@@ -392,7 +391,7 @@ namespace LanraVex.Modules.LanraVexGallery
                         if (mediaHtml.Contains("##RSS_ICON##") && mediaHtml.Contains("##RSS_ICON_END##"))
                         {
                             // When the RSS setting is on, only the markers are removed. Otherwise
-                            // the block is cut up to 25 characters past the end marker.
+                            // the block is cut through the end marker.
                             if (gravitySettings.GalleryDisplayShowRss)
                             {
                                 mediaHtml = mediaHtml.Replace("##RSS_ICON_END##", "");
@@ -402,7 +401,7 @@ namespace LanraVex.Modules.LanraVexGallery
                             {
                                 var sRepRSS = string.Empty;
                                 sRepRSS = mediaHtml.Substring(mediaHtml.IndexOf("##RSS_ICON##"));
-                                sRepRSS = sRepRSS.Substring(0, sRepRSS.IndexOf("##RSS_ICON_END##") + 25);
+                                sRepRSS = sRepRSS.Substring(0, sRepRSS.IndexOf("##RSS_ICON_END##") + 16);
                                 mediaHtml = mediaHtml.Replace(sRepRSS, "");
                             }
                         }
@@ -491,7 +490,7 @@ namespace LanraVex.Modules.LanraVexGallery
                                     var sRepNewMed = string.Empty;
                                     sRepNewMed = mediaHtml.Substring(mediaHtml.IndexOf("##NEWMED_IMG##"));
                                     sRepNewMed = sRepNewMed.Substring(0,
-                                                                      sRepNewMed.IndexOf("##NEWMED_IMG_END##") + 23);
+                                                                      sRepNewMed.IndexOf("##NEWMED_IMG_END##") + 18);
                                     mediaHtml = mediaHtml.Replace(sRepNewMed, "");
                                 }
                             }
@@ -500,7 +499,7 @@ namespace LanraVex.Modules.LanraVexGallery
                                 var sRepNewMed = string.Empty;
                                 sRepNewMed = mediaHtml.Substring(mediaHtml.IndexOf("##NEWMED_IMG##"));
                                 sRepNewMed = sRepNewMed.Substring(0,
-                                                                  sRepNewMed.IndexOf("##NEWMED_IMG_END##") + 23);
+                                                                  sRepNewMed.IndexOf("##NEWMED_IMG_END##") + 18);
                                 mediaHtml = mediaHtml.Replace(sRepNewMed, "");
                             }
                         }
@@ -519,10 +518,10 @@ namespace LanraVex.Modules.LanraVexGallery
                             {
                                 var sRepNewMedText = string.Empty;
                                 sRepNewMedText = mediaHtml.Substring(mediaHtml.IndexOf("##NEWMED_NAME##"));
-                                // The cut reaches 22 characters past the end marker.
+                                // The cut ends with the end marker.
                                 sRepNewMedText = sRepNewMedText.Substring(0,
                                                                           sRepNewMedText.IndexOf("##NEWMED_NAME_END##") +
-                                                                          22);
+                                                                          19);
                                 mediaHtml = mediaHtml.Replace(sRepNewMedText, "");
                             }
                         }

@@ -38,7 +38,7 @@ namespace LanraVex.Modules.LanraVexGallery
                     case "[LOCALIZEDTOKEN:":
                         while (mediaHtml.Contains("[LOCALIZEDTOKEN:"))
                         {
-                            string localizedKey = mediaHtml.Substring(mediaHtml.IndexOf("[LOCALIZEDTOKEN:") + 19);
+                            string localizedKey = mediaHtml.Substring(mediaHtml.IndexOf("[LOCALIZEDTOKEN:") + 16);
                             localizedKey = localizedKey.Substring(0, localizedKey.IndexOf("]"));
 
                             string localizedValue = Localization.GetString(localizedKey, gravityResourceFile);
@@ -58,8 +58,8 @@ namespace LanraVex.Modules.LanraVexGallery
                             {
                                 var afterReplace = string.Empty;
 
-                                afterReplace = mediaHtml.Substring(mediaHtml.IndexOf("[/SHAREIFALLOWED]"));
-                                afterReplace = afterReplace.Substring(0, afterReplace.IndexOf("[SHAREIFALLOWED]") + 32);
+                                afterReplace = mediaHtml.Substring(mediaHtml.IndexOf("[SHAREIFALLOWED]"));
+                                afterReplace = afterReplace.Substring(0, afterReplace.IndexOf("[/SHAREIFALLOWED]") + 17);
 
                                 mediaHtml = mediaHtml.Replace(afterReplace, "");
                             }
@@ -78,7 +78,7 @@ namespace LanraVex.Modules.LanraVexGallery
                             else
                             {
                                 string afterReplace = mediaHtml.Substring(mediaHtml.IndexOf("[EDITGALLERYIFALLOWED]"));
-                                afterReplace = afterReplace.Substring(0, afterReplace.IndexOf("[/EDITGALLERYIFALLOWED]") + 25);
+                                afterReplace = afterReplace.Substring(0, afterReplace.IndexOf("[/EDITGALLERYIFALLOWED]") + 23);
 
                                 mediaHtml = mediaHtml.Replace(afterReplace, "");
                             }
@@ -123,8 +123,8 @@ namespace LanraVex.Modules.LanraVexGallery
                             {
                                 var afterReplace = String.Empty;
 
-                                afterReplace = mediaHtml.Substring(mediaHtml.IndexOf("[/DYNDISPLAYTITLE]"));
-                                afterReplace = afterReplace.Substring(0, afterReplace.IndexOf("[DYNDISPLAYTITLE]") + 23);
+                                afterReplace = mediaHtml.Substring(mediaHtml.IndexOf("[DYNDISPLAYTITLE]"));
+                                afterReplace = afterReplace.Substring(0, afterReplace.IndexOf("[/DYNDISPLAYTITLE]") + 18);
                                 mediaHtml = mediaHtml.Replace(afterReplace, "");
                             }
                             else
@@ -148,8 +148,8 @@ namespace LanraVex.Modules.LanraVexGallery
                             {
                                 var afterReplace = String.Empty;
 
-                                afterReplace = mediaHtml.Substring(mediaHtml.IndexOf("[/IFDISPLAYTITLE]"));
-                                afterReplace = afterReplace.Substring(0, afterReplace.IndexOf("[IFDISPLAYTITLE]") + 26);
+                                afterReplace = mediaHtml.Substring(mediaHtml.IndexOf("[IFDISPLAYTITLE]"));
+                                afterReplace = afterReplace.Substring(0, afterReplace.IndexOf("[/IFDISPLAYTITLE]") + 17);
                                 mediaHtml = mediaHtml.Replace(afterReplace, "");
                             }
                         }
@@ -178,7 +178,7 @@ namespace LanraVex.Modules.LanraVexGallery
                                 var afterReplace = String.Empty;
 
                                 afterReplace = mediaHtml.Substring(mediaHtml.IndexOf("[DYNDISPLAYDESCRIPTION]"));
-                                afterReplace = afterReplace.Substring(0, afterReplace.IndexOf("[/DYNDISPLAYDESCRIPTION]") + 29);
+                                afterReplace = afterReplace.Substring(0, afterReplace.IndexOf("[/DYNDISPLAYDESCRIPTION]") + 24);
                                 mediaHtml = mediaHtml.Replace(afterReplace, "");
                             }
                             else
@@ -202,8 +202,8 @@ namespace LanraVex.Modules.LanraVexGallery
                             {
                                 var afterReplace = String.Empty;
 
-                                afterReplace = mediaHtml.Substring(mediaHtml.IndexOf("[/IFDISPLAYDESCRIPTION]"));
-                                afterReplace = afterReplace.Substring(0, afterReplace.IndexOf("[IFDISPLAYDESCRIPTION]") + 32);
+                                afterReplace = mediaHtml.Substring(mediaHtml.IndexOf("[IFDISPLAYDESCRIPTION]"));
+                                afterReplace = afterReplace.Substring(0, afterReplace.IndexOf("[/IFDISPLAYDESCRIPTION]") + 23);
                                 mediaHtml = mediaHtml.Replace(afterReplace, "");
                             }
                         }
@@ -253,7 +253,7 @@ namespace LanraVex.Modules.LanraVexGallery
                                 var afterReplace = String.Empty;
 
                                 afterReplace = mediaHtml.Substring(mediaHtml.IndexOf("[IFGALLERYMEDIATOTALCOUNT]"));
-                                afterReplace = afterReplace.Substring(0, afterReplace.IndexOf("[/IFGALLERYMEDIATOTALCOUNT]") + 35);
+                                afterReplace = afterReplace.Substring(0, afterReplace.IndexOf("[/IFGALLERYMEDIATOTALCOUNT]") + 27);
                                 mediaHtml = mediaHtml.Replace(afterReplace, "");
                             }
                         }
@@ -283,7 +283,7 @@ namespace LanraVex.Modules.LanraVexGallery
                                 var afterReplace = String.Empty;
 
                                 afterReplace = mediaHtml.Substring(mediaHtml.IndexOf("[IFGALLERYIMAGEITEMSCOUNT]"));
-                                afterReplace = afterReplace.Substring(0, afterReplace.IndexOf("[/IFGALLERYIMAGEITEMSCOUNT]") + 32);
+                                afterReplace = afterReplace.Substring(0, afterReplace.IndexOf("[/IFGALLERYIMAGEITEMSCOUNT]") + 27);
                                 mediaHtml = mediaHtml.Replace(afterReplace, "");
                             }
                         }
@@ -314,7 +314,7 @@ namespace LanraVex.Modules.LanraVexGallery
                                 var afterReplace = String.Empty;
 
                                 afterReplace = mediaHtml.Substring(mediaHtml.IndexOf("[IFGALLERYVIDEOITEMSCOUNT]"));
-                                afterReplace = afterReplace.Substring(0, afterReplace.IndexOf("[/IFGALLERYVIDEOITEMSCOUNT]") + 32);
+                                afterReplace = afterReplace.Substring(0, afterReplace.IndexOf("[/IFGALLERYVIDEOITEMSCOUNT]") + 27);
                                 mediaHtml = mediaHtml.Replace(afterReplace, "");
                             }
                         }
@@ -345,7 +345,7 @@ namespace LanraVex.Modules.LanraVexGallery
                                 var afterReplace = String.Empty;
 
                                 afterReplace = mediaHtml.Substring(mediaHtml.IndexOf("[IFGALLERYAUDIOITEMSCOUNT]"));
-                                afterReplace = afterReplace.Substring(0, afterReplace.IndexOf("[/IFGALLERYAUDIOITEMSCOUNT]") + 32);
+                                afterReplace = afterReplace.Substring(0, afterReplace.IndexOf("[/IFGALLERYAUDIOITEMSCOUNT]") + 27);
                                 mediaHtml = mediaHtml.Replace(afterReplace, "");
                             }
                         }
@@ -419,7 +419,7 @@ namespace LanraVex.Modules.LanraVexGallery
                                 var afterReplace = String.Empty;
 
                                 afterReplace = mediaHtml.Substring(mediaHtml.IndexOf("[IFGALLERYOWNER]"));
-                                afterReplace = afterReplace.Substring(0, afterReplace.IndexOf("[/IFGALLERYOWNER]") + 34);
+                                afterReplace = afterReplace.Substring(0, afterReplace.IndexOf("[/IFGALLERYOWNER]") + 17);
 
                                 mediaHtml = mediaHtml.Replace(afterReplace, "");
                             }
@@ -450,7 +450,7 @@ namespace LanraVex.Modules.LanraVexGallery
                                 var afterReplace = String.Empty;
 
                                 afterReplace = mediaHtml.Substring(mediaHtml.IndexOf("[IFGALLERYVIEWSCOUNT]"));
-                                afterReplace = afterReplace.Substring(0, afterReplace.IndexOf("[/IFGALLERYVIEWSCOUNT]") + 31);
+                                afterReplace = afterReplace.Substring(0, afterReplace.IndexOf("[/IFGALLERYVIEWSCOUNT]") + 22);
                                 mediaHtml = mediaHtml.Replace(afterReplace, "");
                             }
                         }
@@ -480,7 +480,7 @@ namespace LanraVex.Modules.LanraVexGallery
                                 var afterReplace = String.Empty;
 
                                 afterReplace = mediaHtml.Substring(mediaHtml.IndexOf("[IFGALLERYRSSLINK]"));
-                                afterReplace = afterReplace.Substring(0, afterReplace.IndexOf("[/IFGALLERYRSSLINK]") + 25);
+                                afterReplace = afterReplace.Substring(0, afterReplace.IndexOf("[/IFGALLERYRSSLINK]") + 19);
                                 mediaHtml = mediaHtml.Replace(afterReplace, "");
                             }
                         }
@@ -544,7 +544,7 @@ namespace LanraVex.Modules.LanraVexGallery
                                 var afterReplace = String.Empty;
 
                                 afterReplace = mediaHtml.Substring(mediaHtml.IndexOf("[IFGALLERYLINKNEWS]"));
-                                afterReplace = afterReplace.Substring(0, afterReplace.IndexOf("[/IFGALLERYLINKNEWS]") + 26);
+                                afterReplace = afterReplace.Substring(0, afterReplace.IndexOf("[/IFGALLERYLINKNEWS]") + 20);
                                 mediaHtml = mediaHtml.Replace(afterReplace, "");
                             }
                         }
@@ -562,8 +562,8 @@ namespace LanraVex.Modules.LanraVexGallery
                             {
                                 var afterReplace = String.Empty;
 
-                                afterReplace = mediaHtml.Substring(mediaHtml.IndexOf("[/IFGALLERYAVATAR]"));
-                                afterReplace = afterReplace.Substring(0, afterReplace.IndexOf("[IFGALLERYAVATAR]") + 25);
+                                afterReplace = mediaHtml.Substring(mediaHtml.IndexOf("[IFGALLERYAVATAR]"));
+                                afterReplace = afterReplace.Substring(0, afterReplace.IndexOf("[/IFGALLERYAVATAR]") + 18);
                                 mediaHtml = mediaHtml.Replace(afterReplace, "");
                             }
                         }

@@ -58,10 +58,10 @@ namespace LanraVex.Modules.LanraVexGallery
                             if (!gravitySettings.ShowGalleryFilter)
                             {
                                 // The cut starts at the first START marker. It runs through the
-                                // first END marker that follows it, plus a fixed tail length, and
+                                // first END marker that follows it, and
                                 // every copy of that exact text is then replaced.
                                 string tempSelectGallery1 = mediaHtml.Substring(mediaHtml.IndexOf("[SELECT_GALLERY_START]"));
-                                tempSelectGallery1 = tempSelectGallery1.Substring(0, tempSelectGallery1.IndexOf("[SELECT_GALLERY_END]") + 26);
+                                tempSelectGallery1 = tempSelectGallery1.Substring(0, tempSelectGallery1.IndexOf("[SELECT_GALLERY_END]") + 20);
                                 mediaHtml = mediaHtml.Replace(tempSelectGallery1, "");
                             }
                             else
@@ -168,30 +168,30 @@ namespace LanraVex.Modules.LanraVexGallery
                                         {
                                             // When there is no article, the whole block is cut
                                             // from the first START marker through its END marker,
-                                            // tail length included.
+                                            // marker included.
                                             string tempDisplayNews = mediaHtml.Substring(mediaHtml.IndexOf("[DISPLAY_NEWS_START]"));
-                                            tempDisplayNews = tempDisplayNews.Substring(0, tempDisplayNews.IndexOf("[DISPLAY_NEWS_END]") + 26);
+                                            tempDisplayNews = tempDisplayNews.Substring(0, tempDisplayNews.IndexOf("[DISPLAY_NEWS_END]") + 18);
                                             mediaHtml = mediaHtml.Replace(tempDisplayNews, "");
                                         }
                                     }
                                     else
                                     {
                                         string tempDisplayNews = mediaHtml.Substring(mediaHtml.IndexOf("[DISPLAY_NEWS_START]"));
-                                        tempDisplayNews = tempDisplayNews.Substring(0, tempDisplayNews.IndexOf("[DISPLAY_NEWS_END]") + 26);
+                                        tempDisplayNews = tempDisplayNews.Substring(0, tempDisplayNews.IndexOf("[DISPLAY_NEWS_END]") + 18);
                                         mediaHtml = mediaHtml.Replace(tempDisplayNews, "");
                                     }
                                 }
                                 else
                                 {
                                     string tempDisplayNews = mediaHtml.Substring(mediaHtml.IndexOf("[DISPLAY_NEWS_START]"));
-                                    tempDisplayNews = tempDisplayNews.Substring(0, tempDisplayNews.IndexOf("[DISPLAY_NEWS_END]") + 26);
+                                    tempDisplayNews = tempDisplayNews.Substring(0, tempDisplayNews.IndexOf("[DISPLAY_NEWS_END]") + 18);
                                     mediaHtml = mediaHtml.Replace(tempDisplayNews, "");
                                 }
                             }
                             else
                             {
                                 string tempDisplayNews = mediaHtml.Substring(mediaHtml.IndexOf("[DISPLAY_NEWS_START]"));
-                                tempDisplayNews = tempDisplayNews.Substring(0, tempDisplayNews.IndexOf("[DISPLAY_NEWS_END]") + 26);
+                                tempDisplayNews = tempDisplayNews.Substring(0, tempDisplayNews.IndexOf("[DISPLAY_NEWS_END]") + 18);
                                 mediaHtml = mediaHtml.Replace(tempDisplayNews, "");
                             }
                         }
@@ -252,7 +252,7 @@ namespace LanraVex.Modules.LanraVexGallery
                             else
                             {
                                 string tempLink = mediaHtml.Substring(mediaHtml.IndexOf("[SHOW_RSS_START]"));
-                                tempLink = tempLink.Substring(0, tempLink.IndexOf("[SHOW_RSS_END]") + 26);
+                                tempLink = tempLink.Substring(0, tempLink.IndexOf("[SHOW_RSS_END]") + 14);
                                 mediaHtml = mediaHtml.Replace(tempLink, "");
                             }
                         }
@@ -281,8 +281,8 @@ namespace LanraVex.Modules.LanraVexGallery
                                 string tempGalleryText = string.Empty;
                                 tempGalleryText = mediaHtml.Substring(mediaHtml.IndexOf("[HAS_TITLE_START]"));
                                 // The block is cut from the first HAS_TITLE_START through the
-                                // first HAS_TITLE_END after it, plus the fixed tail.
-                                tempGalleryText = tempGalleryText.Substring(0, tempGalleryText.IndexOf("[HAS_TITLE_END]") + 33);
+                                // first HAS_TITLE_END after it.
+                                tempGalleryText = tempGalleryText.Substring(0, tempGalleryText.IndexOf("[HAS_TITLE_END]") + 15);
                                 mediaHtml = mediaHtml.Replace(tempGalleryText, "");
                             }
                             else
@@ -302,7 +302,7 @@ namespace LanraVex.Modules.LanraVexGallery
                             {
                                 string tempGalleryText = string.Empty;
                                 tempGalleryText = mediaHtml.Substring(mediaHtml.IndexOf("[NO_TITLE_START]"));
-                                tempGalleryText = tempGalleryText.Substring(0, tempGalleryText.IndexOf("[NO_TITLE_END]") + 36);
+                                tempGalleryText = tempGalleryText.Substring(0, tempGalleryText.IndexOf("[NO_TITLE_END]") + 14);
                                 mediaHtml = mediaHtml.Replace(tempGalleryText, "");
                             }
                             else
@@ -340,7 +340,7 @@ namespace LanraVex.Modules.LanraVexGallery
                             {
                                 string tempHasDesc = string.Empty;
                                 tempHasDesc = mediaHtml.Substring(mediaHtml.IndexOf("[HAS_DESC_START]"));
-                                tempHasDesc = tempHasDesc.Substring(0, tempHasDesc.IndexOf("[HAS_DESC_END]") + 39);
+                                tempHasDesc = tempHasDesc.Substring(0, tempHasDesc.IndexOf("[HAS_DESC_END]") + 14);
                                 mediaHtml = mediaHtml.Replace(tempHasDesc, "");
                             }
                             else
@@ -360,7 +360,7 @@ namespace LanraVex.Modules.LanraVexGallery
                             {
                                 string tempNoDesc = string.Empty;
                                 tempNoDesc = mediaHtml.Substring(mediaHtml.IndexOf("[NO_DESC_START]"));
-                                tempNoDesc = tempNoDesc.Substring(0, tempNoDesc.IndexOf("[NO_DESC_END]") + 42);
+                                tempNoDesc = tempNoDesc.Substring(0, tempNoDesc.IndexOf("[NO_DESC_END]") + 13);
                                 mediaHtml = mediaHtml.Replace(tempNoDesc, "");
                             }
                             else
@@ -536,7 +536,7 @@ namespace LanraVex.Modules.LanraVexGallery
                             {
                                 string tempBread = string.Empty;
                                 tempBread = mediaHtml.Substring(mediaHtml.IndexOf("[BREAD_START]"));
-                                tempBread = tempBread.Substring(0, tempBread.IndexOf("[BREAD_END]") + 25);
+                                tempBread = tempBread.Substring(0, tempBread.IndexOf("[BREAD_END]") + 11);
                                 mediaHtml = mediaHtml.Replace(tempBread, "");
                             }
                             else
@@ -656,7 +656,7 @@ namespace LanraVex.Modules.LanraVexGallery
                                         {
                                             string groupAdd = string.Empty;
                                             groupAdd = mediaHtml.Substring(mediaHtml.IndexOf("[GROUP_ADD_SHOW_START]"));
-                                            groupAdd = groupAdd.Substring(0, groupAdd.IndexOf("[GROUP_ADD_SHOW_END]") + 24);
+                                            groupAdd = groupAdd.Substring(0, groupAdd.IndexOf("[GROUP_ADD_SHOW_END]") + 20);
                                             mediaHtml = mediaHtml.Replace(groupAdd, "");
                                         }
 
@@ -665,7 +665,7 @@ namespace LanraVex.Modules.LanraVexGallery
                                     {
                                         string groupAdd = string.Empty;
                                         groupAdd = mediaHtml.Substring(mediaHtml.IndexOf("[GROUP_ADD_SHOW_START]"));
-                                        groupAdd = groupAdd.Substring(0, groupAdd.IndexOf("[GROUP_ADD_SHOW_END]") + 24);
+                                        groupAdd = groupAdd.Substring(0, groupAdd.IndexOf("[GROUP_ADD_SHOW_END]") + 20);
                                         mediaHtml = mediaHtml.Replace(groupAdd, "");
                                     }
                                 }
@@ -673,7 +673,7 @@ namespace LanraVex.Modules.LanraVexGallery
                                 {
                                     string groupAdd = string.Empty;
                                     groupAdd = mediaHtml.Substring(mediaHtml.IndexOf("[GROUP_ADD_SHOW_START]"));
-                                    groupAdd = groupAdd.Substring(0, groupAdd.IndexOf("[GROUP_ADD_SHOW_END]") + 24);
+                                    groupAdd = groupAdd.Substring(0, groupAdd.IndexOf("[GROUP_ADD_SHOW_END]") + 20);
                                     mediaHtml = mediaHtml.Replace(groupAdd, "");
                                 }
                             }
@@ -681,7 +681,7 @@ namespace LanraVex.Modules.LanraVexGallery
                             {
                                 string groupAdd = string.Empty;
                                 groupAdd = mediaHtml.Substring(mediaHtml.IndexOf("[GROUP_ADD_SHOW_START]"));
-                                groupAdd = groupAdd.Substring(0, groupAdd.IndexOf("[GROUP_ADD_SHOW_END]") + 24);
+                                groupAdd = groupAdd.Substring(0, groupAdd.IndexOf("[GROUP_ADD_SHOW_END]") + 20);
                                 mediaHtml = mediaHtml.Replace(groupAdd, "");
                             }
                         }
@@ -760,7 +760,7 @@ namespace LanraVex.Modules.LanraVexGallery
                             {
                                 string uploadNew = string.Empty;
                                 uploadNew = mediaHtml.Substring(mediaHtml.IndexOf("[UPLOAD_SHOW_START]"));
-                                uploadNew = uploadNew.Substring(0, uploadNew.IndexOf("[UPLOAD_SHOW_END]") + 23);
+                                uploadNew = uploadNew.Substring(0, uploadNew.IndexOf("[UPLOAD_SHOW_END]") + 17);
                                 mediaHtml = mediaHtml.Replace(uploadNew, "");
                             }
                         }
@@ -803,7 +803,7 @@ namespace LanraVex.Modules.LanraVexGallery
                             {
                                 string uploadMode = string.Empty;
                                 uploadMode = mediaHtml.Substring(mediaHtml.IndexOf("[IS_UPLOAD_START]"));
-                                uploadMode = uploadMode.Substring(0, uploadMode.IndexOf("[IS_UPLOAD_END]") + 22);
+                                uploadMode = uploadMode.Substring(0, uploadMode.IndexOf("[IS_UPLOAD_END]") + 15);
                                 mediaHtml = mediaHtml.Replace(uploadMode, "");
                             }
                         }

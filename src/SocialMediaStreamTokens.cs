@@ -230,8 +230,8 @@ namespace LanraVex.Modules.LanraVexGallery
                             else
                             {
                                 var tBegin = "";
-                                tBegin = mediaHtml.Substring(mediaHtml.IndexOf("[Gallery:TitleEnd]"));
-                                tBegin = tBegin.Substring(0, tBegin.IndexOf("[Gallery:TitleBegin]") + 20);
+                                tBegin = mediaHtml.Substring(mediaHtml.IndexOf("[Gallery:TitleBegin]"));
+                                tBegin = tBegin.Substring(0, tBegin.IndexOf("[Gallery:TitleEnd]") + 18);
                                 mediaHtml = mediaHtml.Replace(tBegin, "");
                             }
                         }
@@ -247,8 +247,8 @@ namespace LanraVex.Modules.LanraVexGallery
                             else
                             {
                                 var tBegin = "";
-                                tBegin = mediaHtml.Substring(mediaHtml.IndexOf("[Gallery:TitleEnd]"));
-                                tBegin = tBegin.Substring(0, tBegin.IndexOf("[Gallery:TitleBegin]") + 21);
+                                tBegin = mediaHtml.Substring(mediaHtml.IndexOf("[Gallery:TitleBegin]"));
+                                tBegin = tBegin.Substring(0, tBegin.IndexOf("[Gallery:TitleEnd]") + 18);
                                 mediaHtml = mediaHtml.Replace(tBegin, "");
                             }
                         }
@@ -267,7 +267,7 @@ namespace LanraVex.Modules.LanraVexGallery
                             {
                                 var tBegin = "";
                                 tBegin = mediaHtml.Substring(mediaHtml.IndexOf("[Gallery:LinkToOriginalPostBegin]"));
-                                tBegin = tBegin.Substring(0, tBegin.IndexOf("[Gallery:LinkToOriginalPostEnd]") + 26);
+                                tBegin = tBegin.Substring(0, tBegin.IndexOf("[Gallery:LinkToOriginalPostEnd]") + 31);
                                 mediaHtml = mediaHtml.Replace(tBegin, "");
                             }
                         }
@@ -345,7 +345,7 @@ namespace LanraVex.Modules.LanraVexGallery
                             {
                                 var tBegin = string.Empty;
                                 tBegin = mediaHtml.Substring(mediaHtml.IndexOf("[Gallery:NoOfItemsLabelBegin]"));
-                                tBegin = tBegin.Substring(0, tBegin.IndexOf("[Gallery:NoOfItemsLabelEnd]") + 35);
+                                tBegin = tBegin.Substring(0, tBegin.IndexOf("[Gallery:NoOfItemsLabelEnd]") + 27);
                                 mediaHtml = mediaHtml.Replace(tBegin, "");
                             }
                         }
@@ -492,8 +492,8 @@ namespace LanraVex.Modules.LanraVexGallery
                             else
                             {
                                 var tBegin = string.Empty;
-                                tBegin = mediaHtml.Substring(mediaHtml.IndexOf("[Gallery:ItemBylineTextEnd]"));
-                                tBegin = tBegin.Substring(0, tBegin.IndexOf("[Gallery:ItemBylineTextBegin]") + 29);
+                                tBegin = mediaHtml.Substring(mediaHtml.IndexOf("[Gallery:ItemBylineTextBegin]"));
+                                tBegin = tBegin.Substring(0, tBegin.IndexOf("[Gallery:ItemBylineTextEnd]") + 27);
                                 mediaHtml = mediaHtml.Replace(tBegin, "");
                             }
                         }
@@ -514,7 +514,7 @@ namespace LanraVex.Modules.LanraVexGallery
                                 {
                                     var tBegin = "";
                                     tBegin = mediaHtml.Substring(mediaHtml.IndexOf("[Gallery:LinkToOriginalPostBegin]"));
-                                    tBegin = tBegin.Substring(0, tBegin.IndexOf("[Gallery:LinkToOriginalPostEnd]") + 26);
+                                    tBegin = tBegin.Substring(0, tBegin.IndexOf("[Gallery:LinkToOriginalPostEnd]") + 31);
                                     mediaHtml = mediaHtml.Replace(tBegin, "");
                                 }
                             }
@@ -532,7 +532,7 @@ namespace LanraVex.Modules.LanraVexGallery
                                 {
                                     var tBegin = "";
                                     tBegin = mediaHtml.Substring(mediaHtml.IndexOf("[Gallery:LinkToOriginalPostBegin]"));
-                                    tBegin = tBegin.Substring(0, tBegin.IndexOf("[Gallery:LinkToOriginalPostEnd]") + 26);
+                                    tBegin = tBegin.Substring(0, tBegin.IndexOf("[Gallery:LinkToOriginalPostEnd]") + 31);
                                     mediaHtml = mediaHtml.Replace(tBegin, "");
                                 }
                             }
