@@ -823,7 +823,7 @@ namespace LanraVex.Modules.LanraVexGallery
 
                             if (mediaHtml.Contains(GravitySettings.ItemsLikeListButtonsSpanStartToken) && mediaHtml.Contains(GravitySettings.ItemsLikeListButtonsSpanEndToken))
                             {
-                                if ((itemDetailOpenned && gravitySettings.DetailsDisplayLikeButtons && !gps.DisableSharingButtons))
+                                if (gravitySettings.ItemsListDisplayLikeButtons && !gps.DisableSharingButtons)
                                 {
                                     mediaHtml = mediaHtml.Replace(GravitySettings.ItemsLikeListButtonsSpanEndToken, "");
                                     mediaHtml = mediaHtml.Replace(GravitySettings.ItemsLikeListButtonsSpanStartToken, "");
@@ -899,7 +899,7 @@ namespace LanraVex.Modules.LanraVexGallery
                                             metaDataContent = @"<div class=""MediaSingleExitInformation"">" + Localization.GetString("gvMetaData_ExifInfo_Title", gravityResourceFile, localCode) + @"<ul id=""UL_GravityMedia_" + gravitySettings.ModuleID + "_" + mediaInfo.PictureID + @"_exifData"">";
                                             foreach (PropertyInfo property in props)
                                             {
-                                                string propertyValue = Convert.ToString(property.GetValue(metaData, null));
+                                                string propertyValue = HttpUtility.HtmlEncode(Convert.ToString(property.GetValue(metaData, null)));
                                                 if (!string.IsNullOrEmpty(propertyValue))
                                                 {
                                                     if (propertiesToShow.Contains(property.Name))
@@ -1131,7 +1131,7 @@ namespace LanraVex.Modules.LanraVexGallery
                             }
                             break;
                         case GravitySettings.ItemToken_ImageUrl:
-                            mediaHtml = mediaHtml.Replace(GravitySettings.ItemTokenLink, HttpContext.Current.Server.UrlEncode(request.Url.AbsoluteUri));
+                            mediaHtml = mediaHtml.Replace(GravitySettings.ItemToken_ImageUrl, HttpContext.Current.Server.UrlEncode(request.Url.AbsoluteUri));
                             break;
                         case GravitySettings.ItemTokenUrl:
                             mediaHtml = mediaHtml.Replace(GravitySettings.ItemTokenUrl, mediaInfo.ImageUrl);
