@@ -206,7 +206,7 @@ namespace LanraVex.Modules.LanraVexGallery
                         while (mediaHtml.Contains("[LOCALIZED:"))
                         {
                             //get the string
-                            string str = mediaHtml.Substring(mediaHtml.IndexOf("[LOCALIZED:") + 19);
+                            string str = mediaHtml.Substring(mediaHtml.IndexOf("[LOCALIZED:") + 11);
                             // A missing closing bracket after the prefix makes IndexOf return -1,
                             // and Substring then throws.
                             str = str.Substring(0, str.IndexOf("]"));
@@ -513,10 +513,10 @@ namespace LanraVex.Modules.LanraVexGallery
                             // crumb, when on the details view. currentTab.TabName is inserted
                             // without encoding.
                             mediaHtml = mediaHtml.Replace("[DISPLAY_BREADCRUMBS]",
-                            "<li class=\"" + tempHomeUrl + "\">" + currentTab.TabName + "</li>" +
-                            (tempCategoryUrl.Length > 0 ? "<li class=\"" + tempCategoryUrl + "\">" + HttpUtility.HtmlEncode(topGalleryInfo.ParentCategory.Title) + "</li>" : "") +
-                            (tempGalleryUrl.Length > 0 ? "<li class=\"" + tempGalleryUrl + "\">" + HttpUtility.HtmlEncode(topGalleryInfo.Title) + "</li>" : "") +
-                             (isInDetails ? "<li class=\"" + url + "\">" + mediaName + "</li>" : "")
+                            "<li><a href=\"" + tempHomeUrl + "\">" + currentTab.TabName + "</a></li>" +
+                            (tempCategoryUrl.Length > 0 ? "<li><a href=\"" + tempCategoryUrl + "\">" + HttpUtility.HtmlEncode(topGalleryInfo.ParentCategory.Title) + "</a></li>" : "") +
+                            (tempGalleryUrl.Length > 0 ? "<li><a href=\"" + tempGalleryUrl + "\">" + HttpUtility.HtmlEncode(topGalleryInfo.Title) + "</a></li>" : "") +
+                             (isInDetails ? "<li><a href=\"" + url + "\">" + mediaName + "</a></li>" : "")
 
                             );
                         }
