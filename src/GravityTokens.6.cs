@@ -51,7 +51,7 @@ namespace LanraVex.Modules.LanraVexGallery
                             // resource lookup.
                             while (singleCommentHtml.Contains("#%"))
                             {
-                                resxTokenLookingfor = singleCommentHtml.Substring(singleCommentHtml.IndexOf("#%") + 19);
+                                resxTokenLookingfor = singleCommentHtml.Substring(singleCommentHtml.IndexOf("#%") + 2);
                                 resxTokenLookingfor = resxTokenLookingfor.Substring(0, resxTokenLookingfor.IndexOf("%#"));
                                 // Looks the key up in gravityResourceFile. Whatever this returns
                                 // is inserted into the HTML without encoding.
@@ -241,12 +241,12 @@ namespace LanraVex.Modules.LanraVexGallery
                                 //Hide Restricted
                                 string TokenResrictHide;
                                 TokenResrictHide = string.Empty;
-                                // Cuts from the public marker up to the private marker plus a
-                                // fixed tail, then removes every copy of that span. If the private
+                                // Cuts from the public marker through the end of the private
+                                // marker, then removes every copy of that span. If the private
                                 // marker comes before the public one, IndexOf returns -1 and
                                 // Substring throws.
                                 TokenResrictHide = singleCommentHtml.Substring(singleCommentHtml.IndexOf("<p class=\"gallPublicComment\">{gravityresources:HideIfPrivateComment}</p>"));
-                                TokenResrictHide = TokenResrictHide.Substring(0, TokenResrictHide.IndexOf("<p class=\"gallPrivateComment\">{gravityresources:HideIfNotPrivateComment}</p>") + 25);
+                                TokenResrictHide = TokenResrictHide.Substring(0, TokenResrictHide.IndexOf("<p class=\"gallPrivateComment\">{gravityresources:HideIfNotPrivateComment}</p>") + "<p class=\"gallPrivateComment\">{gravityresources:HideIfNotPrivateComment}</p>".Length);
                                 singleCommentHtml = singleCommentHtml.Replace(TokenResrictHide, "");
                             }
                         }
@@ -272,7 +272,7 @@ namespace LanraVex.Modules.LanraVexGallery
                                 string TokenIfPublicBlock;
                                 TokenIfPublicBlock = string.Empty;
                                 TokenIfPublicBlock = singleCommentHtml.Substring(singleCommentHtml.IndexOf("<p class=\"gallPublicComment\">{gravityresources:HideIfNotPrivateComment}</p>"));
-                                TokenIfPublicBlock = TokenIfPublicBlock.Substring(0, TokenIfPublicBlock.IndexOf("<p class=\"gallPrivateComment\">{gravityresources:HideIfPrivateComment}</p>") + 28);
+                                TokenIfPublicBlock = TokenIfPublicBlock.Substring(0, TokenIfPublicBlock.IndexOf("<p class=\"gallPrivateComment\">{gravityresources:HideIfPrivateComment}</p>") + "<p class=\"gallPrivateComment\">{gravityresources:HideIfPrivateComment}</p>".Length);
                                 singleCommentHtml = singleCommentHtml.Replace(TokenIfPublicBlock, "");
                             }
                         }
@@ -299,7 +299,7 @@ namespace LanraVex.Modules.LanraVexGallery
                                 string TokenIfApprovedBlock;
                                 TokenIfApprovedBlock = string.Empty;
                                 TokenIfApprovedBlock = singleCommentHtml.Substring(singleCommentHtml.IndexOf("<p class=\"gallApprovedComment\">{gravityresources:HideIfNotApprovedComment}</p>"));
-                                TokenIfApprovedBlock = TokenIfApprovedBlock.Substring(0, TokenIfApprovedBlock.IndexOf("<p class=\"gallUnapprovedComment\">{gravityresources:HideIfApprovedComment}</p>") + 27);
+                                TokenIfApprovedBlock = TokenIfApprovedBlock.Substring(0, TokenIfApprovedBlock.IndexOf("<p class=\"gallUnapprovedComment\">{gravityresources:HideIfApprovedComment}</p>") + "<p class=\"gallUnapprovedComment\">{gravityresources:HideIfApprovedComment}</p>".Length);
                                 singleCommentHtml = singleCommentHtml.Replace(TokenIfApprovedBlock, "");
                             }
                         }
@@ -325,7 +325,7 @@ namespace LanraVex.Modules.LanraVexGallery
                                 string TokenIfApprovedBlock;
                                 TokenIfApprovedBlock = string.Empty;
                                 TokenIfApprovedBlock = singleCommentHtml.Substring(singleCommentHtml.IndexOf("<p class=\"gallApprovedComment\">{gravityresources:HideIfApprovedComment}</p>"));
-                                TokenIfApprovedBlock = TokenIfApprovedBlock.Substring(0, TokenIfApprovedBlock.IndexOf("<p class=\"gallUnapprovedComment\">{gravityresources:HideIfNotApprovedComment}</p>") + 30);
+                                TokenIfApprovedBlock = TokenIfApprovedBlock.Substring(0, TokenIfApprovedBlock.IndexOf("<p class=\"gallUnapprovedComment\">{gravityresources:HideIfNotApprovedComment}</p>") + "<p class=\"gallUnapprovedComment\">{gravityresources:HideIfNotApprovedComment}</p>".Length);
                                 singleCommentHtml = singleCommentHtml.Replace(TokenIfApprovedBlock, "");
                             }
                         }
@@ -351,7 +351,7 @@ namespace LanraVex.Modules.LanraVexGallery
                                 string TokenIfEditableBlock;
                                 TokenIfEditableBlock = string.Empty;
                                 TokenIfEditableBlock = singleCommentHtml.Substring(singleCommentHtml.IndexOf("<p class=\"commentEditable\">{gravityresources:HideIfNotEditable}</p>"));
-                                TokenIfEditableBlock = TokenIfEditableBlock.Substring(0, TokenIfEditableBlock.IndexOf("<p class=\"commentNotEditable\">{gravityresources:HideIfEditable}</p>") + 32);
+                                TokenIfEditableBlock = TokenIfEditableBlock.Substring(0, TokenIfEditableBlock.IndexOf("<p class=\"commentNotEditable\">{gravityresources:HideIfEditable}</p>") + "<p class=\"commentNotEditable\">{gravityresources:HideIfEditable}</p>".Length);
                                 singleCommentHtml = singleCommentHtml.Replace(TokenIfEditableBlock, "");
                             }
                         }
@@ -363,8 +363,8 @@ namespace LanraVex.Modules.LanraVexGallery
                         #region if avatars not used
 
                         // The block is only touched when both the opening and closing markers
-                        // exist. When AvatarSource is 0, the span starting at the closing marker
-                        // is removed.
+                        // exist. When AvatarSource is 0, the span from the opening through the
+                        // closing marker is removed.
                         if (singleCommentHtml.Contains("{hideifavatarnotinuse}") && singleCommentHtml.Contains("{endhideifavatarnotinuse}"))
                         {
                             // Any source other than 0 means avatars are shown, so only the markers
@@ -378,8 +378,8 @@ namespace LanraVex.Modules.LanraVexGallery
                             {
                                 //Hide Control
                                 string TokenIfEditableBlock;
-                                TokenIfEditableBlock = singleCommentHtml.Substring(singleCommentHtml.IndexOf("{endhideifavatarnotinuse}"));
-                                TokenIfEditableBlock = TokenIfEditableBlock.Substring(0, TokenIfEditableBlock.IndexOf("{hideifavatarnotinuse}") + 25);
+                                TokenIfEditableBlock = singleCommentHtml.Substring(singleCommentHtml.IndexOf("{hideifavatarnotinuse}"));
+                                TokenIfEditableBlock = TokenIfEditableBlock.Substring(0, TokenIfEditableBlock.IndexOf("{endhideifavatarnotinuse}") + "{endhideifavatarnotinuse}".Length);
                                 singleCommentHtml = singleCommentHtml.Replace(TokenIfEditableBlock, "");
                             }
                         }
@@ -404,9 +404,9 @@ namespace LanraVex.Modules.LanraVexGallery
                     case "hideifusingcaptcha":
                         #region if captcha not used
 
-                        // Uses the same condition as the ReCaptcha case, so the captcha
-                        // placeholder and this wrapped block always agree.
-                        if (gravitySettings.UseGoogleRecaptchaOnComments && !string.IsNullOrEmpty(gps.GoogleReCaptchaSiteKey))
+                        // Uses the inverse of the ReCaptcha case condition, so this wrapped
+                        // block shows only when the captcha placeholder does not.
+                        if (!(gravitySettings.UseGoogleRecaptchaOnComments && !string.IsNullOrEmpty(gps.GoogleReCaptchaSiteKey)))
                         {
                             singleCommentHtml = singleCommentHtml.Replace("{hideifusingcaptcha}", "");
                             singleCommentHtml = singleCommentHtml.Replace("{endhideifusingcaptcha}", "");
@@ -416,10 +416,10 @@ namespace LanraVex.Modules.LanraVexGallery
                             //Hide Control
                             string TokenIfEditableBlock;
                             // There is no presence check here, unlike the avatar block. If the
-                            // template lacks "{endhideifusingcaptcha}", IndexOf returns -1 and
+                            // template lacks "{hideifusingcaptcha}", IndexOf returns -1 and
                             // Substring throws.
-                            TokenIfEditableBlock = singleCommentHtml.Substring(singleCommentHtml.IndexOf("{endhideifusingcaptcha}"));
-                            TokenIfEditableBlock = TokenIfEditableBlock.Substring(0, TokenIfEditableBlock.IndexOf("{hideifusingcaptcha}") + 25);
+                            TokenIfEditableBlock = singleCommentHtml.Substring(singleCommentHtml.IndexOf("{hideifusingcaptcha}"));
+                            TokenIfEditableBlock = TokenIfEditableBlock.Substring(0, TokenIfEditableBlock.IndexOf("{endhideifusingcaptcha}") + "{endhideifusingcaptcha}".Length);
                             singleCommentHtml = singleCommentHtml.Replace(TokenIfEditableBlock, "");
                         }
 
@@ -453,7 +453,7 @@ namespace LanraVex.Modules.LanraVexGallery
                         // Uses the same resource substitution as in ReplaceSingleCommentTokens.
                         while (CommentListHeaderFooterTHtml.Contains("#%"))
                             {
-                                resxTokenLookingfor = CommentListHeaderFooterTHtml.Substring(CommentListHeaderFooterTHtml.IndexOf("#%") + 19);
+                                resxTokenLookingfor = CommentListHeaderFooterTHtml.Substring(CommentListHeaderFooterTHtml.IndexOf("#%") + 2);
                                 resxTokenLookingfor = resxTokenLookingfor.Substring(0, resxTokenLookingfor.IndexOf("%#"));
                                 string LocalizeShare = Localization.GetString(resxTokenLookingfor, gravityResourceFile);
                                 CommentListHeaderFooterTHtml = CommentListHeaderFooterTHtml.Replace("#%" + resxTokenLookingfor + "%#", LocalizeShare);
