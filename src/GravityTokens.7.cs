@@ -32,7 +32,7 @@ namespace LanraVex.Modules.LanraVexGallery
                         // one label key.
                         while(mediaHtml.Contains("[[glLABEL:"))
                         {
-                            string str = mediaHtml.Substring(mediaHtml.IndexOf("[[glLABEL:") + 19);
+                            string str = mediaHtml.Substring(mediaHtml.IndexOf("[[glLABEL:") + 10);
                             str = str.Substring(0, str.IndexOf("]]"));
                             string localizedLabel = Localization.GetString(str, gravityResourceFile);
                             // Replace removes every occurrence of this exact label placeholder at
@@ -80,7 +80,7 @@ namespace LanraVex.Modules.LanraVexGallery
                         // footer only offer localized labels.
                         while (mediaHtml.Contains("[[glLABEL:"))
                         {
-                            string str = mediaHtml.Substring(mediaHtml.IndexOf("[[glLABEL:") + 19);
+                            string str = mediaHtml.Substring(mediaHtml.IndexOf("[[glLABEL:") + 10);
                             str = str.Substring(0, str.IndexOf("]]"));
                             string localizedLabel = Localization.GetString(str, gravityResourceFile);
                             mediaHtml = mediaHtml.Replace("[[glLABEL:" + str + "]]", localizedLabel);

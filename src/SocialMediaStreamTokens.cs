@@ -159,7 +159,7 @@ namespace LanraVex.Modules.LanraVexGallery
                         // replaced in one go.
                         while (mediaHtml.Contains("[Localize:"))
                         {
-                            var langToken = mediaHtml.Substring(mediaHtml.IndexOf("[Localize:") + 19);
+                            var langToken = mediaHtml.Substring(mediaHtml.IndexOf("[Localize:") + 10);
                             langToken = langToken.Substring(0, langToken.IndexOf("]"));
                             var localizedText = DotNetNuke.Services.Localization.Localization.GetString(langToken, resourceFile);
                             mediaHtml = mediaHtml.Replace("[Localize:" + langToken + "]", localizedText);
@@ -188,7 +188,7 @@ namespace LanraVex.Modules.LanraVexGallery
                     case "Global:ResourceFile":
                         while (mediaHtml.Contains("[Localize:"))
                         {
-                            var langToken = mediaHtml.Substring(mediaHtml.IndexOf("[Localize:") + 19);
+                            var langToken = mediaHtml.Substring(mediaHtml.IndexOf("[Localize:") + 10);
                             langToken = langToken.Substring(0, langToken.IndexOf("]"));
                             var localizedText = DotNetNuke.Services.Localization.Localization.GetString(langToken, resourceFile);
                             mediaHtml = mediaHtml.Replace("[Localize:" + langToken + "]", localizedText);
@@ -372,7 +372,7 @@ namespace LanraVex.Modules.LanraVexGallery
                     case "Global:ResourceFile":
                         while (mediaHtml.Contains("[Localize:"))
                         {
-                            var langToken = mediaHtml.Substring(mediaHtml.IndexOf("[Localize:") + 19);
+                            var langToken = mediaHtml.Substring(mediaHtml.IndexOf("[Localize:") + 10);
                             langToken = langToken.Substring(0, langToken.IndexOf("]"));
                             var localizedText = DotNetNuke.Services.Localization.Localization.GetString(langToken, resourceFile);
                             mediaHtml = mediaHtml.Replace("[Localize:" + langToken + "]", localizedText);
@@ -817,7 +817,7 @@ namespace LanraVex.Modules.LanraVexGallery
                     case "Global:ResourceFile":
                         while (mediaHtml.Contains("[Localize:"))
                         {
-                            var langToken = mediaHtml.Substring(mediaHtml.IndexOf("[Localize:") + 19);
+                            var langToken = mediaHtml.Substring(mediaHtml.IndexOf("[Localize:") + 10);
                             langToken = langToken.Substring(0, langToken.IndexOf("]"));
                             var localizedText = DotNetNuke.Services.Localization.Localization.GetString(langToken, resourceFile);
                             mediaHtml = mediaHtml.Replace("[Localize:" + langToken + "]", localizedText);
