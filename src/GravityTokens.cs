@@ -105,7 +105,7 @@ namespace LanraVex.Modules.LanraVexGallery
                         // copy of one resource key with its localized text.
                         for (; mediaHtml.Contains("[GRAVITY:LOCAL:["); )
                         {
-                            string sToken = mediaHtml.Substring(mediaHtml.IndexOf("[GRAVITY:LOCAL:[") + 19);
+                            string sToken = mediaHtml.Substring(mediaHtml.IndexOf("[GRAVITY:LOCAL:[") + 16);
                             sToken = sToken.Substring(0, sToken.IndexOf("]"));
                             string output = Localization.GetString(sToken, gravityResourceFile);
                             mediaHtml = mediaHtml.Replace("[GRAVITY:LOCAL:[" + sToken + "]", output);
@@ -126,8 +126,8 @@ namespace LanraVex.Modules.LanraVexGallery
                             }
                             else
                             {
-                                string rssTokenbuilder = mediaHtml.Substring(mediaHtml.IndexOf("[GRAVITY:END:RSS]"));
-                                rssTokenbuilder = rssTokenbuilder.Substring(0, rssTokenbuilder.IndexOf("[GRAVITY:RSS:VISIBLE]") + 26);
+                                string rssTokenbuilder = mediaHtml.Substring(mediaHtml.IndexOf("[GRAVITY:RSS:VISIBLE]"));
+                                rssTokenbuilder = rssTokenbuilder.Substring(0, rssTokenbuilder.IndexOf("[GRAVITY:END:RSS]") + "[GRAVITY:END:RSS]".Length);
                                 mediaHtml = mediaHtml.Replace(rssTokenbuilder, "");
                             }
                         }
@@ -244,8 +244,8 @@ namespace LanraVex.Modules.LanraVexGallery
                             // Reached by everyone else, including anonymous users and galleries
                             // without community mode.
                             string communitytokenbuilder = string.Empty;
-                            communitytokenbuilder = mediaHtml.Substring(mediaHtml.IndexOf("[GRAVITY:END:HIDECOMMUNITYMODE]"));
-                            communitytokenbuilder = communitytokenbuilder.Substring(0, communitytokenbuilder.IndexOf("[GRAVITY:HIDECOMMUNITYMODE]") + 24);
+                            communitytokenbuilder = mediaHtml.Substring(mediaHtml.IndexOf("[GRAVITY:HIDECOMMUNITYMODE]"));
+                            communitytokenbuilder = communitytokenbuilder.Substring(0, communitytokenbuilder.IndexOf("[GRAVITY:END:HIDECOMMUNITYMODE]") + "[GRAVITY:END:HIDECOMMUNITYMODE]".Length);
                             mediaHtml = mediaHtml.Replace(communitytokenbuilder, "");
                             break;
                         }
@@ -311,7 +311,7 @@ namespace LanraVex.Modules.LanraVexGallery
                         {
                             string tokenbuildermm = string.Empty;
                             tokenbuildermm = mediaHtml.Substring(mediaHtml.IndexOf("[GRAVITY:MEDIAMANAGERUPLOAD]"));
-                            tokenbuildermm = tokenbuildermm.Substring(0, tokenbuildermm.IndexOf("[GRAVITY:ENDMEDIAMANAGERUPLOAD]") + 23);
+                            tokenbuildermm = tokenbuildermm.Substring(0, tokenbuildermm.IndexOf("[GRAVITY:ENDMEDIAMANAGERUPLOAD]") + "[GRAVITY:ENDMEDIAMANAGERUPLOAD]".Length);
                             mediaHtml = mediaHtml.Replace(tokenbuildermm, "");
                         }
                         break;
@@ -332,7 +332,7 @@ namespace LanraVex.Modules.LanraVexGallery
                         {
                             string tokenbuilderenab = string.Empty;
                             tokenbuilderenab = mediaHtml.Substring(mediaHtml.IndexOf("[GRAVITY:NENABLEUPLOAD]"));
-                            tokenbuilderenab = tokenbuilderenab.Substring(0, tokenbuilderenab.IndexOf("[GRAVITY:ENDNENABLEUPLOAD]") + 22);
+                            tokenbuilderenab = tokenbuilderenab.Substring(0, tokenbuilderenab.IndexOf("[GRAVITY:ENDNENABLEUPLOAD]") + "[GRAVITY:ENDNENABLEUPLOAD]".Length);
                             mediaHtml = mediaHtml.Replace(tokenbuilderenab, "");
                         }
                         break;

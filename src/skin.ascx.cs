@@ -129,12 +129,12 @@ namespace LanraVex.Modules.LanraVexGallery
                             if (!gravitySettings.CategoryDisplayTitle || string.IsNullOrEmpty(categoryInfo.Title.Trim()))
                             {
                                 string tmpString = string.Empty;
-                                // The span removed here runs from the first "[TITLEVISIBLEEND]" up
-                                // to and including the next "[TITLEVISIBLESTART]". This needs an
-                                // END marker with a START marker after it. Otherwise IndexOf
+                                // The span removed here runs from the first "[TITLEVISIBLESTART]" up
+                                // to and including the next "[TITLEVISIBLEEND]". This needs a
+                                // START marker with an END marker after it. Otherwise IndexOf
                                 // returns -1 and Substring throws.
-                                tmpString = mediaHtml.Substring(mediaHtml.IndexOf("[TITLEVISIBLEEND]"));
-                                tmpString = tmpString.Substring(0, tmpString.IndexOf("[TITLEVISIBLESTART]") + "[TITLEVISIBLESTART]".Length);
+                                tmpString = mediaHtml.Substring(mediaHtml.IndexOf("[TITLEVISIBLESTART]"));
+                                tmpString = tmpString.Substring(0, tmpString.IndexOf("[TITLEVISIBLEEND]") + "[TITLEVISIBLEEND]".Length);
                                 mediaHtml = mediaHtml.Replace(tmpString, "");
                             }
                             else
@@ -157,11 +157,11 @@ namespace LanraVex.Modules.LanraVexGallery
                             else
                             {
                                 string tmpString = string.Empty;
-                                // The same END-to-START span rule applies here. The cut runs from
-                                // the first END marker through the following START marker, and
+                                // The same START-to-END span rule applies here. The cut runs from
+                                // the first START marker through the following END marker, and
                                 // both markers must be present in that order.
-                                tmpString = mediaHtml.Substring(mediaHtml.IndexOf("[TITLEINVISIBLEEND]"));
-                                tmpString = tmpString.Substring(0, tmpString.IndexOf("[TITLEINVISIBLESTART]") + "[TITLEINVISIBLESTART]".Length);
+                                tmpString = mediaHtml.Substring(mediaHtml.IndexOf("[TITLEINVISIBLESTART]"));
+                                tmpString = tmpString.Substring(0, tmpString.IndexOf("[TITLEINVISIBLEEND]") + "[TITLEINVISIBLEEND]".Length);
                                 mediaHtml = mediaHtml.Replace(tmpString, "");
                             }
                         }
@@ -194,8 +194,8 @@ namespace LanraVex.Modules.LanraVexGallery
                             if (!gravitySettings.CategoryDisplayDescription || string.IsNullOrEmpty(categoryInfo.Description.Trim()))
                             {
                                 string tmpString = string.Empty;
-                                tmpString = mediaHtml.Substring(mediaHtml.IndexOf("[DESCRIPTIONVISIBLEEND]"));
-                                tmpString = tmpString.Substring(0, tmpString.IndexOf("[DESCRIPTIONVISIBLESTART]") + "[DESCRIPTIONVISIBLESTART]".Length);
+                                tmpString = mediaHtml.Substring(mediaHtml.IndexOf("[DESCRIPTIONVISIBLESTART]"));
+                                tmpString = tmpString.Substring(0, tmpString.IndexOf("[DESCRIPTIONVISIBLEEND]") + "[DESCRIPTIONVISIBLEEND]".Length);
                                 mediaHtml = mediaHtml.Replace(tmpString, "");
                             }
                             else
@@ -216,8 +216,8 @@ namespace LanraVex.Modules.LanraVexGallery
                             else
                             {
                                 string tmpString = string.Empty;
-                                tmpString = mediaHtml.Substring(mediaHtml.IndexOf("[DESCRIPTIONINVISIBLEEND]"));
-                                tmpString = tmpString.Substring(0, tmpString.IndexOf("[DESCRIPTIONINVISIBLESTART]") + "[DESCRIPTIONINVISIBLESTART]".Length);
+                                tmpString = mediaHtml.Substring(mediaHtml.IndexOf("[DESCRIPTIONINVISIBLESTART]"));
+                                tmpString = tmpString.Substring(0, tmpString.IndexOf("[DESCRIPTIONINVISIBLEEND]") + "[DESCRIPTIONINVISIBLEEND]".Length);
                                 mediaHtml = mediaHtml.Replace(tmpString, "");
                             }
                         }
@@ -252,10 +252,10 @@ namespace LanraVex.Modules.LanraVexGallery
                             else
                             {
                                 // When the count is hidden, this removes the span from the first
-                                // END marker through the next START marker. Both markers must
+                                // START marker through the next END marker. Both markers must
                                 // appear in that order.
-                                string tmpString = mediaHtml.Substring(mediaHtml.IndexOf("[TOTALNUMITEMSVISIBLEEND]"));
-                                tmpString = tmpString.Substring(0, tmpString.IndexOf("[TOTALNUMITEMSVISIBLESTART]") + "[TOTALNUMITEMSVISIBLESTART]".Length);
+                                string tmpString = mediaHtml.Substring(mediaHtml.IndexOf("[TOTALNUMITEMSVISIBLESTART]"));
+                                tmpString = tmpString.Substring(0, tmpString.IndexOf("[TOTALNUMITEMSVISIBLEEND]") + "[TOTALNUMITEMSVISIBLEEND]".Length);
                                 mediaHtml = mediaHtml.Replace(tmpString, "");
                             }
                         }
@@ -284,7 +284,7 @@ namespace LanraVex.Modules.LanraVexGallery
                     case "[ADDTHISVISIBLESTART]":
                         // A loop is used here where the title and description cases use a single
                         // if. On the show path both markers go in one pass, so the loop ends. On
-                        // the hide path each pass removes one END-to-START span, which lets
+                        // the hide path each pass removes one START-to-END span, which lets
                         // several such sections in one template all be cleared.
                         while (mediaHtml.Contains("[ADDTHISVISIBLESTART]") && mediaHtml.Contains("[ADDTHISVISIBLEEND]"))
                         {
@@ -295,8 +295,8 @@ namespace LanraVex.Modules.LanraVexGallery
                             }
                             else
                             {
-                                string tmpString = mediaHtml.Substring(mediaHtml.IndexOf("[ADDTHISVISIBLEEND]"));
-                                tmpString = tmpString.Substring(0, tmpString.IndexOf("[ADDTHISVISIBLESTART]") + "[ADDTHISVISIBLESTART]".Length);
+                                string tmpString = mediaHtml.Substring(mediaHtml.IndexOf("[ADDTHISVISIBLESTART]"));
+                                tmpString = tmpString.Substring(0, tmpString.IndexOf("[ADDTHISVISIBLEEND]") + "[ADDTHISVISIBLEEND]".Length);
                                 mediaHtml = mediaHtml.Replace(tmpString, "");
                             }
                         }
@@ -339,8 +339,8 @@ namespace LanraVex.Modules.LanraVexGallery
                             }
                             else
                             {
-                                string tmpString = mediaHtml.Substring(mediaHtml.IndexOf("[SUBSCRIBERSSVISIBLEEND]"));
-                                tmpString = tmpString.Substring(0, tmpString.IndexOf("[SUBSCRIBERSSVISIBLESTART]") + "[SUBSCRIBERSSVISIBLESTART]".Length);
+                                string tmpString = mediaHtml.Substring(mediaHtml.IndexOf("[SUBSCRIBERSSVISIBLESTART]"));
+                                tmpString = tmpString.Substring(0, tmpString.IndexOf("[SUBSCRIBERSSVISIBLEEND]") + "[SUBSCRIBERSSVISIBLEEND]".Length);
                                 mediaHtml = mediaHtml.Replace(tmpString, "");
                             }
                         }
@@ -358,8 +358,8 @@ namespace LanraVex.Modules.LanraVexGallery
                             }
                             else
                             {
-                                string tmpString = mediaHtml.Substring(mediaHtml.IndexOf("[IMAGESVISIBLEEND]"));
-                                tmpString = tmpString.Substring(0, tmpString.IndexOf("[IMAGESVISIBLESTART]") + "[IMAGESVISIBLESTART]".Length);
+                                string tmpString = mediaHtml.Substring(mediaHtml.IndexOf("[IMAGESVISIBLESTART]"));
+                                tmpString = tmpString.Substring(0, tmpString.IndexOf("[IMAGESVISIBLEEND]") + "[IMAGESVISIBLEEND]".Length);
                                 mediaHtml = mediaHtml.Replace(tmpString, "");
                             }
                         }
