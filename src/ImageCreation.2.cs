@@ -108,7 +108,7 @@ namespace LanraVex.Modules.LanraVexGallery
                     g1.DrawImage(src, rect1, 0, 0, src.Width, src.Height, System.Drawing.GraphicsUnit.Pixel);
 
                     // do optional crop here
-                    tb = CropImage(tb, new System.Drawing.Point(0, 0), new System.Drawing.Point(ThumbHeight, ThumbWidth));
+                    tb = CropImage(tb, new System.Drawing.Point(0, 0), new System.Drawing.Point(ThumbWidth, ThumbHeight));
 
                     // With createWebp set, only the .webp file is written. The original extension
                     // is replaced, and neither PNG nor JPEG is produced.
@@ -299,7 +299,7 @@ namespace LanraVex.Modules.LanraVexGallery
                     g1.DrawImage(src, rect1, 0, 0, src.Width, src.Height, System.Drawing.GraphicsUnit.Pixel);
 
                     // do optional crop here
-                    tb = CropImage(tb, new System.Drawing.Point(0, 0), new System.Drawing.Point(ThumbHeight, ThumbWidth));
+                    tb = CropImage(tb, new System.Drawing.Point(0, 0), new System.Drawing.Point(ThumbWidth, ThumbHeight));
                     // Greyscale is applied after the crop, so only the final thumbnail pixels are
                     // converted.
                     tb = GrayScaleBMP(tb);

@@ -279,10 +279,7 @@ namespace LanraVex.Modules.LanraVexGallery
                         grPhoto.PixelOffsetMode = System.Drawing.Drawing2D.PixelOffsetMode.HighQuality;
                         Rectangle to2 = new Rectangle(0, 0, bmp1.Width, bmp1.Height);
                         grPhoto.DrawImage(oldimage, to2, 0, 0, oldimage.Width, oldimage.Height, GraphicsUnit.Pixel);
-                        // The point passed here gives height first and width second, while the
-                        // other branch passes width first, so a non-square box is handled
-                        // differently in the two branches.
-                        bmPhoto = CropImage(bmPhoto, new Point(0, 0), new Point(ThumbHeight, ThumbWidth));
+                        bmPhoto = CropImage(bmPhoto, new Point(0, 0), new Point(ThumbWidth, ThumbHeight));
                     }
                     else
                     {
