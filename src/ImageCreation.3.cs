@@ -559,7 +559,7 @@ namespace LanraVex.Modules.LanraVexGallery
                     // The source is opened only for its dimensions, and it stays locked until
                     // target1.Dispose at the end of the iteration.
                     Bitmap target1 = new Bitmap(System.Web.Hosting.HostingEnvironment.MapPath(thumbUrlPath));
-                    // Column 8 is cast to bool here but compared to "true" and "bw" as text below.
+                    // Column 8 is cast to bool here but compared to "True" and "bw" as text below.
                     // It must be a bit column for this cast not to throw.
                     if ((bool)drow.ItemArray[8] && target1.Height >= target1.Width)
                     {
@@ -606,7 +606,7 @@ namespace LanraVex.Modules.LanraVexGallery
                     }
 
                     //process selected images
-                    if (drow.ItemArray[9].ToString() == "true")
+                    if (drow.ItemArray[9].ToString() == "True")
                     {
                         if (drow.ItemArray[2].ToString() == "thfprt" || drow.ItemArray[7].ToString() == "spotlight")
                         {
@@ -623,7 +623,7 @@ namespace LanraVex.Modules.LanraVexGallery
                     }
 
                     //process albums logo
-                    if (drow.ItemArray[2].ToString() == "album" && drow.ItemArray[9].ToString() == "true" && drow.ItemArray[8].ToString() == "true")
+                    if (drow.ItemArray[2].ToString() == "album" && drow.ItemArray[9].ToString() == "True" && drow.ItemArray[8].ToString() == "True")
                     {
                         GenerateViewerThumbSSTN(portalAbsolutePath, absolutePortalHome, System.Web.Hosting.HostingEnvironment.MapPath(thumbUrlPath), photoId, drow.ItemArray[2].ToString(), int.Parse(drow.ItemArray[5].ToString()), int.Parse(drow.ItemArray[6].ToString()), false, Convert.ToInt32(drow["GalleryID"]), false, 95);
 
