@@ -309,7 +309,7 @@ namespace LanraVex.Modules.LanraVexGallery
                         }
                     }
 
-                    if (row["CreateThumbnails"].ToString() == "yes")
+                    if ((bool)row["CreateThumbnails"] == true)
                     {
                         // The check mixes ThumbCreation for png24np with MediaType for png24wp.
                         if (row["ThumbCreation"].ToString() == "png24np" || row["MediaType"].ToString() == "png24wp")
@@ -345,10 +345,11 @@ namespace LanraVex.Modules.LanraVexGallery
 
                             if (root3.SelectSingleNode("tntcache") != null && root3.SelectSingleNode("tntcache").HasChildNodes)
                             {
-                                // Convert.ToBoolean accepts only "true" or "false", in any case. A
-                                // value of "yes" here throws FormatException, even though the
-                                // other branches compare tntcache against "yes".
-                                advSettingTnt = Convert.ToBoolean(root3.SelectSingleNode("tntcache").ChildNodes[0].Value.ToString());
+                                // Accepts "yes", as the other branches expect, as well as "true"
+                                // or "false" in any case.
+                                string advTntCacheValue = root3.SelectSingleNode("tntcache").ChildNodes[0].Value.ToString();
+                                bool advTntCacheParsed;
+                                advSettingTnt = advTntCacheValue == "yes" || (bool.TryParse(advTntCacheValue, out advTntCacheParsed) && advTntCacheParsed);
                             }
 
                             if (root3.SelectSingleNode("nbtntvalues") != null && root3.SelectSingleNode("nbtntvalues").HasChildNodes)
@@ -464,11 +465,10 @@ namespace LanraVex.Modules.LanraVexGallery
                                     }
                                 }
                             }
-                            else if (row["CreateThumbnails"].ToString() == "yes" && row["CroppedPortrait"].ToString() == "yes")
+                            else if ((bool)row["CreateThumbnails"] == true && (bool)row["CroppedPortrait"] == true)
                             {
-                                // This is reached only when direction is "random". It compares the
-                                // columns as the string "yes", unlike the boolean cast used
-                                // earlier in the row.
+                                // This is reached only when direction is "random". It reads the
+                                // columns with the same boolean cast used earlier in the row.
                                 shortEmbed = GenerateViewerThumbSSTN(MapPath, ApplicationPath, HostingEnvironment.MapPath(imageURL), moduleId, row["ThumbCreation"].ToString(), int.Parse(row["TransparentPNGWidth"].ToString()), int.Parse(row["TransparentPNGHeight"].ToString()), false, Convert.ToInt32(row["AlbumID"]), false, 95);
 
                                 if (advSettingTnt)
@@ -476,7 +476,7 @@ namespace LanraVex.Modules.LanraVexGallery
                                     GenerateViewerThumbSSTN(MapPath, ApplicationPath, HostingEnvironment.MapPath(imageURL), moduleId, row["ThumbCreation"].ToString(), int.Parse(row["TransparentPNGWidth"].ToString()), int.Parse(row["TransparentPNGHeight"].ToString()), false, Convert.ToInt32(row["AlbumID"]), true, advTntValue);
                                 }
                             }
-                            else if (row["CroppedPortrait"].ToString() == "yes" && myImage.Height >= myImage.Width)
+                            else if ((bool)row["CroppedPortrait"] == true && myImage.Height >= myImage.Width)
                             {
                                 shortEmbed = GenerateViewerThumbSSTN(MapPath, ApplicationPath, HostingEnvironment.MapPath(imageURL), moduleId, row["ThumbCreation"].ToString(), int.Parse(row["TransparentPNGWidth"].ToString()), int.Parse(row["TransparentPNGHeight"].ToString()), false, Convert.ToInt32(row["AlbumID"]), false, 95);
 
@@ -529,7 +529,7 @@ namespace LanraVex.Modules.LanraVexGallery
                                 {
                                     imageWidth = myImage.Width - 1;
                                 }
-                                else if (myImage.Width < imageWidth)
+                                else
                                 {
                                     imageWidth = 1920;
                                 }
