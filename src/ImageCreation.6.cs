@@ -29,6 +29,7 @@ namespace LanraVex.Modules.LanraVexGallery
             //Create objects
             Bitmap myBitmap = null;
             Graphics objectDraw = null;
+            Bitmap bmpWatermarkImage = null;
             int intXPos = 0;
             int intYPos = 0;
 
@@ -100,7 +101,7 @@ namespace LanraVex.Modules.LanraVexGallery
 
 
                     //Set up the watermark image
-                    Bitmap bmpWatermarkImage = new Bitmap(HostingEnvironment.MapPath(watermarkImageRelativePath));
+                    bmpWatermarkImage = new Bitmap(HostingEnvironment.MapPath(watermarkImageRelativePath));
                     // Despite the names, newWatermarkHeight holds the width limit and
                     // newWatermarkWidth holds the height limit. Every use below follows that swap.
                     int newWatermarkHeight = bmpWatermarkImage.Width;
@@ -198,6 +199,21 @@ namespace LanraVex.Modules.LanraVexGallery
                 // Any failure is logged and swallowed. If it happens before Save, the original
                 // file is left as it was.
                 DataAcess.LogException(exc, "Creating an Image Watermark", 1, new PortalSettings());
+            }
+            finally
+            {
+                if (objectDraw != null)
+                {
+                    objectDraw.Dispose();
+                }
+                if (myBitmap != null)
+                {
+                    myBitmap.Dispose();
+                }
+                if (bmpWatermarkImage != null)
+                {
+                    bmpWatermarkImage.Dispose();
+                }
             }
         }
     }
