@@ -129,6 +129,7 @@ namespace LanraVex.Modules.LanraVexGallery
 
                     System.Drawing.Rectangle to = new System.Drawing.Rectangle(0, 0, nNewWidth, nNewHeight);
                     grPhoto.DrawImage(imgPhoto, to, 0, 0, imgPhoto.Width, imgPhoto.Height, System.Drawing.GraphicsUnit.Pixel);
+                    grPhoto.Dispose();
 
                     // The returned path uses the web root (portalHomeDir), while the file is saved
                     // under the physical root (portalHomeMap).
@@ -269,6 +270,7 @@ namespace LanraVex.Modules.LanraVexGallery
                     : new System.Drawing.Rectangle(0, 0, nNewWidth, nNewHeight);
 
                 grPhoto.DrawImage(imgPhoto, from, 0, 0, imgPhoto.Width, imgPhoto.Height, System.Drawing.GraphicsUnit.Pixel);
+                grPhoto.Dispose();
 
                 if (createWebp)
                 {
@@ -383,6 +385,7 @@ namespace LanraVex.Modules.LanraVexGallery
 
                 Rectangle to = new System.Drawing.Rectangle(0, 0, nNewWidth, nNewHeight);
                 grPhoto.DrawImage(imgPhoto, to, 0, 0, imgPhoto.Width, imgPhoto.Height, System.Drawing.GraphicsUnit.Pixel);
+                grPhoto.Dispose();
 
                 if (newImgSrc.ToLower().EndsWith(".png"))
                 {
@@ -471,6 +474,7 @@ namespace LanraVex.Modules.LanraVexGallery
 
                 System.Drawing.Rectangle to = new System.Drawing.Rectangle(0, 0, nNewWidth, nNewHeight);
                 grPhoto.DrawImage(imgPhoto, to, 0, 0, imgPhoto.Width, imgPhoto.Height, System.Drawing.GraphicsUnit.Pixel);
+                grPhoto.Dispose();
 
                 // The file name is computed once here for the returned URL and again for the saved
                 // file. Both must stay in step.
@@ -572,6 +576,7 @@ namespace LanraVex.Modules.LanraVexGallery
                 Rectangle to = new System.Drawing.Rectangle(0, 0, nNewWidth, nNewHeight);
 
                 grPhoto.DrawImage(imgPhoto, to, 0, 0, imgPhoto.Width, imgPhoto.Height, System.Drawing.GraphicsUnit.Pixel);
+                grPhoto.Dispose();
 
                 if (createWebp)
                 {

@@ -106,6 +106,7 @@ namespace LanraVex.Modules.LanraVexGallery
 
                     var rect1 = new System.Drawing.Rectangle(0, 0, sourceImage.Width, sourceImage.Height);
                     g1.DrawImage(src, rect1, 0, 0, src.Width, src.Height, System.Drawing.GraphicsUnit.Pixel);
+                    g1.Dispose();
 
                     // do optional crop here
                     tb = CropImage(tb, new System.Drawing.Point(0, 0), new System.Drawing.Point(ThumbWidth, ThumbHeight));
@@ -159,6 +160,7 @@ namespace LanraVex.Modules.LanraVexGallery
                     var rect1 = new System.Drawing.Rectangle(0, 0, tempWidth, tempHeight);
 
                     g1.DrawImage(src, rect1, 0, 0, src.Width, src.Height, System.Drawing.GraphicsUnit.Pixel);
+                    g1.Dispose();
 
                     tb = CropImage(tb, new System.Drawing.Point(0, 0), new System.Drawing.Point(ThumbWidth, ThumbHeight));
 
@@ -297,6 +299,7 @@ namespace LanraVex.Modules.LanraVexGallery
 
                     var rect1 = new System.Drawing.Rectangle(0, 0, sourceImage.Width, sourceImage.Height);
                     g1.DrawImage(src, rect1, 0, 0, src.Width, src.Height, System.Drawing.GraphicsUnit.Pixel);
+                    g1.Dispose();
 
                     // do optional crop here
                     tb = CropImage(tb, new System.Drawing.Point(0, 0), new System.Drawing.Point(ThumbWidth, ThumbHeight));
@@ -348,6 +351,7 @@ namespace LanraVex.Modules.LanraVexGallery
                     var rect1 = new System.Drawing.Rectangle(0, 0, tempWidth, tempHeight);
 
                     g1.DrawImage(src, rect1, 0, 0, src.Width, src.Height, System.Drawing.GraphicsUnit.Pixel);
+                    g1.Dispose();
 
                     tb = CropImage(tb, new System.Drawing.Point(0, 0), new System.Drawing.Point(ThumbWidth, ThumbHeight));
                     tb = GrayScaleBMP(tb);
@@ -464,6 +468,7 @@ namespace LanraVex.Modules.LanraVexGallery
 
                 var rect1 = new System.Drawing.Rectangle(0, 0, newWidth, newHeight);
                 g1.DrawImage(src, rect1, 0, 0, src.Width, src.Height, System.Drawing.GraphicsUnit.Pixel);
+                g1.Dispose();
                 // No crop
 
                 if (createWebp)
@@ -591,6 +596,7 @@ namespace LanraVex.Modules.LanraVexGallery
 
                     var rect1 = new System.Drawing.Rectangle(0, 0, sourceImage.Width, sourceImage.Height);
                     g1.DrawImage(src, rect1, 0, 0, src.Width, src.Height, System.Drawing.GraphicsUnit.Pixel);
+                    g1.Dispose();
 
                     // do optional crop here                    
                     tb = CropImage(tb,
@@ -641,6 +647,7 @@ namespace LanraVex.Modules.LanraVexGallery
                     var rect1 = new System.Drawing.Rectangle(0, 0, tempWidth, tempHeight);
 
                     g1.DrawImage(src, rect1, 0, 0, src.Width, src.Height, System.Drawing.GraphicsUnit.Pixel);
+                    g1.Dispose();
 
                     // do optional crop here
                     tb = CropImage(tb,

@@ -119,6 +119,7 @@ namespace LanraVex.Modules.LanraVexGallery
                     g1.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.High;
                     Rectangle rect = new System.Drawing.Rectangle(0, 0, OriginalImage.Width, OriginalImage.Height);
                     g1.DrawImage(Thumbnailimageorig, rect, 0, 0, Thumbnailimageorig.Width, Thumbnailimageorig.Height, GraphicsUnit.Pixel);
+                    g1.Dispose();
 
                     // Offsets use integer division, so an odd difference rounds down. If the
                     // source is smaller than the thumbnail on a side, the offset goes negative;
@@ -180,6 +181,7 @@ namespace LanraVex.Modules.LanraVexGallery
                     g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.High;
                     Rectangle rect = new System.Drawing.Rectangle(0, 0, origImageWidth, origImageHeight);
                     g.DrawImage(Thumbnailimage, rect, 0, 0, Thumbnailimage.Width, Thumbnailimage.Height, GraphicsUnit.Pixel);
+                    g.Dispose();
 
                     // Offsets come from the scaled bitmap, not the original. For example, 266x200
                     // cropped to 200x200 starts at (33, 0).
@@ -325,6 +327,7 @@ namespace LanraVex.Modules.LanraVexGallery
                     g1.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.High;
                     Rectangle rect = new System.Drawing.Rectangle(0, 0, OriginalImage.Width, OriginalImage.Height);
                     g1.DrawImage(Thumbnailimageorig, rect, 0, 0, Thumbnailimageorig.Width, Thumbnailimageorig.Height, GraphicsUnit.Pixel);
+                    g1.Dispose();
                     target1 = CropImage(target1, new Point(Convert.ToInt32((OriginalImage.Width - ThumbWidth) / 2), Convert.ToInt32((OriginalImage.Height - ThumbHeight) / 2)), new Point(ThumbWidth, ThumbHeight));
                     // Gray conversion happens after the crop, so only the thumbnail's pixels are
                     // touched.
@@ -377,6 +380,7 @@ namespace LanraVex.Modules.LanraVexGallery
                     g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.High;
                     Rectangle rect = new System.Drawing.Rectangle(0, 0, origImageWidth, origImageHeight);
                     g.DrawImage(Thumbnailimage, rect, 0, 0, Thumbnailimage.Width, Thumbnailimage.Height, GraphicsUnit.Pixel);
+                    g.Dispose();
 
                     target = CropImage(target, new Point(Convert.ToInt32((target.Width - ThumbWidth) / 2), Convert.ToInt32((target.Height - ThumbHeight) / 2)), new Point(ThumbWidth, ThumbHeight));
                     target = GrayScaleBMP(target);

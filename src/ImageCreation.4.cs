@@ -89,6 +89,7 @@ namespace LanraVex.Modules.LanraVexGallery
                 // The whole source rectangle is drawn into the new size, so scaling happens in
                 // this one call.
                 grPhoto.DrawImage(oldimage, to, 0, 0, oldimage.Width, oldimage.Height, GraphicsUnit.Pixel);
+                grPhoto.Dispose();
                 // The WebP output always gets a .webp extension, whatever the source format was.
                 if (supportsWebp)
                 {
@@ -451,6 +452,7 @@ namespace LanraVex.Modules.LanraVexGallery
                     grPhoto.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.High;
                     Rectangle to = new Rectangle(0, 0, newWidth, newHeight);
                     grPhoto.DrawImage(oldimage, to, 0, 0, oldimage.Width, oldimage.Height, GraphicsUnit.Pixel);
+                    grPhoto.Dispose();
 
                     if (supportsWebp)
                     {

@@ -168,6 +168,7 @@ namespace LanraVex.Modules.LanraVexGallery
 
                             Rectangle destRect = new Rectangle(0, 0, originalWatermarkWidth, originalWatermarkHeight);
                             watermarkGraphics.DrawImage(watermarkImage, destRect, 0, 0, watermarkImage.Width, watermarkImage.Height, GraphicsUnit.Pixel);
+                            watermarkGraphics.Dispose();
                             Rectangle destRect2 = new Rectangle(intXPos, intYPos, originalWatermarkWidth, originalWatermarkHeight);
                             objectDraw.DrawImage(resizedBitmap, destRect2, 0, 0, originalWatermarkWidth, originalWatermarkHeight, GraphicsUnit.Pixel, ia);
 

@@ -55,6 +55,7 @@ namespace LanraVex.Modules.LanraVexGallery
                 g.InterpolationMode = InterpolationMode.High;
                 Rectangle rectDestination = new Rectangle(0, 0, DestinationImageWidth, DestinationImageHeight);
                 g.DrawImage(ImageToResize, rectDestination, 0, 0, ImageToResize.Width, ImageToResize.Height, GraphicsUnit.Pixel);
+                g.Dispose();
 
                 // helper ends up as W*W/H of the scaled image. For 300x225: 225/300 = 0.75, then
                 // 300/0.75 = 400. That value, with ThumbWidth, is the second point passed to
@@ -157,9 +158,11 @@ namespace LanraVex.Modules.LanraVexGallery
                     g.InterpolationMode = InterpolationMode.High;
                     Rectangle rectDestination = new Rectangle(0, 0, newW, newH);
                     g.DrawImage(ImageToResize, rectDestination, 0, 0, ImageToResize.Width, ImageToResize.Height, GraphicsUnit.Pixel);
+                    g.Dispose();
                     // From here on, OriginalBMP holds the enlarged copy, so the size checks below
                     // see the padded dimensions. The redraws further down still read the file at
                     // URLfilename.
+                    OriginalBMP.Dispose();
                     OriginalBMP = (Bitmap)DestinationIMG.Clone();
                     DestinationIMG.Dispose();
                 }
@@ -206,6 +209,7 @@ namespace LanraVex.Modules.LanraVexGallery
                     g.InterpolationMode = InterpolationMode.High;
                     Rectangle rectDestination = new Rectangle(0, 0, OriginalBMP.Width, OriginalBMP.Height);
                     g.DrawImage(ImageToResize, rectDestination, 0, 0, ImageToResize.Width, ImageToResize.Height, GraphicsUnit.Pixel);
+                    g.Dispose();
 
                     // The centre offset uses integer division. A 1000x2000 image cropped to
                     // 200x100 starts at (400, 950).
@@ -244,6 +248,7 @@ namespace LanraVex.Modules.LanraVexGallery
                     g.InterpolationMode = InterpolationMode.High;
                     Rectangle rectDestination = new Rectangle(0, 0, DestinationImageWidth, DestinationImageHeight);
                     g.DrawImage(ImageToResize, rectDestination, 0, 0, ImageToResize.Width, ImageToResize.Height, GraphicsUnit.Pixel);
+                    g.Dispose();
 
                     // The offsets come from the scaled image. For the 200x400 example that is (0,
                     // 150), leaving 150 pixels above and below the 100-pixel strip.
@@ -345,6 +350,7 @@ namespace LanraVex.Modules.LanraVexGallery
                     g.InterpolationMode = InterpolationMode.High;
                     Rectangle rectDestination = new Rectangle(0, 0, OriginalBMP.Width, OriginalBMP.Height);
                     g.DrawImage(ImageToResize, rectDestination, 0, 0, ImageToResize.Width, ImageToResize.Height, GraphicsUnit.Pixel);
+                    g.Dispose();
 
                     DestinationIMG = CropImage(DestinationIMG, new Point(Convert.ToInt32((OriginalBMP.Width - ThumbWidth) / 2), Convert.ToInt32((OriginalBMP.Height - ThumbHeight) / 2)), new Point(ThumbWidth, ThumbHeight));
                     // Grey conversion runs after the crop, so only the thumbnail's pixels are
@@ -377,6 +383,7 @@ namespace LanraVex.Modules.LanraVexGallery
                     g.InterpolationMode = InterpolationMode.High;
                     Rectangle rectDestination = new Rectangle(0, 0, DestinationImageWidth, DestinationImageHeight);
                     g.DrawImage(ImageToResize, rectDestination, 0, 0, ImageToResize.Width, ImageToResize.Height, GraphicsUnit.Pixel);
+                    g.Dispose();
 
                     DestinationIMG = CropImage(DestinationIMG, new Point(Convert.ToInt32((DestinationIMG.Width - ThumbWidth) / 2), Convert.ToInt32((DestinationIMG.Height - ThumbHeight) / 2)), new Point(ThumbWidth, ThumbHeight));
                     DestinationIMG = ImageCreation.GrayScaleBMP(DestinationIMG);
@@ -465,6 +472,7 @@ namespace LanraVex.Modules.LanraVexGallery
                     g.InterpolationMode = InterpolationMode.High;
                     Rectangle rectDestination = new Rectangle(0, 0, OriginalBMP.Width, OriginalBMP.Height);
                     g.DrawImage(ImageToResize, rectDestination, 0, 0, ImageToResize.Width, ImageToResize.Height, GraphicsUnit.Pixel);
+                    g.Dispose();
 
                     DestinationIMG = CropImage(DestinationIMG, new Point(Convert.ToInt32((OriginalBMP.Width - ThumbWidth) / 2), Convert.ToInt32((OriginalBMP.Height - ThumbHeight) / 2)), new Point(ThumbWidth, ThumbHeight));
 
@@ -498,6 +506,7 @@ namespace LanraVex.Modules.LanraVexGallery
                     g.InterpolationMode = InterpolationMode.High;
                     Rectangle rectDestination = new Rectangle(0, 0, DestinationImageWidth, DestinationImageHeight);
                     g.DrawImage(ImageToResize, rectDestination, 0, 0, ImageToResize.Width, ImageToResize.Height, GraphicsUnit.Pixel);
+                    g.Dispose();
 
                     DestinationIMG = CropImage(DestinationIMG, new Point(Convert.ToInt32((DestinationIMG.Width - ThumbWidth) / 2), Convert.ToInt32((DestinationIMG.Height - ThumbHeight) / 2)), new Point(ThumbWidth, ThumbHeight));
                     if (Directory.Exists(DestDir))
