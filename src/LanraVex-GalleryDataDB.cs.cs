@@ -45,16 +45,16 @@ namespace LanraVex.Modules.LanraVexGallery
                                                          ObjectQualifier + "cg_CategoryDescs.[Title] AS categoryTitle, " +
                                                          ObjectQualifier + "cg_CategoryDescs.[Description], " +
                                                          ObjectQualifier + "cg_Categories.PortalID, " +
-                                                         "T2.PictureID, T2.FileName, T2.Title, T2.Description, T2.ThumbUrl, T2.MediaType, T2.UploaderUserID, T2.DateUploaded, T2.ShortEmbedUrl, T2.ViewerThumb, T2.Info, T2.StartupImage, T2.HiResVersion, T2.RatingCount, T2.RatingValue " +
+                                                         "T2.PictureID, T2.FileName, T2.Title, T2.Description AS PictureDescription, T2.ThumbUrl, T2.MediaType, T2.UploaderUserID, T2.DateUploaded, T2.ShortEmbedUrl, T2.ViewerThumb, T2.Info, T2.StartupImage, T2.HiResVersion, T2.RatingCount, T2.RatingValue " +
                                                      "FROM " +
                                                          "(SELECT Categories.CategoryID, ROW_NUMBER() OVER(ORDER BY Categories.CategoryID ASC) AS Num, " + ObjectQualifier + "cg_CategoryDescs.[Title] AS CategoryTitle " +
-                                                         "FROM Categories " +
+                                                         "FROM " + ObjectQualifier + "cg_Categories AS Categories " +
                                                          "INNER JOIN " + ObjectQualifier + "cg_CategoryDescs ON Categories.CategoryID = " + ObjectQualifier + "cg_CategoryDescs.CategoryID " +
-                                                         "WHERE " + ObjectQualifier + "cg_CategoryDescs.Locale = @localeCode AND " + ObjectQualifier + "cg_Categories.PortalID = @PortalID )Categories " +
+                                                         "WHERE " + ObjectQualifier + "cg_CategoryDescs.Locale = @localeCode AND Categories.PortalID = @PortalID )Categories " +
                                                      "INNER JOIN " + ObjectQualifier + "cg_Categories ON Categories.CategoryID = " + ObjectQualifier + "cg_Categories.CategoryID " +
                                                      "INNER JOIN " + ObjectQualifier + "cg_CategoryDescs ON " + ObjectQualifier + "cg_CategoryDescs.CategoryID = " + ObjectQualifier + "cg_Categories.CategoryID " +
                                                      "LEFT OUTER JOIN " + ObjectQualifier + "cg_Locales ON " + ObjectQualifier + "cg_Locales.LocaleID = " + ObjectQualifier + "cg_CategoryDescs.Locale " +
-                                                     "LEFT OUTER JOIN (SELECT * FROM " + ObjectQualifier + "cg_Pictures WHERE PictureID IN (SELECT max(pictureID) FROM " + ObjectQualifier + "cg_Pictures GROUP BY pictureID, CategoryID))T2 ON T2.CategoryID = " + ObjectQualifier + "cg_Categories.CategoryID " +
+                                                     "LEFT OUTER JOIN (SELECT * FROM " + ObjectQualifier + "cg_Pictures WHERE PictureID IN (SELECT max(pictureID) FROM " + ObjectQualifier + "cg_Pictures GROUP BY CategoryID))T2 ON T2.CategoryID = " + ObjectQualifier + "cg_Categories.CategoryID " +
                                                      "WHERE " + ObjectQualifier + "cg_CategoryDescs.Locale = @localeCode AND " + ObjectQualifier + "cg_Categories.PortalID = @PortalID AND  T2.PictureID is not null AND num>=@startRowIndex AND num<=@stopRowIndex " +
                                                      "ORDER BY Categories.CategoryID", myConnection);
                 // All values go in as parameters; only the object qualifier is concatenated into
@@ -81,7 +81,7 @@ namespace LanraVex.Modules.LanraVexGallery
                         // from the picture's own Title column from T2.
                         Item.Title = (string)myReader["categoryTitle"];
                         // A lookup by name returns the first column with that name. Here that is
-                        // the category's Description, which is listed before T2.Description.
+                        // the category's Description, as T2.Description is aliased PictureDescription.
                         Item.Description = (string)myReader["Description"];
                         GalleryMedia GalleryImage = new GalleryMedia();
                         if (myReader["PictureID"] != System.DBNull.Value)
@@ -93,9 +93,9 @@ namespace LanraVex.Modules.LanraVexGallery
                             {
                                 GalleryImage.Title = (string)myReader["Title"];
                             }
-                            if (myReader["Description"] != System.DBNull.Value)
+                            if (myReader["PictureDescription"] != System.DBNull.Value)
                             {
-                                GalleryImage.Description = (string)myReader["Description"];
+                                GalleryImage.Description = (string)myReader["PictureDescription"];
                             }
                             GalleryImage.ThumbUrl = (string)myReader["ThumbUrl"];
                             GalleryImage.MediaType = (string)myReader["MediaType"];
@@ -178,6 +178,10 @@ namespace LanraVex.Modules.LanraVexGallery
                 }
             }
             string safeCategoryIDList = string.Join(",", safeCategoryIDs);
+            if (safeCategoryIDs.Count == 0)
+            {
+                return categories;
+            }
             using (SqlConnection myConnection = ConnectionManager.GetDBConnection())
             {
                 // Only the IN list is concatenated into the SQL text. It holds nothing but
@@ -187,12 +191,12 @@ namespace LanraVex.Modules.LanraVexGallery
                                                          ObjectQualifier + "cg_CategoryDescs.[Title] AS Title, " +
                                                          ObjectQualifier + "cg_CategoryDescs.[Description], " +
                                                          ObjectQualifier + "cg_Categories.PortalID, " +
-                                                         "T2.PictureID, T2.FileName, T2.Title, T2.Description, T2.ThumbUrl, T2.MediaType, T2.UploaderUserID, T2.DateUploaded, T2.ShortEmbedUrl, T2.ViewerThumb, T2.Info, T2.StartupImage, T2.HiResVersion, T2.RatingCount, T2.RatingValue " +
+                                                         "T2.PictureID, T2.FileName, T2.Title AS PictureTitle, T2.Description AS PictureDescription, T2.ThumbUrl, T2.MediaType, T2.UploaderUserID, T2.DateUploaded, T2.ShortEmbedUrl, T2.ViewerThumb, T2.Info, T2.StartupImage, T2.HiResVersion, T2.RatingCount, T2.RatingValue " +
                                                      "FROM " +
                                                          ObjectQualifier + "cg_Categories " +
                                                      "INNER JOIN " + ObjectQualifier + "cg_CategoryDescs ON " + ObjectQualifier + "cg_Categories.CategoryID = " + ObjectQualifier + "cg_CategoryDescs.CategoryID " +
                                                      "LEFT OUTER JOIN " + ObjectQualifier + "cg_Locales ON " + ObjectQualifier + "cg_Locales.LocaleID = " + ObjectQualifier + "cg_CategoryDescs.Locale " +
-                                                     "LEFT OUTER JOIN (SELECT * FROM " + ObjectQualifier + "cg_Pictures WHERE PictureID IN (SELECT max(pictureID) FROM " + ObjectQualifier + "cg_Pictures GROUP BY pictureID, CategoryID))T2 ON T2.CategoryID = " + ObjectQualifier + "cg_Categories.CategoryID " +
+                                                     "LEFT OUTER JOIN (SELECT * FROM " + ObjectQualifier + "cg_Pictures WHERE PictureID IN (SELECT max(pictureID) FROM " + ObjectQualifier + "cg_Pictures GROUP BY CategoryID))T2 ON T2.CategoryID = " + ObjectQualifier + "cg_Categories.CategoryID " +
                                                      "WHERE " + ObjectQualifier + "cg_Categories.CategoryID IN (" + safeCategoryIDList + ") AND  " + ObjectQualifier + "cg_CategoryDescs.Locale = @localeCode AND T2.PictureID is not null " +
                                                      "ORDER BY " + ObjectQualifier + "cg_Categories.CategoryID", myConnection);
                 SqlDataAdapter myAdapter = new SqlDataAdapter(myCommand);
@@ -208,8 +212,8 @@ namespace LanraVex.Modules.LanraVexGallery
                     {
                         CategoryInfo Item = new CategoryInfo();
                         Item.CategoryID = (int)myReader["CategoryID"];
-                        // The category title and T2.Title are both named Title in this SELECT. The
-                        // indexer returns the first of them, which is the category description's
+                        // The picture's Title and Description are aliased as PictureTitle and
+                        // PictureDescription, so Title here is the category description's
                         // title.
                         Item.Title = (string)myReader["Title"];
                         Item.Description = (string)myReader["Description"];
@@ -219,13 +223,13 @@ namespace LanraVex.Modules.LanraVexGallery
                             GalleryImage.PictureID = (int)myReader["PictureID"];
                             GalleryImage.UploaderUserID = (int)myReader["UploaderUserID"];
                             GalleryImage.FileName = (string)myReader["FileName"];
-                            if (myReader["Title"] != System.DBNull.Value)
+                            if (myReader["PictureTitle"] != System.DBNull.Value)
                             {
-                                GalleryImage.Title = (string)myReader["Title"];
+                                GalleryImage.Title = (string)myReader["PictureTitle"];
                             }
-                            if (myReader["Description"] != System.DBNull.Value)
+                            if (myReader["PictureDescription"] != System.DBNull.Value)
                             {
-                                GalleryImage.Description = (string)myReader["Description"];
+                                GalleryImage.Description = (string)myReader["PictureDescription"];
                             }
                             GalleryImage.ThumbUrl = (string)myReader["ThumbUrl"];
                             GalleryImage.MediaType = (string)myReader["MediaType"];
