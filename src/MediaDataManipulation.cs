@@ -448,7 +448,7 @@ $(document).ready(function () {
         public static string GetVideoWidth(string videoData)
         {
             string height = "";
-            height = videoData.Substring(videoData.IndexOf(@"width=""") + 6);
+            height = videoData.Substring(videoData.IndexOf(@"width=""") + 7);
             if (height.Contains(@""""))
             {
                 height = height.Substring(0, height.IndexOf(@""""));
@@ -465,7 +465,12 @@ $(document).ready(function () {
         public static string GetVideoHeight(string videoData)
         {
             string Width = "";
-            Width = videoData.Substring(videoData.IndexOf(@"height=""") + 7);
+            Width = videoData.Substring(videoData.IndexOf(@"height=""") + 8);
+            if (Width.Contains(@""""))
+            {
+                Width = Width.Substring(0, Width.IndexOf(@""""));
+            }
+
             return Width;
         }
 

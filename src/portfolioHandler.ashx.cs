@@ -678,7 +678,7 @@ namespace LanraVex.Modules.LanraVexGallery
         {
             string retVal = string.Empty;
 
-            retVal = embedCode.Substring(embedCode.IndexOf("width=\"") + 6);
+            retVal = embedCode.Substring(embedCode.IndexOf("width=\"") + 7);
             if (retVal.Contains("\""))
             {
                 retVal = retVal.Substring(0, retVal.IndexOf("\""));
@@ -689,7 +689,13 @@ namespace LanraVex.Modules.LanraVexGallery
 
         protected string GetVideoHeight(string embedCode)
         {
-            return embedCode.Substring(embedCode.IndexOf("height=\"") + 7);
+            string retVal = embedCode.Substring(embedCode.IndexOf("height=\"") + 8);
+            if (retVal.Contains("\""))
+            {
+                retVal = retVal.Substring(0, retVal.IndexOf("\""));
+            }
+
+            return retVal;
         }
 
         public bool IsReusable
