@@ -680,7 +680,7 @@ namespace LanraVex.Modules.LanraVexGallery
             }
             // NavigateURL gets "name/value" parameters. Any '?' in socialParams is stripped,
             // because NavigateURL adds its own separator.
-            string[] parameters = new string[] { "uid/" + ModuleId.ToString(), string.Concat("cat/", GalleryID), string.Concat("gallerypage/", PageID), socialParams.Replace("?", "") };
+            string[] parameters = new string[] { "uid/" + ModuleId.ToString(), string.Concat("gal/", GalleryID), string.Concat("gallerypage/", PageID), socialParams.Replace("?", "") };
             return Globals.NavigateURL(TabId, "", parameters);
         }
     }
