@@ -253,12 +253,12 @@ namespace LanraVex.Modules.LanraVexGallery
                     "SELECT  @RoleID,@IsUserTable , @ModuleID, @ShowComments, @AllowToComment, @CommentEditing, @CommentDeleting, @ShowRating, @AllowToRate, @AllowToDownload, @AllowToLike, @AllowToUpload, @Approve " +
                     "FROM " + qualifier + "Modules " +
                     "WHERE ModuleID = @ModuleID and " +
-                    "NOT EXISTS(SELECT NULL FROM " + qualifier + "DNNGalleryPermissions WHERE RoleID = @RoleID and ModuleID = @ModuleID) ; " +
-                    "UPDATE " + qualifier + "DNNGalleryPermissions SET ShowComments = @ShowComments,IsUserTable = @IsUserTable,AllowToComment = @AllowToComment,CommentEditing = @CommentEditing,CommentDeleting = @CommentDeleting ,ShowRating = @ShowRating,AllowToRate = @AllowToRate,AllowToDownload = @AllowToDownload,AllowToLike = @AllowToLike,AllowToUpload = @AllowToUpload,Approve = @Approve WHERE RoleID = @RoleID and ModuleID = @ModuleID;", conn);
+                    "NOT EXISTS(SELECT NULL FROM " + qualifier + "DNNGalleryPermissions WHERE (RoleID = @RoleID or (@RoleID IS NULL and RoleID IS NULL and UserID IS NULL)) and ModuleID = @ModuleID) ; " +
+                    "UPDATE " + qualifier + "DNNGalleryPermissions SET ShowComments = @ShowComments,IsUserTable = @IsUserTable,AllowToComment = @AllowToComment,CommentEditing = @CommentEditing,CommentDeleting = @CommentDeleting ,ShowRating = @ShowRating,AllowToRate = @AllowToRate,AllowToDownload = @AllowToDownload,AllowToLike = @AllowToLike,AllowToUpload = @AllowToUpload,Approve = @Approve WHERE (RoleID = @RoleID or (@RoleID IS NULL and RoleID IS NULL and UserID IS NULL)) and ModuleID = @ModuleID;", conn);
                 if (RoleID == -1)
                 {
-                    // With RoleID null, "RoleID = @RoleID" is never true in SQL, so NOT EXISTS
-                    // always passes and each call adds another row while the update matches none.
+                    // With RoleID null, the existing row is matched by its null RoleID and null
+                    // UserID, so NOT EXISTS and the update find it.
                     cmd.Parameters.Add("@RoleID", SqlDbType.Int).Value = DBNull.Value;
                     cmd.Parameters.Add("@IsUserTable", SqlDbType.Int).Value = 1;
                 }
