@@ -37,7 +37,7 @@ namespace LanraVex.Modules.LanraVexGallery
                 }
                 else if (string.IsNullOrEmpty(gps.WistiaAPIKey) && gps.PreferedVideoService == VideoServices.YouTube)
                 {
-                    videoService = VideoServicesStrings.Vimeo;
+                    videoService = VideoServicesStrings.YouTube;
                 }
             }
 
