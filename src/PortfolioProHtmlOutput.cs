@@ -145,7 +145,7 @@ namespace LanraVex.Modules.LanraVexGallery
                 // The grid script gets its selector through defaultFilter.
                 if (!portfolioProSettings.ShowAllButton && categoriesList.Count > 0)
                 {
-                    filterButtonSelector = "#eppp-portfolio-filter-button-" + ModuleId.ToString() + "-" + categoriesList[0].GalleryID.ToString();
+                    filterButtonSelector = "#eppp-portfolio-menubar-SGID" + categoriesList[0].GalleryID.ToString();
                 }
                 // In nested mode, loadedmedia builds up across requests, so left is based on what
                 // was actually delivered, including pages added for a deep link.
@@ -214,7 +214,7 @@ namespace LanraVex.Modules.LanraVexGallery
                             // exists, matching the defaultFilter chosen above. data-filter points
                             // at the category class given to each list item below.
                             sb.Append(@"<span id=""eppp-portfolio-menubar-SGID").Append(cat.GalleryID).Append(@""" rel=""").Append(cat.MediaToDisplay.ToString()).Append(@""" data-filter="".eppp-portfolio-category-id-").Append(ModuleId.ToString() + "-" + cat.GalleryID.ToString()).Append((catCount == 1 && !portfolioProSettings.ShowAllButton) ? @""" class=""eppp-portfolio-menubar-btn selected"">" : @""" class=""eppp-portfolio-menubar-btn"">");
-                            sb.Append(HttpUtility.HtmlEncode(cat.Title)).Append(portfolioProSettings.ShowGalleryMediaCounter ? @" ({{shortcode:eppp_gallery_media_counter:ID=0}})" : @"");
+                            sb.Append(HttpUtility.HtmlEncode(cat.Title)).Append(portfolioProSettings.ShowGalleryMediaCounter ? @" ({{shortcode:eppp_gallery_media_counter:ID=" + cat.GalleryID.ToString() + @"}})" : @"");
                             sb.AppendLine(@"</span>");
                             catCount++;
                         }
@@ -244,7 +244,7 @@ namespace LanraVex.Modules.LanraVexGallery
                             // The left menu builds category buttons the same way as the menubar,
                             // with each one wrapped in a list item.
                             sb.Append(@"<span id=""eppp-portfolio-menubar-SGID").Append(cat.GalleryID).Append(@""" rel=""").Append(cat.MediaToDisplay.ToString()).Append(@""" data-filter="".eppp-portfolio-category-id-").Append(ModuleId.ToString() + "-" + cat.GalleryID.ToString()).Append((catCount == 1 && !portfolioProSettings.ShowAllButton) ? @""" class=""eppp-portfolio-menubar-btn selected"">" : @""" class=""eppp-portfolio-menubar-btn"">");
-                            sb.Append(HttpUtility.HtmlEncode(cat.Title)).Append(portfolioProSettings.ShowGalleryMediaCounter ? @" ({{shortcode:eppp_gallery_media_counter:ID=0}})" : @"");
+                            sb.Append(HttpUtility.HtmlEncode(cat.Title)).Append(portfolioProSettings.ShowGalleryMediaCounter ? @" ({{shortcode:eppp_gallery_media_counter:ID=" + cat.GalleryID.ToString() + @"}})" : @"");
                             sb.AppendLine(@"</span>");
                             sb.AppendLine(@"</li>");
                             catCount++;
@@ -452,11 +452,11 @@ namespace LanraVex.Modules.LanraVexGallery
                     // In the second case the link text is empty.
                     if (!String.IsNullOrEmpty(eppp.Title) || !portfolioProSettings.ShowTitle)
                     {
-                        sb.AppendLine(@"<a class=""eppp-portfolio-thumb-link"" href=""javascript:void(0);"" data-extra-s=""" + eppp.PictureID + @""" data-extra-o=""" + eppp.PictureID + @""">" + HttpUtility.HtmlEncode(eppp.Title) + @"</a>");
+                        sb.AppendLine(@"<a class=""eppp-portfolio-thumb-link"" href=""javascript:void(0);"" data-extra-s=""" + eppp.PictureID + @""" data-extra-o=""" + eppp.PictureID + @""">" + (portfolioProSettings.ShowTitle ? HttpUtility.HtmlEncode(eppp.Title) : "") + @"</a>");
                     }
                     if (!String.IsNullOrEmpty(eppp.Subtitle) || !portfolioProSettings.ShowSubtitle)
                     {
-                        sb.AppendLine(@"<div class=""eppp-portfolio-caption eppp-portfolio-caption-p"">" + StringHelpers.DecodeAndCleanHtml(eppp.Subtitle) + @"</div>");
+                        sb.AppendLine(@"<div class=""eppp-portfolio-caption eppp-portfolio-caption-p"">" + (portfolioProSettings.ShowSubtitle ? StringHelpers.DecodeAndCleanHtml(eppp.Subtitle) : "") + @"</div>");
                     }
                     sb.AppendLine(@"</li>");
                 }
