@@ -43,9 +43,9 @@ namespace LanraVex.Modules.LanraVexGallery
                 cmd.Parameters.Add("@CheckData", SqlDbType.NVarChar, 1000).Value = CheckData;
 
 
-                // COUNT(*) comes back as an int. The result is true only when exactly one row
-                // matches, so zero matches or several matches both give false.
-                IFeedExist = ((int)cmd.ExecuteScalar() == 1);
+                // COUNT(*) comes back as an int. The result is true when at least one row
+                // matches, so only zero matches gives false.
+                IFeedExist = ((int)cmd.ExecuteScalar() > 0);
                 cmd.Dispose();
             }
             return IFeedExist;
@@ -177,7 +177,7 @@ namespace LanraVex.Modules.LanraVexGallery
 
                     while (dr.Read())
                     {
-                        if (Int32.TryParse((string)dr["ScheduleID"], out i))
+                        if (Int32.TryParse(Convert.ToString(dr["ScheduleID"]), out i))
                         {
                             ScheduleID = i;
                         }
@@ -205,8 +205,8 @@ namespace LanraVex.Modules.LanraVexGallery
                 using (SqlConnection conn = ConnectionManager.GetDBConnection())
                 {
                     // define our sql command string and command object
-                    string strSP = "DECLARE	@RssID INT EXEC	dbo."+qualifier+
-                        "LanraVexnews_Rss_Imports_ADDUPDATE @RssID ,@PortalID ,@UserID ,@RSSFeedURL ,@CategoryID ,@GalleryID ,@Active" +
+                    string strSP = "EXEC	dbo."+qualifier+
+                        "LanraVexnews_Rss_Imports_ADDUPDATE @RssID OUTPUT ,@PortalID ,@UserID ,@RSSFeedURL ,@CategoryID ,@GalleryID ,@Active" +
                         " ,@PortalHomeDir,@UseTitle,@UseDescription,@LimitNumberOfImages,@RSSType,@SummaryLimit,@ModuleID" +
                         " ,@ImportYouTubeStats,@DownloadEnclosureMedia,@ImportOriginalUrl	SELECT @RssID as N'RssID'";
 
