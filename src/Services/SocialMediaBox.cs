@@ -222,7 +222,7 @@ namespace LanraVex.Modules.LanraVexGallery.Services {
                     if (newComment.Length > 2000)
                         newComment = newComment.Substring(0, 2000);
 
-                    newComment = newComment.Replace("\n", "<br/>").Replace("\t", "");
+                    newComment = newComment.Replace("\t", "");
                 }
                 int entry = 0;
                 Func<MediaComment> makeUnregisteratedComment = () => {
@@ -532,7 +532,7 @@ namespace LanraVex.Modules.LanraVexGallery.Services {
                     if (newComment.Length > 2000)
                         newComment = newComment.Substring(0, 2000);
 
-                    newComment = newComment.Replace("\n", "<br/>").Replace("\t", "");
+                    newComment = newComment.Replace("\t", "");
                 }
 
                 if (theComment.CommentID == 0) {
