@@ -104,13 +104,13 @@ namespace LanraVex.Modules.LanraVexGallery.SocialMediaBox.Light
 
                     if ( embedCode.Contains("height=") )
                     {
-                        // The height is looked for only in the text after the width, so embed code
-                        // with height before width can give no match.
-                        subStringWithHeight = subStringWithWidth.Substring(subStringWithWidth.IndexOf("height=") + 8);
+                        // The height is looked for in the whole embed code, so it may come before
+                        // or after the width.
+                        subStringWithHeight = embedCode.Substring(embedCode.IndexOf("height=") + 8);
                     }
                     else if ( embedCode.Contains("HEIGHT=") )
                     {
-                        subStringWithHeight = subStringWithWidth.Substring(subStringWithWidth.IndexOf("HEIGHT=") + 9);
+                        subStringWithHeight = embedCode.Substring(embedCode.IndexOf("HEIGHT=") + 9);
                     }
 
                     return _setVideoDimensions(subStringWithWidth, subStringWithHeight);
