@@ -9,17 +9,16 @@ namespace LanraVex.Modules.LanraVexGallery
     public class SocialMediaBoxDB
     {
         /// <summary>
-        /// Reports true only when the platform version can be read and is at least 7, with a
-        /// non-zero revision; any read failure counts as false.
+        /// Reports true only when the platform version can be read and is 7.0.0.1 or later;
+        /// any read failure counts as false.
         /// </summary>
         private static bool checkFollowingMyself()
         {
             int major, minor, build, revision;
             if (LanraVex.Modules.LanraVexGallery.Common.General.SafeDNNVersion(out major, out minor, out build, out revision))
             {
-                // Each part is tested on its own, so 7.0.0 and 8.1.0 both fail because the
-                // revision is 0.
-                if (major >= 7 && minor >= 0 && revision >= 1)
+                // The parts are compared in order, so 7.0.0 fails while 8.1.0 and 7.2.0 pass.
+                if (major > 7 || (major == 7 && (minor > 0 || build > 0 || revision >= 1)))
                 {
                     return true;
                 }
