@@ -64,8 +64,8 @@ namespace LanraVex.Modules.LanraVexGallery
 										DateTime dt;
 
 										dt = DateTime.Now;
-										ran1 = new Random(dt.Second * DateTime.Now.Minute + DateTime.Now.Second);
-										ran2 = new Random(ran1.Next(100));
+										ran1 = new Random(Guid.NewGuid().GetHashCode());
+										ran2 = new Random(ran1.Next());
 
                                         for(ii = 1; ii < ran1.Next(30);ii++){
                                         ran2.Next(10000,99999);
@@ -74,7 +74,13 @@ namespace LanraVex.Modules.LanraVexGallery
                                         SaveSeed = ran2.Next(10000,99999).ToString();
 
                                         //Inject that random number into the filename at the very last period.
+										string baseFilename = filename;
 										filename = filename.Insert( filename.LastIndexOf('.'),SaveSeed);
+										while (System.IO.File.Exists(_portalSettings.HomeDirectoryMapPath + "audio" + "/" + catid.ToString() + fileid.ToString() + filename))
+										{
+											SaveSeed = ran2.Next(10000,99999).ToString();
+											filename = baseFilename.Insert( baseFilename.LastIndexOf('.'),SaveSeed);
+										}
 
 										//Then get the extension of the file.
 										FileExtension = System.IO.Path.GetExtension(filename);

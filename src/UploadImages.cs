@@ -51,8 +51,8 @@ namespace LanraVex.Modules.LanraVexGallery
                         strFilename = StringHelpers.CleanFileName(strFilename );
                         // Two seeded generators and a variable number of discarded draws produce a
                         // five digit number to make the stored name distinct.
-                        Random myrandom = new Random(DateTime.Now.Second * (DateTime.Now.Minute) + (DateTime.Now.Second));
-                        Random mysecondRandom = new Random(myrandom.Next(100));
+                        Random myrandom = new Random(Guid.NewGuid().GetHashCode());
+                        Random mysecondRandom = new Random(myrandom.Next());
 
                         for (int i = 1; i < myrandom.Next(30); i++)
                         {
@@ -62,7 +62,13 @@ namespace LanraVex.Modules.LanraVexGallery
                         // The number goes before the last dot, e.g. "photo.jpg" with 12345 becomes
                         // "photo12345.jpg"; a name with no dot makes LastIndexOf return -1 and
                         // Insert throws.
+                        string strBaseFilename = strFilename;
                         strFilename = strFilename.Insert(strFilename.LastIndexOf('.'), strrandom);
+                        while (File.Exists(strDestFolderPath + "/" + x.ToString() + y.ToString() + strFilename))
+                        {
+                            strrandom = (mysecondRandom.Next(10000, 99999)).ToString();
+                            strFilename = strBaseFilename.Insert(strBaseFilename.LastIndexOf('.'), strrandom);
+                        }
 
                         string extension = System.IO.Path.GetExtension(strFilename);
                         if (extension.ToLower() == ".jpg" || extension.ToLower() == ".gif" || extension.ToLower() == ".jpeg" || extension.ToLower() == ".png" || extension.ToLower() == ".bmp")

@@ -65,8 +65,8 @@ namespace LanraVex.Modules.LanraVexGallery
 
                                 Random rndSeed, rnd;
 
-                                rndSeed = new Random((DateTime.Now.Second * DateTime.Now.Minute) + DateTime.Now.Second);
-                                rnd = new Random(rndSeed.Next(100));
+                                rndSeed = new Random(Guid.NewGuid().GetHashCode());
+                                rnd = new Random(rndSeed.Next());
 
                                 for (int i = 1; i < rndSeed.Next(30); i++)
                                 {
@@ -75,7 +75,13 @@ namespace LanraVex.Modules.LanraVexGallery
 
                                 string randomNumber = rnd.Next(10000, 99999).ToString();
 
+                                string baseTitle = title;
                                 title = title.Insert(title.LastIndexOf('.'), randomNumber);
+                                while (File.Exists(_portalSettings.HomeDirectoryMapPath + "/LanraVexGallery/" + galleryid + pictureid + title))
+                                {
+                                    randomNumber = rnd.Next(10000, 99999).ToString();
+                                    title = baseTitle.Insert(baseTitle.LastIndexOf('.'), randomNumber);
+                                }
                                 string extensionFile = Path.GetExtension(title);
 
                                 if ((extensionFile.ToLower() == ".jpg") || (extensionFile.ToLower() == ".jpeg") || (extensionFile.ToLower() == ".png") || (extensionFile.ToLower() == ".gif") || (extensionFile.ToLower() == ".bmp"))
