@@ -25,7 +25,7 @@ namespace LanraVex.Modules.LanraVexGallery
 
             if (relativeUrl.StartsWith(@"~"))
 
-                relativeUrl = relativeUrl.Insert(0, @"/");
+                relativeUrl = VirtualPathUtility.ToAbsolute(relativeUrl);
 
             if (!relativeUrl.StartsWith(@"/"))
 
