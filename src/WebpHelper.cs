@@ -28,8 +28,7 @@ namespace LanraVex.Modules.LanraVexGallery
                 {
                     // Setting the protocol can throw on platforms that lack a listed protocol. The
                     // failure is ignored, and the previous setting stays in effect.
-                    System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Ssl3
-                                                                       | System.Net.SecurityProtocolType.Tls
+                    System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls
                                                                        | System.Net.SecurityProtocolType.Tls11
                                                                        | System.Net.SecurityProtocolType.Tls12;
                 }
