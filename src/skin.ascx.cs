@@ -98,7 +98,7 @@ namespace LanraVex.Modules.LanraVexGallery
                         }
                         break;
                     case "[TABID]":
-                        mediaHtml = mediaHtml.Replace("[TABID]", gravitySettings.ModuleID.ToString());
+                        mediaHtml = mediaHtml.Replace("[TABID]", gravitySettings.TabID.ToString());
                         break;
                     case "{TITLE}":
                         if (gravitySettings.CategoryDisplayTitle)
@@ -121,7 +121,7 @@ namespace LanraVex.Modules.LanraVexGallery
                         }
                         break;
                     case "[TITLEVISIBLESTART]":
-                        if (mediaHtml.Contains("[TITLEVISIBLESTART]") && mediaHtml.Contains("[TITLEVISIBLESTART]"))
+                        if (mediaHtml.Contains("[TITLEVISIBLESTART]") && mediaHtml.Contains("[TITLEVISIBLEEND]"))
                         {
                             // categoryInfo.Title must not be null, because Trim is called before
                             // the emptiness test. A title made only of whitespace counts as empty,
@@ -187,7 +187,7 @@ namespace LanraVex.Modules.LanraVexGallery
                         }
                         break;
                     case "[DESCRIPTIONVISIBLESTART]":
-                        if (mediaHtml.Contains("[DESCRIPTIONVISIBLESTART]") && mediaHtml.Contains("[DESCRIPTIONVISIBLESTART]"))
+                        if (mediaHtml.Contains("[DESCRIPTIONVISIBLESTART]") && mediaHtml.Contains("[DESCRIPTIONVISIBLEEND]"))
                         {
                             // categoryInfo.Description must not be null here. A description made
                             // only of whitespace counts as empty and removes the visible section.
