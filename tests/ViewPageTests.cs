@@ -77,6 +77,30 @@ namespace LanraVexGallery.Tests
                 Assert.Contains("<div class=\"carousel_item_title\">" + title + "</div>", client.Get("/Default.aspx?tabid=" + tab));
         }
 
+        [Fact] // V3: a template with subtitle and description blocks and a [GET_TEXT:key] text
+        public void CarouselTemplateWithHideBlocksAndTextsShowsTheItems()
+        {
+            var admin = Site.As("admin");
+            int category, gallery = NewGallery(admin, "CarouselBlocks", out category);
+            string title = "Quay " + Guid.NewGuid().ToString("N");
+            Upload(admin, gallery, title: title);
+            WriteSiteFile(M + "Templates/Themes/Default/CarouselBlocks.html", System.Text.Encoding.UTF8.GetBytes("<div class=\"carousel\"><%GalleryItemsBegine%>"
+                + "<div class=\"carousel_item_title\">[ITEM_TITLE]</div><!--[MEDIA_START_HIDE_IF_NO_SUBTITLE]--><div>[ITEM_SUBTITLE]</div><!--[/MEDIA_END_HIDE_IF_NO_SUBTITLE]-->"
+                + "<!--[MEDIA_START_HIDE_IF_NO_DESCRIPTION]--><div>[ITEM_DESCRIPTION]</div><!--[/MEDIA_END_HIDE_IF_NO_DESCRIPTION]--><span>[GET_TEXT:NoTitle]</span><%GalleryItemsEnd%></div>"));
+            int tab, module = NewModule("CarouselBlocks", out tab);
+            Site.Scalar("INSERT INTO LanraVexGallery_CarouselGalleryModuleGallery (ModuleID, GalleryID) VALUES (@m, @g)", "@m", module, "@g", gallery);
+            Site.Scalar("EXEC LanraVexGallery_CarouselGallerySettingUpdate @PortalID = 0, @ModuleID = @m, @ThemeName = 'Default', @ThemeFolder = 'Default', "
+                + "@ThemeCssFile = '', @ThemeCssStlyeClass = '', @ItemTemplate = 'CarouselBlocks.html', @ThumbnailHeight = 150, @ThumbnailWidth = 200, @DisplayAllGalleries = 0, "
+                + "@ItemsSorting = 0, @ItemsSortingDirection = 0, @LightboxType = 0, @IsPaginationEnabled = 0, @PaginationType = 0, @IsNavigationEnabled = 1, @Autoplay = 0, "
+                + "@AutoplayDelay = 3000, @DisplayTitle = 1, @DisplayDescription = 0, @TransitionSpeed = 300, @ResiznigMethod = 0, @UID = 0, @UseCache = 0, @SlidesPerView = 3, "
+                + "@SpaceBetweenSlides = 10, @AutoSlidesPerView = 0, @ItemTitleLimit = 0, @ItemDescriptionLimit = 0, @SlidesPerColumn = 1, @DisplaySubtitle = 0, "
+                + "@ItemSubtitleLimit = 0, @EnableWebpImages = 0, @WebpImageQuality = 80", "@m", module);
+
+            string page = admin.Get("/Default.aspx?tabid=" + tab);
+            Assert.Contains("<div class=\"carousel_item_title\">" + title + "</div>", page);
+            Assert.DoesNotContain("GET_TEXT", page);
+        }
+
         [Fact] // V4
         public void CopyMediaCopiesAnUploadIntoAnotherGallery()
         {
