@@ -163,6 +163,9 @@ namespace LanraVexGallery.Tests
             string y = new Random().Next(100000, 999999).ToString();
             Assert.Equal("{\"status\":\"1\",\"message\":\"upload_thumb_success\"}", Upload(Site.As("admin"), "x=11&y=" + y, "Filedata", "photo.jpg", Jpeg(20, 20), "UploadImages.ashx"));
             Assert.Single(Directory.GetFiles(SitePath("Portals/0/Thumbs"), "11" + y + "photo?????.jpg"));
+            // The same name uploaded again at once is stored beside the first, not over it.
+            Upload(Site.As("admin"), "x=11&y=" + y, "Filedata", "photo.jpg", Jpeg(20, 20), "UploadImages.ashx");
+            Assert.Equal(2, Directory.GetFiles(SitePath("Portals/0/Thumbs"), "11" + y + "photo?????.jpg").Length);
         }
 
         [Fact] // H41
@@ -171,6 +174,8 @@ namespace LanraVexGallery.Tests
             string gallery = new Random().Next(100000, 999999).ToString();
             Assert.Equal("Video successfully uploaded!", Upload(Site.As("admin"), "posStripRight=" + gallery + "&posStripLeft=2", "fileUpload", "still.jpg", Jpeg(20, 20), "UploadVideos.ashx"));
             Assert.Single(Directory.GetFiles(SitePath("Portals/0/LanraVexGallery"), gallery + "2still?????.jpg"));
+            Upload(Site.As("admin"), "posStripRight=" + gallery + "&posStripLeft=2", "fileUpload", "still.jpg", Jpeg(20, 20), "UploadVideos.ashx");
+            Assert.Equal(2, Directory.GetFiles(SitePath("Portals/0/LanraVexGallery"), gallery + "2still?????.jpg").Length);
         }
 
         static string Item(int picture, string column)
