@@ -24,6 +24,7 @@ namespace LanraVexGallery.Tests
             string answer = admin.Post(Box, "hh", "#ac", "p", media.ToString(), "nc", "First look", "hn", "#media");
             Assert.Contains("\"Error\":\"\"", answer);
             Assert.Contains("\"Comment\":\"<p>First look</p>\"", answer);
+            Assert.Contains("\"Comment\":\"<p>Two<br/>lines</p>\"", admin.Post(Box, "hh", "#ac", "p", media.ToString(), "nc", "Two\nlines", "hn", "#media"));
             Assert.Contains("gg_comment_author\\\">Administrator Account", answer);
             int id = CommentId(answer);
             Assert.Equal("First look", Site.Scalar("SELECT RawComment FROM MediaComments WHERE CommentID = @c AND PictureID = @p AND UserID = 2", "@c", id, "@p", media));
@@ -36,6 +37,7 @@ namespace LanraVexGallery.Tests
             int media = NewMedia(admin);
             int kept = NewComment(admin, media, "Draft"), gone = NewComment(admin, media, "Soon gone");
             Assert.Contains("\"CommentText\":\"Soon gone\"", admin.Post(Box, "hh", "#media", "p", media.ToString()));
+            Assert.Contains("\"Text\":\"<p>Soon<br/>gone</p>\"", admin.Post(Box, "hh", "#gc", "cId", gone.ToString(), "nc", "Soon\ngone"));
             Assert.Contains("\"Text\":\"<p>Final</p>\"", admin.Post(Box, "hh", "#gc", "cId", kept.ToString(), "nc", "Final"));
             Assert.Equal("{\"Error\":\"\"}", admin.Post(Box, "hh", "#dc", "cId", gone.ToString()));
             string answer = admin.Post(Box, "hh", "#media", "p", media.ToString());

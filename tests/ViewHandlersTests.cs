@@ -42,6 +42,12 @@ namespace LanraVexGallery.Tests
             JToken single = Chameleon(admin, "<GalleryID>" + galleries[0] + "</GalleryID><DisplayGalleries>False</DisplayGalleries><msort>Sortindex</msort>")["CollectionArray"].Single();
             Assert.Equal(names[0], (string)single["Title"]);
             AssertItemPaths(galleries[0], single["ImagesCollection"].Select(i => i["URL"]));
+            foreach (JToken item in single["ImagesCollection"]) // the social box's link back to the item: the page's query, then its author and id
+            {
+                string uri = (string)item["SocialMediaAditional"]["comments"]["uri"];
+                Assert.Equal("/Default.aspx?tabid=1&itemid=10&userparams=neutral&hiddenportalid=0&hiddenculture=en-US&hiddentabid=1&chmoduleid=10&authorid=2&mediaid=" + item["id"],
+                    Uri.UnescapeDataString(uri.Substring(uri.IndexOf("backURL=") + 8).Split('&')[0]));
+            }
 
             foreach (bool all in new[] { false, true }) // the galleries listed, then all of the category's (ShowAllNGaleleries)
             {
