@@ -2,7 +2,7 @@ namespace LanraVex.Modules.LanraVexGallery
 {
     /// <summary>
     /// SQL pieces, parameter names, table names and cache key formats of the media queries in
-    /// DataAcess.12.cs. Each query is built as piece + object qualifier + piece (+ qualifier +
+    /// DataAcess.MediaQueries.cs. Each query is built as piece + object qualifier + piece (+ qualifier +
     /// piece), so every piece that is followed by the qualifier ends just where a table name
     /// begins. Values always travel as parameters; only the fixed media type codes below are
     /// written into the text.
