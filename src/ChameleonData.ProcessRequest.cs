@@ -25,7 +25,7 @@ namespace LanraVex.Modules.LanraVexGallery
             // Accumulates the whole script body, which is only written to the response at the very
             // end. Anything written directly to Response.Output earlier in the request therefore
             // comes before it.
-            var MyLog = new StringBuilder();
+            var script = new StringBuilder();
             try
             {
 				DotNetNuke.Entities.Users.UserInfo _user = ((DotNetNuke.Entities.Users.UserInfo)(context.Items["UserInfo"]));
@@ -286,7 +286,7 @@ namespace LanraVex.Modules.LanraVexGallery
 								}
 								
 								bool isGoGscroll = true;
-								MyLog.Append("var FG1 = {\"GalleryArray\": {\"CollectionArray\": [");
+								script.Append("var FG1 = {\"GalleryArray\": {\"CollectionArray\": [");
 								string[] _galeriesArr = oSSS.NGGalleriesToShow.Split("|".ToCharArray(),StringSplitOptions.RemoveEmptyEntries);
 
 								//Lets Get Items
@@ -301,12 +301,12 @@ namespace LanraVex.Modules.LanraVexGallery
 									_arr = _arr + galleryNumber.ToString() + ", ";
 								}
 								_arr = _arr.Substring(0,_arr.Length - 2);
-								DataSet mygold = DataAcess.GetChameleonImagesFromGallerySorting(ps.PortalId,imeid,_arr, false,"%",oSSS.MediaSorting,oSSS.MediaSortingAscType, _user.UserID, URLParams);
+								DataSet galleryImages = DataAcess.GetChameleonImagesFromGallerySorting(ps.PortalId,imeid,_arr, false,"%",oSSS.MediaSorting,oSSS.MediaSortingAscType, _user.UserID, URLParams);
 								// A curGalId of 0 means no gallery has been opened yet, so the
 								// first row opens one without closing anything.
 								int curGalId = 0;
 
-								foreach (DataRow dr in mygold.Tables[0].Rows)
+								foreach (DataRow dr in galleryImages.Tables[0].Rows)
                                 {
 									string _curGalTitle = dr["GalleryTitle"].ToString();
 
@@ -315,53 +315,53 @@ namespace LanraVex.Modules.LanraVexGallery
                                     {
 										// Every item ends with "},", so dropping one character
 										// removes the trailing comma before the array is closed.
-										MyLog.Length -= 1;
-										MyLog.Append(@"]},");
+										script.Length -= 1;
+										script.Append(@"]},");
 									}
 									if((curGalId != Convert.ToInt32(dr["GalleryId"])))
                                     {
-										MyLog.Append("{\"id\":\"" + dr["GalleryId"].ToString() + "\", \"Title\":" + EncodeJsString(_curGalTitle) + ",");
+										script.Append("{\"id\":\"" + dr["GalleryId"].ToString() + "\", \"Title\":" + EncodeJsString(_curGalTitle) + ",");
 										string _curGalInfo = dr["GalleryDescription"].ToString();
-										MyLog.Append("\"Description\":");
-										MyLog.Append(EncodeJsString(_curGalInfo));
-										MyLog.Append(",");
-										MyLog.Append("\"ImagesCollection\": [");
+										script.Append("\"Description\":");
+										script.Append(EncodeJsString(_curGalInfo));
+										script.Append(",");
+										script.Append("\"ImagesCollection\": [");
 										curGalId = Convert.ToInt32(dr["GalleryId"]);
 									}
-									AppendChameleonItem(MyLog, dr, isGoGscroll, true, oSSS, imeid, portalId, TabId, _user.UserID, PortalHomeDirectory, HomeDir, cultureCode, preResize, EnableWebP, AbsoluteURL, doSMB, smbOptions, smbUserLimits, ref smb_i, FriendlyURLsEnabled, smbLiteChamelSett, SmbJSONsettings);
+									AppendChameleonItem(script, dr, isGoGscroll, true, oSSS, imeid, portalId, TabId, _user.UserID, PortalHomeDirectory, HomeDir, cultureCode, preResize, EnableWebP, AbsoluteURL, doSMB, smbOptions, smbUserLimits, ref smb_i, FriendlyURLsEnabled, smbLiteChamelSett, SmbJSONsettings);
 								}
 								// Drops the last item's trailing comma, then closes
 								// ImagesCollection, the last gallery, CollectionArray,
 								// GalleryArray and FG1.
-								MyLog.Length -= 1;
-								MyLog.Append("]}]}}");
-								mygold.Dispose();
+								script.Length -= 1;
+								script.Append("]}]}}");
+								galleryImages.Dispose();
 							}
 							else
                             {
 								//Lest Pack Items File
 							    DataSet TitleDescDS = DataAcess.SelectLocalizedGalleryTitleDescription(ps.PortalId, Convert.ToInt32(oSSS.GalleryID), URLParams);								
 								DataSet myDS = DataAcess.GetLocalizedMediaWithPermissions(ps.PortalId,Convert.ToInt32(oSSS.GalleryID), ranDom, oSSS.MediaSorting, oSSS.MediaSortingAscType, URLParams, _user.UserID);
-								// With no rows nothing is appended to MyLog, and the empty FG1
+								// With no rows nothing is appended to the script, and the empty FG1
 								// literal is written instead.
 								if ((myDS.Tables[0].Rows.Count > 0))
                                 {
 									bool isGoGscroll = true;
-									MyLog.Append("var FG1 = {\"GalleryArray\": {\"CollectionArray\": [{\"BarePostID\":\"");
-									MyLog.Append(oSSS.GalleryID + "\", \"Title\":" + EncodeJsString(TitleDescDS.Tables[0].Rows[0].ItemArray[0].ToString()));
-									MyLog.Append(",");
-									MyLog.Append("\"Description\":");
-									MyLog.Append(EncodeJsString(TitleDescDS.Tables[0].Rows[0].ItemArray[1].ToString()));
-									MyLog.Append(",");
+									script.Append("var FG1 = {\"GalleryArray\": {\"CollectionArray\": [{\"BarePostID\":\"");
+									script.Append(oSSS.GalleryID + "\", \"Title\":" + EncodeJsString(TitleDescDS.Tables[0].Rows[0].ItemArray[0].ToString()));
+									script.Append(",");
+									script.Append("\"Description\":");
+									script.Append(EncodeJsString(TitleDescDS.Tables[0].Rows[0].ItemArray[1].ToString()));
+									script.Append(",");
 									
-									MyLog.Append("\"ImagesCollection\": [");
+									script.Append("\"ImagesCollection\": [");
 									foreach (DataRow dr in myDS.Tables[0].Rows)
                                     {
-										AppendChameleonItem(MyLog, dr, isGoGscroll, false, oSSS, imeid, portalId, TabId, _user.UserID, PortalHomeDirectory, HomeDir, cultureCode, preResize, EnableWebP, AbsoluteURL, doSMB, smbOptions, smbUserLimits, ref smb_i, FriendlyURLsEnabled, smbLiteChamelSett, SmbJSONsettings);
+										AppendChameleonItem(script, dr, isGoGscroll, false, oSSS, imeid, portalId, TabId, _user.UserID, PortalHomeDirectory, HomeDir, cultureCode, preResize, EnableWebP, AbsoluteURL, doSMB, smbOptions, smbUserLimits, ref smb_i, FriendlyURLsEnabled, smbLiteChamelSett, SmbJSONsettings);
 									}
 									// Removes the comma left by the last item's "},".
-									MyLog.Length -= 1;
-									MyLog.Append("]}]}}");
+									script.Length -= 1;
+									script.Append("]}]}}");
 								}
 								else
                                 {
@@ -386,48 +386,48 @@ namespace LanraVex.Modules.LanraVexGallery
             }
             catch (Exception ex)
             {
-                // The error text is written before MyLog. MyLog may then hold a partly built,
+                // The error text is written before the script. The script may then hold a partly built,
                 // unterminated FG1 that follows it.
                 context.Response.Output.WriteLine("" + ex.Message + " " + ex.InnerException + " " + ex.Source + " " + ex.StackTrace);
             }
             // Set after the body is built, so it also applies to the empty-gallery and error
             // replies.
             System.Web.HttpContext.Current.Response.ContentType = DNNGalleryConstants.ApplicationJs;
-			System.Web.HttpContext.Current.Response.Write(MyLog.ToString());
+			System.Web.HttpContext.Current.Response.Write(script.ToString());
         }
 
-        private void AppendChameleonItem(StringBuilder MyLog, DataRow dr, bool isGoGscroll, bool nestedGallery, SSSettings oSSS, int imeid, int portalId, int TabId, int userId, string PortalHomeDirectory, string HomeDir, string cultureCode, bool preResize, bool EnableWebP, string AbsoluteURL, SocialMediaBoxController doSMB, SmbItemInitOptions smbOptions, string smbUserLimits, ref int smb_i, bool FriendlyURLsEnabled, SmbLiteSettings smbLiteChamelSett, JsonSerializerSettings SmbJSONsettings)
+        private void AppendChameleonItem(StringBuilder script, DataRow dr, bool isGoGscroll, bool nestedGallery, SSSettings oSSS, int imeid, int portalId, int TabId, int userId, string PortalHomeDirectory, string HomeDir, string cultureCode, bool preResize, bool EnableWebP, string AbsoluteURL, SocialMediaBoxController doSMB, SmbItemInitOptions smbOptions, string smbUserLimits, ref int smb_i, bool FriendlyURLsEnabled, SmbLiteSettings smbLiteChamelSett, JsonSerializerSettings SmbJSONsettings)
         {
             // Every item starts here and ends with "},". The caller relies on that trailing comma
             // when it trims the last item.
-            MyLog.Append("{\"id\":\"" + dr["Id"].ToString() + "\",");
+            script.Append("{\"id\":\"" + dr["Id"].ToString() + "\",");
             string mediaType = dr["MediaType"].ToString();
 
             if (mediaType == DNNGalleryConstants.MediaTypeImage)
             {
-                MyLog.Append("\"URL\":");
-                MyLog.Append(EncodeJsString(dr["SubDir"].ToString()));
-                MyLog.Append(",");
-                MyLog.Append("\"thumb\":");
-                MyLog.Append(EncodeJsString(GetImageDownURL(dr["Thumb"], dr["SubDir"], AbsoluteURL)));
-                MyLog.Append(",");
+                script.Append("\"URL\":");
+                script.Append(EncodeJsString(dr["SubDir"].ToString()));
+                script.Append(",");
+                script.Append("\"thumb\":");
+                script.Append(EncodeJsString(GetImageDownURL(dr["Thumb"], dr["SubDir"], AbsoluteURL)));
+                script.Append(",");
                 string imageFileName = GetMediaFileName(dr["SubDir"]);
-                MyLog.Append("");
-                AppendMediaDetails(MyLog, dr, imageFileName, true, cultureCode, oSSS, HomeDir, imeid, preResize, EnableWebP);
+                script.Append("");
+                AppendMediaDetails(script, dr, imageFileName, true, cultureCode, oSSS, HomeDir, imeid, preResize, EnableWebP);
             }
             else if (mediaType == "")
             {
                 if (oSSS.VideoPlayPlace == "")
                 {
-                    MyLog.Append("");
+                    script.Append("");
                     string vimeoUrl = FixVimeo(dr[""], GetLightBoxSize(dr[""], dr["SubDir"]));
-                    MyLog.Append("\"URL\":");
-                    MyLog.Append(EncodeJsString(vimeoUrl));
-                    MyLog.Append(",");
+                    script.Append("\"URL\":");
+                    script.Append(EncodeJsString(vimeoUrl));
+                    script.Append(",");
                 }
                 else
                 {
-                    MyLog.Append("");
+                    script.Append("");
                     string embedHtml = SetupEmbedVideo(dr["SubDir"].ToString(), oSSS.ImapgePanelWidth, oSSS.ImapgePanelHeight, oSSS.FixedResponsiveLayoutTypeSelect, dr[""].ToString(), oSSS.InitialVolume);
                     string srcValue = embedHtml;
                     if (embedHtml.Contains("") || (nestedGallery && embedHtml.Contains("")))
@@ -470,40 +470,40 @@ namespace LanraVex.Modules.LanraVexGallery
                     {
                         embedHtml = srcValue;
                     }
-                    MyLog.Append("");
+                    script.Append("");
                     // On plain http, the https prefix held in ExternalTubeHTTPS is rewritten to
                     // the page's own scheme, so the embed matches the page.
                     if (HttpContext.Current.Request.Url.Scheme != "https")
                     {
-                        MyLog.Append(EncodeJsString(embedHtml).Replace(DNNGalleryConstants.ExternalTubeHTTPS, HttpContext.Current.Request.Url.Scheme + Uri.SchemeDelimiter));
+                        script.Append(EncodeJsString(embedHtml).Replace(DNNGalleryConstants.ExternalTubeHTTPS, HttpContext.Current.Request.Url.Scheme + Uri.SchemeDelimiter));
                     }
                     else
                     {
-                        MyLog.Append(EncodeJsString(embedHtml));
+                        script.Append(EncodeJsString(embedHtml));
                     }
-                    MyLog.Append("");
+                    script.Append("");
                 }
-                AppendMediaDetails(MyLog, dr, GetMediaFileName(dr["FileName"]), false, cultureCode, oSSS, HomeDir, imeid, preResize, EnableWebP);
+                AppendMediaDetails(script, dr, GetMediaFileName(dr["FileName"]), false, cultureCode, oSSS, HomeDir, imeid, preResize, EnableWebP);
             }
             else if (mediaType == "")
             {
-                MyLog.Append("");
+                script.Append("");
                 if (oSSS.AudioPlayPlace == "gallery")
                 {
-                    MyLog.Append("\"URL\":");
-                    MyLog.Append(EncodeJsString(PortalHomeDirectory + "" + dr["SubDir"].ToString() + "").Replace("", "/"));
-                    MyLog.Append(",");
+                    script.Append("\"URL\":");
+                    script.Append(EncodeJsString(PortalHomeDirectory + "" + dr["SubDir"].ToString() + "").Replace("", "/"));
+                    script.Append(",");
                 }
                 else
                 {
-                    MyLog.Append("");
-                    MyLog.Append(EncodeJsString(embedAudioFile(dr["SubDir"].ToString(), oSSS.AudioPlayOnLoad.ToLower(), imeid.ToString(), dr["Id"].ToString(), Convert.ToInt32(oSSS.ImapgePanelWidth), oSSS.FixedResponsiveLayoutTypeSelect)));
-                    MyLog.Append("");
+                    script.Append("");
+                    script.Append(EncodeJsString(embedAudioFile(dr["SubDir"].ToString(), oSSS.AudioPlayOnLoad.ToLower(), imeid.ToString(), dr["Id"].ToString(), Convert.ToInt32(oSSS.ImapgePanelWidth), oSSS.FixedResponsiveLayoutTypeSelect)));
+                    script.Append("");
                 }
-                MyLog.Append("\"thumb\":");
-                MyLog.Append(EncodeJsString(GetImageDownURL("", dr["SubDir"], AbsoluteURL)));
-                MyLog.Append(",");
-                AppendMediaDetails(MyLog, dr, GetMediaFileName(dr["FileName"]), false, cultureCode, oSSS, HomeDir, imeid, preResize, EnableWebP);
+                script.Append("\"thumb\":");
+                script.Append(EncodeJsString(GetImageDownURL("", dr["SubDir"], AbsoluteURL)));
+                script.Append(",");
+                AppendMediaDetails(script, dr, GetMediaFileName(dr["FileName"]), false, cultureCode, oSSS, HomeDir, imeid, preResize, EnableWebP);
             }
             else if (mediaType == "")
             {
@@ -512,56 +512,56 @@ namespace LanraVex.Modules.LanraVexGallery
                 {
                     videoUrl = videoUrl.Substring(0, videoUrl.IndexOf(""));
                 }
-                MyLog.Append("");
+                script.Append("");
                 if (oSSS.VideoPlayPlace == "")
                 {
-                    MyLog.Append("\"URL\":");
+                    script.Append("\"URL\":");
                     if (dr[""].ToString() == "")
                     {
-                        MyLog.Append(EncodeJsString(videoUrl));
+                        script.Append(EncodeJsString(videoUrl));
                     }
                     else if (oSSS.UseFlowPlayer == "False")
                     {
-                        MyLog.Append(EncodeJsString("" + RepVidNames(dr["MediaType"], dr["SubDir"]) + "" + oSSS.VGSkin + "" + oSSS.PlayOnLoad + "" + RepNames(dr["MediaType"], dr[""], true)));
+                        script.Append(EncodeJsString("" + RepVidNames(dr["MediaType"], dr["SubDir"]) + "" + oSSS.VGSkin + "" + oSSS.PlayOnLoad + "" + RepNames(dr["MediaType"], dr[""], true)));
                     }
                     else
                     {
-                        MyLog.Append(EncodeJsString("" + RepVidNames(dr["MediaType"], dr["SubDir"]) + "" + oSSS.VGSkin + "" + oSSS.PlayOnLoad + "" + RepNames(dr["MediaType"], dr[""], false)));
+                        script.Append(EncodeJsString("" + RepVidNames(dr["MediaType"], dr["SubDir"]) + "" + oSSS.VGSkin + "" + oSSS.PlayOnLoad + "" + RepNames(dr["MediaType"], dr[""], false)));
                     }
-                    MyLog.Append(",");
+                    script.Append(",");
                 }
                 else if (oSSS.UseFlowPlayer == "True")
                 {
-                    MyLog.Append("");
-                    MyLog.Append("");
-                    MyLog.Append(EncodeJsString(videoUrl));
-                    MyLog.Append("");
+                    script.Append("");
+                    script.Append("");
+                    script.Append(EncodeJsString(videoUrl));
+                    script.Append("");
                 }
                 else
                 {
-                    MyLog.Append("");
-                    MyLog.Append(EncodeJsString(embedVideoFile(dr["SubDir"].ToString(), oSSS.PlayOnLoad, imeid.ToString(), dr["Id"].ToString(), oSSS.ImapgePanelWidth, oSSS.ImapgePanelHeight, oSSS.VGSkin, PortalHomeDirectory, oSSS.FixedResponsiveLayoutTypeSelect, oSSS.ChameleonResponsiveImageWidth, oSSS.InitialVolume)));
-                    MyLog.Append("");
+                    script.Append("");
+                    script.Append(EncodeJsString(embedVideoFile(dr["SubDir"].ToString(), oSSS.PlayOnLoad, imeid.ToString(), dr["Id"].ToString(), oSSS.ImapgePanelWidth, oSSS.ImapgePanelHeight, oSSS.VGSkin, PortalHomeDirectory, oSSS.FixedResponsiveLayoutTypeSelect, oSSS.ChameleonResponsiveImageWidth, oSSS.InitialVolume)));
+                    script.Append("");
                 }
-                MyLog.Append("\"thumb\":");
-                MyLog.Append(EncodeJsString(GetImageDownURL("", videoUrl, AbsoluteURL)));
-                MyLog.Append(",");
-                AppendMediaDetails(MyLog, dr, GetMediaFileName(dr["FileName"]), false, cultureCode, oSSS, HomeDir, imeid, preResize, EnableWebP);
+                script.Append("\"thumb\":");
+                script.Append(EncodeJsString(GetImageDownURL("", videoUrl, AbsoluteURL)));
+                script.Append(",");
+                AppendMediaDetails(script, dr, GetMediaFileName(dr["FileName"]), false, cultureCode, oSSS, HomeDir, imeid, preResize, EnableWebP);
             }
 
             // The small thumbnail comes from ThumbSm only for images whose ThumbSm is longer than
             // 6 characters. Every other case falls back to SubDir.
             if (isGoGscroll && (dr["ThumbSm"].ToString().Length > 6) && (mediaType == DNNGalleryConstants.MediaTypeImage))
             {
-                MyLog.Append("\"thumbSm\":" + EncodeJsString(dr["ThumbSm"].ToString()) + ",");
+                script.Append("\"thumbSm\":" + EncodeJsString(dr["ThumbSm"].ToString()) + ",");
             }
             else if (HttpContext.Current.Request.Url.Scheme != "https")
             {
-                MyLog.Append("\"thumbSm\":" + EncodeJsString(dr["SubDir"].ToString().Replace(DNNGalleryConstants.ExternalTubeHTTPS, HttpContext.Current.Request.Url.Scheme + Uri.SchemeDelimiter)) + ",");
+                script.Append("\"thumbSm\":" + EncodeJsString(dr["SubDir"].ToString().Replace(DNNGalleryConstants.ExternalTubeHTTPS, HttpContext.Current.Request.Url.Scheme + Uri.SchemeDelimiter)) + ",");
             }
             else
             {
-                MyLog.Append("\"thumbSm\":" + EncodeJsString(dr["SubDir"].ToString()) + ",");
+                script.Append("\"thumbSm\":" + EncodeJsString(dr["SubDir"].ToString()) + ",");
             }
 
             // smb_i counts items that received social data, and the full box gets it as this
@@ -570,7 +570,7 @@ namespace LanraVex.Modules.LanraVexGallery
             if (oSSS.LightboxSelection == "110_smoothbox")
             {
                 string smbItemHtml = GetSocialMediaItemHtml(imeid, portalId, TabId, PortalHomeDirectory, doSMB, smbOptions, smbUserLimits, smb_i, dr, FriendlyURLsEnabled, AbsoluteURL);
-                MyLog.Append("\"SocialMediaAditional\":" + smbItemHtml);
+                script.Append("\"SocialMediaAditional\":" + smbItemHtml);
                 smb_i++;
             }
             else if (oSSS.LightboxSelection == "low_res_smoothbox" || oSSS.LightboxSelection == "touch_smoothbox")
@@ -578,27 +578,27 @@ namespace LanraVex.Modules.LanraVexGallery
                 // In the lite mode, each item is serialized on its own with the null-skipping
                 // settings built in ProcessRequest.
                 SocialMediaBox.Light.Item smbLightItem = GravityHtmlOutput.GenerateSmbLightItem(GalleryMedia.MediaFromDataRow(dr, userId, 0, portalId, false), smbLiteChamelSett, smbUserLimits, FriendlyURLsEnabled, portalId, TabId, imeid, false);
-                MyLog.Append("" + JsonConvert.SerializeObject(smbLightItem, Newtonsoft.Json.Formatting.None, SmbJSONsettings));
+                script.Append("" + JsonConvert.SerializeObject(smbLightItem, Newtonsoft.Json.Formatting.None, SmbJSONsettings));
                 smb_i++;
             }
-            MyLog.Append("},");
+            script.Append("},");
         }
 
         //Add the links
-        private void AppendMediaDetails(StringBuilder MyLog, DataRow dr, string fileName, bool checkCulture, string cultureCode, SSSettings oSSS, string HomeDir, int imeid, bool preResize, bool EnableWebP)
+        private void AppendMediaDetails(StringBuilder script, DataRow dr, string fileName, bool checkCulture, string cultureCode, SSSettings oSSS, string HomeDir, int imeid, bool preResize, bool EnableWebP)
         {
             string caption = dr["Caption"].ToString();
             // The length test already excludes an empty caption.
             if (caption.Length > 0 && caption != "")
             {
-                MyLog.Append("\"caption\":");
-                MyLog.Append(EncodeJsString("" + caption + ""));
-                MyLog.Append(",");
+                script.Append("\"caption\":");
+                script.Append(EncodeJsString("" + caption + ""));
+                script.Append(",");
             }
             string title = dr["Description"].ToString();
-            MyLog.Append("\"title\":");
-            MyLog.Append(EncodeJsString(title));
-            MyLog.Append(",");
+            script.Append("\"title\":");
+            script.Append(EncodeJsString(title));
+            script.Append(",");
 
             // Resized copies live under the portal home directory, in
             // GalleriesResizedImages/{module id}/. Example: module 12 gives HomeDir +
@@ -607,7 +607,7 @@ namespace LanraVex.Modules.LanraVexGallery
             // When pre-resize is on, the item id is put in front of the resized file name, so
             // files with the same name from different items do not collide.
             string itemPrefix = preResize ? dr["Id"].ToString() : "";
-            MyLog.Append("\"SourceUrl\":");
+            script.Append("\"SourceUrl\":");
             // Images with a non-neutral culture link straight to SubDir rather than to the resized
             // copy. Non-image media always use the resized folder.
             if (!checkCulture || cultureCode == DNNGalleryConstants.CultureCodeNeutral)
@@ -616,18 +616,18 @@ namespace LanraVex.Modules.LanraVexGallery
                 {
                     // The extension is swapped rather than appended. Example: "photo.jpg" becomes
                     // "photo.webp".
-                    MyLog.Append(EncodeJsString(resizedFolder + itemPrefix + "" + System.IO.Path.GetFileNameWithoutExtension(fileName) + ".webp"));
+                    script.Append(EncodeJsString(resizedFolder + itemPrefix + "" + System.IO.Path.GetFileNameWithoutExtension(fileName) + ".webp"));
                 }
                 else
                 {
-                    MyLog.Append(EncodeJsString(resizedFolder + itemPrefix + "" + fileName));
+                    script.Append(EncodeJsString(resizedFolder + itemPrefix + "" + fileName));
                 }
             }
             else
             {
-                MyLog.Append(EncodeJsString(dr["SubDir"].ToString()));
+                script.Append(EncodeJsString(dr["SubDir"].ToString()));
             }
-            MyLog.Append(",");
+            script.Append(",");
 
             // The lightbox first looks for the plain resized file name. If it is missing, it falls
             // back to the id-prefixed name. Example: id 45 with "a.jpg" becomes "45a.jpg".
@@ -635,55 +635,55 @@ namespace LanraVex.Modules.LanraVexGallery
             {
                 fileName = dr["Id"].ToString() + fileName;
             }
-            MyLog.Append("\"LightBoxFile\":");
+            script.Append("\"LightBoxFile\":");
             if (EnableWebP)
             {
-                MyLog.Append(EncodeJsString(resizedFolder + System.IO.Path.GetFileNameWithoutExtension(fileName) + ".webp"));
+                script.Append(EncodeJsString(resizedFolder + System.IO.Path.GetFileNameWithoutExtension(fileName) + ".webp"));
             }
             else
             {
-                MyLog.Append(EncodeJsString(resizedFolder + fileName));
+                script.Append(EncodeJsString(resizedFolder + fileName));
             }
-            MyLog.Append(",");
+            script.Append(",");
 
             // The tooltip fields are written only when Qtip2Show is exactly "True". The title and
             // description are each switched separately.
             if (oSSS.Qtip2Show == "True")
             {
-                MyLog.Append("");
+                script.Append("");
                 if (oSSS.Qtip2ShowTitle == "True")
                 {
                     if (title == "")
                     {
                         title = "";
                     }
-                    MyLog.Append("\"title\":" + EncodeJsString(title) + ",");
+                    script.Append("\"title\":" + EncodeJsString(title) + ",");
                 }
                 if (oSSS.Qtip2ShowDescription == "True")
                 {
                     if (oSSS.Qtip2ShowTitle == "True")
                     {
-                        MyLog.Append("");
+                        script.Append("");
                     }
                     if (caption == "")
                     {
                         caption = "";
                     }
                     caption = Regex.Replace(caption, "", string.Empty);
-                    MyLog.Append("\"description\":" + EncodeJsString(caption) + ",");
+                    script.Append("\"description\":" + EncodeJsString(caption) + ",");
                 }
-                MyLog.Append("},");
+                script.Append("},");
             }
 
             if (title.Length > 0)
             {
-                MyLog.Append("\"alt\":");
-                MyLog.Append(EncodeJsString(title));
-                MyLog.Append(",");
+                script.Append("\"alt\":");
+                script.Append(EncodeJsString(title));
+                script.Append(",");
             }
             else
             {
-                MyLog.Append("");
+                script.Append("");
             }
         }
 

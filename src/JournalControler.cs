@@ -354,7 +354,7 @@ namespace LanraVex.Modules.LanraVexGallery
             // E, F, O, G decides the value, and row order matters. With no rows, or no match, the
             // value stays "E".
             DataSet sharingData = DataAcess.SelectGallerySharing(GalleryID);
-            string tests1 = "E";
+            string sharingSecuritySet = "E";
             foreach (DataRow row in sharingData.Tables[0].Rows)
             {
                 if (row["DisplayName"].ToString().Contains("E"))
@@ -363,23 +363,23 @@ namespace LanraVex.Modules.LanraVexGallery
                 }
                 else if (row["DisplayName"].ToString().Contains("F"))
                 {
-                    tests1 = "F";
+                    sharingSecuritySet = "F";
                     break;
                 }
                 else if (row["DisplayName"].ToString().Contains("O"))
                 {
-                    tests1 = "O";
+                    sharingSecuritySet = "O";
                     break;
                 }
                 else if (row["DisplayName"].ToString().Contains("G"))
                 {
-                    tests1 = "G";
+                    sharingSecuritySet = "G";
                     break;
                 }
             }
 
             sharingData.Dispose();
-            securitySet = tests1;
+            securitySet = sharingSecuritySet;
             journalItem.SecuritySet = securitySet;
             DotNetNuke.Framework.ServiceLocator<DotNetNuke.Services.Journal.IJournalController, DotNetNuke.Services.Journal.JournalController>.Instance.SaveJournalItem(journalItem, TabId);
 

@@ -16,19 +16,19 @@ namespace LanraVex.Modules.LanraVexGallery.CarouselGallery
             string strObjectQualifier = ConnectionManager.GetObjectQualifier();
             List<GalleryInfo> results = new List<GalleryInfo>();
 
-            using (SqlConnection tempWhile_cn = ConnectionManager.GetDBConnection())
+            using (SqlConnection cn = ConnectionManager.GetDBConnection())
             {
                 // The object qualifier is put in front of every table name and is also part of
                 // each LocalResourceFile literal. Stored localized rows must carry the same
                 // prefix, or the culture joins find nothing. The LEFT OUTER JOINs keep galleries
                 // that have no category, media, uploader or translation. Only galleries with
                 // HideGallery = 0 are returned, ordered by most viewed first.
-                SqlCommand tempWhile_cm = new SqlCommand("SELECT " + strObjectQualifier + "lanravexgallery_Gallery.*, " + strObjectQualifier + "users.DisplayName, " + strObjectQualifier + "lanravexgallery_Category.CategoryID AS Expr4, " + strObjectQualifier + "lanravexgallery_Category.Title AS Expr5, " + strObjectQualifier + "lanravexgallery_Category.Description AS Expr6, " + strObjectQualifier + "lanravexgallery_Media.MediaID, " + strObjectQualifier + "lanravexgallery_Media.UploaderUserID, " + strObjectQualifier + "lanravexgallery_Media.FileName, " + strObjectQualifier + "lanravexgallery_Media.Title AS MediaTitle, " + strObjectQualifier + "lanravexgallery_Media.Description AS MediaDescription, " + strObjectQualifier + "lanravexgallery_Media.ThumbUrl, " + strObjectQualifier + "lanravexgallery_Media.MediaType, " + strObjectQualifier + "lanravexgallery_Media.ShortEmbedUrl, " + strObjectQualifier + "lanravexgallery_Media.ViewerThumb, " + strObjectQualifier + "lanravexgallery_Media.Info, " + strObjectQualifier + "lanravexgallery_Media.StartupImage, " + strObjectQualifier + "lanravexgallery_Media.HiResVersion, " + strObjectQualifier + "lanravexgallery_Media.JournalId, " + strObjectQualifier + "lanravexgallery_Media.RatingCount, " + strObjectQualifier + "lanravexgallery_Media.RatingValue, " + strObjectQualifier + "lanravexgallery_Media.DateUploaded, culture.Text AS CatTitle, culture1.Text AS CatDescription, culture2.Text AS GalleryTitle, culture3.Text AS GalleryDesription FROM " + strObjectQualifier + "lanravexgallery_Gallery LEFT OUTER JOIN " + strObjectQualifier + "lanravexgallery_Category ON " + strObjectQualifier + "lanravexgallery_Gallery.ParentCategoryID = " + strObjectQualifier + "lanravexgallery_Category.CategoryID LEFT OUTER JOIN " + strObjectQualifier + "lanravexgallery_Media ON " + strObjectQualifier + "lanravexgallery_Gallery.MediaID = " + strObjectQualifier + "lanravexgallery_Media.MediaID LEFT OUTER JOIN " + strObjectQualifier + "users ON " + strObjectQualifier + "lanravexgallery_Media.UploaderUserID = " + strObjectQualifier + "users.UserID LEFT OUTER JOIN [" + strObjectQualifier + "LanraVexGallery_LocalizedText] as [culture] ON culture.[CultureCode] = @CultureCode AND culture.[LocalResourceFile] = '" + strObjectQualifier + "lanravexgallery_Category: Title' AND " + strObjectQualifier + "lanravexgallery_Category.[CategoryID] = culture.[ItemID] LEFT OUTER JOIN [" + strObjectQualifier + "LanraVexGallery_LocalizedText] as [culture1] ON culture1.[CultureCode] = @CultureCode AND culture1.[LocalResourceFile] = '" + strObjectQualifier + "lanravexgallery_Category: Description' AND " + strObjectQualifier + "lanravexgallery_Category.[CategoryID] = culture1.[ItemID] LEFT OUTER JOIN [" + strObjectQualifier + "LanraVexGallery_LocalizedText] as [culture2] ON culture2.[CultureCode] = @CultureCode AND culture2.[LocalResourceFile] = '" + strObjectQualifier + "lanravexgallery_Gallery: Title' AND " + strObjectQualifier + "lanravexgallery_Gallery.[GalleryID] = culture2.[ItemID] LEFT OUTER JOIN [" + strObjectQualifier + "LanraVexGallery_LocalizedText] as [culture3] ON culture3.[CultureCode] = @CultureCode AND culture3.[LocalResourceFile] = '" + strObjectQualifier + "lanravexgallery_Gallery: Description' AND " + strObjectQualifier + "lanravexgallery_Gallery.[GalleryID] = culture3.[ItemID] WHERE (" + strObjectQualifier + "lanravexgallery_Gallery.HideGallery = 0) AND (" + strObjectQualifier + "lanravexgallery_Gallery.[GalleryID] IN (" + SanitizeIDList(GalleryIDList) + ")) ORDER BY " + strObjectQualifier + "lanravexgallery_Gallery.NumberOfViews DESC", tempWhile_cn);
+                SqlCommand cmd = new SqlCommand("SELECT " + strObjectQualifier + "lanravexgallery_Gallery.*, " + strObjectQualifier + "users.DisplayName, " + strObjectQualifier + "lanravexgallery_Category.CategoryID AS Expr4, " + strObjectQualifier + "lanravexgallery_Category.Title AS Expr5, " + strObjectQualifier + "lanravexgallery_Category.Description AS Expr6, " + strObjectQualifier + "lanravexgallery_Media.MediaID, " + strObjectQualifier + "lanravexgallery_Media.UploaderUserID, " + strObjectQualifier + "lanravexgallery_Media.FileName, " + strObjectQualifier + "lanravexgallery_Media.Title AS MediaTitle, " + strObjectQualifier + "lanravexgallery_Media.Description AS MediaDescription, " + strObjectQualifier + "lanravexgallery_Media.ThumbUrl, " + strObjectQualifier + "lanravexgallery_Media.MediaType, " + strObjectQualifier + "lanravexgallery_Media.ShortEmbedUrl, " + strObjectQualifier + "lanravexgallery_Media.ViewerThumb, " + strObjectQualifier + "lanravexgallery_Media.Info, " + strObjectQualifier + "lanravexgallery_Media.StartupImage, " + strObjectQualifier + "lanravexgallery_Media.HiResVersion, " + strObjectQualifier + "lanravexgallery_Media.JournalId, " + strObjectQualifier + "lanravexgallery_Media.RatingCount, " + strObjectQualifier + "lanravexgallery_Media.RatingValue, " + strObjectQualifier + "lanravexgallery_Media.DateUploaded, culture.Text AS CatTitle, culture1.Text AS CatDescription, culture2.Text AS GalleryTitle, culture3.Text AS GalleryDesription FROM " + strObjectQualifier + "lanravexgallery_Gallery LEFT OUTER JOIN " + strObjectQualifier + "lanravexgallery_Category ON " + strObjectQualifier + "lanravexgallery_Gallery.ParentCategoryID = " + strObjectQualifier + "lanravexgallery_Category.CategoryID LEFT OUTER JOIN " + strObjectQualifier + "lanravexgallery_Media ON " + strObjectQualifier + "lanravexgallery_Gallery.MediaID = " + strObjectQualifier + "lanravexgallery_Media.MediaID LEFT OUTER JOIN " + strObjectQualifier + "users ON " + strObjectQualifier + "lanravexgallery_Media.UploaderUserID = " + strObjectQualifier + "users.UserID LEFT OUTER JOIN [" + strObjectQualifier + "LanraVexGallery_LocalizedText] as [culture] ON culture.[CultureCode] = @CultureCode AND culture.[LocalResourceFile] = '" + strObjectQualifier + "lanravexgallery_Category: Title' AND " + strObjectQualifier + "lanravexgallery_Category.[CategoryID] = culture.[ItemID] LEFT OUTER JOIN [" + strObjectQualifier + "LanraVexGallery_LocalizedText] as [culture1] ON culture1.[CultureCode] = @CultureCode AND culture1.[LocalResourceFile] = '" + strObjectQualifier + "lanravexgallery_Category: Description' AND " + strObjectQualifier + "lanravexgallery_Category.[CategoryID] = culture1.[ItemID] LEFT OUTER JOIN [" + strObjectQualifier + "LanraVexGallery_LocalizedText] as [culture2] ON culture2.[CultureCode] = @CultureCode AND culture2.[LocalResourceFile] = '" + strObjectQualifier + "lanravexgallery_Gallery: Title' AND " + strObjectQualifier + "lanravexgallery_Gallery.[GalleryID] = culture2.[ItemID] LEFT OUTER JOIN [" + strObjectQualifier + "LanraVexGallery_LocalizedText] as [culture3] ON culture3.[CultureCode] = @CultureCode AND culture3.[LocalResourceFile] = '" + strObjectQualifier + "lanravexgallery_Gallery: Description' AND " + strObjectQualifier + "lanravexgallery_Gallery.[GalleryID] = culture3.[ItemID] WHERE (" + strObjectQualifier + "lanravexgallery_Gallery.HideGallery = 0) AND (" + strObjectQualifier + "lanravexgallery_Gallery.[GalleryID] IN (" + SanitizeIDList(GalleryIDList) + ")) ORDER BY " + strObjectQualifier + "lanravexgallery_Gallery.NumberOfViews DESC", cn);
                 // SqlClient cuts string values longer than the declared size of 20 characters, so
                 // a longer locale code is compared in shortened form.
-                tempWhile_cm.Parameters.Add("@CultureCode", System.Data.SqlDbType.NVarChar, 20).Value = localeCode;
+                cmd.Parameters.Add("@CultureCode", System.Data.SqlDbType.NVarChar, 20).Value = localeCode;
 
-                SqlDataReader dr = tempWhile_cm.ExecuteReader();
+                SqlDataReader dr = cmd.ExecuteReader();
                 if (dr.HasRows)
                 {
                     while (dr.Read())
@@ -52,7 +52,7 @@ namespace LanraVex.Modules.LanraVexGallery.CarouselGallery
                         results.Add(o);
                     }
                 }
-                tempWhile_cm.Dispose();
+                cmd.Dispose();
             }
             return results;
         }
@@ -70,15 +70,15 @@ namespace LanraVex.Modules.LanraVexGallery.CarouselGallery
                 CategoryIDList = "-1";
             }
 
-            using (SqlConnection tempWhile_cn2 = ConnectionManager.GetDBConnection())
+            using (SqlConnection cn = ConnectionManager.GetDBConnection())
             {
                 // Same query as LoadGalleriesFromGalleryIDList, also narrowed to the given parent
                 // categories. There is no ORDER BY here, so the order of the rows is whatever the
                 // server returns.
-                SqlCommand tempWhile_cm2 = new SqlCommand("SELECT " + strObjectQualifier + "lanravexgallery_Gallery.*, " + strObjectQualifier + "users.DisplayName, " + strObjectQualifier + "lanravexgallery_Category.CategoryID AS Expr4, " + strObjectQualifier + "lanravexgallery_Category.Title AS Expr5, " + strObjectQualifier + "lanravexgallery_Category.Description AS Expr6, " + strObjectQualifier + "lanravexgallery_Media.MediaID, " + strObjectQualifier + "lanravexgallery_Media.UploaderUserID, " + strObjectQualifier + "lanravexgallery_Media.FileName, " + strObjectQualifier + "lanravexgallery_Media.Title AS MediaTitle, " + strObjectQualifier + "lanravexgallery_Media.Description AS MediaDescription, " + strObjectQualifier + "lanravexgallery_Media.ThumbUrl, " + strObjectQualifier + "lanravexgallery_Media.MediaType, " + strObjectQualifier + "lanravexgallery_Media.ShortEmbedUrl, " + strObjectQualifier + "lanravexgallery_Media.ViewerThumb, " + strObjectQualifier + "lanravexgallery_Media.Info, " + strObjectQualifier + "lanravexgallery_Media.StartupImage, " + strObjectQualifier + "lanravexgallery_Media.HiResVersion, " + strObjectQualifier + "lanravexgallery_Media.JournalId, " + strObjectQualifier + "lanravexgallery_Media.RatingCount, " + strObjectQualifier + "lanravexgallery_Media.RatingValue, " + strObjectQualifier + "lanravexgallery_Media.DateUploaded, culture.Text AS CatTitle, culture1.Text AS CatDescription, culture2.Text AS GalleryTitle, culture3.Text AS GalleryDesription FROM " + strObjectQualifier + "lanravexgallery_Gallery LEFT OUTER JOIN " + strObjectQualifier + "lanravexgallery_Category ON " + strObjectQualifier + "lanravexgallery_Gallery.ParentCategoryID = " + strObjectQualifier + "lanravexgallery_Category.CategoryID LEFT OUTER JOIN " + strObjectQualifier + "lanravexgallery_Media ON " + strObjectQualifier + "lanravexgallery_Gallery.MediaID = " + strObjectQualifier + "lanravexgallery_Media.MediaID LEFT OUTER JOIN " + strObjectQualifier + "users ON " + strObjectQualifier + "lanravexgallery_Media.UploaderUserID = " + strObjectQualifier + "users.UserID LEFT OUTER JOIN [" + strObjectQualifier + "LanraVexGallery_LocalizedText] as [culture] ON culture.[CultureCode] = @CultureCode AND culture.[LocalResourceFile] = '" + strObjectQualifier + "lanravexgallery_Category: Title' AND " + strObjectQualifier + "lanravexgallery_Category.[CategoryID] = culture.[ItemID] LEFT OUTER JOIN [" + strObjectQualifier + "LanraVexGallery_LocalizedText] as [culture1] ON culture1.[CultureCode] = @CultureCode AND culture1.[LocalResourceFile] = '" + strObjectQualifier + "lanravexgallery_Category: Description' AND " + strObjectQualifier + "lanravexgallery_Category.[CategoryID] = culture1.[ItemID] LEFT OUTER JOIN [" + strObjectQualifier + "LanraVexGallery_LocalizedText] as [culture2] ON culture2.[CultureCode] = @CultureCode AND culture2.[LocalResourceFile] = '" + strObjectQualifier + "lanravexgallery_Gallery: Title' AND " + strObjectQualifier + "lanravexgallery_Gallery.[GalleryID] = culture2.[ItemID] LEFT OUTER JOIN [" + strObjectQualifier + "LanraVexGallery_LocalizedText] as [culture3] ON culture3.[CultureCode] = @CultureCode AND culture3.[LocalResourceFile] = '" + strObjectQualifier + "lanravexgallery_Gallery: Description' AND " + strObjectQualifier + "lanravexgallery_Gallery.[GalleryID] = culture3.[ItemID] WHERE (" + strObjectQualifier + "lanravexgallery_Gallery.HideGallery = 0) AND (" + strObjectQualifier + "lanravexgallery_Gallery.[GalleryID] IN (" + SanitizeIDList(GalleryIDList) + ")) AND (" + strObjectQualifier + "lanravexgallery_Gallery.ParentCategoryID IN (" + SanitizeIDList(CategoryIDList) + "))", tempWhile_cn2);
-                tempWhile_cm2.Parameters.Add("@CultureCode", System.Data.SqlDbType.NVarChar, 20).Value = localeCode;
+                SqlCommand cmd = new SqlCommand("SELECT " + strObjectQualifier + "lanravexgallery_Gallery.*, " + strObjectQualifier + "users.DisplayName, " + strObjectQualifier + "lanravexgallery_Category.CategoryID AS Expr4, " + strObjectQualifier + "lanravexgallery_Category.Title AS Expr5, " + strObjectQualifier + "lanravexgallery_Category.Description AS Expr6, " + strObjectQualifier + "lanravexgallery_Media.MediaID, " + strObjectQualifier + "lanravexgallery_Media.UploaderUserID, " + strObjectQualifier + "lanravexgallery_Media.FileName, " + strObjectQualifier + "lanravexgallery_Media.Title AS MediaTitle, " + strObjectQualifier + "lanravexgallery_Media.Description AS MediaDescription, " + strObjectQualifier + "lanravexgallery_Media.ThumbUrl, " + strObjectQualifier + "lanravexgallery_Media.MediaType, " + strObjectQualifier + "lanravexgallery_Media.ShortEmbedUrl, " + strObjectQualifier + "lanravexgallery_Media.ViewerThumb, " + strObjectQualifier + "lanravexgallery_Media.Info, " + strObjectQualifier + "lanravexgallery_Media.StartupImage, " + strObjectQualifier + "lanravexgallery_Media.HiResVersion, " + strObjectQualifier + "lanravexgallery_Media.JournalId, " + strObjectQualifier + "lanravexgallery_Media.RatingCount, " + strObjectQualifier + "lanravexgallery_Media.RatingValue, " + strObjectQualifier + "lanravexgallery_Media.DateUploaded, culture.Text AS CatTitle, culture1.Text AS CatDescription, culture2.Text AS GalleryTitle, culture3.Text AS GalleryDesription FROM " + strObjectQualifier + "lanravexgallery_Gallery LEFT OUTER JOIN " + strObjectQualifier + "lanravexgallery_Category ON " + strObjectQualifier + "lanravexgallery_Gallery.ParentCategoryID = " + strObjectQualifier + "lanravexgallery_Category.CategoryID LEFT OUTER JOIN " + strObjectQualifier + "lanravexgallery_Media ON " + strObjectQualifier + "lanravexgallery_Gallery.MediaID = " + strObjectQualifier + "lanravexgallery_Media.MediaID LEFT OUTER JOIN " + strObjectQualifier + "users ON " + strObjectQualifier + "lanravexgallery_Media.UploaderUserID = " + strObjectQualifier + "users.UserID LEFT OUTER JOIN [" + strObjectQualifier + "LanraVexGallery_LocalizedText] as [culture] ON culture.[CultureCode] = @CultureCode AND culture.[LocalResourceFile] = '" + strObjectQualifier + "lanravexgallery_Category: Title' AND " + strObjectQualifier + "lanravexgallery_Category.[CategoryID] = culture.[ItemID] LEFT OUTER JOIN [" + strObjectQualifier + "LanraVexGallery_LocalizedText] as [culture1] ON culture1.[CultureCode] = @CultureCode AND culture1.[LocalResourceFile] = '" + strObjectQualifier + "lanravexgallery_Category: Description' AND " + strObjectQualifier + "lanravexgallery_Category.[CategoryID] = culture1.[ItemID] LEFT OUTER JOIN [" + strObjectQualifier + "LanraVexGallery_LocalizedText] as [culture2] ON culture2.[CultureCode] = @CultureCode AND culture2.[LocalResourceFile] = '" + strObjectQualifier + "lanravexgallery_Gallery: Title' AND " + strObjectQualifier + "lanravexgallery_Gallery.[GalleryID] = culture2.[ItemID] LEFT OUTER JOIN [" + strObjectQualifier + "LanraVexGallery_LocalizedText] as [culture3] ON culture3.[CultureCode] = @CultureCode AND culture3.[LocalResourceFile] = '" + strObjectQualifier + "lanravexgallery_Gallery: Description' AND " + strObjectQualifier + "lanravexgallery_Gallery.[GalleryID] = culture3.[ItemID] WHERE (" + strObjectQualifier + "lanravexgallery_Gallery.HideGallery = 0) AND (" + strObjectQualifier + "lanravexgallery_Gallery.[GalleryID] IN (" + SanitizeIDList(GalleryIDList) + ")) AND (" + strObjectQualifier + "lanravexgallery_Gallery.ParentCategoryID IN (" + SanitizeIDList(CategoryIDList) + "))", cn);
+                cmd.Parameters.Add("@CultureCode", System.Data.SqlDbType.NVarChar, 20).Value = localeCode;
 
-                SqlDataReader dr = tempWhile_cm2.ExecuteReader();
+                SqlDataReader dr = cmd.ExecuteReader();
                 if (dr.HasRows)
                 {
                     while (dr.Read())
@@ -197,7 +197,7 @@ namespace LanraVex.Modules.LanraVexGallery.CarouselGallery
                         results.Add(g);
                     }
                 }
-                tempWhile_cm2.Dispose();
+                cmd.Dispose();
             }
             return results;
         }
@@ -211,18 +211,18 @@ namespace LanraVex.Modules.LanraVexGallery.CarouselGallery
             string strObjectQualifier = ConnectionManager.GetObjectQualifier();
             int count = 0;
 
-            using (SqlConnection tempWhile_cn3 = ConnectionManager.GetDBConnection())
+            using (SqlConnection cn = ConnectionManager.GetDBConnection())
             {
-                SqlCommand tempWhile_cm3 = new SqlCommand("SELECT     COUNT(*) AS Expr1 FROM  " + strObjectQualifier + "lanravexgallery_Gallery WHERE      (HideGallery = 0) AND (ParentCategoryID IN (" + SanitizeIDList(CategoryIDList) + "))", tempWhile_cn3);
+                SqlCommand cmd = new SqlCommand("SELECT     COUNT(*) AS Expr1 FROM  " + strObjectQualifier + "lanravexgallery_Gallery WHERE      (HideGallery = 0) AND (ParentCategoryID IN (" + SanitizeIDList(CategoryIDList) + "))", cn);
 
-                object count_tempVal = tempWhile_cm3.ExecuteScalar();
+                object countValue = cmd.ExecuteScalar();
                 // COUNT(*) always returns one row, so this check only guards against a null or
                 // DBNull scalar. The count then stays at 0.
-                if (count_tempVal != null && count_tempVal != System.DBNull.Value)
+                if (countValue != null && countValue != System.DBNull.Value)
                 {
-                    count = System.Convert.ToInt32(count_tempVal);
+                    count = System.Convert.ToInt32(countValue);
                 }
-                tempWhile_cm3.Dispose();
+                cmd.Dispose();
             }
             return count;
         }
@@ -267,11 +267,11 @@ namespace LanraVex.Modules.LanraVexGallery.CarouselGallery
         {
             string strObjectQualifier = ConnectionManager.GetObjectQualifier();
 
-            using (SqlConnection tempWhile_cn4 = ConnectionManager.GetDBConnection())
+            using (SqlConnection cn = ConnectionManager.GetDBConnection())
             {
-                SqlCommand tempWhile_cm4 = new SqlCommand("UPDATE " + strObjectQualifier + "lanravexgallery_Gallery SET NumberOfViews = NumberOfViews + 1 WHERE GalleryID = @GalleryID", tempWhile_cn4);
-                tempWhile_cm4.Parameters.Add("@GalleryID", System.Data.SqlDbType.Int).Value = GalleryID;
-                tempWhile_cm4.ExecuteNonQuery();
+                SqlCommand cmd = new SqlCommand("UPDATE " + strObjectQualifier + "lanravexgallery_Gallery SET NumberOfViews = NumberOfViews + 1 WHERE GalleryID = @GalleryID", cn);
+                cmd.Parameters.Add("@GalleryID", System.Data.SqlDbType.Int).Value = GalleryID;
+                cmd.ExecuteNonQuery();
             }
         }
         #endregion
@@ -286,12 +286,12 @@ namespace LanraVex.Modules.LanraVexGallery.CarouselGallery
         {
             string strObjectQualifier = ConnectionManager.GetObjectQualifier();
 
-            using (SqlConnection tempWhile_cn5 = ConnectionManager.GetDBConnection())
+            using (SqlConnection cn = ConnectionManager.GetDBConnection())
             {
-                SqlCommand tempWhile_cm5 = new SqlCommand("INSERT INTO " + strObjectQualifier + "lanravexgallery_ModuleCategories (ModuleID, CategoryID) VALUES (@ModuleID, @CategoryID)", tempWhile_cn5);
-                tempWhile_cm5.Parameters.Add("@ModuleID", System.Data.SqlDbType.Int).Value = ModuleID;
-                tempWhile_cm5.Parameters.Add("@CategoryID", System.Data.SqlDbType.Int).Value = CategoryID;
-                tempWhile_cm5.ExecuteNonQuery();
+                SqlCommand cmd = new SqlCommand("INSERT INTO " + strObjectQualifier + "lanravexgallery_ModuleCategories (ModuleID, CategoryID) VALUES (@ModuleID, @CategoryID)", cn);
+                cmd.Parameters.Add("@ModuleID", System.Data.SqlDbType.Int).Value = ModuleID;
+                cmd.Parameters.Add("@CategoryID", System.Data.SqlDbType.Int).Value = CategoryID;
+                cmd.ExecuteNonQuery();
             }
         }
 
@@ -303,11 +303,11 @@ namespace LanraVex.Modules.LanraVexGallery.CarouselGallery
         {
             string strObjectQualifier = ConnectionManager.GetObjectQualifier();
 
-            using (SqlConnection tempWhile_cn6 = ConnectionManager.GetDBConnection())
+            using (SqlConnection cn = ConnectionManager.GetDBConnection())
             {
-                SqlCommand tempWhile_cm6 = new SqlCommand("DELETE FROM " + strObjectQualifier + "lanravexgallery_ModuleCategories WHERE ModuleID = @ModuleID", tempWhile_cn6);
-                tempWhile_cm6.Parameters.Add("@ModuleID", System.Data.SqlDbType.Int).Value = ModuleID;
-                tempWhile_cm6.ExecuteNonQuery();
+                SqlCommand cmd = new SqlCommand("DELETE FROM " + strObjectQualifier + "lanravexgallery_ModuleCategories WHERE ModuleID = @ModuleID", cn);
+                cmd.Parameters.Add("@ModuleID", System.Data.SqlDbType.Int).Value = ModuleID;
+                cmd.ExecuteNonQuery();
             }
         }
         #endregion

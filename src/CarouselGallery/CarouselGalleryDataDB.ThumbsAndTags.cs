@@ -19,23 +19,23 @@ namespace LanraVex.Modules.LanraVexGallery.CarouselGallery
 
             // The object qualifier is prefixed to each table name, so the statement reaches the
             // same tables the rest of the module uses on this install.
-            string q_ObjectQualifier = ConnectionManager.GetObjectQualifier();
+            string ObjectQualifier = ConnectionManager.GetObjectQualifier();
 
-            using (System.Data.SqlClient.SqlConnection new_SqlConnection = ConnectionManager.GetDBConnection())
+            using (System.Data.SqlClient.SqlConnection con = ConnectionManager.GetDBConnection())
             {
-                System.Data.SqlClient.SqlCommand new_SqlCommand = new System.Data.SqlClient.SqlCommand(
-                        "DELETE FROM [" + q_ObjectQualifier + "LanraVexGallery_MediaThumbs] " +
+                System.Data.SqlClient.SqlCommand cmd = new System.Data.SqlClient.SqlCommand(
+                        "DELETE FROM [" + ObjectQualifier + "LanraVexGallery_MediaThumbs] " +
                         "WHERE MediaID = @MediaID AND Width = @Width AND Height = @Height AND ResizeMethodID = @ResizeMethodID",
-                        new_SqlConnection);
+                        con);
 
-                new_SqlCommand.Parameters.Add("@MediaID", SqlDbType.Int).Value = PictureID;
-                new_SqlCommand.Parameters.Add("@Width", SqlDbType.Int).Value = Width;
-                new_SqlCommand.Parameters.Add("@Height", SqlDbType.Int).Value = Height;
+                cmd.Parameters.Add("@MediaID", SqlDbType.Int).Value = PictureID;
+                cmd.Parameters.Add("@Width", SqlDbType.Int).Value = Width;
+                cmd.Parameters.Add("@Height", SqlDbType.Int).Value = Height;
                 // The enum is stored by its integer value, so reordering or renumbering
                 // ResizeMethods would point this delete at different rows.
-                new_SqlCommand.Parameters.Add("@ResizeMethodID", SqlDbType.Int).Value = (int)ResizeMethod;
+                cmd.Parameters.Add("@ResizeMethodID", SqlDbType.Int).Value = (int)ResizeMethod;
 
-                new_SqlCommand.ExecuteNonQuery();
+                cmd.ExecuteNonQuery();
             }
         }
 
@@ -47,7 +47,7 @@ namespace LanraVex.Modules.LanraVexGallery.CarouselGallery
         public static System.Collections.Generic.List<LanraVex.Modules.LanraVexGallery.Models.TagView> LoadTagsByModuleID(int PortalID, int ModuleID, int UserID, LanraVex.Modules.LanraVexGallery.GravityGallerySettings ggs, string localCode, bool AllGalleries, int userDNNID, bool isAdmin)
         {
 
-            string q_ObjectQualifier = ConnectionManager.GetObjectQualifier();
+            string ObjectQualifier = ConnectionManager.GetObjectQualifier();
 
             System.Collections.Generic.List<LanraVex.Modules.LanraVexGallery.Models.TagView> returnValue = new System.Collections.Generic.List<LanraVex.Modules.LanraVexGallery.Models.TagView>();
 
@@ -55,22 +55,22 @@ namespace LanraVex.Modules.LanraVexGallery.CarouselGallery
             // ON clause of the media join.
             string secondPart = string.Empty;
 
-            using (System.Data.SqlClient.SqlConnection new_SqlConnection = ConnectionManager.GetDBConnection())
+            using (System.Data.SqlClient.SqlConnection con = ConnectionManager.GetDBConnection())
             {
                 // The count is per tag and display order, because DisplayOrder is in the GROUP BY;
                 // one tag with two display orders comes back as two rows.
-                System.Data.SqlClient.SqlCommand new_SqlCommand = new System.Data.SqlClient.SqlCommand(
-                    "SELECT DISTINCT t1.TagID ,t1.PortalID ,t1.Name,t1.DateCreated ,COUNT(*) AS TagCount, t2.DisplayOrder FROM [" + q_ObjectQualifier + "LanraVexGallery_Tags] t1 " +
-                    " INNER JOIN [" + q_ObjectQualifier + "LanraVexGallery_MediaTag] t2  ON t1.TagID = t2.TagID " +
-                    " INNER JOIN [" + q_ObjectQualifier + "LanraVexGallery_Media] t3 ON t3.ID = t2.MediaID " + secondPart +  
+                System.Data.SqlClient.SqlCommand cmd = new System.Data.SqlClient.SqlCommand(
+                    "SELECT DISTINCT t1.TagID ,t1.PortalID ,t1.Name,t1.DateCreated ,COUNT(*) AS TagCount, t2.DisplayOrder FROM [" + ObjectQualifier + "LanraVexGallery_Tags] t1 " +
+                    " INNER JOIN [" + ObjectQualifier + "LanraVexGallery_MediaTag] t2  ON t1.TagID = t2.TagID " +
+                    " INNER JOIN [" + ObjectQualifier + "LanraVexGallery_Media] t3 ON t3.ID = t2.MediaID " + secondPart +  
                     " AND (t3.StartDate IS NULL OR t3.StartDate <= @StartDate) " +
                     " AND (t3.EndDate IS NULL OR t3.EndDate >= @StartDate) " +
                     " AND t3.PortalID = @PortalID " +
                     " AND t1.PortalID = @PortalID " +
                     (isAdmin ? "" : " AND t3.IsApproved = 1") +
                     " AND t3.Type <> 3 " +
-                    (ggs.MaxNumberOfTags > 0 ? " AND t3.ID <= (SELECT MIN(t.ID) FROM (SELECT TOP (" + ggs.MaxNumberOfTags + ") t6.ID FROM [" + q_ObjectQualifier + "LanraVexGallery_Media] t6 WHERE t6.PortalID = @PortalID AND t6.IsApproved = 1 AND t6.Type <> 3 ORDER BY t6.ID DESC) t )" : "") +
-                    " LEFT OUTER JOIN [" + q_ObjectQualifier + "LanraVexGallery_Media_tranlations] t7 ON t7.MediaID = t3.ID " +
+                    (ggs.MaxNumberOfTags > 0 ? " AND t3.ID <= (SELECT MIN(t.ID) FROM (SELECT TOP (" + ggs.MaxNumberOfTags + ") t6.ID FROM [" + ObjectQualifier + "LanraVexGallery_Media] t6 WHERE t6.PortalID = @PortalID AND t6.IsApproved = 1 AND t6.Type <> 3 ORDER BY t6.ID DESC) t )" : "") +
+                    " LEFT OUTER JOIN [" + ObjectQualifier + "LanraVexGallery_Media_tranlations] t7 ON t7.MediaID = t3.ID " +
                     " WHERE t1.PortalID = @PortalID " +
                     " AND t3.ID = t2.MediaID " +
                     " AND t7.LocalCode = @LocalCode " +
@@ -81,50 +81,50 @@ namespace LanraVex.Modules.LanraVexGallery.CarouselGallery
                     " AND (t3.Type = 0 OR (t3.ThumbnailWidth = @Width AND t3.ThumbnailHeight = @Height AND t3.ThumbnailResizeMethodID = @ResizeMethodID))" +
                     " AND t3.Type <> 3" +
                     " GROUP BY t1.TagID ,t1.PortalID , t1.Name,t1.DateCreated, t2.DisplayOrder " +
-                    "ORDER BY " + ((int)ggs.TagsSortOrder == (int)LanraVex.Modules.LanraVexGallery.TagsSortOrder.NumberOfTags ? "t2.DisplayOrder" : "t1.Name ") + ((int)ggs.TagsSortOrderType == (int)LanraVex.Modules.LanraVexGallery.SortingDirectionTypes.ASC ? " ASC" : " DESC"), new_SqlConnection);
+                    "ORDER BY " + ((int)ggs.TagsSortOrder == (int)LanraVex.Modules.LanraVexGallery.TagsSortOrder.NumberOfTags ? "t2.DisplayOrder" : "t1.Name ") + ((int)ggs.TagsSortOrderType == (int)LanraVex.Modules.LanraVexGallery.SortingDirectionTypes.ASC ? " ASC" : " DESC"), con);
 
                 // The language code is capped at 20 characters by the parameter size.
-                new_SqlCommand.Parameters.Add("@LocalCode", SqlDbType.NVarChar, 20).Value = localCode;
+                cmd.Parameters.Add("@LocalCode", SqlDbType.NVarChar, 20).Value = localCode;
 
-                new_SqlCommand.Parameters.Add("@UserID", SqlDbType.Int).Value = UserID;
+                cmd.Parameters.Add("@UserID", SqlDbType.Int).Value = UserID;
                 // This value is bound even when zero, but the query only reads it when userDNNID
                 // is above zero, so the item must then match either the gallery user or the
                 // platform user.
-                new_SqlCommand.Parameters.Add("@UserDNNID", SqlDbType.Int).Value = userDNNID;
-                new_SqlCommand.Parameters.Add("@ModuleID", SqlDbType.Int).Value = ModuleID;
-                new_SqlCommand.Parameters.Add("@Width", SqlDbType.Int).Value = ggs.ItemsListThumbnailWidth;
-                new_SqlCommand.Parameters.Add("@Height", SqlDbType.Int).Value = ggs.ItemsListThumbnailHeight;
+                cmd.Parameters.Add("@UserDNNID", SqlDbType.Int).Value = userDNNID;
+                cmd.Parameters.Add("@ModuleID", SqlDbType.Int).Value = ModuleID;
+                cmd.Parameters.Add("@Width", SqlDbType.Int).Value = ggs.ItemsListThumbnailWidth;
+                cmd.Parameters.Add("@Height", SqlDbType.Int).Value = ggs.ItemsListThumbnailHeight;
                 // Items of type 0 always pass the thumbnail test; other items pass when width,
                 // height and resize method all equal these settings.
-                new_SqlCommand.Parameters.Add("@ResizeMethodID", SqlDbType.Int).Value = ggs.Resizing;
+                cmd.Parameters.Add("@ResizeMethodID", SqlDbType.Int).Value = ggs.Resizing;
                 // Bound but not referenced in the query text, so AllGalleries has no effect on the
                 // rows returned.
-                new_SqlCommand.Parameters.Add("@AllGalleries", SqlDbType.Bit).Value = AllGalleries;
+                cmd.Parameters.Add("@AllGalleries", SqlDbType.Bit).Value = AllGalleries;
                 // The UTC time now is used for start, end and publish date checks alike, so stored
                 // dates have to be in UTC for items to show at the right moment.
-                new_SqlCommand.Parameters.Add("@StartDate", SqlDbType.DateTime).Value = DateTime.UtcNow;
+                cmd.Parameters.Add("@StartDate", SqlDbType.DateTime).Value = DateTime.UtcNow;
 
 
-                System.Data.SqlClient.SqlDataReader new_SqlDataReader1 = new_SqlCommand.ExecuteReader();
-                if (new_SqlDataReader1.HasRows)
+                System.Data.SqlClient.SqlDataReader rdr = cmd.ExecuteReader();
+                if (rdr.HasRows)
                 {
-                    while (new_SqlDataReader1.Read())
+                    while (rdr.Read())
                     {
                         // DisplayOrder is read by the query but not copied into the tag; the casts
                         // throw if TagID, PortalID or TagCount is not an int, or Name or
                         // DateCreated is null.
                         LanraVex.Modules.LanraVexGallery.Models.TagView t = new LanraVex.Modules.LanraVexGallery.Models.TagView
                         {
-                            TagId = (int)new_SqlDataReader1["TagID"],
-                            PortalId = (int)new_SqlDataReader1["PortalID"],
-                            Name = (string)new_SqlDataReader1["Name"],
-                            DateAdded = (DateTime)new_SqlDataReader1["DateCreated"],
-                            TagCount = (int)new_SqlDataReader1["TagCount"],
+                            TagId = (int)rdr["TagID"],
+                            PortalId = (int)rdr["PortalID"],
+                            Name = (string)rdr["Name"],
+                            DateAdded = (DateTime)rdr["DateCreated"],
+                            TagCount = (int)rdr["TagCount"],
                         };
                         returnValue.Add(t);
                     }
                 }
-                new_SqlCommand.Dispose();
+                cmd.Dispose();
             }
 
             return returnValue;

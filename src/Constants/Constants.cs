@@ -35,8 +35,8 @@ namespace LanraVex.Modules.LanraVexGallery
 
         // Messages
         public const string GalleryStrings_GallerySettingsMissing = "Gallery settings are missing: no module id was given.";
-        public const string GalleryStrings_GallerySettingsMissing_2 = "Gallery settings are missing: no tab id was given.";
-        public const string GalleryStrings_GallerySettingsMissing_3 = "Gallery settings are missing: no media folder id was given.";
+        public const string GalleryStrings_GallerySettingsMissingTabId = "Gallery settings are missing: no tab id was given.";
+        public const string GalleryStrings_GallerySettingsMissingMediaFolderId = "Gallery settings are missing: no media folder id was given.";
         public const string GalleryStrings_NotAbleToGetPortalSettingsFromParentPage = "Not able to get the portal settings from the parent page.";
         public const string GalleryStrings_NotAbleToGetCurrentUserFromParentPage = "Not able to get the current user from the parent page.";
         public const string GalleryStrings_MediaItemsIDsEmpty = "";

@@ -79,13 +79,13 @@ namespace LanraVex.Modules.LanraVexGallery.Services
 
                 if (!Int32.TryParse(context.Request[Constants.GalleryConstants_TabId], out _mediaItemID1))
                 {
-                    _result = "<script>alert('" + Constants.GalleryStrings_GallerySettingsMissing_2 + "');" + Constants.Script_EndName + "script>";
+                    _result = "<script>alert('" + Constants.GalleryStrings_GallerySettingsMissingTabId + "');" + Constants.Script_EndName + "script>";
                     return;
                 }
 
                 if (!Int32.TryParse(context.Request[Constants.GalleryConstants_MediaFolderId], out _mediaFolderID1))
                 {
-                    _result = "<script>alert('" + Constants.GalleryStrings_GallerySettingsMissing_3 + "');" + Constants.Script_EndName + "script>";
+                    _result = "<script>alert('" + Constants.GalleryStrings_GallerySettingsMissingMediaFolderId + "');" + Constants.Script_EndName + "script>";
                     return;
                 }
 
