@@ -181,7 +181,7 @@ namespace LanraVex.Modules.LanraVexGallery
 
                 // count(*) always returns exactly one row. The null check only guards the
                 // conversion, and the outcome depends on whether the count is above zero.
-                object returncount = (object)cmd.ExecuteScalar();
+                object returncount = cmd.ExecuteScalar();
 
                 if (returncount != null)
                 {
@@ -281,7 +281,7 @@ namespace LanraVex.Modules.LanraVexGallery
                 cmd.Parameters.Add("@PortalID", SqlDbType.Int).Value = PortalID;
                 // ExecuteScalar returns null when no row matches. That case leaves the result as
                 // an empty string.
-                object returnresult = (object)cmd.ExecuteScalar();
+                object returnresult = cmd.ExecuteScalar();
 
                 if (returnresult != null)
                 {
@@ -320,7 +320,7 @@ namespace LanraVex.Modules.LanraVexGallery
                 cmd.Parameters.Add("@LocaleCode", SqlDbType.NVarChar, 20).Value = LocaleCode;
                 cmd.Parameters.Add("@PortalID", SqlDbType.Int).Value = PortalID;
 
-                object returnresult = (object)cmd.ExecuteScalar();
+                object returnresult = cmd.ExecuteScalar();
 
                 if (returnresult != null)
                 {
@@ -358,7 +358,7 @@ namespace LanraVex.Modules.LanraVexGallery
                 cmd.Parameters.Add("@LocaleCode", SqlDbType.NVarChar, 20).Value = LocaleCode;
                 cmd.Parameters.Add("@PortalID", SqlDbType.Int).Value = PortalID;
 
-                object returnresult = (object)cmd.ExecuteScalar();
+                object returnresult = cmd.ExecuteScalar();
 
                 if (returnresult != null)
                 {

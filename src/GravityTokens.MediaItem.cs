@@ -356,7 +356,7 @@ namespace LanraVex.Modules.LanraVexGallery
                                 mediaHtml = mediaInfo.MediaType == GravitySettings.MediaTypeImages ?
                                                 (((!itemDetailOpenned && gravitySettings.ItemsListOpenMediaUrl && (!string.IsNullOrEmpty(mediaInfo.ImageUrl))) || (itemDetailOpenned && gravitySettings.DetailsOpenMediaUrl && (!string.IsNullOrEmpty(mediaInfo.ImageUrl)))) ?
                                                         (mediaHtml.Replace(GravitySettings.ItemTokenPath, mediaInfo.ImageUrl)) : (mediaHtml.Replace(GravitySettings.ItemTokenPath, ""))) :
-                                                (((int)gravityLightboxType != (int)LightBoxType.IBox) ? mediaHtml.Replace(GravitySettings.ItemTokenPath, "") : mediaHtml);
+                                                ((gravityLightboxType != LightBoxType.IBox) ? mediaHtml.Replace(GravitySettings.ItemTokenPath, "") : mediaHtml);
                             }
                             break;
                         case GravitySettings.ItemTokenMediaType:
@@ -490,8 +490,8 @@ namespace LanraVex.Modules.LanraVexGallery
                             }
                             break;
                         case GravitySettings.ItemsSpanContentStartToken:
-                            if ((gravitySettings.DisplayDetails && !itemDetailOpenned) || (!gravitySettings.DisplayDetails && (int)gravityLightboxType != (int)LightBoxType.IBox)
-                                || (gravitySettings.DisplayDetails && itemDetailOpenned != false && (int)gravityLightboxType != (int)LightBoxType.IBox))
+                            if ((gravitySettings.DisplayDetails && !itemDetailOpenned) || (!gravitySettings.DisplayDetails && gravityLightboxType != LightBoxType.IBox)
+                                || (gravitySettings.DisplayDetails && itemDetailOpenned != false && gravityLightboxType != LightBoxType.IBox))
                             {
                                 mediaHtml = mediaHtml.Replace(GravitySettings.ItemsSpanContentStartToken, "").Replace(GravitySettings.ItemsSpanContentEndToken, "");
                             }
@@ -507,8 +507,8 @@ namespace LanraVex.Modules.LanraVexGallery
                             }
                             break;
                         case GravitySettings.ItemsSpanSocialMediaBoxStartToken:
-                            if ((!gravitySettings.DisplayDetails || itemDetailOpenned) || (!gravitySettings.DisplayDetails && (int)gravityLightboxType != (int)LightBoxType.IBox)
-                                || (gravitySettings.DisplayDetails && itemDetailOpenned != false && (int)gravityLightboxType != (int)LightBoxType.IBox))
+                            if ((!gravitySettings.DisplayDetails || itemDetailOpenned) || (!gravitySettings.DisplayDetails && gravityLightboxType != LightBoxType.IBox)
+                                || (gravitySettings.DisplayDetails && itemDetailOpenned != false && gravityLightboxType != LightBoxType.IBox))
                             {
                                 if (gravityLightboxType == LightBoxType.SocialMediaBox)
                                 {
@@ -522,8 +522,8 @@ namespace LanraVex.Modules.LanraVexGallery
                             }
                             break;
                         case GravitySettings.ItemsSpanSocialMediaBoxEndToken:
-                            if ((!gravitySettings.DisplayDetails && (int)gravityLightboxType == (int)LightBoxType.IBox)
-                                || (gravitySettings.DisplayDetails && itemDetailOpenned != false && (int)gravityLightboxType == (int)LightBoxType.IBox))
+                            if ((!gravitySettings.DisplayDetails && gravityLightboxType == LightBoxType.IBox)
+                                || (gravitySettings.DisplayDetails && itemDetailOpenned != false && gravityLightboxType == LightBoxType.IBox))
                             {
                                 mediaHtml = mediaHtml.Replace(GravitySettings.ItemsSpanSocialMediaBoxEndToken, "").Replace(GravitySettings.ItemsSpanSocialMediaBoxStartToken, "");
                             }

@@ -26,9 +26,7 @@ namespace LanraVex.Modules.LanraVexGallery
         {
 
             var serializer = new System.Web.Script.Serialization.JavaScriptSerializer();
-            var json = serializer.Serialize(obj);
-
-            return json;
+            return serializer.Serialize(obj);
         }
 
         public static T Deserialize<T>(string json)

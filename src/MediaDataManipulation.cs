@@ -276,9 +276,7 @@ $(document).ready(function () {
         /// <returns>the image embed code</returns>
         public static string generateEmbededImageData(GalleryMedia mediaInfo)
         {
-            string embededPic = @"<img src=""" + mediaInfo.ThumbToView + @""" />";
-
-            return embededPic;
+            return @"<img src=""" + mediaInfo.ThumbToView + @""" />";
         }
 
         /// <summary>
@@ -576,7 +574,7 @@ $(document).ready(function () {
         /// <returns>the html code of the edit category that is displayed in the category selector area</returns>
         public static string GenerateCategoryEditHtml(int PortalId, int ModuleId, string gravityResourceFile)
         {
-            string htmlToReturn = @" 
+            return @" 
 <style>
     .editCategoryTitleContainer input[type=""text""]
     {
@@ -635,8 +633,6 @@ $(document).ready(function () {
     </div>
     <input type=""hidden"" id=""hfEditCategoryId_" + ModuleId + @""" value="""" />
 </div>";
-
-            return htmlToReturn;
         }
 
         /// <summary>
@@ -663,7 +659,7 @@ $(document).ready(function () {
                 permsHtml += @"</select>";
             }
 
-            string htmlToReturn = @" 
+            return @" 
 <style>
     .editGalleryTitleContainer input[type=""text""]
     {
@@ -735,8 +731,6 @@ $(document).ready(function () {
     </div>
     <input type=""hidden"" id=""hfEditGalleryId_" + ModuleId + @""" value="""" />
 </div>";
-
-            return htmlToReturn;
         }
 
         /// <summary>
@@ -1215,7 +1209,7 @@ $(document).ready(function () {
         /// <returns>Html for the create category lightbox</returns>
         public static string GenerateUserCreateCategoryHtml(int PortalID, int ModuleId, GravityGallerySettings gravitySettings, string localeCode, string gravityResourceFile)
         {
-            string htmlToReturn = @" 
+            return @" 
 <div id=""uploadCategoryPanelOne_" + ModuleId + @""">
     <div id=""divCreateCategoryModContent_" + ModuleId + @""">
         <h3 class=""add-category-header"">" + DotNetNuke.Services.Localization.Localization.GetString("AddNewCategory", gravityResourceFile) + @"</h3>
@@ -1254,8 +1248,6 @@ $(document).ready(function () {
     </div>
 </div>
 ";
-
-            return htmlToReturn;
         }
 
         /// <summary>
@@ -1281,7 +1273,7 @@ $(document).ready(function () {
         /// <returns>html for the report media modal</returns>
         public static string GenerateUserReportMediaHtml(int PortalId, int ModuleId, string gravityResourceFile)
         {
-            string htmlToReturn = @" 
+            return @" 
 <style>
     .reportMediaCommentContainer
     {
@@ -1321,7 +1313,6 @@ $(document).ready(function () {
 </div>
 <input type=""hidden"" id=""hfReportMediaId_" + ModuleId + @""" value="""" />
 </form>";
-            return htmlToReturn;
         }
 
         public static string GenerateUserApproveHtml(int PortalID, int moduleID, int TabId, string socialParams, bool UseFriendlyUrls, string gravityResourceFile)
@@ -1337,9 +1328,7 @@ $(document).ready(function () {
             eListOfQSparams.Add(socialParams.Replace("&","") );
             flatUrl = Common.General.GetNoSkinUrl(tId, mId, altTabName, eListOfQSparams);
 
-            string htmlToReturn = @"<li><a class=""dnnGravityLink"" href=""" + flatUrl + @""">" + DotNetNuke.Services.Localization.Localization.GetString("ApproveMedia", gravityResourceFile) + @"</a></li>";
-
-            return htmlToReturn;
+            return @"<li><a class=""dnnGravityLink"" href=""" + flatUrl + @""">" + DotNetNuke.Services.Localization.Localization.GetString("ApproveMedia", gravityResourceFile) + @"</a></li>";
         }
         
         public static string GenerateUserManageCommentsHtml(int PortalID, int moduleID, int TabId, string socialParams, bool UseFriendlyUrls, string gravityResourceFile)
@@ -1354,9 +1343,7 @@ $(document).ready(function () {
             eListOfQSparams.Add(socialParams.Replace("&", ""));
             flatUrl = Common.General.GetNoSkinUrl(tId, mId, altTabName, eListOfQSparams);
 
-            string htmlToReturn = @"<li><a class=""dnnGravityLink"" href=""" + flatUrl + @""">" + DotNetNuke.Services.Localization.Localization.GetString("ManageComments", gravityResourceFile) + @"</a></li>";
-
-            return htmlToReturn;
+            return @"<li><a class=""dnnGravityLink"" href=""" + flatUrl + @""">" + DotNetNuke.Services.Localization.Localization.GetString("ManageComments", gravityResourceFile) + @"</a></li>";
         }
 
         public static string GenerateFlowplayerCommercialTag(GalleryPortalSettings gps)

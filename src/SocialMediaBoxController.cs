@@ -223,8 +223,7 @@ namespace LanraVex.Modules.LanraVexGallery
         public string GenerateDataInit(int ModuleID)
         {
             // This is a hidden marker element that the client script can find by module id.
-            string output = @"<div id=""smbDataInit-" + ModuleID.ToString() + @""" data-smbdatanotfound=""" + "dd" + @""" class=""displayNone""></div>";
-            return output;
+            return @"<div id=""smbDataInit-" + ModuleID.ToString() + @""" data-smbdatanotfound=""" + "dd" + @""" class=""displayNone""></div>";
         }
 
         /// <summary>
@@ -718,8 +717,7 @@ namespace LanraVex.Modules.LanraVexGallery
             // comma. It is dropped, the object is closed, and a comma is added so the caller can
             // join several item objects into an array or object-literal list. An item with no
             // optional parts still ends as {id:..,galleryId:..,type:".."}, followed by a comma.
-            var script = Data.Substring(0, Data.Length - 1) + "} " + (@",");
-            return script;
+            return Data.Substring(0, Data.Length - 1) + "} " + (@",");
         }
 
         public string GenerateScriptEnd(SmbScriptInitOptions scriptInit)

@@ -113,7 +113,7 @@ namespace LanraVex.Modules.LanraVexGallery.ApiIntegration
             string retStr = string.Empty;
             foreach (KeyValuePair<string, string> kvp in KeyValues)
             {
-                if (!String.IsNullOrEmpty(retStr)) retStr += (string)"&";
+                if (!String.IsNullOrEmpty(retStr)) retStr += "&";
                 retStr += String.Format("{0}={1}", HttpUtility.UrlEncode(kvp.Key), HttpUtility.UrlEncode(kvp.Value));
             }
             return retStr;

@@ -81,7 +81,7 @@ namespace LanraVex.Modules.LanraVexGallery.CarouselGallery
                     " AND (t3.Type = 0 OR (t3.ThumbnailWidth = @Width AND t3.ThumbnailHeight = @Height AND t3.ThumbnailResizeMethodID = @ResizeMethodID))" +
                     " AND t3.Type <> 3" +
                     " GROUP BY t1.TagID ,t1.PortalID , t1.Name,t1.DateCreated, t2.DisplayOrder " +
-                    "ORDER BY " + ((int)ggs.TagsSortOrder == (int)LanraVex.Modules.LanraVexGallery.TagsSortOrder.NumberOfTags ? "t2.DisplayOrder" : "t1.Name ") + ((int)ggs.TagsSortOrderType == (int)LanraVex.Modules.LanraVexGallery.SortingDirectionTypes.ASC ? " ASC" : " DESC"), con);
+                    "ORDER BY " + (ggs.TagsSortOrder == LanraVex.Modules.LanraVexGallery.TagsSortOrder.NumberOfTags ? "t2.DisplayOrder" : "t1.Name ") + (ggs.TagsSortOrderType == LanraVex.Modules.LanraVexGallery.SortingDirectionTypes.ASC ? " ASC" : " DESC"), con);
 
                 // The language code is capped at 20 characters by the parameter size.
                 cmd.Parameters.Add("@LocalCode", SqlDbType.NVarChar, 20).Value = localCode;
