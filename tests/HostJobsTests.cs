@@ -14,7 +14,7 @@ namespace LanraVexGallery.Tests
     {
         const string M = "/DesktopModules/LanraVexGallery/";
 
-        [Fact] // B1
+        [Fact]
         public void UpgradeStep06RunsOnceWhenItsMarkerRowIsAlone()
         {
             Site.Scalar("DELETE FROM LanraVexGallery WHERE GalleryId = 6; DELETE FROM LanraVexGalleryInstallSettings WHERE EntryID = 8; "
@@ -27,7 +27,7 @@ namespace LanraVexGallery.Tests
             Assert.Equal(2, Convert.ToInt32(Site.Scalar("SELECT COUNT(*) FROM LanraVexGallery WHERE GalleryId = 6")));
         }
 
-        [Fact] // B2
+        [Fact]
         public void SearchListsTheModulesMedia()
         {
             var admin = Site.As("admin");
@@ -40,7 +40,7 @@ namespace LanraVexGallery.Tests
             Assert.Equal("/Default.aspx?tabid=1&LBImageID=" + picture, (string)item.Element("guid")); // the module's tab
         }
 
-        [Fact] // B3
+        [Fact]
         public void ExportWritesTheModulesSettingsInTheFormImportReads()
         {
             int category, gallery = NewGallery(Site.As("admin"), "Export", out category);
@@ -55,7 +55,7 @@ namespace LanraVexGallery.Tests
             Assert.Equal(Site.Scalar("SELECT GUID FROM Portals WHERE PortalID = 0").ToString(), (string)data.Element("Theme").Elements("string").Last());
         }
 
-        [Fact] // B4
+        [Fact]
         public void ImportWritesTheExportedGalleriesAndSettingsIntoAnotherModule()
         {
             int category, gallery = NewGallery(Site.As("admin"), "Import", out category);
@@ -76,7 +76,7 @@ namespace LanraVexGallery.Tests
             Assert.Equal((string)source.Element("GalleriesData").Element("ClicableGalleries"), (string)copy.Element("GalleriesData").Element("ClicableGalleries"));
         }
 
-        [Fact] // S1
+        [Fact]
         public void VideoThumbnailJobReplacesTheThumbnailsOfUploadedVideosAndDropsThoseOfDeletedMedia()
         {
             var admin = Site.As("admin");
@@ -98,7 +98,7 @@ namespace LanraVexGallery.Tests
             Assert.Equal(0, Convert.ToInt32(Site.Scalar("SELECT COUNT(*) FROM LanraVexGallery_VideoServiceScheduler WHERE PictureID = @g", "@g", gone)));
         }
 
-        [Fact] // S2
+        [Fact]
         public void JournalJobBringsAJournalPhotoIntoThePostersGallery()
         {
             string file = "journal-" + Guid.NewGuid().ToString("N") + ".jpg";
@@ -129,7 +129,7 @@ namespace LanraVexGallery.Tests
             Assert.Equal(1, Convert.ToInt32(Site.Scalar("SELECT COUNT(DISTINCT GalleryID) FROM LanraVexGallery_Items WHERE UserID = 3 AND Title IN ('Sunset', 'Dusk')")));
         }
 
-        [Fact] // S3
+        [Fact]
         public void RssJobImportsEachNewFeedItemOnceAndGoesPastOneWhosePictureIsGone()
         {
             int category, gallery = NewGallery(Site.As("admin"), "Rss", out category);

@@ -130,7 +130,7 @@ namespace LanraVexGallery.Tests
             Assert.Equal("The file has been uploaded.", Upload(admin, Album(gallery), "file", name, Jpeg(40, 30)));
             int picture = Newest(gallery);
             if (title != null)
-                Assert.Contains("The media item was saved.", admin.Post(M + "Services/EditMediaData.ashx", "command", "SaveMediaData", "moduleId", "10",
+                Assert.Contains("The media item was saved.", admin.Post(M + "Services/EditMediaData.ashx", "command", "SaveMediaData", "moduleId", ModuleId.ToString(),
                     "mediaId", picture.ToString(), "title", title, "description", "d", "tags", tags));
             return picture;
         }

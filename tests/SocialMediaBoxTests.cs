@@ -143,7 +143,7 @@ namespace LanraVexGallery.Tests
             Assert.Contains(",\"UserId\":\"" + author + "\",", list);
         }
 
-        [Fact] // H33
+        [Fact]
         public void SocialMediaStreamShowsTheFacebookPagesAlbumsAndTheFlickrUsersPhotosPageByPage()
         {
             var anonymous = Site.As(null);

@@ -15,7 +15,7 @@ namespace LanraVexGallery.Tests
     {
         const string M = "/DesktopModules/LanraVexGallery/";
 
-        [Fact] // H2
+        [Fact]
         public void ImageUploadSavesTheImageAThumbnailARowAJournalPostAndANotification()
         {
             var admin = Site.As("admin");
@@ -36,7 +36,7 @@ namespace LanraVexGallery.Tests
                 + "AND Subject = 'New media waiting for approval' AND Body LIKE 'A new item was added to the gallery%'", "ModuleId_10_MediaID_" + picture + "_UserID_2"));
         }
 
-        [Fact] // H2: tests/gps.jpg holds the GPS position 48 51 24.06 N, 2 17 40.12 W
+        [Fact] // tests/gps.jpg holds the GPS position 48 51 24.06 N, 2 17 40.12 W
         public void ImageUploadStoresItsExifAsAJsonObjectAndItsPosition()
         {
             var admin = Site.As("admin");
@@ -49,7 +49,7 @@ namespace LanraVexGallery.Tests
             Assert.Equal(-2.29448, Convert.ToDouble(Site.Scalar("SELECT GPSLongitude FROM LanraVexGallery_Items WHERE PictureID = @p", "@p", picture)), 4);
         }
 
-        [Fact] // H3
+        [Fact]
         public void VideoAndAudioUploadsGetThePlaceholderThumbnailsAndTheirMediaType()
         {
             var admin = Site.As("admin");
@@ -65,11 +65,11 @@ namespace LanraVexGallery.Tests
             }
             // DeleteMediaData removes the mp3 and its thumbnail
             string[] files = { SitePath(Item(Newest(gallery), "FileName")), SitePath(Item(Newest(gallery), "ThumbUrl")) };
-            Assert.Contains("The media item was deleted.", admin.Post(M + "Services/EditMediaData.ashx", "command", "DeleteMediaData", "moduleId", "10", "mediaId", Newest(gallery).ToString()));
+            Assert.Contains("The media item was deleted.", admin.Post(M + "Services/EditMediaData.ashx", "command", "DeleteMediaData", "moduleId", Site.ModuleId.ToString(), "mediaId", Newest(gallery).ToString()));
             Assert.False(File.Exists(files[0]) || File.Exists(files[1]));
         }
 
-        [Fact] // H4
+        [Fact]
         public void VideoLinksAreEmbeddedWithTheServicesThumbnails()
         {
             var admin = Site.As("admin");
@@ -94,7 +94,7 @@ namespace LanraVexGallery.Tests
             Assert.Equal("ERROR:Invalied Server URL", admin.Post(M + "htmluploader.ashx?" + Album(gallery) + "&type=vid&VideoUrl=" + Uri.EscapeDataString("https://example.com/v/1")));
         }
 
-        [Fact] // H5, H6
+        [Fact]
         public void VideoUploadsToWistiaAndVimeoAddTheVideoWithTheServicesThumbnail()
         {
             var admin = Site.As("admin");
@@ -114,7 +114,7 @@ namespace LanraVexGallery.Tests
             }
         }
 
-        [Fact] // H7
+        [Fact]
         public void UploadWithoutAGalleryIsSavedAsAProfileImage()
         {
             string name = "p" + Guid.NewGuid().ToString("N") + ".jpg";
@@ -135,7 +135,7 @@ namespace LanraVexGallery.Tests
             Assert.Equal(0, Count("SELECT COUNT(*) FROM LanraVexGallery_Items WHERE GalleryID = @p", gallery));
         }
 
-        [Fact] // H37
+        [Fact]
         public void PostJournalInfoPostsOneJournalItemForABatchOfPhotos()
         {
             var admin = Site.As("admin");
@@ -149,7 +149,7 @@ namespace LanraVexGallery.Tests
             Assert.Equal("403", admin.Post(path, new StringContent("[" + item.Replace("\"UserId\":2", "\"UserId\":3") + "]", Encoding.UTF8, "application/json")));
         }
 
-        [Fact] // H39
+        [Fact]
         public void UploadAudioSavesTheMp3UnderAudio()
         {
             string saveas = new Random().Next(100000, 999999).ToString();
@@ -157,7 +157,7 @@ namespace LanraVexGallery.Tests
             Assert.Single(Directory.GetFiles(SitePath("Portals/0/audio"), "4" + saveas + "song?????.mp3"));
         }
 
-        [Fact] // H40
+        [Fact]
         public void UploadImagesSavesTheThumbnailUnderThumbs()
         {
             string y = new Random().Next(100000, 999999).ToString();
@@ -168,7 +168,7 @@ namespace LanraVexGallery.Tests
             Assert.Equal(2, Directory.GetFiles(SitePath("Portals/0/Thumbs"), "11" + y + "photo?????.jpg").Length);
         }
 
-        [Fact] // H41
+        [Fact]
         public void UploadVideosSavesTheStillUnderTheModulesFolder()
         {
             string gallery = new Random().Next(100000, 999999).ToString();

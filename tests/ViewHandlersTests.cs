@@ -33,7 +33,7 @@ namespace LanraVexGallery.Tests
             + "<HideEffect>a</HideEffect><HideEffectDuration>1</HideEffectDuration><TooltipBorder>a</TooltipBorder><TooltipRadius>a</TooltipRadius>"
             + "<TooltipTheme>a</TooltipTheme><ShowToolTips>False</ShowToolTips><UseFlowPlayer>False</UseFlowPlayer>";
 
-        [Fact] // H1
+        [Fact]
         public void ChameleonDataWritesEachGalleryWithItsItemsAsScript()
         {
             var admin = Site.As("admin");
@@ -61,7 +61,7 @@ namespace LanraVexGallery.Tests
             }
         }
 
-        [Fact] // H8: all of the category's galleries, then the listed ones (sldPortfolio)
+        [Fact] // all of the category's galleries, then the listed ones (sldPortfolio)
         public void PortfolioListsTheCategorysGalleriesWithTheirItems()
         {
             foreach (bool all in new[] { true, false })
@@ -77,7 +77,7 @@ namespace LanraVexGallery.Tests
             }
         }
 
-        [Fact] // H9
+        [Fact]
         public void PortfolioFancyListsTheConfiguredGalleryWithItsItems()
         {
             string[] names;
@@ -86,13 +86,13 @@ namespace LanraVexGallery.Tests
             Assert.Equal(names[0], (string)reply.Root.Element("category").Element("gallery").Attribute("title"));
             AssertItemPaths(galleries[0], reply.Root.Element("gallery").Elements("item").Select(e => (string)e.Element("fullImagePath")));
 
-            // H1 for a visitor after the portfolio read the same gallery, sort and locale.
+            // ChameleonData for a visitor after the portfolio read the same gallery, sort and locale.
             JToken single = Chameleon(Site.As(null), "<GalleryID>" + galleries[0] + "</GalleryID><DisplayGalleries>False</DisplayGalleries><msort>Sortindex</msort>", locale: "en-US")["CollectionArray"].Single();
             Assert.Equal(names[0], (string)single["Title"]);
             AssertItemPaths(galleries[0], single["ImagesCollection"].Select(i => i["URL"]));
         }
 
-        [Fact] // H34, H38
+        [Fact]
         public void MissingIdsAreAnsweredWithTheHandlersOwnMessage()
         {
             var admin = Site.As("admin");
@@ -101,7 +101,7 @@ namespace LanraVexGallery.Tests
             Assert.Equal("no module id", admin.Get(M + "Services/PortfolioProLoadFullPageMedia.ashx?PictureID=1&isajax=1"));
         }
 
-        [Fact] // H34
+        [Fact]
         public void LoadMediaHtmlDataRendersTheModulesItems()
         {
             string[] names;
@@ -120,7 +120,7 @@ namespace LanraVexGallery.Tests
             Assert.Contains("<noitems>true", Site.As("admin").Get(M + "Services/loadmediahtmldata.ashx?ModuleId=999&TabId=1&MediaFolderId=0"));
         }
 
-        [Fact] // H34 for one gallery, one of whose items has a comment
+        [Fact] // loadmediahtmldata for one gallery, one of whose items has a comment
         public void LoadMediaHtmlDataForOneGalleryListsItsUploadsOnly()
         {
             var admin = Site.As("admin");
@@ -134,7 +134,7 @@ namespace LanraVexGallery.Tests
             Assert.DoesNotContain("/cached/" + firsts[1] + "/_WX/", reply);
         }
 
-        [Fact] // H35, H36: their request keys come from the hidden string table, so each stops at its first key.
+        [Fact] // ImageSitemap and GetTagsList: their request keys come from the hidden string table, so each stops at its first key.
         public void SitemapAndTagListStopAtTheirHiddenRequestKeys()
         {
             var admin = Site.As("admin");
@@ -142,7 +142,7 @@ namespace LanraVexGallery.Tests
             Assert.Equal("", admin.Get(M + "Tags/Services/GetTagsList.ashx?term=a&userId=2&moduleId=10&tabId=1"));
         }
 
-        [Fact] // H38
+        [Fact]
         public void PortfolioProFullPageShowsTheRequestedPicture()
         {
             var admin = Site.As("admin");

@@ -7,12 +7,12 @@ using static LanraVexGallery.Tests.Site;
 
 namespace LanraVexGallery.Tests
 {
-    /// <summary>The module's view (V1-V4): DNN's page /Default.aspx?tabid=N, which loads each module of the tab through its view control.</summary>
+    /// <summary>The module's view: DNN's page /Default.aspx?tabid=N, which loads each module of the tab through its view control.</summary>
     public class ViewPageTests
     {
         const string M = "/DesktopModules/LanraVexGallery/";
 
-        [Fact] // V1: module 10 (Gravity settings) and module 20 (a tag cloud of module 10) on the Home tab
+        [Fact] // module 10 (Gravity settings) and module 20 (a tag cloud of module 10) on the Home tab
         public void HomePageShowsTheUploadsTheirTagsAndJQuery()
         {
             var admin = Site.As("admin");
@@ -33,7 +33,7 @@ namespace LanraVexGallery.Tests
         // PortfolioProDataDB.SaveSettings only updates a row): the test writes the row as SaveSettings would, on a module of
         // its own placed on a tab of its own, as DNN's page admin would. A module of its own for each display: nothing
         // clears the cached PortfolioPro settings of a module, so one module can't be switched between them.
-        [Fact] // V2
+        [Fact]
         public void PortfolioProSettingsShowTheGalleryAsAPortfolioGrid()
         {
             var admin = Site.As("admin");
@@ -56,7 +56,7 @@ namespace LanraVexGallery.Tests
             Assert.Contains("id=\"eppp-portfolio-load-more-animation-" + module + "\">Load More</span>", page); // one item per page: one more to load
         }
 
-        [Fact] // V3
+        [Fact]
         public void CarouselSettingsShowTheItemsInTheCarouselTemplate()
         {
             var admin = Site.As("admin");
@@ -77,7 +77,7 @@ namespace LanraVexGallery.Tests
                 Assert.Contains("<div class=\"carousel_item_title\">" + title + "</div>", client.Get("/Default.aspx?tabid=" + tab));
         }
 
-        [Fact] // V3: a template with subtitle and description blocks and a [GET_TEXT:key] text
+        [Fact] // a template with subtitle and description blocks and a [GET_TEXT:key] text
         public void CarouselTemplateWithHideBlocksAndTextsShowsTheItems()
         {
             var admin = Site.As("admin");
@@ -101,7 +101,7 @@ namespace LanraVexGallery.Tests
             Assert.DoesNotContain("GET_TEXT", page);
         }
 
-        [Fact] // V4
+        [Fact]
         public void CopyMediaCopiesAnUploadIntoAnotherGallery()
         {
             var admin = Site.As("admin");
