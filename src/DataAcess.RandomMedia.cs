@@ -64,7 +64,6 @@ namespace LanraVex.Modules.LanraVexGallery
                 Order = "ORDER BY NEWID()";//Random!!!
             }
 
-            string PostedDate = "GETDATE()";
 
             DataSet ds = new DataSet();
             using (SqlConnection conn = ConnectionManager.GetDBConnection())
@@ -105,7 +104,6 @@ namespace LanraVex.Modules.LanraVexGallery
             {
                 Order = "ORDER BY NEWID()";//Random!!!
             }
-            string PostedDate = "GETDATE()";
 
             DataSet ds = new DataSet();
             using (SqlConnection conn = ConnectionManager.GetDBConnection())
@@ -237,7 +235,6 @@ namespace LanraVex.Modules.LanraVexGallery
                 Order = "ORDER BY NEWID()";//Random!!!
             }
 
-            string PostedDate = "GETDATE()";
 
             DataSet ds = new DataSet();
             using (SqlConnection conn = ConnectionManager.GetDBConnection())
@@ -447,7 +444,6 @@ namespace LanraVex.Modules.LanraVexGallery
                 string select = "select ag.t1,ag.t2, ag.t3, ag.t4,ag.t5, af.FileName,af.FileId  ";
               
                 string Order = "ORDER BY ag.SortMethod, ag.SortDirection";//default pagination
-                string PostedDate = "GETDATE()";
                 
                 if (isRandom)
                 {
@@ -576,7 +572,6 @@ namespace LanraVex.Modules.LanraVexGallery
                 // The object qualifier is read once and placed before the entries and culture
                 // tables in the main query.
                 string tablePrefix = ConnectionManager.GetObjectQualifier();
-                string PostedDate = "GETDATE()";
 
                 if (isRandom)
                 {
