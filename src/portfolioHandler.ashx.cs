@@ -651,8 +651,8 @@ namespace LanraVex.Modules.LanraVexGallery
         {
             string retVal = "";
 
-            string embedHeight = GetVideoHeight(embedCode);
-            string embedWidth = GetVideoWidth(embedCode);
+            string embedHeight = MediaDataManipulation.GetVideoHeight(embedCode);
+            string embedWidth = MediaDataManipulation.GetVideoWidth(embedCode);
 
             int newEmbedWidth = int.Parse(embedWidth) + 5;
             int newEmbedHeight = int.Parse(embedHeight) + 5;
@@ -670,30 +670,6 @@ namespace LanraVex.Modules.LanraVexGallery
 
             retVal = "&scrolling='no'&autoscroll=no&embedWidth=" + newEmbedWidth.ToString() +
                 "&embedHeight=" + newEmbedHeight.ToString();
-
-            return retVal;
-        }
-
-        protected string GetVideoWidth(string embedCode)
-        {
-            string retVal = string.Empty;
-
-            retVal = embedCode.Substring(embedCode.IndexOf("width=\"") + 7);
-            if (retVal.Contains("\""))
-            {
-                retVal = retVal.Substring(0, retVal.IndexOf("\""));
-            }
-
-            return retVal;
-        }
-
-        protected string GetVideoHeight(string embedCode)
-        {
-            string retVal = embedCode.Substring(embedCode.IndexOf("height=\"") + 8);
-            if (retVal.Contains("\""))
-            {
-                retVal = retVal.Substring(0, retVal.IndexOf("\""));
-            }
 
             return retVal;
         }
