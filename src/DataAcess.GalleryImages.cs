@@ -385,10 +385,6 @@ namespace LanraVex.Modules.LanraVexGallery
             // Gallery ids are joined into the SQL text rather than bound as parameters, so they
             // must first be reduced to plain integers.
             GalleryList = ToSafeIdList(GalleryList);
-            if (string.IsNullOrEmpty(GalleryList))
-            {
-                GalleryList = "NULL";
-            }
 
             using (SqlConnection con = ConnectionManager.GetDBConnection())
             {
@@ -418,10 +414,6 @@ namespace LanraVex.Modules.LanraVexGallery
             // Gallery ids are joined into the SQL text, so they must first be reduced to plain
             // integers.
             GalleryList = ToSafeIdList(GalleryList);
-            if (string.IsNullOrEmpty(GalleryList))
-            {
-                GalleryList = "NULL";
-            }
 
             using (SqlConnection con = ConnectionManager.GetDBConnection())
             {
@@ -454,10 +446,6 @@ namespace LanraVex.Modules.LanraVexGallery
             // Runs only after the null or empty check above. An empty list returns false with no
             // query.
             GalleryList = ToSafeIdList(GalleryList);
-            if (string.IsNullOrEmpty(GalleryList))
-            {
-                GalleryList = "NULL";
-            }
 
             int UnapprovedItemsCount = 0;
             int ReportedItemsCount = 0;
@@ -598,22 +586,23 @@ namespace LanraVex.Modules.LanraVexGallery
 
         /// <summary>
         /// Keeps only the comma-separated entries that parse as int, after trimming. For example
-        /// "4, x,7 " gives "4,7". Null or empty input is returned unchanged. The result is pasted
-        /// straight into SQL IN lists, so every caller must pass its list through here first.
+        /// "4, x,7 " gives "4,7". A null, empty or wholly invalid list gives "NULL", so "IN (NULL)"
+        /// matches no row. The result is pasted straight into SQL IN lists, so every caller must
+        /// pass its list through here first.
         /// </summary>
         private static string ToSafeIdList(string idList)
         {
             if (string.IsNullOrEmpty(idList))
             {
-                return idList;
+                return "NULL";
             }
 
-            // Entries that fail int.TryParse are dropped silently, so a list with no valid ids
-            // comes back as an empty string.
-            return string.Join(",", idList.Split(',')
+            // Entries that fail int.TryParse are dropped silently.
+            string safeList = string.Join(",", idList.Split(',')
                 .Select(id => id.Trim())
                 .Where(id => { int value; return int.TryParse(id, out value); })
                 .ToArray());
+            return safeList.Length > 0 ? safeList : "NULL";
         }
     }
 }
