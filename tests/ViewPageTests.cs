@@ -63,15 +63,7 @@ namespace LanraVexGallery.Tests
             int category, gallery = NewGallery(admin, "Carousel", out category);
             string title = "Pier " + Guid.NewGuid().ToString("N");
             Upload(admin, gallery, title: title);
-            int tab, module = NewModule("Carousel", out tab);
-            // CarouselGalleryDataDB.SaveSettings' procedure, with the values its settings page would give, and the gallery as SaveModuleGallery adds it.
-            Site.Scalar("INSERT INTO LanraVexGallery_CarouselGalleryModuleGallery (ModuleID, GalleryID) VALUES (@m, @g)", "@m", module, "@g", gallery);
-            Site.Scalar("EXEC LanraVexGallery_CarouselGallerySettingUpdate @PortalID = 0, @ModuleID = @m, @ThemeName = 'Default', @ThemeFolder = 'Default', "
-                + "@ThemeCssFile = '', @ThemeCssStlyeClass = '', @ItemTemplate = 'Carousel.html', @ThumbnailHeight = 150, @ThumbnailWidth = 200, @DisplayAllGalleries = 0, "
-                + "@ItemsSorting = 0, @ItemsSortingDirection = 0, @LightboxType = 0, @IsPaginationEnabled = 0, @PaginationType = 0, @IsNavigationEnabled = 1, @Autoplay = 0, "
-                + "@AutoplayDelay = 3000, @DisplayTitle = 1, @DisplayDescription = 0, @TransitionSpeed = 300, @ResiznigMethod = 0, @UID = 0, @UseCache = 0, @SlidesPerView = 3, "
-                + "@SpaceBetweenSlides = 10, @AutoSlidesPerView = 0, @ItemTitleLimit = 0, @ItemDescriptionLimit = 0, @SlidesPerColumn = 1, @DisplaySubtitle = 0, "
-                + "@ItemSubtitleLimit = 0, @EnableWebpImages = 0, @WebpImageQuality = 80", "@m", module);
+            int tab = CarouselModule("Carousel", gallery, "Carousel.html");
 
             foreach (var client in new[] { admin, Site.As(null), Site.As("user") }) // ModerationStatus is checked for all but admins
                 Assert.Contains("<div class=\"carousel_item_title\">" + title + "</div>", client.Get("/Default.aspx?tabid=" + tab));
@@ -87,14 +79,7 @@ namespace LanraVexGallery.Tests
             WriteSiteFile(M + "Templates/Themes/Default/CarouselBlocks.html", System.Text.Encoding.UTF8.GetBytes("<div class=\"carousel\"><%GalleryItemsBegine%>"
                 + "<div class=\"carousel_item_title\">[ITEM_TITLE]</div><!--[MEDIA_START_HIDE_IF_NO_SUBTITLE]--><div>[ITEM_SUBTITLE]</div><!--[/MEDIA_END_HIDE_IF_NO_SUBTITLE]-->"
                 + "<!--[MEDIA_START_HIDE_IF_NO_DESCRIPTION]--><div>[ITEM_DESCRIPTION]</div><!--[/MEDIA_END_HIDE_IF_NO_DESCRIPTION]--><span>[GET_TEXT:NoTitle]</span><%GalleryItemsEnd%></div>"));
-            int tab, module = NewModule("CarouselBlocks", out tab);
-            Site.Scalar("INSERT INTO LanraVexGallery_CarouselGalleryModuleGallery (ModuleID, GalleryID) VALUES (@m, @g)", "@m", module, "@g", gallery);
-            Site.Scalar("EXEC LanraVexGallery_CarouselGallerySettingUpdate @PortalID = 0, @ModuleID = @m, @ThemeName = 'Default', @ThemeFolder = 'Default', "
-                + "@ThemeCssFile = '', @ThemeCssStlyeClass = '', @ItemTemplate = 'CarouselBlocks.html', @ThumbnailHeight = 150, @ThumbnailWidth = 200, @DisplayAllGalleries = 0, "
-                + "@ItemsSorting = 0, @ItemsSortingDirection = 0, @LightboxType = 0, @IsPaginationEnabled = 0, @PaginationType = 0, @IsNavigationEnabled = 1, @Autoplay = 0, "
-                + "@AutoplayDelay = 3000, @DisplayTitle = 1, @DisplayDescription = 0, @TransitionSpeed = 300, @ResiznigMethod = 0, @UID = 0, @UseCache = 0, @SlidesPerView = 3, "
-                + "@SpaceBetweenSlides = 10, @AutoSlidesPerView = 0, @ItemTitleLimit = 0, @ItemDescriptionLimit = 0, @SlidesPerColumn = 1, @DisplaySubtitle = 0, "
-                + "@ItemSubtitleLimit = 0, @EnableWebpImages = 0, @WebpImageQuality = 80", "@m", module);
+            int tab = CarouselModule("CarouselBlocks", gallery, "CarouselBlocks.html");
 
             string page = admin.Get("/Default.aspx?tabid=" + tab);
             Assert.Contains("<div class=\"carousel_item_title\">" + title + "</div>", page);
@@ -132,5 +117,19 @@ namespace LanraVexGallery.Tests
             return module;
         }
 
+        // A carousel module of its own on a tab of its own, showing the gallery through the item template: CarouselGalleryDataDB.SaveSettings'
+        // procedure, with the values its settings page would give, and the gallery as SaveModuleGallery adds it. Returns the tab.
+        static int CarouselModule(string name, int gallery, string itemTemplate)
+        {
+            int tab, module = NewModule(name, out tab);
+            Site.Scalar("INSERT INTO LanraVexGallery_CarouselGalleryModuleGallery (ModuleID, GalleryID) VALUES (@m, @g)", "@m", module, "@g", gallery);
+            Site.Scalar("EXEC LanraVexGallery_CarouselGallerySettingUpdate @PortalID = 0, @ModuleID = @m, @ThemeName = 'Default', @ThemeFolder = 'Default', "
+                + "@ThemeCssFile = '', @ThemeCssStlyeClass = '', @ItemTemplate = @tpl, @ThumbnailHeight = 150, @ThumbnailWidth = 200, @DisplayAllGalleries = 0, "
+                + "@ItemsSorting = 0, @ItemsSortingDirection = 0, @LightboxType = 0, @IsPaginationEnabled = 0, @PaginationType = 0, @IsNavigationEnabled = 1, @Autoplay = 0, "
+                + "@AutoplayDelay = 3000, @DisplayTitle = 1, @DisplayDescription = 0, @TransitionSpeed = 300, @ResiznigMethod = 0, @UID = 0, @UseCache = 0, @SlidesPerView = 3, "
+                + "@SpaceBetweenSlides = 10, @AutoSlidesPerView = 0, @ItemTitleLimit = 0, @ItemDescriptionLimit = 0, @SlidesPerColumn = 1, @DisplaySubtitle = 0, "
+                + "@ItemSubtitleLimit = 0, @EnableWebpImages = 0, @WebpImageQuality = 80", "@m", module, "@tpl", itemTemplate);
+            return tab;
+        }
     }
 }
