@@ -337,15 +337,15 @@ SELECT DISTINCT [UserID] AS [CommentID], [CommentID] AS [AuthorId], [AuthorName]
                 String objectQualifier = ConnectionManager.GetObjectQualifier();
                 string SELECT = @"WITH [CommentParents] AS
 	(
-	 SELECT C.PortalID, C.CommentID, C.NestedLevel, C.UserID, C.AuthorName, C.RawComment, C.FormatedComment, C.DateAdded, C.GoodVotes, C.BadVotes, C.Approved, C.AuthorEmail, C.IsAuthorRegistrated, C.AuthorIP, C.ParentCommentID FROM [" + objectQualifier + @"MediaComments] AS C INNER JOIN [" + objectQualifier + @"MediaComments] AS PC ON C.CommentID = PC.ParentCommentID WHERE C.PortalID = 1 AND C.PictureID = 1 AND C.NestedLevel = 0 AND C.ParentCommentID IS NULL
+	 SELECT C.PortalID, C.CommentID, C.NestedLevel, C.UserID, C.AuthorName, C.RawComment, C.FormatedComment, C.DateAdded, C.GoodVotes, C.BadVotes, C.Approved, C.AuthorEmail, C.IsAuthorRegistrated, C.AuthorIP, C.ParentCommentID, C.PictureID, C.IsDeleted FROM [" + objectQualifier + @"MediaComments] AS C INNER JOIN [" + objectQualifier + @"MediaComments] AS PC ON C.CommentID = PC.ParentCommentID WHERE C.PortalID = @PortalID AND C.PictureID = @PictureID AND C.NestedLevel = 0 AND C.ParentCommentID IS NULL
 	 UNION
-	 SELECT C.PortalID, C.CommentID, C.NestedLevel, C.UserID, C.AuthorName, C.RawComment, C.FormatedComment, C.DateAdded, C.GoodVotes, C.BadVotes, C.Approved, C.AuthorEmail, C.IsAuthorRegistrated, C.AuthorIP, C.ParentCommentID FROM [" + objectQualifier + @"MediaComments] AS C INNER JOIN [" + objectQualifier + @"MediaComments] AS PC ON C.CommentID = PC.ParentCommentID WHERE C.PortalID = 1 AND C.PictureID = 1 AND C.NestedLevel = 0 AND C.ParentCommentID IS NULL
+	 SELECT C.PortalID, C.CommentID, C.NestedLevel, C.UserID, C.AuthorName, C.RawComment, C.FormatedComment, C.DateAdded, C.GoodVotes, C.BadVotes, C.Approved, C.AuthorEmail, C.IsAuthorRegistrated, C.AuthorIP, C.ParentCommentID, C.PictureID, C.IsDeleted FROM [" + objectQualifier + @"MediaComments] AS C WHERE C.PortalID = @PortalID AND C.PictureID = @PictureID AND C.NestedLevel = 0 AND C.ParentCommentID IS NULL
 	 )
 SELECT DISTINCT * FROM
 	(
-	SELECT RC.PortalID, RC.CommentID, RC.NestedLevel, RC.UserID, RC.AuthorName, RC.RawComment, RC.FormatedComment, RC.DateAdded, RC.GoodVotes, RC.BadVotes, RC.Approved, RC.AuthorEmail, RC.IsAuthorRegistrated, RC.AuthorIP, RC.ParentCommentID FROM [CommentParents] AS RC
+	SELECT RC.PortalID, RC.CommentID, RC.NestedLevel, RC.UserID, RC.AuthorName, RC.RawComment, RC.FormatedComment, RC.DateAdded, RC.GoodVotes, RC.BadVotes, RC.Approved, RC.AuthorEmail, RC.IsAuthorRegistrated, RC.AuthorIP, RC.ParentCommentID, RC.PictureID, RC.IsDeleted FROM [CommentParents] AS RC
 	UNION ALL
-	SELECT A.PortalID, A.CommentID, A.NestedLevel, A.UserID, A.AuthorName, A.RawComment, A.FormatedComment, A.DateAdded, A.GoodVotes, A.BadVotes, A.Approved, A.AuthorEmail, A.IsAuthorRegistrated, A.AuthorIP, A.ParentCommentID FROM [" + objectQualifier + @"MediaComments] AS A WHERE [NestedLevel] > 0 AND [ParentCommentID] IN (SELECT [CommentID] FROM [CommentParents])
+	SELECT A.PortalID, A.CommentID, A.NestedLevel, A.UserID, A.AuthorName, A.RawComment, A.FormatedComment, A.DateAdded, A.GoodVotes, A.BadVotes, A.Approved, A.AuthorEmail, A.IsAuthorRegistrated, A.AuthorIP, A.ParentCommentID, A.PictureID, A.IsDeleted FROM [" + objectQualifier + @"MediaComments] AS A WHERE [NestedLevel] > 0 AND [ParentCommentID] IN (SELECT [CommentID] FROM [CommentParents])
 	) AS [AllComments] WHERE PortalID = @PortalID AND PictureID = @PictureID ORDER BY [ParentCommentID], [DateAdded] DESC";
                 SqlCommand cmd = new SqlCommand(SELECT, conn);
                 cmd.Parameters.Add("@PortalID", SqlDbType.Int).Value = PortalID;

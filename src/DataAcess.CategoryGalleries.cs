@@ -124,7 +124,6 @@ namespace LanraVex.Modules.LanraVexGallery
                     myCommand.Parameters.Add("DateUploaded", SqlDbType.DateTime).Value = mediaData.DateUploaded;
                     myCommand.Parameters.Add("StartupImage", SqlDbType.NVarChar, 500).Value = mediaData.StartupImage ?? (object)DBNull.Value;
                     myCommand.Parameters.Add("HiResVersion", SqlDbType.NVarChar, 2500).Value = mediaData.HiResVersion ?? (object)DBNull.Value;
-                    myCommand.Parameters.Add("RatingCount", SqlDbType.Int).Value = DBNull.Value;
                     myCommand.Parameters.Add("RatingCount", SqlDbType.Int).Value = mediaData.RatingCount;
                     myCommand.Parameters.Add("RatingValue", SqlDbType.Decimal).Value = mediaData.RatingValue;
                     myCommand.Parameters.Add("Views", SqlDbType.Int).Value = mediaData.NumberOfViews;
@@ -359,7 +358,7 @@ namespace LanraVex.Modules.LanraVexGallery
             {
                 // NumberOfItems uses COUNT on MediaApproved, so media rows whose MediaApproved is
                 // NULL are not counted.
-                string myProcedure = "SELECT dbo." + strQualifier + "LanraVexGallery_HasPermission(.G.GalleryID, @CurrentUserId) AS HasPermission, [" +
+                string myProcedure = "SELECT dbo." + strQualifier + "LanraVexGallery_HasPermission([" + strQualifier + "LanraVexGallery_Galleries].GalleryID, @CurrentUserId) AS HasPermission, [" +
                         strQualifier + "LanraVexGallery_Galleries].[GalleryName], [" +
                         strQualifier + "LanraVexGallery_Galleries].[GalleryDescription], [" +
                         strQualifier + "LanraVexGallery_Galleries].[CategoryID], [" +
@@ -425,7 +424,7 @@ namespace LanraVex.Modules.LanraVexGallery
 
             using (SqlConnection myConnection = ConnectionManager.GetDBConnection())
             {       
-                string myProcedure = "SELECT dbo." + strQualifier + "LanraVexGallery_HasPermission(.G.GalleryID, @CurrentUserId) AS HasPermission, [" +
+                string myProcedure = "SELECT dbo." + strQualifier + "LanraVexGallery_HasPermission([" + strQualifier + "LanraVexGallery_Galleries].GalleryID, @CurrentUserId) AS HasPermission, [" +
                         strQualifier + "LanraVexGallery_Galleries].[GalleryName], [" +
                         strQualifier + "LanraVexGallery_Galleries].[GalleryDescription], [" +
                         strQualifier + "LanraVexGallery_Galleries].[CategoryID], [" +
@@ -492,7 +491,7 @@ namespace LanraVex.Modules.LanraVexGallery
             using (SqlConnection myConnection = ConnectionManager.GetDBConnection())
             {
 
-                string myProcedure = "SELECT dbo." + strQualifier + "LanraVexGallery_HasPermission(.G.GalleryID, @CurrentUserId) AS HasPermission ,[" +
+                string myProcedure = "SELECT dbo." + strQualifier + "LanraVexGallery_HasPermission([" + strQualifier + "LanraVexGallery_Galleries].GalleryID, @CurrentUserId) AS HasPermission ,[" +
                     strQualifier + "LanraVexGallery_Galleries].[GalleryName], [" +
                     strQualifier + "LanraVexGallery_Galleries].[GalleryDescription], [" +
                     strQualifier + "LanraVexGallery_Galleries].[CategoryID], [" +

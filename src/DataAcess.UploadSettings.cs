@@ -387,7 +387,7 @@ namespace LanraVex.Modules.LanraVexGallery
                 // contains the given category's HierarchyArray as a substring; that set includes
                 // the category itself. If the category id has no row, the subquery is NULL, the
                 // LIKE never matches, and only direct rows with that CategoryID come back.
-                string S = "SELECT * FROM " + dbPrefix + "LanraVex_Gallery WHERE CategoryID = @CategoryID OR (@AllNested = 1 AND CategoryID IN (SELECT Id from " + dbPrefix + "LanraVex_GalleryCategories where HierarchyArray like'%'+(select top 1 HierarchyArray from " + dbPrefix + "LanraVex_GalleryCategories where Id=@CategoryID)+'%')) ORDER BY RANDOM() , ItemOrder ASC";
+                string S = "SELECT * FROM " + dbPrefix + "LanraVex_Gallery WHERE CategoryID = @CategoryID OR (@AllNested = 1 AND CategoryID IN (SELECT Id from " + dbPrefix + "LanraVex_GalleryCategories where HierarchyArray like'%'+(select top 1 HierarchyArray from " + dbPrefix + "LanraVex_GalleryCategories where Id=@CategoryID)+'%')) ORDER BY NEWID() , ItemOrder ASC";
 
                     SqlCommand myCommand = new SqlCommand(S, myConnection);
                     myCommand.Parameters.Add("@CategoryID", SqlDbType.Int).Value = CategoryID;

@@ -109,7 +109,7 @@ string objectQualifier = ConnectionManager.GetObjectQualifier();
                 "NewsArticleTitleLink," +
                 (imageCountInfo.CountImage ? "(SELECT COUNT(Picture.PictureID) FROM " + objectQualifier + "LanraVexGallery_Picture AS Picture WHERE Picture.GalleryID = GalleryInfo.GalleryID AND Picture.MediaType LIKE '%image%') AS ImagesToDisplay, " : "0 AS ImagesToDisplay, ") +
                 (imageCountInfo.CountVideo ? "(SELECT COUNT(Picture.PictureID) FROM " + objectQualifier + "LanraVexGallery_Picture AS Picture WHERE Picture.GalleryID = GalleryInfo.GalleryID AND Picture.MediaType LIKE '%VideoURL%') AS VideosToDisplay, " : "0 AS VideosToDisplay, ") +
-                (imageCountInfo.CountVideo ? "(SELECT COUNT(Picture.PictureID) FROM " + objectQualifier + "LanraVexGallery_Picture AS Picture WHERE Picture.GalleryID = GalleryInfo.GalleryID AND Picture.MediaType LIKE '%AudioURL%') AS AudiosToDisplay, " : "0 AS AudiosToDisplay, ") +
+                (imageCountInfo.CountAudio ? "(SELECT COUNT(Picture.PictureID) FROM " + objectQualifier + "LanraVexGallery_Picture AS Picture WHERE Picture.GalleryID = GalleryInfo.GalleryID AND Picture.MediaType LIKE '%AudioURL%') AS AudiosToDisplay, " : "0 AS AudiosToDisplay, ") +
                 (checkNews ? "MediaToDisplay=Case When mediaO.Picture2 = 1 Or mediaO.Picture3 = 1 Or mediaO.Picture4 = 1 Or mediaO.Picture5 = 1 Or mediaO.Picture6 = 1 Then 2 else 1 END " : "MediaToDisplay=1 ") +
                 "FROM " + objectQualifier + "LanraVexGallery_GalleryCategory AS GalleryCategory " +
                 "JOIN " + objectQualifier + "LanraVexGallery_GalleryInfo AS GalleryInfo ON GalleryCategory.GalleryID = GalleryInfo.GalleryID " +

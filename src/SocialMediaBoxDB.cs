@@ -84,8 +84,7 @@ namespace LanraVex.Modules.LanraVexGallery
 
             using (SqlConnection conn = ConnectionManager.GetDBConnection())
             {
-                // The second half of the UNION has no portal condition, so boxes for this profile
-                // from any portal are also returned.
+                // Both halves of the UNION keep to the given portal.
                 string sqlSelect =
                     @"SELECT *
                 FROM " + q + @"LanraVexGallery_SocialMediaBox AS SMB
@@ -98,7 +97,7 @@ namespace LanraVex.Modules.LanraVexGallery
                 FROM " + q + @"LanraVexGallery_SocialMediaBox AS SMB
                 INNER JOIN " + q + @"JournalType AS J
                 ON SMB.JournalTypeID = J.JournalTypeID
-                WHERE J.ProfileID = @ProfileId AND J.GroupID IS NULL "
+                WHERE J.ProfileID = @ProfileId AND J.PortalID = @PortalID AND J.GroupID IS NULL "
                     + (isFollowingMyself ? @" AND J.UserID NOT IN (SELECT ProfileID FROM " + q + @"Social_Following WHERE UserID = @CurrentUserId)" : "") + @" ORDER BY SMB.SocialMediaBoxID DESC";
 
                 SqlCommand cmd = new SqlCommand(sqlSelect, conn);
@@ -128,7 +127,7 @@ namespace LanraVex.Modules.LanraVexGallery
 
             using (SqlConnection conn = ConnectionManager.GetDBConnection())
             {
-                // As with profiles, the second half of the UNION leaves out the portal condition.
+                // As with profiles, both halves of the UNION keep to the given portal.
                 string sqlSelect =
                     @"SELECT *
                 FROM " + q + @"LanraVexGallery_SocialMediaBox AS SMB
@@ -141,7 +140,7 @@ namespace LanraVex.Modules.LanraVexGallery
                 FROM " + q + @"LanraVexGallery_SocialMediaBox AS SMB
                 INNER JOIN " + q + @"JournalType AS J
                 ON SMB.JournalTypeID = J.JournalTypeID
-                WHERE J.GroupId = @GroupId AND J.ProfileID IS NULL "
+                WHERE J.GroupId = @GroupId AND J.PortalID = @PortalID AND J.ProfileID IS NULL "
                     + (isFollowingMyself ? @" AND J.UserID NOT IN (SELECT ProfileID FROM " + q + @"Social_Following WHERE UserID = @CurrentUserId)" : "") + @" ORDER BY SMB.SocialMediaBoxID DESC";
 
                 SqlCommand cmd = new SqlCommand(sqlSelect, conn);

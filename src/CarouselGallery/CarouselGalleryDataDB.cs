@@ -23,7 +23,7 @@ namespace LanraVex.Modules.LanraVexGallery.CarouselGallery
             using (SqlConnection conn = ConnectionManager.GetDBConnection())
             {
                 //init Command object
-                SqlCommand cmd = new SqlCommand("dnn_LanraVexGallery_CarouselGallerySettingUpdate" + Qualifier + "(@PortalID,@ModuleID,@ThemeName,@ThemeFolder,@ThemeCssFile, @ThemeCssStlyeClass, @ItemTemplate, @ThumbnailHeight, @ThumbnailWidth, @DisplayAllGalleries, @ItemsSorting, @ItemsSortingDirection, @LightboxType, @IsPaginationEnabled, @PaginationType, @IsNavigationEnabled, @Autoplay, @AutoplayDelay, @DisplayTitle, @DisplayDescription, @TransitionSpeed, @ResiznigMethod, @UID, @UseCache, @SlidesPerView, @SpaceBetweenSlides, @AutoSlidesPerView, @ItemTitleLimit, @ItemDescriptionLimit, @SlidesPerColumn, @DisplaySubtitle, @ItemSubtitleLimit, @EnableWebpImages, @WebpImageQuality)", conn);
+                SqlCommand cmd = new SqlCommand("EXEC " + Qualifier + "LanraVexGallery_CarouselGallerySettingUpdate @PortalID,@ModuleID,@ThemeName,@ThemeFolder,@ThemeCssFile, @ThemeCssStlyeClass, @ItemTemplate, @ThumbnailHeight, @ThumbnailWidth, @DisplayAllGalleries, @ItemsSorting, @ItemsSortingDirection, @LightboxType, @IsPaginationEnabled, @PaginationType, @IsNavigationEnabled, @Autoplay, @AutoplayDelay, @DisplayTitle, @DisplayDescription, @TransitionSpeed, @ResiznigMethod, @UID, @UseCache, @SlidesPerView, @SpaceBetweenSlides, @AutoSlidesPerView, @ItemTitleLimit, @ItemDescriptionLimit, @SlidesPerColumn, @DisplaySubtitle, @ItemSubtitleLimit, @EnableWebpImages, @WebpImageQuality", conn);
 
                 //specify params
                 cmd.Parameters.Add("@PortalID", SqlDbType.Int).Value = cgs.PortalID;
@@ -160,7 +160,7 @@ namespace LanraVex.Modules.LanraVexGallery.CarouselGallery
             using (SqlConnection conn = ConnectionManager.GetDBConnection())
             {
                 //init Command object
-                SqlCommand cmd = new SqlCommand("UPDATE" + Qualifier + "LanraVexGallery_CarouselGallerySetting SET PortalID= @PortalID, ModuleID = @ModuleID, ThemeName= @ThemeName, ThemeFolder = @ThemeFolder, ThemeCssFile = @ThemeCssFile, ThemeCssStlyeClass = @ThemeCssStlyeClass, ItemTemplate = @ItemTemplate, CachePeriod = @CachePeriod, ThumbnailHeight = @ThumbnailHeight, ThumbnailWidth = @ThumbnailWidth, ResiznigMethod = @ResiznigMethod, UID = @UID, UseCache = @UseCache WHERE ModuleID = @ModuleID", conn);
+                SqlCommand cmd = new SqlCommand("DELETE FROM " + Qualifier + "LanraVexGallery_CarouselGallerySetting WHERE ModuleID = @ModuleID", conn);
 
                 //specify params
                 cmd.Parameters.Add("@ModuleID", SqlDbType.Int).Value = ModuleID;
@@ -181,7 +181,7 @@ namespace LanraVex.Modules.LanraVexGallery.CarouselGallery
             using (SqlConnection conn = ConnectionManager.GetDBConnection())
             {
                 //init Command object
-                SqlCommand cmd = new SqlCommand("INSERT INTO" + Qualifier + "LanraVexGallery_CarouselGalleryModuleGallery (ModuleID, GalleryID) VALUES (@ModuleID, @GalleryID)", conn);
+                SqlCommand cmd = new SqlCommand("INSERT INTO " + Qualifier + "LanraVexGallery_CarouselGalleryModuleGallery (ModuleID, GalleryID) VALUES (@ModuleID, @GalleryID)", conn);
 
                 //specify params
                 cmd.Parameters.Add("@ModuleID", SqlDbType.Int).Value = ModuleID;
@@ -202,7 +202,7 @@ namespace LanraVex.Modules.LanraVexGallery.CarouselGallery
             using (SqlConnection conn = ConnectionManager.GetDBConnection())
             {
                 //init Command object
-                SqlCommand cmd = new SqlCommand("DELETE FROM" + Qualifier + "LanraVexGallery_CarouselGalleryModuleGallery WHERE ModuleID = @ModuleID", conn);
+                SqlCommand cmd = new SqlCommand("DELETE FROM " + Qualifier + "LanraVexGallery_CarouselGalleryModuleGallery WHERE ModuleID = @ModuleID", conn);
 
                 //specify params
                 cmd.Parameters.Add("@ModuleID", SqlDbType.Int).Value = ModuleID;
