@@ -80,7 +80,7 @@ namespace LanraVex.Modules.LanraVexGallery
             }
             else if (YouTubeCode.Contains("youtu.be/"))
             {
-                getID = YouTubeCode.Substring((YouTubeCode.IndexOf("youtu.be/") + 3));
+                getID = YouTubeCode.Substring((YouTubeCode.IndexOf("youtu.be/") + 9));
                 if (getID.Contains("?"))
                 {
                     getID = getID.Substring(0, getID.IndexOf("?"));
@@ -371,8 +371,9 @@ namespace LanraVex.Modules.LanraVexGallery
 
         public static bool IsXSSAttack(string stringToTest)
         {
-            var XSSAttacksList = new List<string> { "<script>", "<a", "<embed", "<object", "<html", "<iframe" };
-            if (XSSAttacksList.Any(s => stringToTest.ToLowerInvariant().Contains(s)))
+            var XSSAttacksList = new List<string> { "<script", "<a", "<embed", "<object", "<html", "<iframe" };
+            // A script tag with attributes, and an event handler (onload=, onerror=...) on any tag, count too.
+            if (XSSAttacksList.Any(s => stringToTest.ToLowerInvariant().Contains(s)) || Regex.IsMatch(stringToTest, @"<[^>]*[\s/]on\w+\s*=", RegexOptions.IgnoreCase))
             {
                 return true;
             }

@@ -467,7 +467,7 @@ namespace LanraVex.Modules.LanraVexGallery
                                                 }
                                             }
 
-                                            convertIDEmbedFinal = @"<iframe width='560' height='315' src='" + protocol + "://www.youtube.com/embed/" + urlNewFilename + "?autoplay=1&autohide=1' frameborder='0' allowfullscreen></iframe>";
+                                            convertIDEmbedFinal = @"<iframe width='560' height='315' src='" + protocol + "://www.youtube.com/embed/" + HttpUtility.HtmlEncode(urlNewFilename) + "?autoplay=1&autohide=1' frameborder='0' allowfullscreen></iframe>";
                                             thumbFile = portalSettings.HomeDirectory + "Gallery/" + catId.ToString() + "/" + galleryID.ToString() + "/" + urlNewFilename + ".jpg";
 
                                             string thumbURL = string.Empty;
@@ -508,7 +508,7 @@ namespace LanraVex.Modules.LanraVexGallery
                                         else if (newFilename == "Vimeo")
                                         {
                                             string vimeoId = video_id.Substring(video_id.LastIndexOf("/") + 1);
-                                            convertIDEmbedFinal = @"<div style='padding: 56.25% 0 0 0; position: relative;'><iframe src='" + protocol + "://player.vimeo.com/video/" + vimeoId + @"' style='position: absolute; top: 0; left: 0; width: 100%; height: 100%;' frameborder='0' webkitallowfullscreen mozallowfullscreen allowfullscreen></iframe></div>";
+                                            convertIDEmbedFinal = @"<div style='padding: 56.25% 0 0 0; position: relative;'><iframe src='" + protocol + "://player.vimeo.com/video/" + HttpUtility.HtmlEncode(vimeoId) + @"' style='position: absolute; top: 0; left: 0; width: 100%; height: 100%;' frameborder='0' webkitallowfullscreen mozallowfullscreen allowfullscreen></iframe></div>";
                                             thumbFile = portalSettings.HomeDirectory + "Gallery/" + catId.ToString() + "/" + galleryID.ToString() + "/" + vimeoId + ".jpg";
                                             try
                                             {

@@ -92,6 +92,12 @@ namespace LanraVexGallery.Tests
             }
 
             Assert.Equal("ERROR:Invalied Server URL", admin.Post(M + "htmluploader.ashx?" + Album(gallery) + "&type=vid&VideoUrl=" + Uri.EscapeDataString("https://example.com/v/1")));
+            // an id with quotes and markup stays text inside the embed's src attribute
+            foreach (string link in new[] { "https://www.youtube.com/watch?v=a'onload='alert(1)", "https://vimeo.com/1'onload='alert(1)" })
+            {
+                Assert.Equal("The file has been uploaded.", admin.Post(M + "htmluploader.ashx?" + Album(gallery) + "&type=vid&VideoUrl=" + Uri.EscapeDataString(link)));
+                Assert.Contains("&#39;onload=&#39;alert(1)", Item(Newest(gallery), "FileName"));
+            }
         }
 
         [Fact]

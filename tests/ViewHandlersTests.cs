@@ -48,6 +48,12 @@ namespace LanraVexGallery.Tests
                 Assert.Equal("/Default.aspx?tabid=1&itemid=10&userparams=neutral&hiddenportalid=0&hiddenculture=en-US&hiddentabid=1&chmoduleid=10&authorid=2&mediaid=" + item["id"],
                     Uri.UnescapeDataString(uri.Substring(uri.IndexOf("backURL=") + 8).Split('&')[0]));
             }
+            // a query value with a script tag with attributes, or with an event handler, is not carried into the item links
+            string flagged = Uri.UnescapeDataString(admin.Get(M + "ChameleonData.ashx?itemid=10&userparams=neutral&hiddenportalid=0&hiddenculture=en-US&hiddentabid=1&a="
+                + Uri.EscapeDataString("<script src=x.js>") + "&b=" + Uri.EscapeDataString("<img src=x onerror=alert(1)>")));
+            Assert.Contains("hiddentabid=1", flagged);
+            Assert.DoesNotContain("x.js", flagged);
+            Assert.DoesNotContain("onerror", flagged);
 
             foreach (bool all in new[] { false, true }) // the galleries listed, then all of the category's (ShowAllNGaleleries)
             {
