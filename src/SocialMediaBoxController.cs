@@ -614,9 +614,9 @@ namespace LanraVex.Modules.LanraVexGallery
                 // GetJournalItem has to return an item for any journaID passed in.
                 if (journalItem.JournalXML != null)
                 {
-                    // The XPath "//likes" searches the entire journal XML document, not only the
-                    // children of the root element.
-                    var likeNodes = journalItem.JournalXML.DocumentElement.SelectNodes("//likes");
+                    // The XPath "//likes/like" takes each like entry under any likes node of the
+                    // journal XML document, not only under the root element.
+                    var likeNodes = journalItem.JournalXML.DocumentElement.SelectNodes("//likes/like");
                     if (likeNodes != null)
                     {
                         likesCount = likeNodes.Count;
