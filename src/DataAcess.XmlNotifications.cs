@@ -157,9 +157,9 @@ namespace LanraVex.Modules.LanraVexGallery
                 case "True":
                     return true;
                 case "1":
-                    return false;
-                case "0":
                     return true;
+                case "0":
+                    return false;
             }
             return false;
         }

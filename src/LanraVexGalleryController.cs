@@ -456,12 +456,13 @@ namespace LanraVex.Modules.LanraVexGallery
 
                     //module settings
                     XmlSerializer serializer = new XmlSerializer(typeof(PortfolioProSettings));
-                    // The serialized settings carry their own XML declaration inside the exported
-                    // text.
+                    // The serialized settings, with their own XML declaration, go in as escaped
+                    // text, which the import parses as a document of its own.
                     StringWriter writer = new StringWriter();
 
                     serializer.Serialize(writer, pSettings);
-                    sb.Append(writer.ToString());
+                    sb.Append(System.Security.SecurityElement.Escape(writer.ToString()));
+                    sb.Append("</GallerySettings>");
 
                     /// export clickkable galleries
                     sb.Append("<GalleriesData>");
@@ -477,6 +478,7 @@ namespace LanraVex.Modules.LanraVexGallery
                         }
                         sb.Append("<ClicableGalleries>" + ClicableGalleries + "</ClicableGalleries>");
                     }
+                    sb.Append("</GalleriesData></GalleryData>");
 
                     /// export roles and permissions
                     sb.Append("<RolesAndPermissionsData>");
@@ -501,7 +503,7 @@ namespace LanraVex.Modules.LanraVexGallery
                     // this branch.
                     if (File.Exists(oFilePath))
                     {
-                        sb.Append("<ModuleSettings>");
+                        sb.Append("<GalleryData>");
                         SSSettings o = new SSSettings();
 
                         XmlSerializer reader = new XmlSerializer(typeof(SSSettings));
@@ -516,8 +518,8 @@ namespace LanraVex.Modules.LanraVexGallery
                         StringWriter writer = new StringWriter();
 
                         serializer.Serialize(writer, o);
-                        sb.Append(writer.ToString());
-                        sb.Append("</ModuleSettings>");
+                        sb.Append(System.Security.SecurityElement.Escape(writer.ToString()));
+                        sb.Append("</GalleryData>");
 
 
                         /// export smb settings
@@ -532,7 +534,7 @@ namespace LanraVex.Modules.LanraVexGallery
                             StringWriter writer2 = new StringWriter();
 
                             serializer2.Serialize(writer2, ssbsetting);
-                            sb.Append(writer2.ToString());
+                            sb.Append(System.Security.SecurityElement.Escape(writer2.ToString()));
                             sb.Append("</ModuleSMBSettings>");
 
                             /// export roles and permissions
@@ -564,7 +566,7 @@ namespace LanraVex.Modules.LanraVexGallery
                             StringWriter writer4 = new StringWriter();
 
                             serializer3.Serialize(writer4, gs);
-                            sb.Append(writer4.ToString());
+                            sb.Append(System.Security.SecurityElement.Escape(writer4.ToString()));
                             sb.Append("</ModuleExportSettings>");
 
                             //galleryes clicable
@@ -572,16 +574,18 @@ namespace LanraVex.Modules.LanraVexGallery
                             DataSet dscat2 = DataAcess.GetModuleCategories(ModuleID);
                             StringWriter writer5 = new StringWriter();
                             dscat2.WriteXml(writer5);
-                            sb.Append(writer5.ToString());
+                            sb.Append(System.Security.SecurityElement.Escape(writer5.ToString()));
                             sb.Append("</ModuleExportGalleriesDisplay>");
                         }
                     }
 
+                    sb.Append("<RolesAndPermissionsData>");
                     sb.Append("<RolesPermissions>" + DataAcess.SelectSettingViewerControl(settings.PortalId, ModuleID) + "</RolesPermissions>");
                     sb.Append("<NewPortalGUID>" + settings.GUID + "</NewPortalGUID>");
                     sb.Append("</RolesAndPermissionsData>");
                 }
 
+                sb.Append("</LanraVexGallery>");
             }
 
 

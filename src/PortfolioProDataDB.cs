@@ -421,12 +421,12 @@ namespace LanraVex.Modules.LanraVexGallery
 							  " + ObjQualifier + @"PortfolioProMediaLocalized ON " + ObjQualifier + @"PortfolioProModuleMedia.PictureID = " + ObjQualifier + @"PortfolioProMediaLocalized.PictureID WHERE Locale = @Locale 
 							  and CategoryID > @CategoryID AND " + ObjQualifier + @"PortfolioProMediaLocalized.Title LIKE '%_%' ORDER BY " + OrderType + @"
 							  SELECT * FROM ( SELECT ROW_NUMBER() OVER ( ORDER BY " + OrderType + @" ) AS RowNumber, " + ObjQualifier + @"PortfolioProModuleMedia.PictureID, " + ObjQualifier + @"PortfolioProModuleMedia.UploaderUserID, FileName,
-							  " + ObjQualifier + @"PortfolioProModuleMedia.GalleryID, " + ObjQualifier + @"PortfolioProMediaLocalized.Title, Description, ThumbUrl, MediaType, ShortEmbedUrl, ViewerThumb, Info, StartupImage, HiResVersion,
+							  " + ObjQualifier + @"PortfolioProModuleMedia.GalleryID, " + ObjQualifier + @"PortfolioProMediaLocalized.Title, " + ObjQualifier + @"PortfolioProMediaLocalized.Subtitle, Description, ThumbUrl, MediaType, ShortEmbedUrl, ViewerThumb, Info, StartupImage, HiResVersion,
 						      JournalId, MediaLink, DisplayName
 							  FROM " + ObjQualifier + @"PortfolioProModuleMedia INNER JOIN
 							  " + ObjQualifier + @"PortfolioProMediaLocalized ON " + ObjQualifier + @"PortfolioProModuleMedia.PictureID = " + ObjQualifier + @"PortfolioProMediaLocalized.PictureID
 							  WHERE " + ObjQualifier + @"PortfolioProMediaLocalized.Locale = @Locale and " + ObjQualifier + @"PortfolioProModuleMedia.CategoryID > @CategoryID ) AS Paging WHERE RowNumber 
-							  BETWEEN @StartRowNumber AND @EndRowNumber ORDER BY " + OrderType;
+							  BETWEEN @StartRowNumber AND @EndRowNumber ORDER BY RowNumber";
                 }
                 else
                 {
@@ -435,12 +435,12 @@ namespace LanraVex.Modules.LanraVexGallery
 							  " + ObjQualifier + @"PortfolioProMediaLocalized ON " + ObjQualifier + @"PortfolioProModuleMedia.PictureID = " + ObjQualifier + @"PortfolioProMediaLocalized.PictureID WHERE ModuleID = @ModuleID 
 							  AND Locale = @Locale AND " + ObjQualifier + @"PortfolioProModulePagesCategory.ParentCategory = @CategoryID AND " + ObjQualifier + @"PortfolioProMediaLocalized.Title LIKE '%_%' ORDER BY " + OrderType + @"
 							  SELECT * FROM ( SELECT ROW_NUMBER() OVER ( ORDER BY " + OrderType + @" ) AS RowNumber, " + ObjQualifier + @"PortfolioProModulePagesCategory.ParentCategory, " + ObjQualifier + @"PortfolioProModuleMedia.PictureID, " + ObjQualifier + @"PortfolioProModuleMedia.UploaderUserID, FileName,
-							  " + ObjQualifier + @"PortfolioProModuleMedia.GalleryID, " + ObjQualifier + @"PortfolioProMediaLocalized.Title, Description, ThumbUrl, MediaType, ShortEmbedUrl, ViewerThumb, Info, StartupImage, HiResVersion, JournalId, MediaLink, DisplayName
+							  " + ObjQualifier + @"PortfolioProModuleMedia.GalleryID, " + ObjQualifier + @"PortfolioProMediaLocalized.Title, " + ObjQualifier + @"PortfolioProMediaLocalized.Subtitle, Description, ThumbUrl, MediaType, ShortEmbedUrl, ViewerThumb, Info, StartupImage, HiResVersion, JournalId, MediaLink, DisplayName
 							  FROM " + ObjQualifier + @"PortfolioProModulePagesCategory INNER JOIN
 							  " + ObjQualifier + @"PortfolioProModuleMedia ON " + ObjQualifier + @"PortfolioProModulePagesCategory.CategoryID = " + ObjQualifier + @"PortfolioProModuleMedia.CategoryID INNER JOIN
 							  " + ObjQualifier + @"PortfolioProMediaLocalized ON " + ObjQualifier + @"PortfolioProModuleMedia.PictureID = " + ObjQualifier + @"PortfolioProMediaLocalized.PictureID
 							  WHERE " + ObjQualifier + @"PortfolioProModulePagesCategory.ModuleID = @ModuleID and " + ObjQualifier + @"PortfolioProMediaLocalized.Locale = @Locale and " + ObjQualifier + @"PortfolioProModulePagesCategory.ParentCategory = @CategoryID ) 
-							  AS Paging WHERE RowNumber BETWEEN @StartRowNumber AND @EndRowNumber ORDER BY " + OrderType;
+							  AS Paging WHERE RowNumber BETWEEN @StartRowNumber AND @EndRowNumber ORDER BY RowNumber";
                 }
                 SqlCommand command = new SqlCommand(cString, conn);
                 command.Parameters.Add("@Locale", SqlDbType.NVarChar, 20).Value = localCode;
@@ -450,6 +450,8 @@ namespace LanraVex.Modules.LanraVexGallery
                 command.Parameters.Add("@EndRowNumber", SqlDbType.Int).Value = EndRowNumber;
 
                 var dr = command.ExecuteReader();
+                // The first result set is the TOP 1 CategoryID lookup; the items are in the second.
+                dr.NextResult();
                 if (dr.HasRows)
                 {
                     while (dr.Read())

@@ -38,6 +38,11 @@ namespace LanraVexGallery.Tests
             Assert.Equal("photo", (string)item.Element("title"));
             Assert.Equal("2", (string)item.Attribute("author"));
             Assert.Equal("/Default.aspx?tabid=1&LBImageID=" + picture, (string)item.Element("guid")); // the module's tab
+
+            // a PortfolioPro module of all items of the categories after the one before the gallery's (LoadMediaByNestedGaleries)
+            int tab, nested = NewModule("Search nested", out tab);
+            PortfolioProSettings(nested, category - 1, gallery, 1);
+            Assert.Contains(XDocument.Parse(Jobs("job=search&moduleId=" + nested)).Root.Elements("item"), i => (string)i.Attribute("searchKey") == picture + ":" + nested);
         }
 
         [Fact]
@@ -63,7 +68,7 @@ namespace LanraVexGallery.Tests
             int module = Convert.ToInt32(Site.Scalar("INSERT INTO Modules (ModuleDefID, DesktopModuleID, TabID, ModuleTitle, FriendlyName, InheritViewPermissions, PortalID) "
                 + "VALUES (1, 1, 1, 'Gallery copy', 'LanraVexGallery', 1, 0); SELECT CAST(SCOPE_IDENTITY() AS INT)"));
             Site.Scalar("INSERT INTO LanraVexGallery_Settings (PortalID, ModuleID, ThemeName, ThemeFolder) VALUES (0, @m, 'Other', 'Other')", "@m", module);
-            string export = Jobs("job=export&moduleId=10").Replace("<ShowTitle>false</ShowTitle>", "<ShowTitle>true</ShowTitle>");
+            string export = Jobs("job=export&moduleId=10").Replace("<ShowTitle>false</ShowTitle>", "<ShowTitle>1</ShowTitle>"); // a flag in its numeric form
             var content = new StringContent(export, System.Text.Encoding.UTF8, "text/xml");
             string reply = Site.As("host").Post("/Host/Jobs.ashx?job=import&moduleId=" + module, content);
             Assert.Equal("ImportModule(" + module + ") returned.", reply.Trim()); // no error logged
@@ -74,6 +79,24 @@ namespace LanraVexGallery.Tests
             Assert.Equal("true", (string)copy.Element("ModuleSMBSettings").Element("ShowTitle"));
             Assert.Contains("|" + gallery + "|", (string)copy.Element("GalleriesData").Element("ClicableGalleries"));
             Assert.Equal((string)source.Element("GalleriesData").Element("ClicableGalleries"), (string)copy.Element("GalleriesData").Element("ClicableGalleries"));
+        }
+
+        [Fact] // the PortfolioPro form: its settings as text of their own, the galleries and the portal in the elements the import reads
+        public void PortfolioProExportIsImportedIntoAnotherModule()
+        {
+            int category, gallery = NewGallery(Site.As("admin"), "PortfolioExport", out category);
+            int tab, source = NewModule("Portfolio export", out tab), copy = NewModule("Portfolio import", out tab);
+            PortfolioProSettings(source, category, gallery);
+            PortfolioProSettings(copy, 0, 0);
+            string export = Jobs("job=export&moduleId=" + source);
+            XElement root = XDocument.Parse(export).Root;
+            Assert.Equal(gallery.ToString(), (string)XDocument.Parse((string)root.Element("GalleryData").Element("GallerySettings")).Root.Element("GalleryID"));
+            Assert.Equal(Site.Scalar("SELECT GUID FROM Portals WHERE PortalID = 0").ToString(), (string)root.Element("RolesAndPermissionsData").Element("NewPortalGUID"));
+
+            string reply = Site.As("host").Post("/Host/Jobs.ashx?job=import&moduleId=" + copy, new StringContent(export, System.Text.Encoding.UTF8, "text/xml"));
+            Assert.Equal("ImportModule(" + copy + ") returned.", reply.Trim()); // no error logged
+            Assert.Equal(gallery, Convert.ToInt32(Site.Scalar("SELECT GalleryID FROM PortfolioProSettings WHERE ModuleID = @m", "@m", copy)));
+            Assert.Equal("LanraVexGallery", XDocument.Parse(Jobs("job=export&moduleId=" + NewModule("No settings", out tab))).Root.Name); // the classic form
         }
 
         [Fact]

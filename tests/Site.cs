@@ -98,6 +98,31 @@ namespace LanraVexGallery.Tests
             return Convert.ToInt32(Scalar("SELECT MAX(GalleryID) FROM LanraVexGallery_Gallery WHERE GalleryName = @n", "@n", name));
         }
 
+        /// <summary>A module of the gallery on a tab of its own, as DNN's page admin would place it; its id.</summary>
+        public static int NewModule(string title, out int tab)
+        {
+            tab = Convert.ToInt32(Scalar("INSERT INTO Tabs (TabOrder, PortalID, TabName, IsVisible, Level, Title, TabPath) VALUES (2, 0, @t, 1, 0, @t, @p); "
+                + "SELECT CAST(SCOPE_IDENTITY() AS INT)", "@t", title, "@p", "//" + title));
+            int module = Convert.ToInt32(Scalar("INSERT INTO Modules (ModuleDefID, DesktopModuleID, TabID, ModuleTitle, FriendlyName, InheritViewPermissions, PortalID) "
+                + "VALUES (1, 1, @tab, @t, 'LanraVexGallery', 1, 0); SELECT CAST(SCOPE_IDENTITY() AS INT)", "@tab", tab, "@t", title));
+            Scalar("INSERT INTO TabModules (TabID, ModuleID, ModuleDefID, PaneName, ModuleOrder, ModuleTitle) VALUES (@tab, @m, 1, 'ContentPane', 1, @t)",
+                "@tab", tab, "@m", module, "@t", title);
+            return module;
+        }
+
+        /// <summary>The PortfolioPro settings row of a module, as PortfolioProDataDB.SaveSettings would write it (its settings page is not in
+        /// the source): one item a page; with nested, all items of the categories after the given one (DisplayAllNestedGalleries).</summary>
+        public static void PortfolioProSettings(int module, int category, int gallery, int nested = 0)
+        {
+            Scalar("INSERT INTO PortfolioProSettings (PortalID, ModuleID, CategoryID, GalleryID, ThumbWidth, ThumbHeight, ShowTitle, ShowDescription, ItemsPerPage, "
+                + "DisplayNestedGalleries, DisplayAllNestedGalleries, NestedAnimationType, CaptionAnimationType, GridAdjustment, ItemsGapVertical, ItemsGapHorizontal, "
+                + "ImagesDisplayType, DisplayTypeSpeed, LightboxType, ShowImageCounter, ShowTitleInLightbox, NestedNavigationType, ShowSubtitle, TemplateName, GridClass, "
+                + "LiClass, InlinePosition, CssTheme, MediaSorting, MediaSortingAscType, ImportedModule, ShowGalleryMediaCounter, PortalSharing, JpegQuality, ShowAllButton, "
+                + "ShowDescriptionInLightbox, MediaUrlTarget, AllButtonPosition, WebpImageQuality, EnableWebpImages) VALUES (0, @m, @c, @g, 200, 150, 1, 1, 1, @n, @n, 0, 0, 0, "
+                + "10, 10, 0, 300, 0, 0, 1, 0, 0, 'Default', 'eppp-portfolio-overlay-grid-div', '', 0, 'Default', 'DateUploaded', 'ASC', 0, 0, NULL, 90, 1, 0, '_self', 0, 80, 0)",
+                "@m", module, "@c", category, "@g", gallery, "@n", nested);
+        }
+
         /// <summary>htmluploader's query for an upload by the admin (user 2) into a gallery of module 10.</summary>
         public static string Album(int gallery)
         {
