@@ -55,10 +55,9 @@ namespace LanraVex.Modules.LanraVexGallery
                 }
                 string filename_only = Path.GetFileName(source);
                 string destination = portalSettings.HomeDirectory + "Gallery/" + categoryIDToCopyTo + "/" + galleryIDToCopyTo + "/" + Path.GetFileName( filename_only );
-                // Renaming happens only when the target equals the source, i.e. copying into the
-                // same gallery; otherwise File.Copy overwrites any file of that name in the target
-                // folder.
-                if ( source.ToLowerInvariant() == destination.ToLowerInvariant() )
+                // Renaming happens whenever a file of that name is already in the target folder
+                // (the source itself when copying into the same gallery), so no file is overwritten.
+                if ( File.Exists( HostingEnvironment.MapPath( destination ) ) )
                 {
                     int counter = 1;
                     string filename_without_ext = Path.GetFileNameWithoutExtension( filename_only );
@@ -84,7 +83,7 @@ namespace LanraVex.Modules.LanraVexGallery
                 }
                 string thumb_filename_only = Path.GetFileName(source);
                 string thumb_destination = portalSettings.HomeDirectory + "Gallery/" + categoryIDToCopyTo + "/" + galleryIDToCopyTo + "/" + Path.GetFileName( thumb_filename_only );
-                if ( source.ToLowerInvariant() == thumb_destination.ToLowerInvariant() )
+                if ( File.Exists( HostingEnvironment.MapPath( thumb_destination ) ) )
                 {
                     int counter = 1;
                     string thumb_filename_without_ext = Path.GetFileNameWithoutExtension( thumb_filename_only );
@@ -120,7 +119,7 @@ namespace LanraVex.Modules.LanraVexGallery
                 }
                 string thumb_filename_only = Path.GetFileName(source);
                 string thumb_destination = portalSettings.HomeDirectory + "Gallery/" + categoryIDToCopyTo + "/" + galleryIDToCopyTo + "/" + Path.GetFileName( thumb_filename_only );
-                if ( source.ToLowerInvariant() == thumb_destination.ToLowerInvariant() )
+                if ( File.Exists( HostingEnvironment.MapPath( thumb_destination ) ) )
                 {
                     int counter = 1;
                     string thumb_filename_without_ext = Path.GetFileNameWithoutExtension( thumb_filename_only );

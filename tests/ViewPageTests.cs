@@ -42,13 +42,7 @@ namespace LanraVexGallery.Tests
             Upload(admin, gallery, title: title);
             Upload(admin, gallery, title: title);
             int tab, module = NewModule("Portfolio", out tab);
-            Site.Scalar("INSERT INTO PortfolioProSettings (PortalID, ModuleID, CategoryID, GalleryID, ThumbWidth, ThumbHeight, ShowTitle, ShowDescription, ItemsPerPage, "
-                + "DisplayNestedGalleries, DisplayAllNestedGalleries, NestedAnimationType, CaptionAnimationType, GridAdjustment, ItemsGapVertical, ItemsGapHorizontal, "
-                + "ImagesDisplayType, DisplayTypeSpeed, LightboxType, ShowImageCounter, ShowTitleInLightbox, NestedNavigationType, ShowSubtitle, TemplateName, GridClass, "
-                + "LiClass, InlinePosition, CssTheme, MediaSorting, MediaSortingAscType, ImportedModule, ShowGalleryMediaCounter, PortalSharing, JpegQuality, ShowAllButton, "
-                + "ShowDescriptionInLightbox, MediaUrlTarget, AllButtonPosition, WebpImageQuality, EnableWebpImages) VALUES (0, @m, @c, @g, 200, 150, 1, 1, 1, 0, 0, 0, 0, 0, "
-                + "10, 10, 0, 300, 0, 0, 1, 0, 0, 'Default', 'eppp-portfolio-overlay-grid-div', '', 0, 'Default', 'DateUploaded', 'ASC', 0, 0, NULL, 90, 1, 0, '_self', 0, 80, 0)",
-                "@m", module, "@c", category, "@g", gallery);
+            PortfolioProSettings(module, category, gallery);
 
             string page = admin.Get("/Default.aspx?tabid=" + tab);
             Assert.Contains("<div id=\"eppp-portfolio-data-grid-div-" + module + "\" class=\"eppp-portfolio-overlay-grid-div\">", page);
@@ -94,27 +88,17 @@ namespace LanraVexGallery.Tests
             int otherCategory, other = NewGallery(admin, "To", out otherCategory);
             string title = "Lighthouse " + Guid.NewGuid().ToString("N");
             int picture = Upload(admin, gallery, title: title, tags: "pier");
+            string there = (string)Site.Scalar("SELECT FileName FROM LanraVexGallery_Items WHERE PictureID = @p", "@p", Upload(admin, other)); // a file of the same name
 
             Assert.Equal("CopyMedia(" + picture + ", " + other + ", " + otherCategory + ") returned.\n", // no event log entries after it
                 Site.As("host").Get("/Host/Jobs.ashx?job=copy&moduleId=10&pictureId=" + picture + "&galleryId=" + other + "&categoryId=" + otherCategory));
             int copy = Convert.ToInt32(Site.Scalar("SELECT MAX(PictureID) FROM LanraVexGallery_Items WHERE GalleryID = @g AND Title = @t", "@g", other, "@t", title));
             string file = (string)Site.Scalar("SELECT FileName FROM LanraVexGallery_Items WHERE PictureID = @p", "@p", copy);
             Assert.StartsWith("/Portals/0/Gallery/" + otherCategory + "/" + other + "/", file);
+            Assert.NotEqual(there, file); // the other item's file is kept
             Assert.True(File.Exists(SitePath(file.TrimStart('/'))));
             Assert.Contains("<img src=\"/Portals/0/cached/" + copy + "/_WX/", admin.Get("/Default.aspx?tabid=1"));
             Assert.Contains("<img src=\\\"/Portals/0/cached/" + copy + "/_WX/", admin.Get(M + "Services/loadmediahtmldata.ashx?ModuleId=10&TabId=1&MediaFolderId=0"));
-        }
-
-        // A module of the gallery on a tab of its own.
-        static int NewModule(string title, out int tab)
-        {
-            tab = Convert.ToInt32(Site.Scalar("INSERT INTO Tabs (TabOrder, PortalID, TabName, IsVisible, Level, Title, TabPath) VALUES (2, 0, @t, 1, 0, @t, @p); "
-                + "SELECT CAST(SCOPE_IDENTITY() AS INT)", "@t", title, "@p", "//" + title));
-            int module = Convert.ToInt32(Site.Scalar("INSERT INTO Modules (ModuleDefID, DesktopModuleID, TabID, ModuleTitle, FriendlyName, InheritViewPermissions, PortalID) "
-                + "VALUES (1, 1, @tab, @t, 'LanraVexGallery', 1, 0); SELECT CAST(SCOPE_IDENTITY() AS INT)", "@tab", tab, "@t", title));
-            Site.Scalar("INSERT INTO TabModules (TabID, ModuleID, ModuleDefID, PaneName, ModuleOrder, ModuleTitle) VALUES (@tab, @m, 1, 'ContentPane', 1, @t)",
-                "@tab", tab, "@m", module, "@t", title);
-            return module;
         }
 
         // A carousel module of its own on a tab of its own, showing the gallery through the item template: CarouselGalleryDataDB.SaveSettings'
