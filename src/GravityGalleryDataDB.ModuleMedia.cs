@@ -357,7 +357,7 @@ FROM               " + dbOwner + @"LanraVexGallery_Media AS m
 
         /// <summary>
         /// This works like the gallery version, but it covers every gallery linked to the module
-        /// through LanraVexGallery_Modules_Galleries. The preview-options join is not narrowed by
+        /// through LanraVexGallery_ModuleGalleries. The preview-options join is not narrowed by
         /// gallery. Paging is driven by etag as the row offset.
         /// </summary>
         public static List<GalleryMedia> LoadMediaByModuleID(int PortalID, int ModuleID, int UserID, GravityGallerySettings ggs, string localCode, bool AllGalleries, int NumberOfComments, bool checkNews, int userDNNID, bool isAdmin, int etag)
@@ -493,7 +493,7 @@ FROM               " + dbOwner + @"LanraVexGallery_Media AS m
 				   WHERE    mg.ModuleID = @ModuleID " + mediaCondition + @"
                    GROUP BY m.ID, m.Title, m.Description, m.MediaType, m.URL, m.Source, m.GalleryID, m.Position, m.Active, m.[Views], m.NewsExpiryDate, m.CreatedByUserID, m.CreatedByDNNUserID, m.CreatedByDate, 
                    m.PictureID, m.UploaderUserID, m.FileName, m.ThumbUrl, m.ShortEmbedUrl, m.ViewerThumb, m.Info, m.StartupImage, m.HiResVersion, m.JournalId, m.RatingCount, m.RatingValue, m.NumberOfLikes, m.DateUploaded,
-                   m.UpdatedByUserID, m.UpdatedByDate, g.Title, thumb.ID, thumb.ListItemThumbnail, purl.ID, purl.ListItemThumbnail, small.ID, small.ListItemThumbnail, medium.ID, medium.ListItemThumbnail, large.ID, large.ListItemThumbnail, original.ID, original.ListItemThumbnail, 
+                   m.UpdatedByUserID, m.UpdatedByDate, g.Title, g.Position, thumb.ID, thumb.ListItemThumbnail, purl.ID, purl.ListItemThumbnail, small.ID, small.ListItemThumbnail, medium.ID, medium.ListItemThumbnail, large.ID, large.ListItemThumbnail, original.ID, original.ListItemThumbnail, 
                    thumb.Width, thumb.Height, purl.Width,  purl.Height, small.Width, small.Height, medium.Width, medium.Height, large.Width, large.Height, original.Width, original.Height, 
                    
                    pvo.PortalID, 
@@ -509,7 +509,7 @@ FROM               " + dbOwner + @"LanraVexGallery_Media AS m
                    p.Width,
                    p.Height
 
-                   ORDER BY " + (ggs.ListItemsSorting == LanraVex.Modules.LanraVexGallery.ListItemsSortingTypes.PositionGroupByGallery ? "CASE WHEN g.Position IS NULL THEN GalleryID ELSE g.Position END " + Enum.GetName(typeof(SortingDirectionTypes), ggs.ListItemsSortingDirection) + @", " +
+                   ORDER BY " + (ggs.ListItemsSorting == LanraVex.Modules.LanraVexGallery.ListItemsSortingTypes.PositionGroupByGallery ? "CASE WHEN g.Position IS NULL THEN m.GalleryID ELSE g.Position END " + Enum.GetName(typeof(SortingDirectionTypes), ggs.ListItemsSortingDirection) + @", " +
                                        Enum.GetName(typeof(ListItemsSortingTypes), ListItemsSortingTypes.Position) + " " + Enum.GetName(typeof(SortingDirectionTypes), ggs.ListItemsSortingDirection) + " "
                   : Enum.GetName(typeof(ListItemsSortingTypes), ggs.ListItemsSorting) + " " + Enum.GetName(typeof(SortingDirectionTypes), ggs.ListItemsSortingDirection) + @", m.ID DESC") + @"
 

@@ -120,7 +120,7 @@ namespace LanraVex.Modules.LanraVexGallery
 
                                                      (checkNews ? ",(SELECT COUNT(" + objectQualifier + "LanraVexGallery_Likes.LikedMediaID) FROM " +
                                                       objectQualifier + "LanraVexGallery_Likes WHERE " +
-                                                      objectQualifier + "LanraVexGallery_Likes.LikedMediaID = " + objectQualifier + "LanraVexGallery_MediasWorkflowInfo.NewsArticleID).   AS NumberOfLikesNews" : "") +
+                                                      objectQualifier + "LanraVexGallery_Likes.LikedMediaID = " + objectQualifier + "LanraVexGallery_MediasWorkflowInfo.NewsArticleID) AS NumberOfLikesNews" : "") +
 
                                                      (userDNNID > 0 ? ",(SELECT COUNT(" + objectQualifier + "LanraVexGallery_Likes.LikedMediaID) FROM " +
                                                              objectQualifier + "LanraVexGallery_Likes WHERE " +

@@ -96,6 +96,10 @@ namespace LanraVexGallery.Tests
             Assert.Contains("The media item was saved.", Command(admin, "SaveMediaData", "mediaId", id.ToString(), "title", "Sunset", "description", "At the pier", "tags", "sun, sea,sun,"));
             Assert.Contains("\"title\":\"Sunset\",\"message\":\"At the pier\",\"tags\":[\"sun\",\"sea\"]", Command(admin, "GetMediaData", "mediaId", id.ToString()));
             Assert.Contains("/_WX/thumb_pier_200_150.jpg\\\" alt=\\\"Sunset\\\"", admin.Get("/DesktopModules/LanraVexGallery/Services/loadmediahtmldata.ashx?ModuleId=10&TabId=1&MediaFolderId=0"));
+            // a module whose settings name a news module to link to (checkNews) reads it too
+            int news = ImportedCopyOfModule10("News links", export => export);
+            Site.Scalar("UPDATE LanraVexGallery_Settings SET tabid = 1, ModuleId1 = 10 WHERE ModuleID = @m", "@m", news); // the settings page's news link
+            Assert.Contains("\"title\":\"Sunset\"", admin.Post(Handler, "command", "GetMediaData", "moduleId", news.ToString(), "mediaId", id.ToString()));
         }
 
         [Fact]

@@ -110,6 +110,16 @@ namespace LanraVexGallery.Tests
             return module;
         }
 
+        /// <summary>A module of its own with module 10's settings, imported from module 10's export as edit changes it; its id.</summary>
+        public static int ImportedCopyOfModule10(string title, Func<string, string> edit)
+        {
+            int tab, module = NewModule(title, out tab);
+            Scalar("INSERT INTO LanraVexGallery_Settings (PortalID, ModuleID, ThemeName, ThemeFolder) VALUES (0, @m, 'Other', 'Other')", "@m", module);
+            string export = edit(As("host").Get("/Host/Jobs.ashx?job=export&moduleId=10"));
+            Assert.Equal("ImportModule(" + module + ") returned.", As("host").Post("/Host/Jobs.ashx?job=import&moduleId=" + module, new StringContent(export, System.Text.Encoding.UTF8, "text/xml")).Trim());
+            return module;
+        }
+
         /// <summary>The PortfolioPro settings row of a module, as PortfolioProDataDB.SaveSettings would write it (its settings page is not in
         /// the source): one item a page; with nested, all items of the categories after the given one (DisplayAllNestedGalleries).</summary>
         public static void PortfolioProSettings(int module, int category, int gallery, int nested = 0)
