@@ -244,8 +244,7 @@ namespace LanraVex.Modules.LanraVexGallery
             // before this method.
             output += @"localizedValues: {" + localizedValues + @"},";
             output += @"smbdatanotfound: """ + baseUrl + @""",";
-            // showRating is driven by the ShowThumbnails setting, not by the rating permission.
-            output += @"showRating: " + smbMainSettings.ShowThumbnails.ToString().ToLower() + @",";
+            output += @"showRating: " + smbPermissions.ShowRating.ToString().ToLower() + @",";
             output += @"showDetailsPanel: " + smbMainSettings.showDetailsPanel.ToString().ToLower() + @",";
             output += @"notifySocialGroup: " + scriptInit.notifySocialGroup.ToString().ToLower() + @",";
             output += @"requireAuthor: " + scriptInit.requireAuthorInfo.ToString().ToLower() + @",";
@@ -537,17 +536,17 @@ namespace LanraVex.Modules.LanraVexGallery
                             }
                             else if (foundUserRelationsipFriend != null && foundUserRelationsipFriend.RelationshipId == 1 && foundUserRelationsipFriend.Status == RelationshipStatus.Pending)
                             {
-                                // A pending friendship whose UserId is the visitor is reported as
-                                // "accept". Any other pending friendship is reported as
-                                // "requestSent". The client uses this value to pick which button
+                                // A pending friendship whose UserId is the visitor (the visitor
+                                // sent it) is reported as "requestSent". Any other pending
+                                // friendship is reported as "accept". The client uses this value to pick which button
                                 // to show.
                                 if (foundUserRelationsipFriend.UserId == loggedInUser.UserID)
                                 {
-                                    Data = Data + quote + "friend" + quote + ":\"accept\",";
+                                    Data = Data + quote + "friend" + quote + ":\"requestSent\",";
                                 }
                                 else
                                 {
-                                    Data = Data + quote + "friend" + quote + ":\"requestSent\",";
+                                    Data = Data + quote + "friend" + quote + ":\"accept\",";
                                 }
                             }
                             else

@@ -54,6 +54,12 @@ namespace LanraVexGallery.Tests
             Assert.Contains("hiddentabid=1", flagged);
             Assert.DoesNotContain("x.js", flagged);
             Assert.DoesNotContain("onerror", flagged);
+            // on a module that shows the uploader, a friend request that the uploader sent to the visitor is for the visitor to accept
+            int shown = ImportedCopyOfModule10("Uploader shown", export => export.Replace("<ShowUploaderInfo>false<", "<ShowUploaderInfo>true<"));
+            Assert.Contains("Pending", admin.Post(M + "Services/SocialMediaBox.ashx?tid=10&loc=en-US", "hh", "#friend", "u", "3", "button", "#add"));
+            admin.Get(M + "Services/EditMediaData.ashx?command=SaveGalleryData&moduleId=10&galleryId=" + galleries[0] + "&title=" + Uri.EscapeDataString(names[0]) + "&description=d&groupBox=Everybody");
+            JToken seen = Chameleon(Site.As("user"), "<GalleryID>" + galleries[0] + "</GalleryID><DisplayGalleries>False</DisplayGalleries><msort>Sortindex</msort>", module: shown)["CollectionArray"].Single();
+            Assert.Equal("accept", (string)seen["ImagesCollection"][0]["SocialMediaAditional"]["uploader"]["friend"]);
 
             foreach (bool all in new[] { false, true }) // the galleries listed, then all of the category's (ShowAllNGaleleries)
             {
@@ -173,12 +179,12 @@ namespace LanraVexGallery.Tests
             return XDocument.Parse(admin.Get(M + "portfolioHandler.ashx?reqType=" + requestType + "&modID=10&portalID=0&workingDir=/Portals/0/&imagesRoot=/Portals/0/Gallery"));
         }
 
-        // Writes the ChameleonData settings file of module 10 and parses the GalleryArray of the script it answers.
-        static JToken Chameleon(HttpClient client, string settings, bool all = false, string locale = "neutral")
+        // Writes the ChameleonData settings file of a module (10 unless given) and parses the GalleryArray of the script it answers.
+        static JToken Chameleon(HttpClient client, string settings, bool all = false, string locale = "neutral", int module = 10)
         {
-            WriteSiteFile("RawGalleries/10/config.config", Encoding.UTF8.GetBytes("<settings>" + settings + "<rndom>False</rndom><msorttype>ASC</msorttype><VideoPlayPlace>gallery</VideoPlayPlace>"
+            WriteSiteFile("RawGalleries/" + module + "/config.config", Encoding.UTF8.GetBytes("<settings>" + settings + "<rndom>False</rndom><msorttype>ASC</msorttype><VideoPlayPlace>gallery</VideoPlayPlace>"
                 + "<ShowAllNGaleleries>" + all + "</ShowAllNGaleleries></settings>"));
-            string reply = client.Get(M + "ChameleonData.ashx?itemid=10&userparams=" + locale + "&hiddenportalid=0&hiddenculture=en-US&hiddentabid=1");
+            string reply = client.Get(M + "ChameleonData.ashx?itemid=" + module + "&userparams=" + locale + "&hiddenportalid=0&hiddenculture=en-US&hiddentabid=1");
             Assert.StartsWith("var FG1 = {", reply);
             return JObject.Parse(reply.Substring("var FG1 = ".Length))["GalleryArray"]; // JSON.NET reads script object literals
         }
