@@ -136,7 +136,7 @@ namespace LanraVex.Modules.LanraVexGallery
             }
             else if (VimeoCode.Contains("vimeo.com/"))
             {
-                getID = VimeoCode.Substring((VimeoCode.IndexOf("vimeo.com/") + 8));
+                getID = VimeoCode.Substring((VimeoCode.IndexOf("vimeo.com/") + 10));
                 if (getID.Contains("?"))
                 {
                     getID = getID.Substring(0, getID.IndexOf("?"));
@@ -168,8 +168,11 @@ namespace LanraVex.Modules.LanraVexGallery
 
             if (WistiaCode.Contains("wistia.net/projects/"))
             {
-                getID = WistiaCode.Substring((WistiaCode.IndexOf("wistia.net/projects/") + 14));
-                getID = getID.Substring(0, getID.IndexOf("\""));
+                getID = WistiaCode.Substring((WistiaCode.IndexOf("wistia.net/projects/") + 20));
+                if (getID.Contains("\""))
+                {
+                    getID = getID.Substring(0, getID.IndexOf("\""));
+                }
                 if (getID.Contains("?"))
                 {
                     getID = getID.Substring(0, getID.IndexOf("?"));
@@ -199,9 +202,9 @@ namespace LanraVex.Modules.LanraVexGallery
             {
                 case "vimeo":
                     result = Regex.Match(url, "([0-9]{2,11})");
-                    if ((result.Success & result.Groups.Count == 6))
+                    if ((result.Success & result.Groups.Count == 2))
                     {
-                        getID = result.Groups[5].Value;
+                        getID = result.Groups[1].Value;
                     }
                     break;
                 case "youtube":
@@ -210,7 +213,7 @@ namespace LanraVex.Modules.LanraVexGallery
                         result = Regex.Match(url, @"(https?://www.youtube.com/watch\?v=)([\w\-]+)(&\S+)?");
                     if (!result.Success)
                         break;
-                    getID = result.Groups[1].Value;
+                    getID = result.Groups[2].Value;
                     break;
                 case "wistia":
                     if ((url.Contains("wistia") & url.Contains("/embed/iframe")))
