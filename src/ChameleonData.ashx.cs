@@ -24,10 +24,10 @@ namespace LanraVex.Modules.LanraVexGallery
         public string SetupEmbedVideo(string embedVideoCode, string Width, string Height, string fixedResponsive, string Info, string initialVolume)
         {
             int responsiveNumber;
-            // Any mode other than "Responsive" treats Width as a whole-number fraction of the
+            // Any mode other than "fixed" treats Width as a whole-number fraction of the
             // container, so "1" becomes width "100%" with height "auto". A non-integer Width
             // throws here.
-            if (fixedResponsive != "Responsive")
+            if (fixedResponsive != "fixed")
             {
                 responsiveNumber = Convert.ToInt32(Width);
                 responsiveNumber *= 100;

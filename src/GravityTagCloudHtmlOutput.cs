@@ -322,7 +322,7 @@ public class GravityTagCloudHtmlOutput : IRequiresSessionState
             {
                 if (Host.UseFriendlyUrls)
                 {
-                    string HrefValue = "/tabid/" + gravitySettings.WidgetTargetModuleId.ToString() 
+                    string HrefValue = "/mid/" + gravitySettings.WidgetTargetModuleId.ToString() 
                         + "/tagid/" + item.TagId  + selectedTag ;
                   // WidgetTargetTabId.Value throws if no target tab is set.
                   item.TagLink =  FriendlyUrlProvider.Instance().FriendlyUrl(new TabController().GetTab(gravitySettings.WidgetTargetTabId.Value, portalSettings.PortalId, false), "/tabid/" + gravitySettings.WidgetTargetTabId.Value.ToString() + HrefValue);

@@ -563,7 +563,7 @@ namespace LanraVex.Modules.LanraVexGallery
                     // The source is opened only for its dimensions, and it stays locked until
                     // target1.Dispose at the end of the iteration.
                     Bitmap target1 = new Bitmap(System.Web.Hosting.HostingEnvironment.MapPath(thumbUrlPath));
-                    // Column 8 is cast to bool here but compared to "True" and "bw" as text below.
+                    // Column 8 is cast to bool here but compared to "True" as text below.
                     // It must be a bit column for this cast not to throw.
                     if ((bool)drow.ItemArray[8] && target1.Height >= target1.Width)
                     {
@@ -632,7 +632,7 @@ namespace LanraVex.Modules.LanraVexGallery
                         GenerateViewerThumbSSTN(portalAbsolutePath, absolutePortalHome, System.Web.Hosting.HostingEnvironment.MapPath(thumbUrlPath), photoId, drow.ItemArray[2].ToString(), int.Parse(drow.ItemArray[5].ToString()), int.Parse(drow.ItemArray[6].ToString()), false, Convert.ToInt32(drow["GalleryID"]), false, 95);
 
                     }
-                    if (drow.ItemArray[2].ToString() == "album" && drow.ItemArray[8].ToString() == "bw" && target1.Height > target1.Width)
+                    if (drow.ItemArray[2].ToString() == "album" && drow.ItemArray[13].ToString() == "bw" && target1.Height > target1.Width)
                     {
                         GenerateViewerThumbSSTN(portalAbsolutePath, absolutePortalHome, System.Web.Hosting.HostingEnvironment.MapPath(thumbUrlPath), photoId, drow.ItemArray[2].ToString(), int.Parse(drow.ItemArray[5].ToString()), int.Parse(drow.ItemArray[6].ToString()), false, Convert.ToInt32(drow["GalleryID"]), false, 95);
 

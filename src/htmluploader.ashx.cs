@@ -229,6 +229,7 @@ namespace LanraVex.Modules.LanraVexGallery
                                                 }
                                                 catch
                                                 {
+                                                    videoThumbFile = string.Empty;
                                                 }
 
                                                 if (string.IsNullOrEmpty(videoThumbFile))
