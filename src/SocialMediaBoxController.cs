@@ -538,8 +538,8 @@ namespace LanraVex.Modules.LanraVexGallery
                             {
                                 // A pending friendship whose UserId is the visitor (the visitor
                                 // sent it) is reported as "requestSent". Any other pending
-                                // friendship is reported as "accept". The client uses this value to pick which button
-                                // to show.
+                                // friendship is reported as "accept". The client uses this value
+                                // to pick which button to show.
                                 if (foundUserRelationsipFriend.UserId == loggedInUser.UserID)
                                 {
                                     Data = Data + quote + "friend" + quote + ":\"requestSent\",";

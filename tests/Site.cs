@@ -115,8 +115,9 @@ namespace LanraVexGallery.Tests
         {
             int tab, module = NewModule(title, out tab);
             Scalar("INSERT INTO LanraVexGallery_Settings (PortalID, ModuleID, ThemeName, ThemeFolder) VALUES (0, @m, 'Other', 'Other')", "@m", module);
-            string export = edit(As("host").Get("/Host/Jobs.ashx?job=export&moduleId=10"));
-            Assert.Equal("ImportModule(" + module + ") returned.", As("host").Post("/Host/Jobs.ashx?job=import&moduleId=" + module, new StringContent(export, System.Text.Encoding.UTF8, "text/xml")).Trim());
+            var host = As("host");
+            string export = edit(host.Get("/Host/Jobs.ashx?job=export&moduleId=10"));
+            Assert.Equal("ImportModule(" + module + ") returned.", host.Post("/Host/Jobs.ashx?job=import&moduleId=" + module, new StringContent(export, System.Text.Encoding.UTF8, "text/xml")).Trim());
             return module;
         }
 
