@@ -459,7 +459,7 @@ namespace LanraVex.Modules.LanraVexGallery
                 SqlCommand cmd = new SqlCommand("IF NOT EXISTS (" +
                                                         "SELECT UserID FROM " + Qualifier + "LanraVexGalleryVotes WHERE PictureID = @PictureID AND UserID = @UserID" +
                                                         ") BEGIN " +
-                                                            "UPDATE " + Qualifier + "LanraVexGallery_Items SET NumberOfLikes = NumberOfLikes + 1 WHERE PictureID = @PictureID " +
+                                                            "UPDATE " + Qualifier + "LanraVexGallery_Items SET NumberOfLikes = NumberOfLikes + 1 WHERE PictureID = @PictureID AND @UserVoteFlag = 1 " +
 
                                                             "SELECT Likes As MediaLikes," +
                                                             "(CASE WHEN@UserVoteFlag = 1 THEN 1 ELSE -1 END) AS UserVote FROM " + Qualifier + "LanraVexGalleryPictures " +

@@ -74,6 +74,7 @@ namespace LanraVexGallery.Tests
             int media = NewMedia(admin);
             Assert.Equal("{\"Error\":\"\",\"MediaId\":" + media + ",\"MediaLikes\":1,\"UserVote\":1}", admin.Post(Box, "hh", "#mlike", "m", media.ToString(), "val", "1"));
             Assert.Equal("{\"Error\":\"\",\"MediaId\":" + media + ",\"MediaLikes\":2,\"UserVote\":1}", Site.As("user").Post(Box, "hh", "#mlike", "m", media.ToString(), "val", "1"));
+            Assert.Equal("{\"Error\":\"\",\"MediaId\":" + media + ",\"MediaLikes\":2,\"UserVote\":-1}", Site.As("host").Post(Box, "hh", "#mlike", "m", media.ToString(), "val", "-1")); // a dislike is not a like
             Assert.Contains("<span class=\\\"NumberOfLikes\\\">2</span>", Counts(admin, media));
         }
 
