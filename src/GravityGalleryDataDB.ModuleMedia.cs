@@ -131,8 +131,8 @@ namespace LanraVex.Modules.LanraVexGallery
 
                 // The leading AND lets the fragment be appended right after "m.GalleryID =
                 // @GalleryID" in the WHERE clause, and the parentheses keep the ORs from binding
-                // to that condition.
-                mediaCondition = "AND (" + mediaCondition + ")";
+                // to that condition. With all three types hidden it reads "AND (1 = 0)": no item.
+                mediaCondition = "AND (" + (string.IsNullOrEmpty(mediaCondition) ? "1 = 0" : mediaCondition) + ")";
             }
 
             using (SqlConnection cn = ConnectionManager.GetDBConnection())
@@ -382,7 +382,7 @@ FROM               " + dbOwner + @"LanraVexGallery_Media AS m
                     mediaCondition += "m.MediaType = 3"; //audio
                 }
 
-                mediaCondition = "AND (" + mediaCondition + ")";
+                mediaCondition = "AND (" + (string.IsNullOrEmpty(mediaCondition) ? "1 = 0" : mediaCondition) + ")";
             }
 
             using (SqlConnection cn = ConnectionManager.GetDBConnection())

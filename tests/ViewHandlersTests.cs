@@ -130,6 +130,8 @@ namespace LanraVexGallery.Tests
             Assert.Contains("<Pages>1<", reply);
             Assert.Contains("<Items>" + count + "<", reply);
             Assert.Contains("<noitems>true", Site.As("admin").Get(M + "Services/loadmediahtmldata.ashx?ModuleId=999&TabId=1&MediaFolderId=0"));
+            int hidden = ImportedCopyOfModule10("No media type shown", export => export.Replace("<ShowImages>true<", "<ShowImages>false<").Replace("<ShowVideos>true<", "<ShowVideos>false<").Replace("<ShowAudio>true<", "<ShowAudio>false<"));
+            Assert.Contains("<Items>0</Items>", Site.As("admin").Get(M + "Services/loadmediahtmldata.ashx?ModuleId=" + hidden + "&TabId=1&MediaFolderId=0")); // no item, and no SQL error
         }
 
         [Fact] // loadmediahtmldata for one gallery, one of whose items has a comment
