@@ -197,9 +197,9 @@ namespace LanraVex.Modules.LanraVexGallery
 				if (isAdmin) { 
 					// NumberOfGals2 is an Int32, so only digits and a sign can go into the TOP
 					// clause.
-					sql = "SELECT TOP " + NumberOfGals2 + " * FROM " + oq + "LanraVexGallery_Gallery ORDER BY NEWID()";
+					sql = "SELECT TOP " + NumberOfGals2 + " * FROM " + oq + "LanraVexGallery_Gallery WHERE GalleryPortalID = @PortalID ORDER BY NEWID()";
 				} else if  (byUserID) {
-					sql = "SELECT TOP " + NumberOfGals2 + " * FROM " + oq + "LanraVexGallery_Gallery WHERE GalleryUserID = @UserID ORDER BY NEWID()";
+					sql = "SELECT TOP " + NumberOfGals2 + " * FROM " + oq + "LanraVexGallery_Gallery WHERE GalleryUserID = @UserID AND GalleryPortalID = @PortalID ORDER BY NEWID()";
 				} 
 				else
 				{

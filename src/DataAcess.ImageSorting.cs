@@ -360,7 +360,7 @@ namespace LanraVex.Modules.LanraVexGallery
                     //media with permission
                     "	LEFT OUTER JOIN " + objectQualifier + "LanraVex_GalleryUsers ON " +
                     "	" + objectQualifier + "LanraVex_Gallery_MediaItems.GalleryID = " + objectQualifier + "LanraVex_GalleryUsers.GalleryID" +
-                    "	LEFT OUTER JOIN " + objectQualifier + "LanraVex_GalleryMediaPermissionRoles ON " +
+                    "	LEFT OUTER JOIN (SELECT DISTINCT IDMediaItem FROM " + objectQualifier + "LanraVex_GalleryMediaPermissionRoles) AS " + objectQualifier + "LanraVex_GalleryMediaPermissionRoles ON " +
                     "	" + objectQualifier + "LanraVex_Gallery_MediaItems.ID = " + objectQualifier + "LanraVex_GalleryMediaPermissionRoles.IDMediaItem" +
                     
                     " WHERE "+

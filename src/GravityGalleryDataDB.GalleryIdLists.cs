@@ -97,8 +97,8 @@ namespace LanraVex.Modules.LanraVexGallery
                     "GravityGalleries.DateLastModified, " +
                     "GravityGalleries.NumberOfViews, " +
                     "GravityGalleries.CategoryID, " +
-                    "GravityGalleriesLocalized.Title AS CategoryTitle, " +
-                    "GravityGalleriesLocalized.Description AS CategoryDescription, " +
+                    ConnectionManager.TableCategories + ".Title AS CategoryTitle, " +
+                    ConnectionManager.TableCategories + ".Description AS CategoryDescription, " +
                     "GravityPictures.PictureID, " +
                     "GravityPictures.UploaderUserID, " +
                     "GravityPictures.FileName, " +
@@ -116,6 +116,7 @@ namespace LanraVex.Modules.LanraVexGallery
                     "GravityPictures.RatingValue, " +
                     "GravityPictures.DateUploaded " +
                     "FROM " + objectQual + "GravityGalleries LEFT JOIN " + objectQual + "GravityGalleriesLocalized ON GravityGalleries.GalleryID = GravityGalleriesLocalized.GalleryID LEFT JOIN " + objectQual + "GravityPictures ON  GravityPictures.GalleryID = GravityGalleries.GalleryID " +
+                    "LEFT JOIN " + objectQual + ConnectionManager.TableCategories + " ON " + ConnectionManager.TableCategories + ".CategoryID = GravityGalleries.CategoryID " +
                     "WHERE " + objectQual + "GravityGalleriesLocalized.locale = @locale AND  GravityGalleries.GalleryID IN (" + GalleryIDList + ") " +
                     "AND GravityGalleries.CategoryID IN(" + CategoryIDList + ")", cn);
 
