@@ -295,7 +295,7 @@ namespace LanraVex.Modules.LanraVexGallery
 
                                 if (templatename1.Contains("<!-- TOBEREPEATED -->") && templatename1.Contains("<!-- TOBEREPEATEDFLOW -->"))
                                 {
-                                    itemSection = templatename1.Substring(templatename1.IndexOf("<!-- TOBEREPEATED -->") + 26);
+                                    itemSection = templatename1.Substring(templatename1.IndexOf("<!-- TOBEREPEATED -->") + 21);
                                     itemSection = itemSection.Substring(0, itemSection.IndexOf("<!-- TOBEREPEATEDFLOW -->"));
                                 }
 
@@ -530,7 +530,7 @@ namespace LanraVex.Modules.LanraVexGallery
 
                                 if (templatename1.Contains("<!-- TOBEREPEATED -->") && templatename1.Contains("<!-- TOBEREPEATEDFLOW -->"))
                                 {
-                                    itemSection = templatename1.Substring(templatename1.IndexOf("<!-- TOBEREPEATED -->") + 26);
+                                    itemSection = templatename1.Substring(templatename1.IndexOf("<!-- TOBEREPEATED -->") + 21);
                                     itemSection = itemSection.Substring(0, itemSection.IndexOf("<!-- TOBEREPEATEDFLOW -->"));
                                 }
 
@@ -872,7 +872,7 @@ namespace LanraVex.Modules.LanraVexGallery
 
                                     if (templatename1.Contains("<!-- MEDIA_DETAILSTEMPLATE_START -->") && templatename1.Contains("<!-- MEDIA_DETAILSTEMPLATE_END -->"))
                                     {
-                                        itemSection = templatename1.Substring(templatename1.IndexOf("<!-- MEDIA_DETAILSTEMPLATE_START -->") + 27);
+                                        itemSection = templatename1.Substring(templatename1.IndexOf("<!-- MEDIA_DETAILSTEMPLATE_START -->") + 36);
                                         itemSection = itemSection.Substring(0, itemSection.IndexOf("<!-- MEDIA_DETAILSTEMPLATE_END -->"));
                                     }
 

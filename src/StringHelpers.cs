@@ -75,7 +75,7 @@ namespace LanraVex.Modules.LanraVexGallery
             if ((YouTubeCode.Contains("<iframe") & YouTubeCode.Contains("src=\"")))
             {
                 // return IFRAME
-                getID = YouTubeCode.Substring((YouTubeCode.IndexOf("src=\"") + 7));
+                getID = YouTubeCode.Substring((YouTubeCode.IndexOf("src=\"") + 5));
                 getID = getID.Substring(0, getID.IndexOf("\""));
             }
             else if (YouTubeCode.Contains("youtu.be/"))
@@ -131,7 +131,7 @@ namespace LanraVex.Modules.LanraVexGallery
             if ((VimeoCode.Contains("<iframe") & VimeoCode.Contains("src=")))
             {
                 // return IFRAME
-                getID = VimeoCode.Substring((VimeoCode.IndexOf("src=") + 7));
+                getID = VimeoCode.Substring((VimeoCode.IndexOf("src=") + 5));
                 getID = getID.Substring(0, getID.IndexOf("\""));
             }
             else if (VimeoCode.Contains("vimeo.com/"))
@@ -218,7 +218,7 @@ namespace LanraVex.Modules.LanraVexGallery
                 case "wistia":
                     if ((url.Contains("wistia") & url.Contains("/embed/iframe")))
                     {
-                        getID = url.Substring((url.IndexOf("/embed/iframe") + 8));
+                        getID = url.Substring((url.IndexOf("/embed/iframe") + 14));
                     }
                     break;
             }
