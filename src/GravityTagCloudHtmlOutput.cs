@@ -72,9 +72,8 @@ public class GravityTagCloudHtmlOutput : IRequiresSessionState
             if (!string.IsNullOrEmpty(mediaURL))
             {
                 // Removes the trailing "&" and prefixes "?". For example, "a=1&b=2&" becomes
-                // "?a=1&b=2" before the Replace.
+                // "?a=1&b=2".
                 mediaURL = "?" + mediaURL.Remove(mediaURL.Length - 1);
-                mediaURL = mediaURL.Replace("&", "?");
             }
 
             mediaURL = FriendlyUrlProvider.Instance().FriendlyUrl(new TabController().GetTab(tabId, portalId, false), "/tabid/" + tabId.ToString() + mediaURL);

@@ -285,10 +285,9 @@ namespace LanraVex.Modules.LanraVexGallery
 
                         if (singleCommentHtml.Contains("<p class=\"gallUnapprovedComment\">{gravityresources:HideIfApprovedComment}</p>") && singleCommentHtml.Contains("<p class=\"gallApprovedComment\">{gravityresources:HideIfNotApprovedComment}</p>"))
                         {
-                            // Reuses the same per-comment session key as the private checks. Here
-                            // only the string "false" takes the first branch, which keeps both
-                            // blocks. A missing entry or "true" takes the cutting branch.
-                            if (System.Web.HttpContext.Current.Session["DNNgallDBlogEntryAuthOK" + mediaComment.CommentID.ToString()] != null && System.Web.HttpContext.Current.Session["DNNgallDBlogEntryAuthOK" + mediaComment.CommentID.ToString()].ToString() == "false")
+                            // An unapproved comment takes the first branch, which keeps both
+                            // blocks. An approved one takes the cutting branch.
+                            if (!mediaComment.Approved)
                             {
                                 singleCommentHtml = singleCommentHtml.Replace("<p class=\"gallUnapprovedComment\">{gravityresources:HideIfApprovedComment}</p>", "");
                                 singleCommentHtml = singleCommentHtml.Replace("<p class=\"gallApprovedComment\">{gravityresources:HideIfNotApprovedComment}</p>", "");
@@ -311,10 +310,9 @@ namespace LanraVex.Modules.LanraVexGallery
 
                         if (singleCommentHtml.Contains("<p class=\"gallUnapprovedComment\">{gravityresources:HideIfNotApprovedComment}</p>") && singleCommentHtml.Contains("<p class=\"gallApprovedComment\">{gravityresources:HideIfApprovedComment}</p>"))
                         {
-                            // This is the inverse test of the approved case above. Anything other
-                            // than the exact string "false", including a missing entry, takes the
-                            // first branch.
-                            if (System.Web.HttpContext.Current.Session["DNNgallDBlogEntryAuthOK" + mediaComment.CommentID.ToString()] == null || System.Web.HttpContext.Current.Session["DNNgallDBlogEntryAuthOK" + mediaComment.CommentID.ToString()].ToString() != "false")
+                            // This is the inverse test of the approved case above: an approved
+                            // comment takes the first branch.
+                            if (mediaComment.Approved)
                             {
                                 singleCommentHtml = singleCommentHtml.Replace("<p class=\"gallUnapprovedComment\">{gravityresources:HideIfNotApprovedComment}</p>", "");
                                 singleCommentHtml = singleCommentHtml.Replace("<p class=\"gallApprovedComment\">{gravityresources:HideIfApprovedComment}</p>", "");

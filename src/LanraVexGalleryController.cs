@@ -309,17 +309,17 @@ namespace LanraVex.Modules.LanraVexGallery
                             // link.
                             if (dr.ItemArray[2].ToString() == "DisplayTypeChameleon" || dr.ItemArray[2].ToString() == "Portfolio" || dr.ItemArray[2].ToString() == "LightBox" || dr.ItemArray[2].ToString() == "AudioGallery" || dr.ItemArray[2].ToString() == "ImageViewer" || dr.ItemArray[2].ToString() == "ImageViewer" || dr.ItemArray[2].ToString() == "SlideShowWithThumbnails" || dr.ItemArray[2].ToString() == "SlideShow")
                             {
-                                sLink = @"/Default.aspx?tabid=" + drw.ItemArray[0].ToString() + @"&ModuleID=" + moduleid.ToString();
+                                sLink = @"/Default.aspx?tabid=" + ModInfo.TabID.ToString() + @"&ModuleID=" + moduleid.ToString();
                             }
                             else if (dr.ItemArray[2].ToString() == "SlideShow3" || dr.ItemArray[2].ToString() == "SlideShow2")
                             {
-                                // For SlideShow2 and SlideShow3 the tab comes from the gallery
-                                // row, and the item id goes into the Photo parameter.
-                                sLink = "/Default.aspx?tabid=" + dr.ItemArray[1].ToString() + "&ModuleID=" + moduleid.ToString() + "&Photo=" + drw.ItemArray[0].ToString() + "&ModuleID=" + moduleid.ToString();
+                                // For SlideShow2 and SlideShow3 the item id goes into the Photo
+                                // parameter.
+                                sLink = "/Default.aspx?tabid=" + ModInfo.TabID.ToString() + "&ModuleID=" + moduleid.ToString() + "&Photo=" + drw.ItemArray[0].ToString() + "&ModuleID=" + moduleid.ToString();
                             }
                             else if (dr.ItemArray[2].ToString() == "FullScreenSlideShow" || dr.ItemArray[2].ToString() == "ImageSlider" || dr.ItemArray[2].ToString() == "FilmStrip" || dr.ItemArray[2].ToString() == "AudioSlideShow" || dr.ItemArray[2].ToString() == "VideoGallery")
                             {
-                                sLink = @"/Default.aspx?tabid=" + drw.ItemArray[0].ToString() + @"&ModuleID=" + moduleid.ToString();
+                                sLink = @"/Default.aspx?tabid=" + ModInfo.TabID.ToString() + @"&ModuleID=" + moduleid.ToString();
                             }
 
                             //adaugam titlul
@@ -368,15 +368,15 @@ namespace LanraVex.Modules.LanraVexGallery
 
                                         if (dr.ItemArray[2].ToString() == "DisplayTypeChameleon" || dr.ItemArray[2].ToString() == "Portfolio" || dr.ItemArray[2].ToString() == "LightBox" || dr.ItemArray[2].ToString() == "AudioGallery" || dr.ItemArray[2].ToString() == "ImageViewer" || dr.ItemArray[2].ToString() == "ImageViewer" || dr.ItemArray[2].ToString() == "SlideShowWithThumbnails" || dr.ItemArray[2].ToString() == "SlideShow")
                                         {
-                                            sLink = @"/Default.aspx?tabid=" + drw.ItemArray[0].ToString() + @"&ModuleID=" + moduleid.ToString();
+                                            sLink = @"/Default.aspx?tabid=" + ModInfo.TabID.ToString() + @"&ModuleID=" + moduleid.ToString();
                                         }
                                         else if (dr.ItemArray[2].ToString() == "SlideShow3" || dr.ItemArray[2].ToString() == "SlideShow2")
                                         {
-                                            sLink = @"/Default.aspx?tabid=" + dr.ItemArray[1].ToString() + "&ModuleID=" + moduleid.ToString() + "&Photo=" + drw.ItemArray[0].ToString() + "&ModuleID=" + moduleid.ToString();
+                                            sLink = @"/Default.aspx?tabid=" + ModInfo.TabID.ToString() + "&ModuleID=" + moduleid.ToString() + "&Photo=" + drw.ItemArray[0].ToString() + "&ModuleID=" + moduleid.ToString();
                                         }
                                         else if (dr.ItemArray[2].ToString() == "FullScreenSlideShow" || dr.ItemArray[2].ToString() == "ImageSlider" || dr.ItemArray[2].ToString() == "FilmStrip" || dr.ItemArray[2].ToString() == "AudioSlideShow" || dr.ItemArray[2].ToString() == "VideoGallery")
                                         {
-                                            sLink = @"/Default.aspx?tabid=" + drw.ItemArray[0].ToString() + @"&ModuleID=" + moduleid.ToString();
+                                            sLink = @"/Default.aspx?tabid=" + ModInfo.TabID.ToString() + @"&ModuleID=" + moduleid.ToString();
                                         }
 
                                         //adaugam titlul

@@ -665,9 +665,11 @@ namespace LanraVex.Modules.LanraVexGallery
                         }
                         // The same -1 sentinel as for the visitor: a liked user missing from
                         // userCache is fetched once per request and then reused for later items.
+                        // A user who no longer exists is neither cached nor listed.
                         if (likedUser.UserID == -1)
                         {
                             likedUser = userController.GetUser(initOptions.portalID, likedUserID);
+                            if (likedUser == null) continue;
                             userCache.Add(likedUser);
                         }
 
@@ -688,11 +690,11 @@ namespace LanraVex.Modules.LanraVexGallery
                                             quote + "name" + quote + ":" + (jsonFormated ? JsonConvert.SerializeObject(likedUser.DisplayName) : "\"" + StringHelpers.escapeJavaScriptString(likedUser.DisplayName) + "\"") + "," +
                                             quote + "url" + quote + ":" + (jsonFormated ? JsonConvert.SerializeObject(Globals.UserProfileURL(likedUser.UserID)) : "\"" + StringHelpers.escapeJavaScriptString(Globals.UserProfileURL(likedUser.UserID)) + "\"") + "},";
                     }
-                    // The liked-user array is only opened when likesCount is above zero, so at
-                    // least one element and its trailing comma exist to trim. Here likesCount
-                    // equals userIDLiked.Count, because the visitor's own like is removed from the
-                    // count.
-                    Data = Data.Substring(0, Data.Length - 1) + "],";
+                    // The liked-user array is only opened when likesCount is above zero. Here
+                    // likesCount equals userIDLiked.Count, because the visitor's own like is
+                    // removed from the count; the last element's trailing comma is trimmed, and an
+                    // array whose users no longer exist closes empty.
+                    Data = Data.TrimEnd(',') + "],";
                 }
 
                 if (initOptions.userIDVisitor != -1)

@@ -304,19 +304,21 @@ namespace LanraVex.Modules.LanraVexGallery
                         {
                             string linkImg = dr["xFile"].ToString();
                             linkImg = linkImg.Substring(linkImg.LastIndexOf('/') + 1);
+                            // A name without an extension gets its "_thumb" at the end.
+                            int linkImgDot = linkImg.LastIndexOf('.') < 0 ? linkImg.Length : linkImg.LastIndexOf('.');
 
                             for (int pass = 0; pass < 2; pass++)
                             {
                                 WriteThumbnailIfExists(xml, FixJpegExtension(thumbBase + "/TG_SMartImage/" + galleryFolder + linkImg), cacheVersion);
                                 WriteThumbnailIfExists(xml, FixJpegExtension(thumbBase + "/Gallery/" + galleryFolder + linkImg), cacheVersion);
                                 WriteThumbnailIfExists(xml, FixJpegExtension(thumbBase + "/Gallery/" + linkImg), cacheVersion);
-                                WriteThumbnailIfExists(xml, FixJpegExtension(thumbBase + "/Gallery/" + galleryFolder + linkImg.Insert(linkImg.LastIndexOf('.'), "_thumb")), cacheVersion);
+                                WriteThumbnailIfExists(xml, FixJpegExtension(thumbBase + "/Gallery/" + galleryFolder + linkImg.Insert(linkImgDot, "_thumb")), cacheVersion);
                             }
 
                             WriteThumbnailIfExists(xml, thumbBase + "/TG_SMartImage/" + galleryFolder + linkImg, cacheVersion);
                             WriteThumbnailIfExists(xml, thumbBase + "/Gallery/" + galleryFolder + linkImg, cacheVersion);
                             WriteThumbnailIfExists(xml, thumbBase + "/Gallery/" + linkImg, cacheVersion);
-                            WriteThumbnailIfExists(xml, thumbBase + "/Gallery/" + galleryFolder + linkImg.Insert(linkImg.LastIndexOf('.'), "_thumb"), cacheVersion);
+                            WriteThumbnailIfExists(xml, thumbBase + "/Gallery/" + galleryFolder + linkImg.Insert(linkImgDot, "_thumb"), cacheVersion);
                             WriteThumbnailIfExists(xml, thumbBase + "/Gallery/" + galleryFolder + "_thumb" + linkImg, cacheVersion);
                         }
 
